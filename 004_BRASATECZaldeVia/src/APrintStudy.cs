@@ -1,0 +1,28 @@
+namespace BRASATEC.ZaldeVia
+{
+  using System;
+  using System.Collections;
+  using System.Web.UI.WebControls;
+
+  abstract partial class APrintStudy : IPrintStudy
+  {
+    #region IPrintStudy members
+
+    /// <summary>
+    /// Empty body: no tree nodes are added to colTreeViewNodes, whatever the method.
+    /// </summary>
+    public void GetTreeViewNodes(ArrayList colTreeViewNodes, EPrintMethod.Enum enumMethod)
+    {
+    }
+
+    /// <summary>
+    /// Empty body: nothing is written to oFile and dictSettings is ignored, even when bForce is
+    /// true.
+    /// </summary>
+    public void PrintToFile(IPrintToFile oFile, System.Collections.Hashtable dictSettings, bool bForce)
+    {
+    }
+
+    #endregion
+  }
+}
