@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using BRASATEC.ZaldeVia;
+using Xunit;
+
+namespace ZaldeVia.Tests
+{
+    public class EventManagerTests
+    {
+        private class Listener : IEventListener
+        {
+            public readonly List<EEventMessage.Enum> Received = new List<EEventMessage.Enum>();
+            public void ActionMessage(EEventMessage.Enum enumMessage, object[] varArgs) { Received.Add(enumMessage); }
+            public void QueryMessage(EEventMessage.Enum enumMessage, ref bool bCancel, ref string strError, object[] varArgs) { bCancel = true; }
+            public void Register() { }
+            public void Unregister() { }
+        }
+
+        [Fact]
+        public void BroadcastReachesRegisteredListenersOnly()
+        {
+            var manager = new CEventManager();
+            var first = new Listener();
+            var second = new Listener();
+            int firstId = 0, secondId = 0;
+            manager.RegisterAsListener(first, ref firstId);
+            manager.RegisterAsListener(second, ref secondId);
+            manager.UnregisterAsListener(ref secondId);
+
+            manager.InitiateActionMessage(EEventMessage.Enum.CLOSE_STUDY);
+            bool cancel = false; string error = "";
+            manager.InitiateQueryMessage(EEventMessage.Enum.CLOSE_STUDY, ref cancel, ref error);
+
+            Assert.Equal(EEventMessage.Enum.CLOSE_STUDY, Assert.Single(first.Received));
+            Assert.Empty(second.Received);
+            Assert.True(cancel);
+            Assert.Equal(0, secondId);
+        }
+    }
+}
