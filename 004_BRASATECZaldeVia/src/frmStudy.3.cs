@@ -1,6 +1,5 @@
 using CBCAnalysis.Data;
 using LegacyData;
-using perltools;
 using BRASATEC.Controls.Dotnet.TreeViewMenuBase;
 using BRASATEC.Debug;
 using BRASATEC.DotNetRawDataTableAdapters;
