@@ -31,7 +31,8 @@ namespace PerlRuntime
         /// </summary>
         public Interpreter(ref Interpreter interp, string[] args, bool warnings)
         {
-            string strFolder = Path.GetDirectoryName(typeof(Interpreter).Assembly.Location);
+            // CodeBase, not Location: a test runner's shadow copy of this assembly has no PerlNET.pl beside it.
+            string strFolder = Path.GetDirectoryName(new Uri(typeof(Interpreter).Assembly.CodeBase).LocalPath);
             var oArgs = new StringBuilder();
             if (warnings)
             {

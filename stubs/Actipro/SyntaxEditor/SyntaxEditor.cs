@@ -51,8 +51,14 @@ namespace ActiproSoftware.SyntaxEditor
 
         public override string Text
         {
-            get { return m_oDocument.Text; }
-            set { m_oDocument.Text = value; }
+            get { return m_oDocument == null ? "" : m_oDocument.Text; }
+            set
+            {
+                if (m_oDocument != null)
+                {
+                    m_oDocument.Text = value;
+                }
+            }
         }
 
         public override void ResetText()
