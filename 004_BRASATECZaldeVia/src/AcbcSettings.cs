@@ -4,7 +4,6 @@ using BRASATEC.Forms;
 using BRASATEC.Forms.Controls;
 using CoACBCHBEngineLib;
 using CoCBCHBEngineLib;
-using CoCBCLib;
 using CoLClassEngineLib;
 using FarPoint.CalcEngine;
 using FarPoint.Win.Spread;

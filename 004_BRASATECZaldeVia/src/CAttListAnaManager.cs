@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 
-using CoUtilityLib;
 using BRASATECAnalysis;
 
 namespace BRASATEC.ZaldeVia

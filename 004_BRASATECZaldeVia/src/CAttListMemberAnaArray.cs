@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 
-using CoUtilityLib;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -254,7 +254,7 @@ namespace BRASATEC.ZaldeVia
             UnlockModule oUnlock = CUnlockModule.CreateCOM(CUnlockModule.UnlockType.CBC_LATENT_CLASS);
 
             //generate and verify a key
-            IUnlockModule oEngineUnlock = oEngine as IUnlockModule;
+            CoBRASATECUnlockModule oEngineUnlock = oEngine as CoBRASATECUnlockModule;
 
             // The key passes through the handshake in a fixed order: the client A key is given to
             // UnlockA, which may change it through ref. The module then verifies the result, and

@@ -333,7 +333,7 @@ namespace BRASATEC.ZaldeVia
         {
             // Find and initialize.
             CoCBCHBEngineLib.ICBCHBEngine oEngine = new CoCBCHBEngineLib.CBCHBEngineClass();
-            WellaDex.IUnlockModule oUnlockEngine = oEngine as WellaDex.IUnlockModule;
+            WellaDex.CoBRASATECUnlockModule oUnlockEngine = oEngine as WellaDex.CoBRASATECUnlockModule;
             BRASATEC.Application.Licensing.UnlockModule oUnlockModule = CUnlockModule.CreateCOM(CUnlockModule.UnlockType.CBC_HB);
 
             int[] iKeys = null;

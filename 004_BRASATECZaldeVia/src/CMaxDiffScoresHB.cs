@@ -176,7 +176,7 @@ namespace BRASATEC.ZaldeVia
             int iTotalIters = 0;
             double fitOverall = 0.0, iterPerSec = 0.0;
 
-            var utilityGraph = UtilityGraphAdapter.Create((IUtilityGraph3)new CoUtilGraphLib.UtilityGraphClass(), null);
+            var utilityGraph = UtilityGraphAdapter.Create((CoUtilGraphLib.IUtilityGraph3)new CoUtilGraphLib.UtilityGraphClass(), null);
             EstimationResult oResult = MaxDiffHB.Estimate(oDataProvider, this, utilityGraph,
                 ref oUtils, ref iTotalIters, ref fitOverall, ref iterPerSec, ref strMessages);
 

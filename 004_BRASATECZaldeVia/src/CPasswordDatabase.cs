@@ -4,7 +4,7 @@ using System.Text;
 using System.Collections;
 using System.Collections.Generic;
 
-using BRASATEC.UTF8File;
+using UTF8File;
 using BRASATEC.BRASATECData;
 
 using DAO;

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
-using BRASATEC.CoLClassEngine;
+using CoLClassEngineLib;
 using BRASATEC.BRASATECAnalysis;
 
 namespace BRASATEC.ZaldeVia

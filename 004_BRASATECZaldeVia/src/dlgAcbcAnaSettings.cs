@@ -6,9 +6,9 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
-using BRASATEC.CoLClassEngine;
+using CoLClassEngineLib;
 using BRASATEC.BRASATECAnalysis;
-using BRASATEC.CoUtilGraph;
+using CoUtilGraphLib;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -13,7 +13,7 @@ using BRASATEC.Dialogs;
 using BRASATEC.ZaldeVia.Data;
 using BRASATEC.CBC;
 using BRASATEC.CBCHB;
-using BRASATEC.CoCBCHBEngineLib;
+using CoCBCHBEngineLib;
 using BRASATEC.Printing;
 using BRASATEC.CVA;
 using BRASATEC.ACBC;

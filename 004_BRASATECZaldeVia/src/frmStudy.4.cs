@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using BRASATEC.CBCEngine;
-using BRASATEC.CoCBCHBEngineLib;
+using CoCBCHBEngineLib;
 using BRASATEC.Data;
 using BRASATEC.BRASATECForms;
 using BRASATEC.ACA;

@@ -1,0 +1,32 @@
+// Stands in for the CoCVAMonoReg coclass of the CVA utility calculation COM library (CoCVAUtilCalcLib).
+// The CVA monotone regression engine is a licensed component: it refuses the unlock handshake and so estimates
+// nothing (see WellaDex.LicensedComponent).
+using WellaDex;
+
+namespace CoCVAUtilCalcLib
+{
+    public class CoCVAMonoReg : LicensedComponent, ICVAUtilities
+    {
+        protected override string ComponentName { get { return "CVA monotone regression engine"; } }
+
+        public void Estimate(string bstrBuildFile, IProgressWindow oProgress)
+        {
+            throw Locked();
+        }
+
+        public int GetNumRespondents()
+        {
+            throw Locked();
+        }
+
+        public void Reset()
+        {
+            throw Locked();
+        }
+
+        public bool GetNextRespondent(ref int lRespNum, ref double dFit, ref double[] adUtilities)
+        {
+            throw Locked();
+        }
+    }
+}
