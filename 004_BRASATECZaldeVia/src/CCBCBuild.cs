@@ -101,7 +101,7 @@ namespace BRASATEC.ZaldeVia
             oUnlockModule.GenerateClientUnlockAKey(ref aiPrimes);
 
             // Create the CBC Builder Object for unlocking
-            m_oCoCBCBuild = (CoCBCBuildLib.CBCBuild)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("CBC00901-5205-11D1-A694-444553540000")));
+            m_oCoCBCBuild = new CoCBCBuildLib.CBCBuild();
 
             // Unlock A
             if (((WellaDex.CoBRASATECUnlockModule)m_oCoCBCBuild).UnlockA(ref aiPrimes))

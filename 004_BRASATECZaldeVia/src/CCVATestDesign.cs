@@ -16,9 +16,7 @@ namespace BRASATEC.ZaldeVia
 
         public CCVATestDesign()
         {
-            // Creates the COM object from its CLSID, so the native component must be registered on
-            // the machine or the constructor throws.
-            this.m_oCoCVATestDesign = (CoCVATestDesigner)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("CBC00503-5205-11D1-A694-444553540000")));
+            this.m_oCoCVATestDesign = new CoCVATestDesigner();
         }
         /// <summary>
         /// The finalizer only drops the reference; the COM object is freed when the runtime's

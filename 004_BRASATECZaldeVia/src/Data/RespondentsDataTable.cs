@@ -50,7 +50,6 @@ using BRASATEC.TimeExtensions;
 using Enumerable = System.Linq.Enumerable;
 using File = System.IO.File;
 using FileInfo = System.IO.FileInfo;
-using IReporter = CoCBCHBEngine.Engine.IReporter;
 using MessageBox = System.Windows.Forms.MessageBox;
 using MessageBoxButtons = System.Windows.Forms.MessageBoxButtons;
 using NameValueCollection = System.Collections.Specialized.NameValueCollection;
