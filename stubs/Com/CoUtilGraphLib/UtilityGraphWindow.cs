@@ -28,14 +28,19 @@ namespace CoUtilGraphLib
             base.OnPaint(e);
             var oPlot = new Rectangle(50, 30, Math.Max(ClientSize.Width - 70, 10), Math.Max(ClientSize.Height - 60, 10));
             e.Graphics.DrawRectangle(Pens.Gray, oPlot);
-            if (m_oGraph.Iterations.Count == 0)
+            string strTitle;
+            string[] astrNames;
+            int[] alIterations;
+            double[][] aadValues;
+            m_oGraph.GetSnapshot(out strTitle, out astrNames, out alIterations, out aadValues);
+            if (alIterations.Length == 0)
             {
                 return;
             }
 
-            double dMinX = m_oGraph.Iterations.Min(), dMaxX = m_oGraph.Iterations.Max();
-            double dMinY = m_oGraph.Values.SelectMany(a => a).DefaultIfEmpty(0).Min();
-            double dMaxY = m_oGraph.Values.SelectMany(a => a).DefaultIfEmpty(1).Max();
+            double dMinX = alIterations.Min(), dMaxX = alIterations.Max();
+            double dMinY = aadValues.SelectMany(a => a).DefaultIfEmpty(0).Min();
+            double dMaxY = aadValues.SelectMany(a => a).DefaultIfEmpty(1).Max();
             if (dMaxX <= dMinX)
             {
                 dMaxX = dMinX + 1;
@@ -49,14 +54,14 @@ namespace CoUtilGraphLib
             e.Graphics.DrawString(dMinX.ToString("G6"), Font, Brushes.Black, oPlot.Left, oPlot.Bottom + 4);
             e.Graphics.DrawString(dMaxX.ToString("G6"), Font, Brushes.Black, oPlot.Right - 30, oPlot.Bottom + 4);
 
-            for (int s = 0; s < m_oGraph.SeriesNames.Count; s++)
+            for (int s = 0; s < astrNames.Length; s++)
             {
                 Color oColor = s_aoColors[s % s_aoColors.Length];
-                var aoPoints = new PointF[m_oGraph.Iterations.Count];
+                var aoPoints = new PointF[alIterations.Length];
                 for (int i = 0; i < aoPoints.Length; i++)
                 {
-                    float x = (float)(oPlot.Left + (m_oGraph.Iterations[i] - dMinX) / (dMaxX - dMinX) * oPlot.Width);
-                    float y = (float)(oPlot.Bottom - (m_oGraph.Values[i][s] - dMinY) / (dMaxY - dMinY) * oPlot.Height);
+                    float x = (float)(oPlot.Left + (alIterations[i] - dMinX) / (dMaxX - dMinX) * oPlot.Width);
+                    float y = (float)(oPlot.Bottom - (aadValues[i][s] - dMinY) / (dMaxY - dMinY) * oPlot.Height);
                     aoPoints[i] = new PointF(x, y);
                 }
                 using (var oPen = new Pen(oColor))
@@ -66,7 +71,7 @@ namespace CoUtilGraphLib
                     {
                         e.Graphics.DrawLines(oPen, aoPoints);
                     }
-                    e.Graphics.DrawString(m_oGraph.SeriesNames[s], Font, oBrush, oPlot.Left + 100 * s, 8);
+                    e.Graphics.DrawString(astrNames[s], Font, oBrush, oPlot.Left + 100 * s, 8);
                 }
             }
         }
