@@ -9,7 +9,6 @@ namespace BRASATEC.ZaldeVia
     using BRASATEC.Data.Conjoint;
     using BRASATEC.Data.Event;
     using BRASATEC.Excel;
-    using BRASATEC.FarPoint;
     using BRASATEC.Karp;
     using BRASATEC.OmniGui;
     using BRASATEC.Print;

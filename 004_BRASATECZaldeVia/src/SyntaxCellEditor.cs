@@ -5,6 +5,7 @@ using System.Runtime.Serialization;
 using ActiproSoftware.SyntaxEditor;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
+using Appearance = FarPoint.Win.Spread.Appearance;
 
 namespace BRASATEC.ZaldeVia {
 	/// <summary>

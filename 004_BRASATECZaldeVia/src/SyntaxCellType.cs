@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using ActiproSoftware.SyntaxEditor;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
+using Appearance = FarPoint.Win.Spread.Appearance;
 
 namespace BRASATEC.ZaldeVia {
 	/// <summary>

@@ -406,8 +406,8 @@ namespace BRASATEC.ZaldeVia
 			// Delete clears only unlocked cells in the selection, so level labels in the locked
 			// first column remain.
 			if (fpLevInfo.EditMode == false && e.KeyCode == System.Windows.Forms.Keys.Delete) {
-				bool bRows = CFarPointExtensions.GetSelectedRows(fpLevInfo_Sheet1, out int lRow, out int lRowCount);
-				bool bCols = CFarPointExtensions.GetSelectedColumns(fpLevInfo_Sheet1, out int lCol, out int lColCount);
+				bool bRows = FarPointExtensions.GetSelectedRows(fpLevInfo_Sheet1, out int lRow, out int lRowCount);
+				bool bCols = FarPointExtensions.GetSelectedColumns(fpLevInfo_Sheet1, out int lCol, out int lColCount);
 
 				if (bRows && bCols) {
 					for (int r = lRow; r < lRow + lRowCount; r++) {
@@ -1134,7 +1134,7 @@ namespace BRASATEC.ZaldeVia
 					case EUtilityCodingMethod.Enum.PIECEWISE:
 						oMem.Values.RemoveAll();
 						for (int i = 0; i < fpLevInfo_Sheet1.RowCount; i++) {
-							strCellValue = CFarPointExtensions.GetCellValue(fpLevInfo_Sheet1, i, 0, true);
+							strCellValue = FarPointExtensions.GetCellValue(fpLevInfo_Sheet1, i, 0, true);
 							if (strCellValue == "")
 								break;
 							oMem.Values.Add(GlobalMethods.StringToDouble(strCellValue));
@@ -1145,7 +1145,7 @@ namespace BRASATEC.ZaldeVia
 			else if (oMem.Coding == EUtilityCodingMethod.Enum.LINEAR) {
 				oMem.Values.RemoveAll();
 				for (int i = 0; i < fpLevInfo_Sheet1.RowCount; i++) {
-					strCellValue = CFarPointExtensions.GetCellValue(fpLevInfo_Sheet1, i, 1, true);
+					strCellValue = FarPointExtensions.GetCellValue(fpLevInfo_Sheet1, i, 1, true);
 					oMem.Values.Add(GlobalMethods.StringToDouble(strCellValue));
 				}
 			}
@@ -1244,7 +1244,7 @@ namespace BRASATEC.ZaldeVia
 			int lValue = 0;
 
 			// The cell holds the combo index. A value that matches no case gives UNDEFINED.
-			lValue = int.Parse(CFarPointExtensions.GetCellValue(fpAttInfo_Sheet1, lAttRow, 1, true));
+			lValue = int.Parse(FarPointExtensions.GetCellValue(fpAttInfo_Sheet1, lAttRow, 1, true));
 
 			if (lAttRow == m_lSummedPricingRow) {
 				switch (lValue) {
@@ -1464,7 +1464,7 @@ namespace BRASATEC.ZaldeVia
 			if (lAttRow == m_lSummedPricingRow) {
 				if (oMem.Coding == EUtilityCodingMethod.Enum.LINEAR || oMem.Coding == EUtilityCodingMethod.Enum.LOG_LINEAR || oMem.Coding == EUtilityCodingMethod.Enum.PIECEWISE) {
 					for (int i = 0; i < fpLevInfo_Sheet1.RowCount; i++) {
-						strValidationMessage = CFarPointExtensions.GetCellValue(fpLevInfo_Sheet1, i, 0, true);
+						strValidationMessage = FarPointExtensions.GetCellValue(fpLevInfo_Sheet1, i, 0, true);
 						if (strValidationMessage == "") {
 							// A blank in the first or second cell means fewer than two prices were
 							// entered. A later blank marks the end of the list.
@@ -1508,7 +1508,7 @@ namespace BRASATEC.ZaldeVia
 			else if (oMem.Coding == EUtilityCodingMethod.Enum.LINEAR) {
 				// AllowEmpty is false, so every level of a linear attribute must carry a number.
 				for (int i = 0; i < fpLevInfo_Sheet1.RowCount; i++) {
-					strValidationMessage = CFarPointExtensions.GetCellValue(fpLevInfo_Sheet1, i, 1, true);
+					strValidationMessage = FarPointExtensions.GetCellValue(fpLevInfo_Sheet1, i, 1, true);
 					oValidator.Text = strValidationMessage;
 					oValidator.Description = "Level Value";
 					if (!oValidator.VerifyBetween(-999999999.0, 999999999.0)) {
