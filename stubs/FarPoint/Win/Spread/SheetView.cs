@@ -5,7 +5,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using FarPoint.Win.Spread.CellType;
 
@@ -260,6 +262,35 @@ namespace FarPoint.Win.Spread
       using (Graphics g = Graphics.FromImage(bmp))
       {
         return GetCellType(row, column).GetPreferredSize(g, Size.Empty, GetAppearance(row, column), GetValue(row, column), 1f);
+      }
+    }
+
+    /// <summary>
+    /// Writes the sheet as delimited text, one line a row, each cell's text as shown; a cell holding
+    /// the delimiter, a quote or a line break is put in quotes with its quotes doubled (as in .csv).
+    /// </summary>
+    public void SaveTextFile(string fileName, string columnDelimiter)
+    {
+      using (StreamWriter oWriter = new StreamWriter(fileName, false, Encoding.UTF8))
+      {
+        for (int r = 0; r < m_iRowCount; r++)
+        {
+          StringBuilder oLine = new StringBuilder();
+          for (int c = 0; c < m_iColumnCount; c++)
+          {
+            if (c > 0)
+            {
+              oLine.Append(columnDelimiter);
+            }
+            string strText = GetText(r, c);
+            if (strText.Contains(columnDelimiter) || strText.IndexOfAny(new[] { '"', '\r', '\n' }) >= 0)
+            {
+              strText = "\"" + strText.Replace("\"", "\"\"") + "\"";
+            }
+            oLine.Append(strText);
+          }
+          oWriter.WriteLine(oLine.ToString());
+        }
       }
     }
 
