@@ -10,10 +10,5 @@ namespace FarPoint.CalcEngine
     }
 
     public bool Value { get; }
-
-    public override string ToString()
-    {
-      return Value ? "TRUE" : "FALSE";
-    }
   }
 }

@@ -8,9 +8,6 @@ namespace FarPoint.Excel
   public enum ExcelSaveFlags
   {
     NoFlagsSet = 0,
-    SaveCustomRowHeaders = 1,
-    SaveCustomColumnHeaders = 2,
-    SaveBothCustomRowAndColumnHeaders = 3,
     SaveAsFiltered = 4,
     SaveAsViewed = 8,
     DataOnly = 16,

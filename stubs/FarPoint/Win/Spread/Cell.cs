@@ -20,7 +20,7 @@ namespace FarPoint.Win.Spread
     }
 
     public int Row { get; }
-    public int Column { get; }
+    internal int Column { get; }
     internal int Row2 { get; }
     internal int Column2 { get; }
 
@@ -77,12 +77,6 @@ namespace FarPoint.Win.Spread
     {
       get { return m_oSheet.GetBackColor(Row, Column); }
       set { SetAll(i => i.BackColor = value); }
-    }
-
-    public Color ForeColor
-    {
-      get { return m_oSheet.GetForeColor(Row, Column); }
-      set { SetAll(i => i.ForeColor = value); }
     }
 
     public Font Font

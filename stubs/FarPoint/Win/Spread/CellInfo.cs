@@ -10,7 +10,6 @@ namespace FarPoint.Win.Spread
     public string Note;
     public CellType.BaseCellType CellType;
     public Color? BackColor;
-    public Color? ForeColor;
     public Font Font;
     public CellHorizontalAlignment? HorizontalAlignment;
     public CellVerticalAlignment? VerticalAlignment;

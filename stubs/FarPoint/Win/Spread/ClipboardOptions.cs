@@ -4,9 +4,7 @@ namespace FarPoint.Win.Spread
 {
   public enum ClipboardOptions
   {
-    NoHeaders,
     AllHeaders,
-    ColumnHeaders,
-    RowHeaders
+    NoHeaders
   }
 }

@@ -1,6 +1,6 @@
-// Stand-in for FarPoint.Win.Spread.Column (FarPoint Spread for WinForms): one column of a sheet or header, with
-// its width, visibility and the style its cells take when they set none themselves.
-using System.Drawing;
+// Stand-in for FarPoint.Win.Spread.Column (FarPoint Spread for WinForms): one column of a sheet or header,
+// with its width, its header label and the cell type, alignment and locking its cells take when they set
+// none themselves.
 using FarPoint.Win.Spread.CellType;
 
 namespace FarPoint.Win.Spread
@@ -11,25 +11,15 @@ namespace FarPoint.Win.Spread
     {
       Index = index;
       Width = 60f;
-      Visible = true;
     }
 
     public int Index { get; internal set; }
     public float Width { get; set; }
-    public bool Visible { get; set; }
     public string Label { get; set; }
     public BaseCellType CellType { get; set; }
-    public Font Font { get; set; }
-    internal Color? BackColorSet;
     internal CellHorizontalAlignment? HorizontalAlignmentSet;
     internal CellVerticalAlignment? VerticalAlignmentSet;
     internal bool? LockedSet;
-
-    public Color BackColor
-    {
-      get { return BackColorSet ?? Color.Empty; }
-      set { BackColorSet = value; }
-    }
 
     public CellHorizontalAlignment HorizontalAlignment
     {

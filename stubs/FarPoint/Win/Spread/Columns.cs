@@ -7,16 +7,12 @@ namespace FarPoint.Win.Spread
   public class Columns
   {
     private readonly Func<int, Column> m_fnGet;
-    private readonly Func<int> m_fnCount;
 
-    internal Columns(Func<int, Column> fnGet, Func<int> fnCount)
+    internal Columns(Func<int, Column> fnGet)
     {
       m_fnGet = fnGet;
-      m_fnCount = fnCount;
     }
 
     public Column this[int index] => m_fnGet(index);
-
-    public int Count => m_fnCount();
   }
 }

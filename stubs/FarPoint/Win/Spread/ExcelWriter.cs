@@ -1,8 +1,7 @@
 // Part of the FarPoint Spread stand-in (no counterpart in the library's API): writes a grid's sheets to an
 // Excel workbook through NPOI, as FpSpread.SaveExcel's flags say. UseOOXMLFormat gives .xlsx, otherwise .xls;
-// DataOnly leaves out styles, spans, notes and (without SaveCustomColumnWidth) column widths; Exchangeable
-// leaves out the notes; SaveAsViewed keeps hidden rows and columns hidden. Column labels set on a sheet
-// are written as its first row.
+// DataOnly leaves out styles, spans, notes, row heights and (without SaveCustomColumnWidth) column widths;
+// Exchangeable leaves out the notes. Column labels set on a sheet are written as its first row.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -106,43 +105,27 @@ namespace FarPoint.Win.Spread
         }
 
         bool bWidths = (eFlags & ExcelSaveFlags.SaveCustomColumnWidth) != 0 || !bDataOnly;
-        bool bViewed = (eFlags & (ExcelSaveFlags.SaveAsViewed | ExcelSaveFlags.SaveBothCustomRowAndColumnVisibility)) != 0;
-        for (int c = 0; c < iCols; c++)
+        for (int c = 0; c < iCols && bWidths; c++)
         {
           Column oCol = oSheet.PeekColumn(c);
-          if (oCol == null)
-          {
-            continue;
-          }
-          if (bWidths)
+          if (oCol != null)
           {
             // Pixels to Excel's units of 1/256 of a character width (about 7 pixels).
             oOut.SetColumnWidth(c, Math.Min(255 * 256, (int)(oCol.Width / 7.0 * 256)));
-          }
-          if (bViewed && !oCol.Visible)
-          {
-            oOut.SetColumnHidden(c, true);
           }
         }
         if (oSheet.FrozenRowCount > 0 || oSheet.FrozenColumnCount > 0)
         {
           oOut.CreateFreezePane(oSheet.FrozenColumnCount, oSheet.FrozenRowCount + iRowOffset);
         }
-        for (int r = 0; r < iRows; r++)
+        for (int r = 0; r < iRows && !bDataOnly; r++)
         {
           Row oSrc = oSheet.PeekRow(r);
-          if (oSrc == null)
+          if (oSrc != null)
           {
-            continue;
-          }
-          IRow oRow = oOut.GetRow(r + iRowOffset) ?? oOut.CreateRow(r + iRowOffset);
-          if (!bDataOnly)
-          {
+            IRow oRow = oOut.GetRow(r + iRowOffset) ?? oOut.CreateRow(r + iRowOffset);
+            // Pixels to points.
             oRow.HeightInPoints = oSrc.Height * 0.75f;
-          }
-          if (bViewed && !oSrc.Visible)
-          {
-            oRow.ZeroHeight = true;
           }
         }
       }
@@ -185,7 +168,7 @@ namespace FarPoint.Win.Spread
     {
       Font oFont = oSheet.GetFont(r, c);
       Color oBack = oSheet.GetBackColor(r, c);
-      bool bFill = oBack.ToArgb() != oSheet.DefaultStyle.BackColor.ToArgb() && oBack.A > 0;
+      bool bFill = oBack.ToArgb() != SystemColors.Window.ToArgb() && oBack.A > 0;
       CellHorizontalAlignment eAlign = oSheet.GetHorizontalAlignment(r, c);
       CellVerticalAlignment eVAlign = oSheet.GetVerticalAlignment(r, c);
       LineBorder oBorder = oSheet.PeekCell(r, c)?.Border;

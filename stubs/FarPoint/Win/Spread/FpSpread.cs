@@ -17,6 +17,8 @@ namespace FarPoint.Win.Spread
     private readonly InputMap m_oAncestorMap = new InputMap();
     private readonly VScrollBar m_oVScroll = new VScrollBar { Dock = DockStyle.Right };
     private readonly HScrollBar m_oHScroll = new HScrollBar { Dock = DockStyle.Bottom };
+    private readonly ToolTip m_oTextTip = new ToolTip();
+    private Point m_oTipCell = new Point(-1, -1);
     private int m_iActiveSheet;
     private Control m_oEditor;
     private BaseCellType m_oEditorType;
@@ -30,8 +32,9 @@ namespace FarPoint.Win.Spread
       SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.Selectable, true);
       BackColor = SystemColors.AppWorkspace;
       AllowCellOverflow = true;
-      m_oVScroll.Scroll += (s, e) => Invalidate();
-      m_oHScroll.Scroll += (s, e) => Invalidate();
+      SelectionBlockOptions = SelectionBlockOptions.Cells;
+      m_oVScroll.Scroll += OnScrollBar;
+      m_oHScroll.Scroll += OnScrollBar;
       Controls.Add(m_oVScroll);
       Controls.Add(m_oHScroll);
     }
@@ -75,6 +78,15 @@ namespace FarPoint.Win.Spread
         {
           ActiveSheetIndex = i;
         }
+      }
+    }
+
+    // With ScrollBarTrackPolicy.Off the view follows a dragged scroll box only when it is let go.
+    private void OnScrollBar(object sender, ScrollEventArgs e)
+    {
+      if (e.Type != ScrollEventType.ThumbTrack || ScrollBarTrackPolicy == ScrollBarTrackPolicy.Both)
+      {
+        Invalidate();
       }
     }
 
@@ -138,13 +150,13 @@ namespace FarPoint.Win.Spread
     private int ColumnWidth(SheetView oSheet, int c)
     {
       Column oCol = oSheet.PeekColumn(c);
-      return oCol == null ? 60 : (oCol.Visible ? (int)oCol.Width : 0);
+      return oCol == null ? 60 : (int)oCol.Width;
     }
 
     private int RowHeight(SheetView oSheet, int r)
     {
       Row oRow = oSheet.PeekRow(r);
-      return oRow == null ? 20 : (oRow.Visible ? (int)oRow.Height : 0);
+      return oRow == null ? 20 : (int)oRow.Height;
     }
 
     private int ColumnLeft(SheetView oSheet, int c)
@@ -243,8 +255,21 @@ namespace FarPoint.Win.Spread
       }
       m_oVScroll.Maximum = Math.Max(0, oSheet.RowCount - 1);
       m_oHScroll.Maximum = Math.Max(0, oSheet.ColumnCount - 1);
-      int iRight = ClientSize.Width - m_oVScroll.Width;
-      int iBottom = ClientSize.Height - m_oHScroll.Height;
+      // The scroll bars show only as needed: when the sheet does not fit.
+      int iAllWidth = HeaderWidth(oSheet);
+      for (int c = 0; c < oSheet.ColumnCount && iAllWidth <= ClientSize.Width; c++)
+      {
+        iAllWidth += ColumnWidth(oSheet, c);
+      }
+      int iAllHeight = HeaderHeight(oSheet);
+      for (int r = 0; r < oSheet.RowCount && iAllHeight <= ClientSize.Height; r++)
+      {
+        iAllHeight += RowHeight(oSheet, r);
+      }
+      m_oHScroll.Visible = iAllWidth > ClientSize.Width || m_oHScroll.Value > 0;
+      m_oVScroll.Visible = iAllHeight > ClientSize.Height || m_oVScroll.Value > 0;
+      int iRight = ClientSize.Width - (m_oVScroll.Visible ? m_oVScroll.Width : 0);
+      int iBottom = ClientSize.Height - (m_oHScroll.Visible ? m_oHScroll.Height : 0);
       int iLastRow = m_oVScroll.Value;
       for (int y = RowTop(oSheet, iLastRow); iLastRow < oSheet.RowCount && y < iBottom; iLastRow++)
       {
@@ -298,7 +323,7 @@ namespace FarPoint.Win.Spread
       if (AllowCellOverflow && oType.CanOverflow() && oApp.HorizontalAlignment == CellHorizontalAlignment.Left && !oApp.WordWrap)
       {
         // Text runs on over the empty cells to its right.
-        for (int i = c + 1; i < oSheet.ColumnCount && oSheet.GetValue(r, i) == null && oSheet.GetSpanCell(r, i) == null; i++)
+        for (int i = c + 1; i < oSheet.ColumnCount && oSheet.GetValue(r, i) == null && oSheet.GetSpanCell(r, i) == null && oSheet.GetCellType(r, i).CanBeOverflown(); i++)
         {
           rcText.Width += ColumnWidth(oSheet, i);
         }
@@ -359,7 +384,7 @@ namespace FarPoint.Win.Spread
         {
           Rectangle rc = new Rectangle(0, RowTop(oSheet, r), HeaderWidth(oSheet), RowHeight(oSheet, r));
           ControlPaint.DrawButton(g, rc, ButtonState.Flat);
-          string strLabel = oSheet.PeekRow(r)?.Label ?? AutoText(oSheet.RowHeader.AutoText, r);
+          string strLabel = AutoText(oSheet.RowHeader.AutoText, r);
           TextRenderer.DrawText(g, strLabel, oFont, rc, SystemColors.ControlText, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
         }
       }
@@ -417,7 +442,11 @@ namespace FarPoint.Win.Spread
       int r, c;
       if (e.Button == MouseButtons.Left && HitTest(e.Location, out r, out c) && MoveActiveCell(r, c))
       {
-        ActiveSheet.ClearSelection();
+        // Ctrl+click adds a range only where the sheet allows several.
+        if ((ModifierKeys & Keys.Control) == 0 || ActiveSheet.SelectionPolicy != Model.SelectionPolicy.MultiRange)
+        {
+          ActiveSheet.ClearSelection();
+        }
         ActiveSheet.AddSelection(r, c, 1, 1);
         m_oDragStart = new Point(c, r);
       }
@@ -427,11 +456,35 @@ namespace FarPoint.Win.Spread
     {
       base.OnMouseMove(e);
       int r, c;
-      if (m_oDragStart.HasValue && e.Button == MouseButtons.Left && HitTest(e.Location, out r, out c))
+      bool bHit = HitTest(e.Location, out r, out c);
+      ShowTextTip(bHit, r, c);
+      if (m_oDragStart.HasValue && e.Button == MouseButtons.Left && bHit && (SelectionBlockOptions & SelectionBlockOptions.Cells) != 0)
       {
         Point p = m_oDragStart.Value;
-        ActiveSheet.ClearSelection();
+        ActiveSheet.RemoveLastSelection();
         ActiveSheet.AddSelection(Math.Min(p.Y, r), Math.Min(p.X, c), Math.Abs(p.Y - r) + 1, Math.Abs(p.X - c) + 1);
+      }
+    }
+
+    // A cell whose text is wider than the cell shows its whole text in a tip under the mouse.
+    private void ShowTextTip(bool bHit, int r, int c)
+    {
+      if (bHit && m_oTipCell == new Point(c, r))
+      {
+        return;
+      }
+      m_oTipCell = bHit ? new Point(c, r) : new Point(-1, -1);
+      m_oTextTip.Hide(this);
+      if (!bHit || TextTipPolicy == TextTipPolicy.Off || EditMode)
+      {
+        return;
+      }
+      SheetView oSheet = ActiveSheet;
+      Rectangle rc = CellBounds(oSheet, r, c);
+      if (oSheet.GetPreferredCellSize(r, c).Width > rc.Width)
+      {
+        m_oTextTip.InitialDelay = TextTipDelay;
+        m_oTextTip.Show(oSheet.GetText(r, c), this, rc.Left, rc.Bottom);
       }
     }
 
@@ -493,6 +546,11 @@ namespace FarPoint.Win.Spread
         CancelCellEditing();
         return true;
       }
+      if (EditMode && (keyData & Keys.KeyCode) == Keys.F4)
+      {
+        m_oEditorType.ShowSubEditor();
+        return true;
+      }
       return base.ProcessCmdKey(ref msg, keyData);
     }
 
@@ -513,6 +571,13 @@ namespace FarPoint.Win.Spread
         case Keys.Left: c--; break;
         case Keys.Right: c++; break;
         case Keys.F2: StartCellEditing(null); return;
+        case Keys.C:
+          if (e.Control)
+          {
+            CopySelection();
+            e.Handled = true;
+          }
+          return;
         default: return;
       }
       if (MoveActiveCell(r, c))
@@ -521,6 +586,42 @@ namespace FarPoint.Win.Spread
         oSheet.AddSelection(r, c, 1, 1);
       }
       e.Handled = true;
+    }
+
+    /// <summary>
+    /// Puts the selected cells (or the active cell) on the clipboard as tab-separated text, with the
+    /// column labels above them unless ClipboardOptions is NoHeaders.
+    /// </summary>
+    private void CopySelection()
+    {
+      SheetView oSheet = ActiveSheet;
+      if (oSheet == null || oSheet.RowCount == 0 || oSheet.ColumnCount == 0)
+      {
+        return;
+      }
+      CellRange oRange = oSheet.GetSelection(0) ?? new CellRange(oSheet.ActiveRowIndex, oSheet.ActiveColumnIndex, 1, 1);
+      int r0 = oRange.Row < 0 ? 0 : oRange.Row;
+      int c0 = oRange.Column < 0 ? 0 : oRange.Column;
+      int r1 = oRange.RowCount < 0 ? oSheet.RowCount : Math.Min(oSheet.RowCount, r0 + oRange.RowCount);
+      int c1 = oRange.ColumnCount < 0 ? oSheet.ColumnCount : Math.Min(oSheet.ColumnCount, c0 + oRange.ColumnCount);
+      var oText = new System.Text.StringBuilder();
+      if (ClipboardOptions != ClipboardOptions.NoHeaders)
+      {
+        for (int c = c0; c < c1; c++)
+        {
+          oText.Append(c > c0 ? "\t" : "").Append(oSheet.PeekColumn(c)?.Label ?? AutoText(oSheet.ColumnHeader.AutoText, c));
+        }
+        oText.Append("\r\n");
+      }
+      for (int r = r0; r < r1; r++)
+      {
+        for (int c = c0; c < c1; c++)
+        {
+          oText.Append(c > c0 ? "\t" : "").Append(oSheet.GetText(r, c));
+        }
+        oText.Append("\r\n");
+      }
+      Clipboard.SetText(oText.ToString());
     }
 
     private void StartCellEditing(string strTyped)

@@ -13,7 +13,7 @@ namespace FarPoint.Win.Spread
       m_oMap[keystroke] = action;
     }
 
-    public object Get(Keystroke keystroke)
+    internal object Get(Keystroke keystroke)
     {
       object o;
       return m_oMap.TryGetValue(keystroke, out o) ? o : null;

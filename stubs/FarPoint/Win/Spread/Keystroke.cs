@@ -12,8 +12,8 @@ namespace FarPoint.Win.Spread
       Modifiers = modifiers;
     }
 
-    public Keys KeyCode { get; }
-    public Keys Modifiers { get; }
+    internal Keys KeyCode { get; }
+    internal Keys Modifiers { get; }
 
     public override bool Equals(object obj)
     {

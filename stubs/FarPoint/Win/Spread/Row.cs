@@ -1,8 +1,5 @@
 // Stand-in for FarPoint.Win.Spread.Row (FarPoint Spread for WinForms): one row of a sheet or header, with
-// its height, visibility and the style its cells take when they set none themselves.
-using System.Drawing;
-using FarPoint.Win.Spread.CellType;
-
+// its height and the alignment its cells take when they set none themselves.
 namespace FarPoint.Win.Spread
 {
   public class Row
@@ -11,42 +8,16 @@ namespace FarPoint.Win.Spread
     {
       Index = index;
       Height = 20f;
-      Visible = true;
     }
 
     public int Index { get; internal set; }
     public float Height { get; set; }
-    public bool Visible { get; set; }
-    public string Label { get; set; }
-    public BaseCellType CellType { get; set; }
-    public Font Font { get; set; }
-    internal Color? BackColorSet;
     internal CellHorizontalAlignment? HorizontalAlignmentSet;
-    internal CellVerticalAlignment? VerticalAlignmentSet;
-    internal bool? LockedSet;
-
-    public Color BackColor
-    {
-      get { return BackColorSet ?? Color.Empty; }
-      set { BackColorSet = value; }
-    }
 
     public CellHorizontalAlignment HorizontalAlignment
     {
       get { return HorizontalAlignmentSet ?? CellHorizontalAlignment.General; }
       set { HorizontalAlignmentSet = value; }
-    }
-
-    public CellVerticalAlignment VerticalAlignment
-    {
-      get { return VerticalAlignmentSet ?? CellVerticalAlignment.General; }
-      set { VerticalAlignmentSet = value; }
-    }
-
-    public bool Locked
-    {
-      get { return LockedSet ?? false; }
-      set { LockedSet = value; }
     }
   }
 }

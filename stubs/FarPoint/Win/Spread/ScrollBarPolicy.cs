@@ -3,6 +3,6 @@ namespace FarPoint.Win.Spread
 {
   public enum ScrollBarPolicy
   {
-    AsNeeded, Always, Never
+    AsNeeded
   }
 }

@@ -3,6 +3,7 @@ namespace FarPoint.Win.Spread
 {
   public enum ScrollBarTrackPolicy
   {
-    Off, Vertical, Horizontal, Both
+    Off,
+    Both
   }
 }

@@ -6,6 +6,7 @@ namespace FarPoint.Win.Spread
   [Flags]
   public enum SelectionBlockOptions
   {
-    None = 0, Cells = 1, Rows = 2, Columns = 4, Sheet = 8
+    None = 0,
+    Cells = 1
   }
 }

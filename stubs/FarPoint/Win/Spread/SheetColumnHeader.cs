@@ -12,7 +12,7 @@ namespace FarPoint.Win.Spread
     internal SheetColumnHeader()
     {
       AutoText = HeaderAutoText.Letters;
-      Rows = new Rows(i => m_oRows[i], () => m_oRows.Count);
+      Rows = new Rows(i => m_oRows[i]);
     }
 
     public HeaderAutoText AutoText { get; set; }

@@ -11,7 +11,7 @@ namespace FarPoint.Win.Spread
     internal SheetRowHeader()
     {
       AutoText = HeaderAutoText.Numbers;
-      Columns = new Columns(i => m_oColumns[i], () => m_oColumns.Count);
+      Columns = new Columns(i => m_oColumns[i]);
     }
 
     public HeaderAutoText AutoText { get; set; }

@@ -32,12 +32,6 @@ namespace FarPoint.Win.Spread
       Reset();
     }
 
-    public SheetView(string sheetName)
-      : this()
-    {
-      SheetName = sheetName;
-    }
-
     internal event EventHandler Changed;
 
     public string SheetName { get; set; }
@@ -130,8 +124,8 @@ namespace FarPoint.Win.Spread
       ColumnHeader = new SheetColumnHeader();
       RowHeader = new SheetRowHeader();
       Cells = new Cells(this);
-      Rows = new Rows(GetRow, () => m_iRowCount);
-      Columns = new Columns(GetColumn, () => m_iColumnCount);
+      Rows = new Rows(GetRow);
+      Columns = new Columns(GetColumn);
       OnChanged();
     }
 
@@ -158,17 +152,25 @@ namespace FarPoint.Win.Spread
       OnChanged();
     }
 
-    public CellRange GetSpanCell(int row, int column)
+    internal CellRange GetSpanCell(int row, int column)
     {
       return m_oSpans.FirstOrDefault(s => s.Contains(row, column));
     }
 
     internal IList<CellRange> Spans => m_oSpans;
 
-    public void AddSelection(int row, int column, int rowCount, int columnCount)
+    internal void AddSelection(int row, int column, int rowCount, int columnCount)
     {
       m_oSelections.Add(new CellRange(row, column, rowCount, columnCount));
       OnChanged();
+    }
+
+    internal void RemoveLastSelection()
+    {
+      if (m_oSelections.Count > 0)
+      {
+        m_oSelections.RemoveAt(m_oSelections.Count - 1);
+      }
     }
 
     public CellRange GetSelection(int index)
@@ -184,13 +186,6 @@ namespace FarPoint.Win.Spread
     public void ClearSelection()
     {
       m_oSelections.Clear();
-      OnChanged();
-    }
-
-    public void AddRows(int row, int count)
-    {
-      ShiftRows(row, count);
-      m_iRowCount += count;
       OnChanged();
     }
 
@@ -210,14 +205,7 @@ namespace FarPoint.Win.Spread
       OnChanged();
     }
 
-    public void AddColumns(int column, int count)
-    {
-      ShiftColumns(column, count);
-      m_iColumnCount += count;
-      OnChanged();
-    }
-
-    public void RemoveColumns(int column, int count)
+    private void RemoveColumns(int column, int count)
     {
       if (count <= 0 || column >= m_iColumnCount)
       {
@@ -233,18 +221,18 @@ namespace FarPoint.Win.Spread
       OnChanged();
     }
 
-    public object GetValue(int row, int column)
+    internal object GetValue(int row, int column)
     {
       return PeekCell(row, column)?.Value;
     }
 
-    public void SetValue(int row, int column, object value)
+    internal void SetValue(int row, int column, object value)
     {
       GetCell(row, column).Value = value;
       OnChanged();
     }
 
-    public string GetText(int row, int column)
+    internal string GetText(int row, int column)
     {
       return GetCellType(row, column).Format(GetValue(row, column));
     }
@@ -359,37 +347,32 @@ namespace FarPoint.Win.Spread
 
     internal BaseCellType GetCellType(int row, int column)
     {
-      return PeekCell(row, column)?.CellType ?? PeekRow(row)?.CellType ?? PeekColumn(column)?.CellType ?? s_oGeneralCellType;
+      return PeekCell(row, column)?.CellType ?? PeekColumn(column)?.CellType ?? s_oGeneralCellType;
     }
 
     internal Color GetBackColor(int row, int column)
     {
-      return PeekCell(row, column)?.BackColor ?? PeekRow(row)?.BackColorSet ?? PeekColumn(column)?.BackColorSet ?? DefaultStyle.BackColor;
-    }
-
-    internal Color GetForeColor(int row, int column)
-    {
-      return PeekCell(row, column)?.ForeColor ?? DefaultStyle.ForeColor;
+      return PeekCell(row, column)?.BackColor ?? SystemColors.Window;
     }
 
     internal Font GetFont(int row, int column)
     {
-      return PeekCell(row, column)?.Font ?? PeekRow(row)?.Font ?? PeekColumn(column)?.Font ?? DefaultStyle.Font;
+      return PeekCell(row, column)?.Font;
     }
 
     internal CellHorizontalAlignment GetHorizontalAlignment(int row, int column)
     {
-      return PeekCell(row, column)?.HorizontalAlignment ?? PeekRow(row)?.HorizontalAlignmentSet ?? PeekColumn(column)?.HorizontalAlignmentSet ?? DefaultStyle.HorizontalAlignment;
+      return PeekCell(row, column)?.HorizontalAlignment ?? PeekRow(row)?.HorizontalAlignmentSet ?? PeekColumn(column)?.HorizontalAlignmentSet ?? CellHorizontalAlignment.General;
     }
 
     internal CellVerticalAlignment GetVerticalAlignment(int row, int column)
     {
-      return PeekCell(row, column)?.VerticalAlignment ?? PeekRow(row)?.VerticalAlignmentSet ?? PeekColumn(column)?.VerticalAlignmentSet ?? DefaultStyle.VerticalAlignment;
+      return PeekCell(row, column)?.VerticalAlignment ?? PeekColumn(column)?.VerticalAlignmentSet ?? DefaultStyle.VerticalAlignment;
     }
 
     internal bool GetLocked(int row, int column)
     {
-      return PeekCell(row, column)?.Locked ?? PeekRow(row)?.LockedSet ?? PeekColumn(column)?.LockedSet ?? false;
+      return PeekCell(row, column)?.Locked ?? PeekColumn(column)?.LockedSet ?? false;
     }
 
     internal Appearance GetAppearance(int row, int column)
@@ -403,7 +386,7 @@ namespace FarPoint.Win.Spread
       return new Appearance
       {
         BackColor = GetBackColor(row, column),
-        ForeColor = GetForeColor(row, column),
+        ForeColor = SystemColors.WindowText,
         Font = GetFont(row, column) ?? Control.DefaultFont,
         HorizontalAlignment = eAlign,
         VerticalAlignment = GetVerticalAlignment(row, column),

@@ -37,7 +37,7 @@ namespace FarPoint.Win.Spread
       m_fnChanged();
     }
 
-    public int IndexOf(SheetView sheet)
+    internal int IndexOf(SheetView sheet)
     {
       return m_oSheets.IndexOf(sheet);
     }

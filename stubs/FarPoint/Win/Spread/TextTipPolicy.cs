@@ -3,6 +3,7 @@ namespace FarPoint.Win.Spread
 {
   public enum TextTipPolicy
   {
-    Off, Fixed, Floating, FixedFocused, FloatingFocused
+    Off,
+    Floating
   }
 }

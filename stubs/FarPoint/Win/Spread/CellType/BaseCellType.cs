@@ -47,8 +47,10 @@ namespace FarPoint.Win.Spread.CellType
       GetEditorControl(null, 1f).Text = Format(value);
     }
 
+    /// <summary>Opens the editor's drop-down part; the text editor has none, so it takes the focus.</summary>
     public virtual void ShowSubEditor()
     {
+      m_oTextEditor?.Focus();
     }
 
     public virtual Size GetPreferredSize(Graphics g, Size size, Appearance appearance, object value, float zoomFactor)

@@ -56,6 +56,14 @@ namespace FarPoint.Win.Spread.CellType
       return m_oEditor;
     }
 
+    public override void ShowSubEditor()
+    {
+      if (m_oEditor != null)
+      {
+        m_oEditor.DroppedDown = true;
+      }
+    }
+
     public override object GetEditorValue()
     {
       if (m_oEditor == null)

@@ -1,11 +1,11 @@
-// Stand-in for FarPoint.Win.Spread.CellType.GeneralCellType (FarPoint Spread for WinForms): the cell type of
-// a cell that has none set. Typed text that reads as a number is kept as a number.
+// Stand-in for the general cell type of FarPoint Spread for WinForms: the cell type of a cell that has
+// none set. Typed text that reads as a number is kept as a number.
 using System;
 using System.Globalization;
 
 namespace FarPoint.Win.Spread.CellType
 {
-  public class GeneralCellType : BaseCellType
+  internal class GeneralCellType : BaseCellType
   {
     public override string Format(object o)
     {

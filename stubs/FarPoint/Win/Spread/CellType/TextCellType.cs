@@ -14,6 +14,15 @@ namespace FarPoint.Win.Spread.CellType
     public bool WordWrap { get; set; }
     public bool EnableSubEditor { get; set; }
 
+    public override System.Windows.Forms.Control GetEditorControl(Appearance appearance, float zoomFactor)
+    {
+      System.Windows.Forms.TextBox oEditor = (System.Windows.Forms.TextBox)base.GetEditorControl(appearance, zoomFactor);
+      oEditor.Multiline = Multiline;
+      oEditor.WordWrap = WordWrap;
+      oEditor.MaxLength = MaxLength > 0 ? MaxLength : 32767;
+      return oEditor;
+    }
+
     public override object Parse(string s)
     {
       if (s != null && MaxLength > 0 && s.Length > MaxLength)

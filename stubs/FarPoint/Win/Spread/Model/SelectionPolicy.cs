@@ -4,8 +4,7 @@ namespace FarPoint.Win.Spread.Model
 {
   public enum SelectionPolicy
   {
-    Single,
-    Range,
-    MultiRange
+    MultiRange,
+    Range
   }
 }

@@ -5,9 +5,7 @@ namespace FarPoint.Win.Spread.Model
   public enum SheetDataModelEventType
   {
     CellsUpdated,
-    RowsAdded,
     RowsRemoved,
-    ColumnsAdded,
     ColumnsRemoved,
     ModelChanged
   }
