@@ -4,13 +4,9 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Collections.Generic;
 
-using BRASATEC.Interfaces;
 using BRASATEC.Forms;
-using BRASATEC.EventManager;
 using BRASATEC.ACBCData;
 using BRASATEC.Data;
-using BRASATEC.FileSystem;
-using BRASATEC.Gui;
 
 
 namespace BRASATEC.ZaldeVia

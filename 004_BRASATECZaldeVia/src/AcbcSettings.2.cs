@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using BRASATEC.Forms.Controls;
 using BRASATEC.Forms;
-using BRASATEC.Components;
-using BRASATEC.Test;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -9,9 +9,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using FarPoint.Excel;
-using BRASATEC.Controls;
 using BRASATEC.Forms.Controls;
-using BRASATEC.Sawtooth.Utilities;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -11,7 +11,6 @@ using System.Linq;
 using BRASATEC.Application;
 using BRASATEC.Analysis.ACBC;
 using BRASATEC.Data.Conjoint;
-using BRASATEC.Forms.LevelPrice;
 using System.Web.Script.Serialization;
 
 namespace BRASATEC.ZaldeVia

@@ -9,9 +9,7 @@ using BRASATEC.Analysis;
 using BRASATEC.Analysis.ACBC;
 using BRASATEC.Analysis.CBC;
 using BRASATEC.Application;
-using BRASATEC.Controls;
 using BRASATEC.DataManager;
-using BRASATEC.Application.Exercise;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -1,9 +1,4 @@
 using System;
-using BRASATEC.Cbc.Html;
-using BRASATEC.Cba.Html;
-using BRASATEC.Cva.Html;
-using BRASATEC.MaxDiff.Html;
-using BRASATEC.Acbc.Html;
 using System.Windows.Forms;
 using System.Xml.Linq;
 

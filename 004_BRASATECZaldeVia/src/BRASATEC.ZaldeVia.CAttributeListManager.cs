@@ -8,9 +8,9 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 
 using BRASATEC.BRASATECAnalysis;
-using BRASATEC.BRASATECApplication;
+using BRASATEC.Application;
 using BRASATEC.BRASATECData;
-using BRASATEC.BRASATECForms;
+using BRASATEC.Forms;
 using FarPoint.CalcEngine;
 using FarPoint.Win.Spread;
 using FarPoint.Excel;

@@ -12,7 +12,6 @@ using BRASATEC.CBCAnalysis;
 using BRASATEC.CBCAnalysis.CBCAnalysisResource;
 using BRASATEC.CBCAnalysis.CBCAnalysisHelpers;
 using BRASATEC.CBCAnalysis.CBCAnalysisQstHelpers;
-using BRASATEC.BRASATECScript;
 using BRASATEC.BRASATECData;
 using BRASATEC.BRASATECAnalysis;
 using BRASATEC.ACBCAnalysis.ACBCQstHelpers;

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
-using BRASATEC.Browser;
 
 namespace BRASATEC.ZaldeVia
 {

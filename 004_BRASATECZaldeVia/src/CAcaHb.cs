@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using BRASATEC.Data.Conjoint;
 
-using BRASATEC.Controls.Shared.FarPoint;
 
 using BRASATEC.Analysis;
 

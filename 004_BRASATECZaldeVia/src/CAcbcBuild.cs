@@ -13,7 +13,6 @@ using FarPoint.Win.Spread.CellType;
 using BRASATEC.Analysis;
 using BRASATEC.Analysis.ACBC;
 using BRASATEC.Application;
-using BRASATEC.CBC.Exceptions;
 using BRASATEC.Data;
 using BRASATEC.Data.Conjoint;
 using BRASATEC.Data.HB;

@@ -9,7 +9,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using BRASATEC.ZaldeVia.Data;
-using BRASATECApplication;
+using BRASATEC.Application;
 using BRASATECData;
 using ZaldeVia;
 

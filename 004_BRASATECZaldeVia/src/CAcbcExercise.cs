@@ -1,4 +1,3 @@
-using BRASATEC.ATypes;
 using System;
 using System.Collections.Generic;
 using System.Collections;

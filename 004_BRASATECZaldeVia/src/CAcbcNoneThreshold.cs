@@ -6,8 +6,6 @@ using System.Media;
 using System.IO;
 using System.Windows.Forms;
 using FarPoint.Excel;
-using BRASATEC.FileSupport;
-using BRASATEC.Design;
 using BRASATEC.Analysis.ACBC;
 
 namespace BRASATEC.ZaldeVia

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 
-using BRASATEC.ACBC.Attributes;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
-using BRASATEC.Extensions;
 
 namespace BRASATEC.ZaldeVia
 {

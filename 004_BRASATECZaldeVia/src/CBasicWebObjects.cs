@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using System.Xml.Linq;
-using BRASATEC.Licensing;
 
 namespace BRASATEC.ZaldeVia;
 

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using BRASATEC.Application.IO;
 using BRASATEC.Data.CBC;
 using BRASATEC.Analysis.CBC;
-using BRASATEC.Forms.Exercises;
 
 namespace BRASATEC.ZaldeVia
 {

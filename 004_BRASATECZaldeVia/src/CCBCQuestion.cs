@@ -9,8 +9,6 @@ using System.Runtime.Serialization;
 using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
-using BRASATEC.Help;
-using BRASATEC.Errors;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using BRASATEC.CCVADataAccess;
 using UTF8File;
 using CVADesigner;
 

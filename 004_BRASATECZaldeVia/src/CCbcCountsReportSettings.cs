@@ -1,5 +1,4 @@
 using BRASATEC.Analysis.CBC;
-using BRASATEC.Distributed.StorableModels;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;

@@ -7,8 +7,6 @@ using System.Windows.Forms;
 
 using BRASATEC.Application;
 using BRASATEC.Application.Licensing;
-using BRASATEC.Application.IO;
-using BRASATEC.Application.Tools;
 
 using BRASATEC.Data.Tools;
 using BRASATEC.Data.CBC;
@@ -16,8 +14,6 @@ using BRASATEC.Data.Legacy;
 using BRASATEC.Data.IO;
 using BRASATEC.Data.HB;
 
-using BRASATEC.Forms.Tools;
-using BRASATEC.Forms.Exercises;
 
 using BRASATEC.Analysis;
 using BRASATEC.Analysis.HB;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using BRASATEC.SFile;
 
 namespace BRASATEC.ZaldeVia {
   // Stores conjoint concepts for a single conjoint task: the concepts along with the attributes' names and levels.

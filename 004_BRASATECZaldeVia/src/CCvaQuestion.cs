@@ -6,7 +6,6 @@ using System.Data;
 
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
-using BRASATEC.Help;
 using System.Linq;
 using System.Runtime.Serialization;
 

@@ -12,7 +12,6 @@ using LegacyData;
 using BRASATEC.ZaldeVia;
 using BRASATEC.Forms;
 using BRASATECData;
-using BRASATECApplication.Data;
 
 namespace BRASATEC.ZaldeVia
 {

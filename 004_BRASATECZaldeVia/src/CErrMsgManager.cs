@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Data;
-using BRASATEC.Components;
 using BRASATEC.ACBCAnalysis;
 
 namespace BRASATEC.ZaldeVia

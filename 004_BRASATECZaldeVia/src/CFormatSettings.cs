@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using BRASATEC.Controls;
 using System.Collections;
 using System.Runtime.Serialization;
 using System.IO;
@@ -259,11 +258,11 @@ namespace BRASATEC.ZaldeVia
         {
             if (enumMethod == EPrintMethod.Enum.TEXT)
             {
-                Controls.CCheckTreeViewNode oGlobalInfoNode = GlobalInfoPS.GetCheckTreeViewNode();
+                CCheckTreeViewNode oGlobalInfoNode = GlobalInfoPS.GetCheckTreeViewNode();
                 oGlobalInfoNode.Name = "Study Settings";
                 colTreeViewNodes.Add(oGlobalInfoNode);
 
-                Controls.CCheckTreeViewNode oNextButtonNode = NextButtonAndFontPS.GetCheckTreeViewNode();
+                CCheckTreeViewNode oNextButtonNode = NextButtonAndFontPS.GetCheckTreeViewNode();
                 oNextButtonNode.Name = "Next Button and Font";
                 oGlobalInfoNode.Children.Add(oNextButtonNode);
 
@@ -399,33 +398,33 @@ namespace BRASATEC.ZaldeVia
             {
                 // The settings node is taken from index 0 and removed, so the next section finds
                 // its own node at the front.
-                Controls.CCheckTreeViewNode oGlobalInfoNode = (Controls.CCheckTreeViewNode)colTreeViewNodes[0];
+                CCheckTreeViewNode oGlobalInfoNode = (CCheckTreeViewNode)colTreeViewNodes[0];
                 colTreeViewNodes.RemoveAt(0);
                 bSomeThingIsChecked |= GlobalInfoPS.SetCheckTreeViewNode(oGlobalInfoNode);
 
                 // The child nodes are consumed in the order they were added: next button, header,
                 // footer, head tag, simple browser.
-                Controls.CCheckTreeViewNode oNextButtonNode = (Controls.CCheckTreeViewNode)
+                CCheckTreeViewNode oNextButtonNode = (CCheckTreeViewNode)
                     oGlobalInfoNode.Children[0];
                 oGlobalInfoNode.Children.RemoveAt(0);
                 bSomeThingIsChecked |= NextButtonAndFontPS.SetCheckTreeViewNode(oNextButtonNode);
 
-                oNextButtonNode = (Controls.CCheckTreeViewNode)
+                oNextButtonNode = (CCheckTreeViewNode)
                     oGlobalInfoNode.Children[0];
                 oGlobalInfoNode.Children.RemoveAt(0);
                 bSomeThingIsChecked |= PageHeaderPS.SetCheckTreeViewNode(oNextButtonNode);
 
-                oNextButtonNode = (Controls.CCheckTreeViewNode)
+                oNextButtonNode = (CCheckTreeViewNode)
                     oGlobalInfoNode.Children[0];
                 oGlobalInfoNode.Children.RemoveAt(0);
                 bSomeThingIsChecked |= PageFooterPS.SetCheckTreeViewNode(oNextButtonNode);
 
-                oNextButtonNode = (Controls.CCheckTreeViewNode)
+                oNextButtonNode = (CCheckTreeViewNode)
                     oGlobalInfoNode.Children[0];
                 oGlobalInfoNode.Children.RemoveAt(0);
                 bSomeThingIsChecked |= GlobalHeadTagPS.SetCheckTreeViewNode(oNextButtonNode);
 
-                oNextButtonNode = (Controls.CCheckTreeViewNode)
+                oNextButtonNode = (CCheckTreeViewNode)
                     oGlobalInfoNode.Children[0];
                 oGlobalInfoNode.Children.RemoveAt(0);
                 bSomeThingIsChecked |= SimpleBrowserPS.SetCheckTreeViewNode(oNextButtonNode);

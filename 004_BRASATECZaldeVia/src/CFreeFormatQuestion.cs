@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Xml.Linq;
 
-using BRASATEC.CBC010;
-using BRASATEC.ExportTransformations;
 
 using LegacyDataModel = BRASATEC.BRASATECData.DataModel;
 

@@ -11,6 +11,7 @@ using System.ServiceProcess;
 
 namespace BRASATEC.ZaldeVia
 {
+    using Application = System.Windows.Forms.Application;
     /// <summary>
     /// Summary description for CGlobalVariables.
     /// </summary>

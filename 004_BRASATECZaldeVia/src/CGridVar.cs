@@ -1,7 +1,5 @@
 using System.Collections;
 using System;
-using BRASATEC.ApplicationLogic.Export;
-using BRASATEC.ApplicationLogic.Commands.SpecialBlock;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -12,7 +12,7 @@ using BRASATEC.ZaldeVia.Data;
 
 using BRASATECData;
 
-using BRASATECForms;
+using BRASATEC.Forms;
 
 #endregion
 

@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using BRASATEC.Analysis.CBC;
 using BRASATEC.Application;
 using BRASATEC.Forms;
-using BRASATEC.Forms.StatusForm;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -16,7 +16,7 @@ using BRASATEC.Data;
 using BRASATEC.Data.HB;
 using BRASATEC.Data.MaxDiff;
 using BRASATEC.ZaldeVia.Data;
-using BRASATECApplication;
+using BRASATEC.Application;
 using FarPoint.Excel;
 using FarPoint.Win.Spread.CellType;
 using FarPoint.Win.Spread;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Xml.Linq;
-using BRASATEC.Extensions;
 
 namespace BRASATEC.ZaldeVia
 {

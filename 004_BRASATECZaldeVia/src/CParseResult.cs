@@ -1,6 +1,5 @@
 using System;
 using BRASATEC;
-using BRASATEC.CBC;
 using ParserSeqLib;
 using Tokenizer;
 

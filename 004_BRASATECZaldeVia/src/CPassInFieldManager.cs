@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Runtime.Serialization;
 using BRASATEC;
-using BRASATEC.CBC;
-using BRASATEC.BRASATECForms;
+using BRASATEC.Forms;
 
 namespace BRASATEC.ZaldeVia
 {

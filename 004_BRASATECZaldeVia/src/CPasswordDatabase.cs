@@ -4,7 +4,6 @@ using System.Text;
 using System.Collections;
 using System.Collections.Generic;
 
-using BRASATEC.UTF8File;
 using BRASATEC.BRASATECData;
 
 using DAO;

@@ -8,10 +8,8 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using System.Xml.Linq;
-using BRASATEC.ClassExtensions.Scripting;
 using BRASATEC.Data;
 using LegacyDataModel;
-using BRASATEC.SSIAPI;
 using System.Data.SQLite;
 using System.IO;
 

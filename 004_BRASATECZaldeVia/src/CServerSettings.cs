@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using BRASATEC.Properties;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Xml.Serialization;

@@ -14,27 +14,14 @@ using BRASATEC.CBCAnalysis;
 using BRASATEC.CoCBCHBEngineLib;
 using BRASATEC.CoLClassEngineLib;
 using BRASATEC.CoLegacyFileLib;
-using BRASATEC.Controls;
 using BRASATEC.CVAAnalysis;
 using BRASATEC.DataChasing;
-using BRASATEC.ExcelExport;
-using BRASATEC.FileManagement;
-using BRASATEC.JpegQuestions;
-using BRASATEC.JpegWebSvrIntf;
-using BRASATEC.Licensing;
-using BRASATEC.LinuxUtilities;
-using BRASATEC.LogicalExpression;
 using BRASATEC.MaxDiffAnalysis;
-using BRASATEC.MaxDiffDesign;
-using BRASATEC.MaxDiffExportLib;
-using BRASATEC.PluginCalendar;
 using BRASATEC.ZaldeVia;
-using BRASATEC.TextMethods;
-using BRASATEC.UtilForms;
-using BRASATEC.UtilityForms;
 
 namespace BRASATEC.ZaldeVia
 {
+	using Application = System.Windows.Forms.Application;
 	public class CStudy : IEventListener, IPrintStudy, ITranslatable
 	{
 		private const int CurrentVersion = 11;

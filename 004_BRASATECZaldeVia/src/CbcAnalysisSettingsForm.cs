@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using BRASATEC.Analysis.CBC;
 using BRASATEC.Analysis.CBC.Tabulation;
 using BRASATEC.Application;
-using BRASATEC.BusinessLogic;
 using BRASATEC.Data.CBC;
 using BRASATEC.Data.Conjoint;
 using BRASATEC.Data.HB;

@@ -2,7 +2,7 @@ using System;
 using CBCAnalysis;
 using BRASATECAnalysis;
 using BRASATECLocalAnalysis;
-using BRASATECForms;
+using BRASATEC.Forms;
 using LMD_Library;
 
 namespace BRASATEC.ZaldeVia

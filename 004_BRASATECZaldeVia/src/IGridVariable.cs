@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BRASATEC.Cbc.Html;
-using BRASATEC.Cva.Html;
-using BRASATEC.MaxDiff.Html;
-using BRASATEC.Acbc.Html;
 using System.Collections;
 
 namespace BRASATEC.ZaldeVia

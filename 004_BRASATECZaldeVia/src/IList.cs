@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BRASATEC.Cba.Html;
 using System.Collections;
 
 namespace BRASATEC.ZaldeVia

@@ -1,4 +1,3 @@
-using BRASATEC.BRASATECConstructedLists;
 using BRASATECData;
 using System;
 using System.Collections.Generic;

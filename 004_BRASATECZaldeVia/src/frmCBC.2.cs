@@ -7,7 +7,6 @@ using FarPoint.Win.Spread;
 using BRASATEC.Application;
 using BRASATEC.CAnalysis;
 using BRASATEC.CData;
-using BRASATEC.CForms;
 
 namespace BRASATEC.ZaldeVia
 {

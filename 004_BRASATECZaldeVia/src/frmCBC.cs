@@ -3,7 +3,6 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using BRASATEC.Forms.Controls;
-using BRASATEC.Forms.Controls.Globals;
 using ActiproSoftware.SyntaxEditor;
 using CBCData;
 using Exception = System.Exception;

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using ActiproSoftware.SyntaxEditor;
 using CoACBCHBEngineLib;
-using BRASATEC.ApplicationConstants;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -7,35 +7,16 @@ using System.Diagnostics;
 
 using Microsoft.Win32;
 
-using BRASATEC.Controls;
-using BRASATEC.Designers;
-using BRASATEC.Dialogs;
 using BRASATEC.ZaldeVia.Data;
-using BRASATEC.CBC;
-using BRASATEC.CBCHB;
 using BRASATEC.CoCBCHBEngineLib;
-using BRASATEC.Printing;
-using BRASATEC.CVA;
-using BRASATEC.ACBC;
 using BRASATEC.ACBCAnalysis;
-using BRASATEC.ACA;
-using BRASATEC.ACAHB;
 using BRASATEC.DataAssist;
-using BRASATEC.Anderson_Bayesian;
-using BRASATEC.Components;
-using BRASATEC.HierarchicalBayesLegacy;
-using BRASATEC.CbcHbParamGen;
-using BRASATEC.DraggableListViewDialog;
-using BRASATEC.LicenseManagement;
 using CBCAnalysis;
 using MaxDiff;
-using BRASATEC.SystemSupport;
-using BRASATEC.Html;
-using BRASATEC.Parsing;
-using BRASATEC.DownloadedData;
 
 namespace BRASATEC.ZaldeVia
 {
+	using Application = System.Windows.Forms.Application;
 	public partial class frmStudy : System.Windows.Forms.Form, IEventListener, IRecentlyUsedMenu
 	{
         public void mnuComposeSurveySettings_Click(object sender, System.EventArgs eventArgs)

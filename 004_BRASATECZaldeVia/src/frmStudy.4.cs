@@ -2,18 +2,13 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using FarPoint.Win.Spread;
-using BRASATEC.CBCEngine;
 using BRASATEC.CoCBCHBEngineLib;
 using BRASATEC.Data;
-using BRASATEC.BRASATECForms;
-using BRASATEC.ACA;
+using BRASATEC.Forms;
 using BRASATEC.ACBC.Data;
 using BRASATEC.AcbcAnalysis;
-using IEventListener = BRASATEC.BRASATECForms.IEventListener;
 using WinFormsHelp = System.Windows.Forms.Help;
 using Newtonsoft.Json;
-using BRASATEC.Licensing;
-using BRASATEC.MaxDiff;
 
 namespace BRASATEC.ZaldeVia
 {

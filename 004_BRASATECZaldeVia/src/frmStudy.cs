@@ -2,16 +2,10 @@ using System;
 using System.Windows.Forms;
 
 using BRASATEC;
-using BRASATEC.Livelight;
-using BRASATEC.Localization;
-using BRASATEC.Localization.Languages;
 using BRASATEC.ZaldeVia.Interface;
-using BRASATEC.UserInterface;
-using BRASATEC.PersonalInformation;
 using BRASATEC.DataSources;
 using FarPoint.Win.Spread;
 using BRASATEC.Forms;
-using BRASATEC.ApplicationDefaults;
 using Resources;
 
 namespace BRASATEC.ZaldeVia

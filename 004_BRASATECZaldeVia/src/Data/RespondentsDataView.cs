@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using BRASATEC.Controls.POCO;
-using BRASATEC.Security;
 
 namespace BRASATEC.ZaldeVia.Data
 {
