@@ -8,13 +8,7 @@ namespace BRASATEC.ZaldeVia
     using BRASATEC.Data;
     using BRASATEC.Data.Conjoint;
     using BRASATEC.Data.Event;
-    using BRASATEC.Excel;
-    using BRASATEC.FarPoint;
-    using BRASATEC.Karp;
-    using BRASATEC.OmniGui;
-    using BRASATEC.Print;
     using BRASATEC.ZaldeVia.CbcLicenseSvc;
-    using BRASATEC.V1.Event;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;

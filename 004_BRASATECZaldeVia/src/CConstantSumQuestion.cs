@@ -6,9 +6,7 @@ namespace BRASATEC.ZaldeVia
 	using System.Linq;
 	using System.Xml.Linq;
 
-	using BRASATEC.CTextFile;
 	using BRASATEC.DataFormats;
-	using BRASATEC.IQstObject;
 
 	[Serializable]
 	public class CConstantSumQuestion : DataClipboardModel<CConstantSumQuestion>, IListQuestion, IPrintStudy, IQuestion, IClipboardXml, ITranslatable, IDataOwner, System.Runtime.Serialization.ISerializable

@@ -1,9 +1,6 @@
 namespace BRASATEC.ZaldeVia
 {
     using System;
-    using BRASATEC.Attributes;
-    using BRASATEC.Legacy;
-    using BRASATEC.ScriptEngine;
     using System.Collections.Generic;
     using System.Runtime.Serialization;
     using System.Xml.Linq;
