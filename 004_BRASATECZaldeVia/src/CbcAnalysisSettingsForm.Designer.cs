@@ -72,7 +72,7 @@ namespace BRASATEC.ZaldeVia
             this.panelCountsBanners = new BRASATEC.Forms.Controls.MultiPanelPage();
             this.ctlCountsBanners = new BRASATEC.ZaldeVia.CBCCountsAdvanced();
             this.splitContainer = new System.Windows.Forms.SplitContainer();
-            this.nvSettings = new BRASATEC.Forms.Controls.NavigationTreeView(this.components);
+            this.nvSettings = new NavigationTreeView(this.components);
             this.cmdReset = new System.Windows.Forms.Button();
             this.multiPanel.SuspendLayout();
             this.panelCountsAdvancedSettings.SuspendLayout();
