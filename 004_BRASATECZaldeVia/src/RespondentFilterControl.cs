@@ -4,11 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
-using BRASATEC.ZaldeVia;
-
 #endregion
 
-namespace BRASATEC.Forms.Controls
+namespace BRASATEC.ZaldeVia
 {
     /// <summary>
     /// Lists the study's filters with a check box each; the checked filters restrict the analysis
