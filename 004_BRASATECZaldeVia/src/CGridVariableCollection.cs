@@ -9,8 +9,6 @@ namespace BRASATEC.ZaldeVia
 	using System.Windows.Forms;
 	using System.Xml.Linq;
 
-	using BRASATEC.CBC.Analysis;
-	using BRASATEC.CBC.Data;
 	using BRASATEC.Data;
 	using BRASATEC.Forms;
 
