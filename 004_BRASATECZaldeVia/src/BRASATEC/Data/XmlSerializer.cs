@@ -1,0 +1,46 @@
+using System.IO;
+using System.Text;
+using System.Xml;
+using System.Xml.Serialization;
+
+namespace BRASATEC.Data
+{
+    /// <summary>
+    /// Writes an object of T to an XML string and reads it back, for the XML blocks the study
+    /// file, the binary serialization and the clipboard XML keep (alpha matrix, prior covariance,
+    /// attribute table …). The default namespace, where given, is the one the XML is written in.
+    /// </summary>
+    public static class XmlSerializer<T>
+    {
+        private static XmlSerializer CreateSerializer(string defaultNamespace)
+        {
+            return defaultNamespace == null
+                ? new XmlSerializer(typeof(T))
+                : new XmlSerializer(typeof(T), defaultNamespace);
+        }
+
+        public static string WriteToString(T obj, string defaultNamespace = null)
+        {
+            var serializer = CreateSerializer(defaultNamespace);
+            var namespaces = new XmlSerializerNamespaces();
+            namespaces.Add(string.Empty, defaultNamespace ?? string.Empty);
+
+            var settings = new XmlWriterSettings { OmitXmlDeclaration = true, Indent = true, Encoding = Encoding.UTF8 };
+            var builder = new StringBuilder();
+            using (var writer = XmlWriter.Create(builder, settings))
+            {
+                serializer.Serialize(writer, obj, namespaces);
+            }
+            return builder.ToString();
+        }
+
+        public static T ReadFromString(string xml, string defaultNamespace = null)
+        {
+            var serializer = CreateSerializer(defaultNamespace);
+            using (var reader = new StringReader(xml))
+            {
+                return (T)serializer.Deserialize(reader);
+            }
+        }
+    }
+}
