@@ -1,4 +1,4 @@
-namespace BRASATEC.Data
+namespace BRASATEC.Application
 {
     /// <summary>
     /// How serious a reported setting problem is. An Error blocks the analysis; warnings,

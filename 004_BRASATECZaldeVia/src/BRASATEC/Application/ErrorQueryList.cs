@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace BRASATEC.Data
+namespace BRASATEC.Application
 {
     /// <summary>
     /// The problems a settings object collects in QueryErrors. A message added without a kind is

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace BRASATEC.Data
+namespace BRASATEC.Application
 {
     /// <summary>
     /// A settings object that can list its own problems (values out of range, missing parts)

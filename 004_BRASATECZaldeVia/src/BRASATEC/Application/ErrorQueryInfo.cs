@@ -1,4 +1,4 @@
-namespace BRASATEC.Data
+namespace BRASATEC.Application
 {
     /// <summary>
     /// One problem found by ISupportErrorQueries.QueryErrors: its kind and the message shown to
