@@ -532,7 +532,7 @@ namespace BRASATEC.Analysis.ACBC
                     lngOffset += 4;
                     resp = new BuildRespondent();
                     resp.ID = this.lstIDs[idx];
-                    lngOffset += resp.Deserialize(viewAccessor, false);
+                    lngOffset += resp.Deserialize(viewAccessor, lngOffset);
 
                     // Stores the bytes consumed when no length came from the offset table.
                     if (dicOffsets[idx].Length == 0)

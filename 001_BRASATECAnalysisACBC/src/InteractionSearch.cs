@@ -422,7 +422,7 @@ namespace BRASATEC.Analysis.ACBC
 		{
 			AttributeTable at = new AttributeTable();
 
-			at.AddAttribute("Main Effects", AttributeCodingMethod.Categorical, AttributeRankOrder.Ascending);
+			at.AddAttribute("Main Effects", AttributeCodingMethod.CategoricalCoefficients, AttributeRankOrder.Ascending);
 			if (iAtt1 != -1 && iAtt2 != -1)
 			{
 				string[] att1 = null;
@@ -442,7 +442,7 @@ namespace BRASATEC.Analysis.ACBC
 				{
 					foreach (string att2label in att2)
 					{
-						at.AddAttribute(string.Format("{0} x {1}", att1label, att2label), AttributeCodingMethod.Categorical, AttributeRankOrder.Ascending);
+						at.AddAttribute(string.Format("{0} x {1}", att1label, att2label), AttributeCodingMethod.CategoricalCoefficients, AttributeRankOrder.Ascending);
 					}
 				}
 			}
@@ -507,7 +507,7 @@ namespace BRASATEC.Analysis.ACBC
                                 case AttributeCodingMethod.LogLinear:
                                     iStartDestCount++;
                                     break;
-                                case AttributeCodingMethod.Categorical:
+                                case AttributeCodingMethod.CategoricalCoefficients:
                                     // Categorical coding cannot be mapped back to a level value
                                     // for a summed attribute, so it is rejected.
                                     throw new Exception("Summed price cannot use this attribute coding in interaction search.");

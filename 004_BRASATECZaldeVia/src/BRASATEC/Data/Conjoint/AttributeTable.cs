@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace BRASATEC.Data.Conjoint
+{
+    /// <summary>
+    /// The attribute model kept with an analysis (written as XML in the study file) and built on
+    /// the fly by the estimators: attributes, interactions and the codings offered for them.
+    /// </summary>
+    [Serializable]
+    public class AttributeTable : IAttributeInfo
+    {
+        public AttributeTable()
+        {
+            Attributes = new Attribute[0];
+            Interactions = new AttributeInteraction[0];
+            AvailableCodingMethods = new AttributeCodingMethod[0];
+        }
+
+        public Attribute[] Attributes { get; set; }
+
+        public AttributeInteraction[] Interactions { get; set; }
+
+        public AttributeCodingMethod[] AvailableCodingMethods { get; set; }
+
+        public Attribute this[int attribute]
+        {
+            get { return Attributes[attribute]; }
+        }
+
+        [XmlIgnore]
+        public int AttributeCount
+        {
+            get { return Attributes.Length; }
+        }
+
+        [XmlIgnore]
+        public int InteractionCount
+        {
+            get { return Interactions.Length; }
+        }
+
+        /// <summary>
+        /// True once the attributes carry labels, i.e. the table has been filled from an exercise.
+        /// </summary>
+        [XmlIgnore]
+        public bool AttributeLabelsInitialized
+        {
+            get { return Attributes.Length > 0 && Attributes.All(a => !string.IsNullOrEmpty(a.Label)); }
+        }
+
+        public void AddAttribute(Attribute attribute)
+        {
+            Attributes = Attributes.Concat(new[] { attribute }).ToArray();
+        }
+
+        public void AddAttribute(string label, AttributeCodingMethod codingMethod, AttributeRankOrder rankOrder)
+        {
+            AddAttribute(new Attribute(label, codingMethod, rankOrder));
+        }
+
+        public void AddAttributeLevel(int attribute, string label, double value)
+        {
+            Attributes[attribute].AddLevel(new AttributeLevel(label, value));
+        }
+
+        public string GetAttributeLabel(int attribute)
+        {
+            return Attributes[attribute].Label;
+        }
+
+        public AttributeCodingMethod GetAttributeCodingMethod(int attribute)
+        {
+            return Attributes[attribute].CodingMethod;
+        }
+
+        public AttributeRankOrder GetAttributeRankOrder(int attribute)
+        {
+            return Attributes[attribute].RankOrder;
+        }
+
+        public int GetAttributeLevelCount(int attribute)
+        {
+            return Attributes[attribute].LevelCount;
+        }
+
+        public string GetAttributeLevelLabel(int attribute, int level)
+        {
+            return Attributes[attribute].Levels[level].Label;
+        }
+
+        public IEnumerable<string> GetAttributeLevelLabels(int attribute)
+        {
+            return Attributes[attribute].Levels.Select(l => l.Label);
+        }
+
+        /// <summary>
+        /// The level's value; centered, it is taken from the mean of the attribute's level values.
+        /// </summary>
+        public double GetAttributeLevelValue(int attribute, int level, bool centered = false)
+        {
+            AttributeLevel[] levels = Attributes[attribute].Levels;
+            double value = levels[level].Value;
+            return centered ? value - levels.Average(l => l.Value) : value;
+        }
+
+        public double[] GetAttributeLevelValues(int attribute, bool centered = false)
+        {
+            int count = GetAttributeLevelCount(attribute);
+            var values = new double[count];
+            for (int i = 0; i < count; i++)
+            {
+                values[i] = GetAttributeLevelValue(attribute, i, centered);
+            }
+            return values;
+        }
+
+        public void AddInteraction(int attribute1, int attribute2)
+        {
+            Interactions = Interactions.Concat(new[] { new AttributeInteraction(attribute1, attribute2) }).ToArray();
+        }
+
+        public void RemoveInteraction(int index)
+        {
+            Interactions = Interactions.Where((interaction, i) => i != index).ToArray();
+        }
+
+        public void GetInteraction(int index, ref int attribute1, ref int attribute2)
+        {
+            attribute1 = Interactions[index].Attribute1;
+            attribute2 = Interactions[index].Attribute2;
+        }
+
+        public bool DoesInteractionExist(int attribute1, int attribute2)
+        {
+            return Interactions.Any(i => (i.Attribute1 == attribute1 && i.Attribute2 == attribute2)
+                || (i.Attribute1 == attribute2 && i.Attribute2 == attribute1));
+        }
+
+        public int GetCodedParameterCount(VariableCodingMethod coding, bool expanded, bool includeNone)
+        {
+            int count = 0;
+            for (int i = 0; i < AttributeCount; i++)
+            {
+                count += GetCodedParameterCount(i, coding, expanded);
+            }
+            foreach (AttributeInteraction interaction in Interactions)
+            {
+                count += GetCodedParameterCount(interaction.Attribute1, coding, expanded)
+                    * GetCodedParameterCount(interaction.Attribute2, coding, expanded);
+            }
+            return includeNone ? count + 1 : count;
+        }
+
+        public int GetCodedParameterCount(int attribute, VariableCodingMethod coding, bool expanded)
+        {
+            int levels = GetAttributeLevelCount(attribute);
+            switch (GetAttributeCodingMethod(attribute))
+            {
+                case AttributeCodingMethod.Excluded:
+                case AttributeCodingMethod.SummedTerm:
+                    return 0;
+                case AttributeCodingMethod.PartWorth:
+                case AttributeCodingMethod.Dummy:
+                case AttributeCodingMethod.UserSpecified:
+                case AttributeCodingMethod.ManualDummy:
+                    return expanded ? levels : VariableCoder.GetCodedVariableLength(coding, levels);
+                case AttributeCodingMethod.Piecewise:
+                case AttributeCodingMethod.Spline:
+                    return Math.Max(levels - 1, 0);
+                case AttributeCodingMethod.Quadratic:
+                    return 2;
+                default:
+                    return 1;
+            }
+        }
+
+        /// <summary>
+        /// A copy that shares nothing with this table.
+        /// </summary>
+        public AttributeTable Clone()
+        {
+            return new AttributeTable
+            {
+                Attributes = Attributes.Select(a => a.Clone()).ToArray(),
+                Interactions = Interactions.Select(i => new AttributeInteraction(i.Attribute1, i.Attribute2)).ToArray(),
+                AvailableCodingMethods = (AttributeCodingMethod[])AvailableCodingMethods.Clone()
+            };
+        }
+    }
+}
