@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using BRASATEC.Interfaces;
 using BRASATEC.Forms;
 using BRASATEC.EventManager;
-using BRASATEC.ACBCData;
 using BRASATEC.Data;
 using BRASATEC.FileSystem;
 using BRASATEC.Gui;

@@ -7,7 +7,6 @@ namespace BRASATEC.ZaldeVia
     using BRASATEC.Analysis.Mm;
     using BRASATEC.Data;
     using BRASATEC.Data.Conjoint;
-    using BRASATEC.Data.Event;
     using BRASATEC.Excel;
     using BRASATEC.FarPoint;
     using BRASATEC.Karp;

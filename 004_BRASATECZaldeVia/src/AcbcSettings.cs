@@ -9,7 +9,7 @@ using CoLClassEngineLib;
 using FarPoint.CalcEngine;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
-using LegacyData;
+using BRASATEC.Data.Legacy;
 using BRASATEC.ACBC;
 using BRASATEC.Attribute;
 using BRASATEC.Base;

@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 
 using BRASATEC.BRASATECAnalysis;
 using BRASATEC.BRASATECApplication;
-using BRASATEC.BRASATECData;
+using BRASATEC.Data;
 using BRASATEC.BRASATECForms;
 using FarPoint.CalcEngine;
 using FarPoint.Win.Spread;

@@ -10,7 +10,7 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using BRASATEC.ZaldeVia.Data;
 using BRASATECApplication;
-using BRASATECData;
+using BRASATEC.Data;
 using ZaldeVia;
 
 namespace BRASATEC.ZaldeVia

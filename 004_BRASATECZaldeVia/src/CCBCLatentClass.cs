@@ -13,7 +13,6 @@ using BRASATEC.Data;
 using BRASATEC.Data.IO;
 using BRASATEC.Data.Conjoint;
 using BRASATEC.Data.CBC;
-using CBC.Data;
 using BRASATEC.Application;
 using BRASATEC.Application.Licensing;
 using BRASATEC.Analysis;
@@ -310,7 +309,7 @@ namespace BRASATEC.ZaldeVia
             oEngineWriter.Write(m_oExercise.ResponseType == ECbcResponseType.Enum.CONSTANT_SUM ? (double)m_oExerciseAna.LatentClassSettings.TaskWeight : 1.0);
 
             //Constraint settings
-            CCBCConstraints oConstraints = m_oExerciseAna.Constraints;
+            ConstraintInfo oConstraints = m_oExerciseAna.Constraints;
             IConstraintInfo oConstraintInfo = oConstraints;
             // The constraint block is a 16-bit count followed by each constraint's 16-bit type and
             // then its 16-bit fields. When constraints are disabled or empty, only a zero count is

@@ -12,7 +12,6 @@ using BRASATEC.Analysis;
 using BRASATEC.Analysis.CBC;
 using BRASATEC.Data.CBC;
 using BRASATEC.Data.Conjoint;
-using BRASATEC.Data.UI;
 using BRASATEC.Data.IO;
 using BRASATEC.Data.Legacy;
 

@@ -1,6 +1,6 @@
 namespace BRASATEC.ZaldeVia
 {
-    using BRASATEC.BRASATECData;
+    using BRASATEC.Data;
     using System;
     using System.IO;
     using System.Runtime.Serialization;

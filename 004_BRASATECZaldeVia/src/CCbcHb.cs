@@ -10,7 +10,7 @@ using BRASATEC.Application.Licensing;
 using BRASATEC.Application.IO;
 using BRASATEC.Application.Tools;
 
-using BRASATEC.Data.Tools;
+using BRASATEC.Data.Conjoint;
 using BRASATEC.Data.CBC;
 using BRASATEC.Data.Legacy;
 using BRASATEC.Data.IO;

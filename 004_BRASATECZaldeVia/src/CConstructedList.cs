@@ -6,7 +6,7 @@ using System.Runtime.Serialization;
 using System.Windows.Forms;
 using System.Xml.Linq;
 
-using BRASATEC.BRASATECData;
+using BRASATEC.Data;
 
 namespace BRASATEC.ZaldeVia {
 	[Serializable]

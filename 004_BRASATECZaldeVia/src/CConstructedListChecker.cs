@@ -1,7 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
 
-using BRASATEC.BRASATECData;
+using BRASATEC.Data;
 
 namespace BRASATEC.ZaldeVia {
 	public class CConstructedListChecker {

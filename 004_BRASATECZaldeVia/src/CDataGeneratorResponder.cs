@@ -8,10 +8,10 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using LegacyData;
+using BRASATEC.Data.Legacy;
 using BRASATEC.ZaldeVia;
 using BRASATEC.Forms;
-using BRASATECData;
+using BRASATEC.Data;
 using BRASATECApplication.Data;
 
 namespace BRASATEC.ZaldeVia

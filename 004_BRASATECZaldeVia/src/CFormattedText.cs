@@ -2,7 +2,7 @@ namespace BRASATEC.ZaldeVia
 {
     using System;
     using BRASATEC.Attributes;
-    using BRASATEC.Legacy;
+    using BRASATEC.Data.Legacy;
     using BRASATEC.ScriptEngine;
     using System.Collections.Generic;
     using System.Runtime.Serialization;

@@ -10,7 +10,7 @@ using System.Xml.Linq;
 
 using BRASATEC.ZaldeVia.Data;
 
-using BRASATECData;
+using BRASATEC.Data;
 
 using BRASATECForms;
 

@@ -12,6 +12,7 @@ using BRASATEC.Analysis.CBC;
 using BRASATEC.Application;
 using BRASATEC.Data;
 using BRASATEC.Data.HB;
+using BRASATEC.Data.Conjoint;
 using CCBCHbSettings = BRASATEC.ZaldeVia.DataClipboardModel<BRASATEC.ZaldeVia.CHbSettings>;
 
 namespace BRASATEC.ZaldeVia

@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using BRASATEC.UTF8File;
-using BRASATEC.BRASATECData;
+using BRASATEC.Data;
 
 using DAO;
 

@@ -10,7 +10,7 @@ using System.Xml.Serialization;
 using System.Xml.Linq;
 using BRASATEC.ClassExtensions.Scripting;
 using BRASATEC.Data;
-using LegacyDataModel;
+using BRASATEC.Data.Legacy;
 using BRASATEC.SSIAPI;
 using System.Data.SQLite;
 using System.IO;

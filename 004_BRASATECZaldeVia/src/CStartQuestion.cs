@@ -8,7 +8,7 @@ using BRASATEC.BRASATECAnalysis.Managers;
 using BRASATEC.BRASATECAnalysis.Methodology;
 using BRASATEC.BRASATECAnalysis.StatFunctions;
 using BRASATEC.BRASATECAnalysis.StatFunctions.List;
-using BRASATEC.BRASATECData;
+using BRASATEC.Data;
 namespace BRASATEC.ZaldeVia
 {
     /// <summary>

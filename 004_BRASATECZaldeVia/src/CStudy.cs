@@ -7,7 +7,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 
-using BRASATEC.CBCData;
+using BRASATEC.Data.CBC;
 using BRASATEC.ACBCAnalysis;
 using BRASATEC.Application;
 using BRASATEC.CBCAnalysis;

@@ -4,7 +4,7 @@ namespace BRASATEC.ZaldeVia
     using System.Collections.Generic;
     using System.Globalization;
     using System.IO;
-    using CBCData;
+    using BRASATEC.Data.CBC;
 
     /// <summary>
     /// Writes fixed-width TAB export data together with a layout file.

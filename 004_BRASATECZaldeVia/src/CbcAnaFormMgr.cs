@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Forms;
 using EAnalysisSettings = BRASATEC.Licensing.EAnalysisSettings;
 using Enumerable = System.Linq.Enumerable;
-using BRASATEC.CBCData;
 using BRASATEC.Application;
 using BRASATEC.Analysis.CBC;
 using BRASATEC.CBCAnalysis;
@@ -19,7 +18,6 @@ using BRASATEC.Data.HB;
 using BRASATEC.Forms;
 using BRASATEC.Forms.Controls;
 using BRASATEC.Forms.Controls.CBC;
-using BRASATEC.LegacyData;
 using BRASATEC.ZaldeVia.Controls;
 using BRASATEC.ZaldeVia.Data;
 

@@ -1,5 +1,4 @@
 using System.Data;
-using BRASATEC.Data.SaveCancel;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BRASATEC.Data.SaveCancel;
 using System.Data.SQLite;
 using System.Data.Common;
 using System.Security.Cryptography;

@@ -1,5 +1,5 @@
 using BRASATEC.BRASATECConstructedLists;
-using BRASATECData;
+using BRASATEC.Data;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

@@ -6,7 +6,7 @@ using FarPoint.Win.Spread;
 
 using BRASATEC.Application;
 using BRASATEC.CAnalysis;
-using BRASATEC.CData;
+using BRASATEC.Data;
 using BRASATEC.CForms;
 
 namespace BRASATEC.ZaldeVia

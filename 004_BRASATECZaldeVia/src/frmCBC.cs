@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using BRASATEC.Forms.Controls;
 using BRASATEC.Forms.Controls.Globals;
 using ActiproSoftware.SyntaxEditor;
-using CBCData;
+using BRASATEC.Data.CBC;
 using Exception = System.Exception;
 using FarPoint.Excel;
 using FarPoint.Win.Spread;

@@ -1,5 +1,5 @@
 using CBCAnalysis.Data;
-using LegacyData;
+using BRASATEC.Data.Legacy;
 using perltools;
 using BRASATEC.Controls.Dotnet.TreeViewMenuBase;
 using BRASATEC.Debug;

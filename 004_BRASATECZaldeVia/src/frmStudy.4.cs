@@ -7,7 +7,6 @@ using BRASATEC.CoCBCHBEngineLib;
 using BRASATEC.Data;
 using BRASATEC.BRASATECForms;
 using BRASATEC.ACA;
-using BRASATEC.ACBC.Data;
 using BRASATEC.AcbcAnalysis;
 using IEventListener = BRASATEC.BRASATECForms.IEventListener;
 using WinFormsHelp = System.Windows.Forms.Help;

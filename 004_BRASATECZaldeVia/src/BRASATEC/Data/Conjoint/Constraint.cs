@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Xml.Serialization;
 
 namespace BRASATEC.Data.Conjoint
 {
@@ -9,6 +10,9 @@ namespace BRASATEC.Data.Conjoint
     /// another (TwoLinears). Attributes and levels are 0-based.
     /// </summary>
     [Serializable]
+    [XmlInclude(typeof(LevelConstraint))]
+    [XmlInclude(typeof(LinearZeroConstraint))]
+    [XmlInclude(typeof(TwoLinearsConstraint))]
     public class Constraint
     {
         public ConstraintType Type { get; set; }
