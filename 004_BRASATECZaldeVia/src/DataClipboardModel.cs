@@ -41,7 +41,7 @@ namespace BRASATEC.ZaldeVia
         public virtual XElement GetElement()
         {
             var info = new SerializationInfo(GetType(), new FormatterConverter());
-            GetObjectData(info, new StreamingContext(StreamingContextStates.Clipboard));
+            GetObjectData(info, new StreamingContext(StreamingContextStates.Other));
 
             var element = new XElement(XmlName);
             foreach (SerializationEntry entry in info)

@@ -1,17 +1,28 @@
+using System;
 using System.IO;
 using System.Text;
 using System.Xml;
+using System.Xml.Linq;
 using System.Xml.Serialization;
+using BRASATEC.ZaldeVia;
 
 namespace BRASATEC.Data
 {
     /// <summary>
     /// Writes an object of T to an XML string and reads it back, for the XML blocks the study
     /// file, the binary serialization and the clipboard XML keep (alpha matrix, prior covariance,
-    /// attribute table …). The default namespace, where given, is the one the XML is written in.
+    /// attribute table, nested settings …). A model that writes its own clipboard XML
+    /// (IClipboardXml) is written and read through it, created by its parameterless constructor;
+    /// any other type goes through the framework's XML serializer, in the default namespace where
+    /// one is given.
     /// </summary>
     public static class XmlSerializer<T>
     {
+        private static bool IsClipboardModel
+        {
+            get { return typeof(IClipboardXml).IsAssignableFrom(typeof(T)); }
+        }
+
         private static XmlSerializer CreateSerializer(string defaultNamespace)
         {
             return defaultNamespace == null
@@ -21,6 +32,11 @@ namespace BRASATEC.Data
 
         public static string WriteToString(T obj, string defaultNamespace = null)
         {
+            if (IsClipboardModel)
+            {
+                return ((IClipboardXml)obj).GetElement().ToString();
+            }
+
             var serializer = CreateSerializer(defaultNamespace);
             var namespaces = new XmlSerializerNamespaces();
             namespaces.Add(string.Empty, defaultNamespace ?? string.Empty);
@@ -36,6 +52,13 @@ namespace BRASATEC.Data
 
         public static T ReadFromString(string xml, string defaultNamespace = null)
         {
+            if (IsClipboardModel)
+            {
+                var obj = (T)Activator.CreateInstance(typeof(T), true);
+                ((IClipboardXml)obj).SetElement(XElement.Parse(xml));
+                return obj;
+            }
+
             var serializer = CreateSerializer(defaultNamespace);
             using (var reader = new StringReader(xml))
             {
