@@ -14,7 +14,7 @@ using BRASATEC.Analysis.MaxDiff;
 using BRASATEC.Analysis.ValueFormatter;
 using BRASATEC.Data;
 using BRASATEC.Data.HB;
-using BRASATEC.Data.MaxDiff;
+using BuildRespondent = BRASATEC.Data.Conjoint.BuildRespondent;
 using BRASATEC.ZaldeVia.Data;
 using BRASATECApplication;
 using FarPoint.Excel;
