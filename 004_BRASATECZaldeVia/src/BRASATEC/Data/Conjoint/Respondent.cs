@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace BRASATEC.Data.Conjoint
 {
@@ -29,7 +28,7 @@ namespace BRASATEC.Data.Conjoint
         /// <summary>Per attribute and level, the amount the level adds to the summed price.</summary>
         public double[][] IncrementalLevelValues { get; set; }
 
-        public IEnumerable<Task> Tasks
+        public IList<Task> Tasks
         {
             get { return m_lstTasks; }
             set
