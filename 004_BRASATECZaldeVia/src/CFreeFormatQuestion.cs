@@ -8,7 +8,6 @@ using System.Xml.Linq;
 using BRASATEC.CBC010;
 using BRASATEC.ExportTransformations;
 
-using LegacyDataModel = BRASATEC.BRASATECData.DataModel;
 
 namespace BRASATEC.ZaldeVia
 {
@@ -240,7 +239,7 @@ namespace BRASATEC.ZaldeVia
             return bRtn;
         }
 
-		public void AddVariableSymbolNames(BRASATECData.CListManager oListMgr, ref List<string> lstNames)
+		public void AddVariableSymbolNames(CListManager oListMgr, ref List<string> lstNames)
 		{
 			foreach (IFreeFormatVariable oVariable in m_oVariables) {
 				oVariable.AddVariableSymbolNames(oListMgr, ref lstNames);

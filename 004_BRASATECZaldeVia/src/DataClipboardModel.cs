@@ -15,7 +15,6 @@ namespace BRASATEC.ZaldeVia
     /// </summary>
     [Serializable]
     public abstract class DataClipboardModel<T> : StorableModel<T>, IClipboardXml
-        where T : DataClipboardModel<T>
     {
         protected DataClipboardModel()
         {

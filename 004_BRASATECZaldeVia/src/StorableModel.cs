@@ -10,7 +10,6 @@ namespace BRASATEC.ZaldeVia
     /// </summary>
     [Serializable]
     public abstract class StorableModel<T> : IPersistant, ICloneable<T>, ISerializable
-        where T : StorableModel<T>
     {
         protected StorableModel()
         {
