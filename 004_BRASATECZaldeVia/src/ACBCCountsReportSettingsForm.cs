@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 
 using BRASATEC.Forms;
-using BRASATEC.ACBCData;
 using BRASATEC.Data;
 
 

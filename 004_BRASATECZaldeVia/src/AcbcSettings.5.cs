@@ -7,7 +7,6 @@ namespace BRASATEC.ZaldeVia
     using BRASATEC.Analysis.Mm;
     using BRASATEC.Data;
     using BRASATEC.Data.Conjoint;
-    using BRASATEC.Data.Event;
     using BRASATEC.ZaldeVia.CbcLicenseSvc;
     using System;
     using System.Collections.Concurrent;

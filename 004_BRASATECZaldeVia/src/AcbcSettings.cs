@@ -8,7 +8,7 @@ using CoLClassEngineLib;
 using FarPoint.CalcEngine;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
-using LegacyData;
+using BRASATEC.Data.Legacy;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -9,8 +9,8 @@ using Newtonsoft.Json;
 
 using BRASATEC.BRASATECAnalysis;
 using BRASATEC.Application;
-using BRASATEC.BRASATECData;
 using BRASATEC.Forms;
+using BRASATEC.Data;
 using FarPoint.CalcEngine;
 using FarPoint.Win.Spread;
 using FarPoint.Excel;

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using BRASATEC.Application;
 using BRASATEC.Application.Licensing;
 
-using BRASATEC.Data.Tools;
+using BRASATEC.Data.Conjoint;
 using BRASATEC.Data.CBC;
 using BRASATEC.Data.Legacy;
 using BRASATEC.Data.IO;

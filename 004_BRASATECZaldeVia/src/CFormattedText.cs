@@ -1,6 +1,7 @@
 namespace BRASATEC.ZaldeVia
 {
     using System;
+    using BRASATEC.Data.Legacy;
     using System.Collections.Generic;
     using System.Runtime.Serialization;
     using System.Xml.Linq;

@@ -6,7 +6,6 @@ using System.Data;
 using System.Xml.Linq;
 
 
-using LegacyDataModel = BRASATEC.BRASATECData.DataModel;
 
 namespace BRASATEC.ZaldeVia
 {
@@ -238,7 +237,7 @@ namespace BRASATEC.ZaldeVia
             return bRtn;
         }
 
-		public void AddVariableSymbolNames(BRASATECData.CListManager oListMgr, ref List<string> lstNames)
+		public void AddVariableSymbolNames(CListManager oListMgr, ref List<string> lstNames)
 		{
 			foreach (IFreeFormatVariable oVariable in m_oVariables) {
 				oVariable.AddVariableSymbolNames(oListMgr, ref lstNames);

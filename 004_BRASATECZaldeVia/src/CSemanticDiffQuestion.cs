@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using System.Xml.Serialization;
 using System.Xml.Linq;
 using BRASATEC.Data;
-using LegacyDataModel;
+using BRASATEC.Data.Legacy;
 using System.Data.SQLite;
 using System.IO;
 

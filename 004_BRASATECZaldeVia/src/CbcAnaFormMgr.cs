@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Enumerable = System.Linq.Enumerable;
-using BRASATEC.CBCData;
 using BRASATEC.Application;
 using BRASATEC.Analysis.CBC;
 using BRASATEC.CBCAnalysis;
@@ -18,7 +17,6 @@ using BRASATEC.Data.HB;
 using BRASATEC.Forms;
 using BRASATEC.Forms.Controls;
 using BRASATEC.Forms.Controls.CBC;
-using BRASATEC.LegacyData;
 using BRASATEC.ZaldeVia.Controls;
 using BRASATEC.ZaldeVia.Data;
 

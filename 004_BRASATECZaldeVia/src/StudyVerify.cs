@@ -1,4 +1,4 @@
-using BRASATECData;
+using BRASATEC.Data;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

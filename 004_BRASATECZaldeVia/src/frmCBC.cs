@@ -4,7 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using BRASATEC.Forms.Controls;
 using ActiproSoftware.SyntaxEditor;
-using CBCData;
+using BRASATEC.Data.CBC;
 using Exception = System.Exception;
 using FarPoint.Excel;
 using FarPoint.Win.Spread;

@@ -1,5 +1,5 @@
 using CBCAnalysis.Data;
-using LegacyData;
+using BRASATEC.Data.Legacy;
 using System;
 using System.IO;
 using System.Runtime.InteropServices;

@@ -5,7 +5,6 @@ using FarPoint.Win.Spread;
 using CoCBCHBEngineLib;
 using BRASATEC.Data;
 using BRASATEC.Forms;
-using BRASATEC.ACBC.Data;
 using BRASATEC.AcbcAnalysis;
 using WinFormsHelp = System.Windows.Forms.Help;
 using Newtonsoft.Json;
