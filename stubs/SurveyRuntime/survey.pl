@@ -6,7 +6,10 @@
 # <script id="zv_fields"> block, and stores the answers in admin/STUDY.sqlite, table STUDY_data1 (one
 # row a respondent), where CTestManager.GetTestData reads them. Needs DBI and DBD::SQLite.
 # Form fields: zv_resp (respondent number) and zv_page (the page answered) are hidden; no zv_resp
-# starts a new respondent. Handles start, select, numeric, open-end, text and terminate questions.
+# starts a new respondent. zv_test carries the test-mode settings (CRunSurveyOptions.ToPerlTestModeSettings):
+# of those, the skip-to question, show question names and remove terminate are used; the stand-in has
+# no skip logic or randomization to remove. Handles start, select, numeric, open-end, text and
+# terminate questions.
 use strict;
 use warnings;
 use DBI;
@@ -29,17 +32,19 @@ my ($study, $pages) = read_questionnaire($qst);
 my %in = read_form();
 my $dbh = open_data("$admin/$study.sqlite", "${study}_data1", $pages);
 
+my @test = split /,/, $in{zv_test} // '', -1;
 my ($resp, $page) = ($in{zv_resp}, $in{zv_page} || 0);
 if (!$resp) {
     $dbh->do("INSERT INTO `${study}_data1` (sys_StartTime, sys_RespStatus) VALUES (?, 2)", undef, time);
     $resp = $dbh->last_insert_id(undef, undef, "${study}_data1", 'sys_RespNum');
-    $page = 0;
+    ($page) = grep { grep { $_->{name} eq $test[0] } @{ $pages->[$_] } } 0 .. $#$pages if length($test[0] // '');
+    $page //= 0;
 }
 else {
     store_answers($pages->[$page - 1], $resp) if $page >= 1 && $page <= @$pages;
 }
 $page++;
-my $last = $page > @$pages || grep { $_->{kind} eq 'terminate' } @{ $pages->[$page - 1] || [] };
+my $last = $page > @$pages || (!$test[8] && grep { $_->{kind} eq 'terminate' } @{ $pages->[$page - 1] || [] });
 if ($last) {
     $dbh->do("UPDATE `${study}_data1` SET sys_EndTime=?, sys_RespStatus=5 WHERE sys_RespNum=?", undef, time, $resp);
 }
@@ -164,7 +169,7 @@ sub print_page {
     my ($html, $xml) = ('', '');
     for my $q (@$quests) {
         my ($h, $x) = render($q);
-        $html .= qq{<div class="question" id="q_$q->{name}">\n}
+        $html .= qq{<div class="question" id="q_$q->{name}">\n} . ($test[3] ? '<div class="qname">' . esc($q->{name}) . "</div>\n" : '')
             . join('', map { my $t = text_of($q->{detail}{ $K{$_} }); $t ne '' ? qq{<div class="$_">$t</div>\n} : '' } qw(header1 header2 body))
             . $h . (text_of($q->{detail}{ $K{footer} }) ne '' ? qq{<div class="footer">} . text_of($q->{detail}{ $K{footer} }) . "</div>\n" : '')
             . "</div>\n";
@@ -181,7 +186,7 @@ sub print_page {
     }
     else {
         print qq{<form method="post" action="$script">\n<input type="hidden" name="zv_resp" value="$resp">\n},
-            qq{<input type="hidden" name="zv_page" value="$page">\n}, $html, qq{<input type="submit" value="Next">\n</form>\n};
+            qq{<input type="hidden" name="zv_page" value="$page">\n<input type="hidden" name="zv_test" value="} . esc($in{zv_test} // '') . qq{">\n}, $html, qq{<input type="submit" value="Next">\n</form>\n};
     }
     print qq{<script type="text/xml" id="zv_fields"><fields>$xml</fields></script>\n</body></html>\n};
 }
