@@ -49,7 +49,7 @@ namespace BRASATEC.ZaldeVia
                 if (m_oDataFields == null)
                 {
                     HtmlNode oFields = m_oDriver.WebPage.GetElementbyId("zv_fields");
-                    m_oDataFields = oFields == null ? new List<XElement>() : XElement.Parse(oFields.InnerHtml).Elements("field").ToList();
+                    m_oDataFields = oFields == null ? new List<XElement>() : XElement.Parse(oFields.InnerText).Elements("field").ToList();
                 }
                 return m_oDataFields;
             }
