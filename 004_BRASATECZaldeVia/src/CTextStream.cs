@@ -252,6 +252,14 @@ namespace BRASATEC.ZaldeVia
       return (lValue);
     }
 
+    /// <summary>
+    /// Reads a "Long" of the study file format, a 32-bit integer; the same as ReadLineInt32.
+    /// </summary>
+    public int ReadLineLong()
+    {
+      return ReadLineInt32();
+    }
+
     public long ReadLineInt64()
     {
       this.Line++;
@@ -429,6 +437,14 @@ namespace BRASATEC.ZaldeVia
     public void WriteLine(long lValue)
     {
       this.WriteLine(lValue.ToString());
+    }
+
+    /// <summary>
+    /// Writes a "Long" of the study file format, a 32-bit integer, as ReadLineLong reads it.
+    /// </summary>
+    public void WriteLineLong(int lValue)
+    {
+      this.WriteLine(lValue);
     }
 
     public void WriteLineInt32Array(int[] alValues, int lNumValues)
