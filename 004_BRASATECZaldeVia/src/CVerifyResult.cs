@@ -44,6 +44,23 @@ namespace BRASATEC.ZaldeVia
 
     public class CVerifyResult
     {
+        /// <summary>The error levels that CVerifyResultCollection counts: 2 is an error, 1 a warning.</summary>
+        public const int ERRORLEVEL_WARNING = 1;
+        public const int ERRORLEVEL_ERROR = 2;
+
+        /// <summary>The same error levels under the names some verifiers use.</summary>
+        public static class EType
+        {
+            public const int WARNING = ERRORLEVEL_WARNING;
+            public const int ERROR = ERRORLEVEL_ERROR;
+        }
+
+        public static class ERROR_LEVEL
+        {
+            public const int WARNING = ERRORLEVEL_WARNING;
+            public const int ERROR = ERRORLEVEL_ERROR;
+        }
+
         int m_lErrorLevel = 0;
         string m_strErrorMessage = "";
 
