@@ -9,7 +9,10 @@ namespace BRASATEC.ZaldeVia {
 
         public enum Enum {
             PREDEFINED,
-            CONSTRUCTED
+            CONSTRUCTED,
+            // Other names of PREDEFINED used by some callers (a "normal" or "chart" list).
+            NORMAL = PREDEFINED,
+            CHART = PREDEFINED
         };
 
         /// <summary>
