@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 
 namespace BRASATEC.ZaldeVia
 {
@@ -10,8 +11,11 @@ namespace BRASATEC.ZaldeVia
         public enum Enum
         {
             UNDEFINED,
+            [Description("Text")]
             TEXT,
+            [Description("Whole Number")]
             INTEGER,
+            [Description("Decimal")]
             NUMERIC
         };
 

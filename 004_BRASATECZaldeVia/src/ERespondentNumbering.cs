@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 
 namespace BRASATEC.ZaldeVia
 {
@@ -10,8 +11,11 @@ namespace BRASATEC.ZaldeVia
         public enum Enum
         {
             UNDEFINED,
+            [Description("Internal Respondent Number")]
             INTERNAL,
+            [Description("Sequential Respondent Number")]
             SEQUENTIAL,
+            [Description("Other Variable")]
             OTHER,
             NOT_USED1,
             NOT_USED2
