@@ -209,7 +209,7 @@ namespace BRASATEC.ZaldeVia
             m_oDbDirectScaling.Clear();
             var lexer = new CSSILexer();
             var parser = new CSSIParser();
-            var tables = new CSymbolTables(new Hashtable(), ScriptMethods.GetAnalysisFunctionSymbolTable(), ScriptMethods.GetAnalysisVariableSymbolTable(null));
+            var tables = new CSymbolTables(new Hashtable(), ScriptMethods.GetAnalysisFunctionSymbolTable(), ScriptMethods.GetAnalysisVariableSymbolTable());
             var typeChecker = new CTypeChecker();
             List<string> missingColumnNames = new List<string>();
             var expressions = new List<Expression>();

@@ -73,7 +73,7 @@ namespace BRASATEC.ZaldeVia
                     m_constantSymbolTable = new Lazy<Hashtable>(() => new Hashtable()); // does not need for table for analysis
                     m_functionSymbolTable = new Lazy<CSymbolTable>(() => ScriptMethods.GetAnalysisFunctionSymbolTable());
                     // The argument passed for analysis variables is null here.
-                    m_variableSymbolTable = new Lazy<CSymbolTable>(() => ScriptMethods.GetAnalysisVariableSymbolTable(null));
+                    m_variableSymbolTable = new Lazy<CSymbolTable>(() => ScriptMethods.GetAnalysisVariableSymbolTable());
                     break;
             }            
         }
