@@ -943,6 +943,11 @@ namespace BRASATEC.ZaldeVia
 		// This is now a CWeightSettings array
 		public CWeights Weights { get; set; }
 
+		/// <summary>
+		/// The study's accumulated respondent data, as the analysis settings query it.
+		/// </summary>
+		public CAccumulatedDataManager AccumulatedDataManager { get; } = new CAccumulatedDataManager();
+
 		public CDataGeneratorSettings DataGeneratorSettings { get; set; }
 
 		/// <summary>
