@@ -43,6 +43,30 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
+        /// The index of the first entry equal to lValue, or -1.
+        /// </summary>
+        public int Find(int lValue)
+        {
+            return m_alValues.IndexOf(lValue);
+        }
+
+        /// <summary>
+        /// The index of the last entry equal to lValue, or -1.
+        /// </summary>
+        public int ReverseFind(int lValue)
+        {
+            return m_alValues.LastIndexOf(lValue);
+        }
+
+        /// <summary>
+        /// Removes the entry at lIndex; the later entries move down one place.
+        /// </summary>
+        public void Remove(int lIndex)
+        {
+            m_alValues.RemoveAt(lIndex);
+        }
+
+        /// <summary>
         /// Growing pads with 0, shrinking drops the highest indices; values below the new size are kept.
         /// </summary>
         public void SetSize(int lSize)

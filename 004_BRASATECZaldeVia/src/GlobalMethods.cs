@@ -29,7 +29,7 @@ namespace BRASATEC.ZaldeVia
         /// the program's windows); false reads the invariant format the study and data files use. Blank or
         /// null text is not a number.
         /// </summary>
-        public static bool IsDouble(string strValue, out double dValue, bool bCurrentCulture)
+        public static bool IsDouble(this string strValue, out double dValue, bool bCurrentCulture)
         {
             dValue = 0.0;
             if (String.IsNullOrWhiteSpace(strValue))
@@ -41,13 +41,13 @@ namespace BRASATEC.ZaldeVia
                 bCurrentCulture ? CultureInfo.CurrentCulture : CultureInfo.InvariantCulture, out dValue);
         }
 
-        public static bool IsDouble(string strValue, bool bCurrentCulture)
+        public static bool IsDouble(this string strValue, bool bCurrentCulture)
         {
             double dValue;
             return IsDouble(strValue, out dValue, bCurrentCulture);
         }
 
-        public static bool IsDouble(string strValue)
+        public static bool IsDouble(this string strValue)
         {
             return IsDouble(strValue, false);
         }
@@ -56,7 +56,7 @@ namespace BRASATEC.ZaldeVia
         /// Reads a number in the format IsDouble describes. Null text throws ArgumentNullException and text
         /// that is not a number throws FormatException, as CTextStream.ReadLineDouble expects.
         /// </summary>
-        public static double StringToDouble(string strValue, bool bCurrentCulture)
+        public static double StringToDouble(this string strValue, bool bCurrentCulture)
         {
             if (strValue == null)
             {
@@ -67,7 +67,7 @@ namespace BRASATEC.ZaldeVia
                 bCurrentCulture ? CultureInfo.CurrentCulture : CultureInfo.InvariantCulture);
         }
 
-        public static double StringToDouble(string strValue)
+        public static double StringToDouble(this string strValue)
         {
             return StringToDouble(strValue, false);
         }

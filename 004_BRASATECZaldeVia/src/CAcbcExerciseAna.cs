@@ -1,0 +1,6 @@
+namespace BRASATEC.ZaldeVia
+{
+    public class CAcbcExerciseAna : IExerciseAna
+    {
+    }
+}
