@@ -208,7 +208,7 @@ namespace BRASATEC.ZaldeVia
                 // Only the first conditional-price relationship is written.
                 for (int i = 0; i < oCondRelMgr.Count; i++)
                 {
-                    if (oCondRelMgr[i].RelationshipType == EDataRelationshipType.Enum.CONDITIONAL_PRICE)
+                    if (oCondRelMgr[i].RelationshipType == EConditionalRelationshipType.Enum.PRICE)
                     {
                         oCondPrice = oCondRelMgr[i];
                         break;

@@ -422,7 +422,7 @@ namespace BRASATEC.ZaldeVia
 			if (oProhibitionManager.UseNullLevels && !oProhibitionManager.NullLevelsAlignCommonAttribs && TaskTemplate.IncludeAttLabels)
 			{
 				oRes = new CVerifyResult();
-				oRes.ErrorLevel = EVerifyErrorLevel.Enum.ERROR;
+				oRes.ErrorLevel = CVerifyResult.ERRORLEVEL_ERROR;
 				oRes.ErrorMessage = strPrefix + "The CVA question template indicates attribute labels should be shown, yet the Null Level Prohibition Settings indicate common attributes will not be aligned on the same row.  This is not possible to display.  To prevent attribute labels from being shown, edit a CVA question, select the \"Format\" tab, and uncheck \"Include Attribute Labels in Tasks\".  Alternatively, common attributes may be aligned on the same row.  To do this, edit the Prohibitions, select the \"Null Levels\" tab, and check \"Align Common Attributes on the Same Row.\"";
 				oResults.Add(oRes);
 			}
@@ -438,7 +438,7 @@ namespace BRASATEC.ZaldeVia
 					if (lLev == -1)
 					{
 						oRes = new CVerifyResult();
-						oRes.ErrorLevel = EVerifyErrorLevel.Enum.ERROR;
+						oRes.ErrorLevel = CVerifyResult.ERRORLEVEL_ERROR;
 						oRes.ErrorMessage = strPrefix + "Prohibitions - " + string.Format("It is not valid to prohibit all levels of an attribute in a CVA exercise.  All levels of attribute {0} are involved in a prohibition.  Please modify or delete this prohibition.", lAtt + 1);
 						oResults.Add(oRes);
 					}
@@ -449,7 +449,7 @@ namespace BRASATEC.ZaldeVia
 			if (oProhibitionManager.GetMaxConcepts() > NumConcepts)
 			{
 				oRes = new CVerifyResult();
-				oRes.ErrorLevel = EVerifyErrorLevel.Enum.ERROR;
+				oRes.ErrorLevel = CVerifyResult.ERRORLEVEL_ERROR;
 				oRes.ErrorMessage = strPrefix + "Prohibitions - A between-concept prohibition exists with more concepts than exist in this exercise.  Please modify or delete this prohibition.";
 				oResults.Add(oRes);
 			}
@@ -482,7 +482,7 @@ namespace BRASATEC.ZaldeVia
 				{
 					oResults.Add(new CVerifyResult
 					{
-						ErrorLevel = EVerifyErrorLevel.Enum.ERROR,
+						ErrorLevel = CVerifyResult.ERRORLEVEL_ERROR,
 						ErrorMessage = strPrefix + "Question '" + oStudy.QuestionManager[lQuestionIdx].Name + "' - " + string.Format("{0} questions are not allowed on the first page.", EQuestionType.EnumToString(EQuestionType.Enum.CVA))
 					});
 				}
@@ -499,7 +499,7 @@ namespace BRASATEC.ZaldeVia
 			if (oStudy.QuestionManager.IsPrefixPartiallyInRandomBlock(Name + "_", ref lSetIdx))
 			{
 				CVerifyResult oRes = new CVerifyResult();
-				oRes.ErrorLevel = EVerifyErrorLevel.Enum.ERROR;
+				oRes.ErrorLevel = CVerifyResult.ERRORLEVEL_ERROR;
 				oRes.ErrorMessage = strPrefix + string.Format("The exercise is partially in a random block of Randomized Blocks Set {0}.  The entire exercise must be contained in a single block.", lSetIdx + 1);
 				oResults.Add(oRes);
 			}

@@ -651,7 +651,7 @@ namespace BRASATEC.ZaldeVia
             if (oStudy.StudyMode != EStudyMode.Enum.PREVIEW && lPage == 1)
             {
                 oResult = new CVerifyResult();
-                oResult.ErrorLevel = EErrorLevel.Enum.ERROR;
+                oResult.ErrorLevel = CVerifyResult.ERRORLEVEL_ERROR;
                 oResult.ErrorMessage = strPrefix +
                                        string.Format("{0} questions are not allowed on the first page.",
                                                      EQuestionType.EnumToString(EQuestionType.Enum.TERMINATING));
@@ -679,7 +679,7 @@ namespace BRASATEC.ZaldeVia
                 if (oStudy.QuestionManager.IsQuestionInvolvedInPageRandomization(Name))
                 {
                     oResult = new CVerifyResult();
-                    oResult.ErrorLevel = EErrorLevel.Enum.WARNING;
+                    oResult.ErrorLevel = CVerifyResult.ERRORLEVEL_WARNING;
                     oResult.ErrorMessage = "Randomize Pages - " +
                         string.Format("The {0} question '{1}' is involved in a page randomization sequence.",
                                       EQuestionType.EnumToString(EQuestionType.Enum.TERMINATING), Name);
@@ -690,7 +690,7 @@ namespace BRASATEC.ZaldeVia
                 if (oStudy.QuestionManager.FindBlockSetForQuestionName(Name) != -1)
                 {
                     oResult = new CVerifyResult();
-                    oResult.ErrorLevel = EErrorLevel.Enum.WARNING;
+                    oResult.ErrorLevel = CVerifyResult.ERRORLEVEL_WARNING;
                     oResult.ErrorMessage = "Randomize Blocks - " +
                         string.Format("The {0} question '{1}' is involved in a block randomization sequence.",
                                       EQuestionType.EnumToString(EQuestionType.Enum.TERMINATING), Name);

@@ -11,7 +11,9 @@ namespace BRASATEC.ZaldeVia
         {
             SORT_NONE,
             SORT_RANDOM,
-            SORT_FIXED
+            SORT_FIXED,
+            // Another name of SORT_NONE.
+            NO_SORT = SORT_NONE
         };
 
         public static string EnumToString(Enum enumValue)

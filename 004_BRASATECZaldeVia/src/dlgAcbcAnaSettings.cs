@@ -755,7 +755,7 @@ namespace BRASATEC.ZaldeVia
 			if (oList != null) {
 				oParentList = oListManager.GetParentListByName(strListName);
 				if (oParentList != null) {
-					if (oList.ListType == EListMemberType.Enum.PREDEFINED) {
+					if (oList.ListType == EListType.Enum.PREDEFINED) {
 						LevInfoListUI(lAttListIdx, false, oParentList);
 					}
 					else {

@@ -178,7 +178,7 @@ namespace BRASATEC.ZaldeVia
 
         private void RefreshConceptSortControls()
         {
-            cmdConceptSortSettings.Enabled = (ControlToConceptSort() != ECbcConceptSort.Enum.NO_SORT);
+            cmdConceptSortSettings.Enabled = (ControlToConceptSort() != EConceptSortType.Enum.SORT_NONE);
         }
 
         private void RefreshDesignTypeControls()
@@ -453,7 +453,7 @@ namespace BRASATEC.ZaldeVia
             // as 1 to 3 is stored as 0 to 2.
             Exercise.FirstRandomAttribute = ctlRandAtts.FirstRandomAtt - 1;
             Exercise.LastRandomAttribute = ctlRandAtts.LastRandomAtt - 1;
-            if (ControlToConceptSort() == ECbcConceptSort.Enum.NO_SORT)
+            if (ControlToConceptSort() == EConceptSortType.Enum.SORT_NONE)
             {
                 // With sorting off, the sort attribute is reset to -1. Verify treats -1 as "no
                 // attribute chosen" when sorting is on, so a leftover value must not survive here.
@@ -719,7 +719,7 @@ namespace BRASATEC.ZaldeVia
                 tabSettings.SelectedIndex = 3;
                 return false;
             }
-            if ((ControlToConceptSort() != ECbcConceptSort.Enum.NO_SORT && Exercise.ConceptSortAttribute == -1))
+            if ((ControlToConceptSort() != EConceptSortType.Enum.SORT_NONE && Exercise.ConceptSortAttribute == -1))
             {
                 tabSettings.SelectedIndex = 3;
                 MessageBox.Show("When you choose to sort concept positions, you must select an attribute to use to sort the concepts by.", "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Warning);

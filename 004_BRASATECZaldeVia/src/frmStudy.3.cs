@@ -515,7 +515,7 @@ namespace BRASATEC.ZaldeVia
 				return false;
 			}
 
-			if (oExercise.ConceptSort != EConceptSort.NONE)
+			if (oExercise.ConceptSort != EConceptSortType.Enum.SORT_NONE)
 			{
 				MessageBox.Show("The CBC Settings for exercise '" + oExercise.Name + "' indicate that concept sorting is turned on.  Paper-and-Pencil interviews WILL NOT use concept sorting.\n\nThis will not impact surveys running on a server or in CAPI mode, which will continue to use concept sorting.",
 					GlobalStrings.ST_PROGRAM_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Warning);
