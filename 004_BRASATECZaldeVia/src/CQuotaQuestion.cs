@@ -259,7 +259,7 @@ namespace BRASATEC.ZaldeVia
 			for( int i = 0; i < QuotaCells.Count; i++ )
 			{
 				oManagedNames.Add( QuotaCells[ i ].Name );
-				oNameTypes.Add( (int) ENameType.Enum.ETC );
+				oNameTypes.Add( (int) ENameType.Enum.QUOTA_CELL );
 			}
 		}
 

@@ -51,7 +51,7 @@ namespace BRASATEC.ZaldeVia
             CTypeChecker typeChecker = new CTypeChecker();
             // One parser and symbol table serve every filter in the loop, so symbols are shared
             // across filters.
-            CSymbolTables oSymbolTable = new CSymbolTables(CSymbolTables.ENUM_SYMBOL_TYPES.ANALYSIS);
+            CSymbolTables oSymbolTable = new CSymbolTables(CSymbolTables.SymbolTypes.ANALYSIS);
 
             foreach (string strFilter in FilterNames)
             {

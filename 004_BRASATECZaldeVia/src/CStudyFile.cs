@@ -233,7 +233,7 @@ namespace BRASATEC.ZaldeVia
 					// only if a conversion cache entry is keyed by its integer value. This lets
 					// readers ask for later fix-ups without knowing who handles them.
 					for(EEventMessage.Enum eEventMsg = EEventMessage.Enum.NEW_RESERVED_NAME_START;
-						eEventMsg <=  EEventMessage.Enum.HTML_BUILDER_ADD; ++eEventMsg)
+						eEventMsg <= EEventMessage.Enum.END_STUDY_CONVERSION_EVENTS; ++eEventMsg)
 					{
 						if(GetConversionCacheExists(((int)eEventMsg).ToString()))
 						{
