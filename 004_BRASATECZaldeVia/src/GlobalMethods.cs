@@ -540,6 +540,35 @@ namespace BRASATEC.ZaldeVia
             }
         }
 
+        /// <summary>
+        /// The names of every field an export can hold: the system fields, then those of the passwords, merged
+        /// fields, pass-in fields, questions, lists and exercises, in the order the export symbol manager
+        /// loads them.
+        /// </summary>
+        public static List<string> GetAllExportSymbolNames()
+        {
+            var oNames = new List<string>();
+            new CSystemExportSymbolManager().GetAllSymbolNames(oNames);
+            foreach (string strListener in new[] { "CPasswordManager", "CMergedFieldManager", "CPassInFieldManager", "CQuestionManager",
+                "CListManager", "CCVAManager", "CACAManager", "CCBCManager", "CMaxDiffManager", "CAcbcManager" })
+            {
+                var oManager = CGlobalVariables.Singleton.EventManager.GetListener(strListener) as IManageExportSymbols;
+                if (oManager != null)
+                {
+                    oManager.GetAllSymbolNames(oNames);
+                }
+            }
+            return oNames;
+        }
+
+        /// <summary>
+        /// Forgets the open study once it has been closed.
+        /// </summary>
+        public static void DestroyGlobalStudy()
+        {
+            CGlobalVariables.Singleton.Study = null;
+        }
+
         #endregion
 
         #region Loops
@@ -718,6 +747,72 @@ namespace BRASATEC.ZaldeVia
             {
                 File.Delete(strFile);
             }
+        }
+
+        /// <summary>
+        /// The user's folder of the program's documents (the styles library lives there too).
+        /// </summary>
+        private static string GetUserDocumentsFolder()
+        {
+            return Path.Combine(FileMethods.GetSpecialFolder(Environment.SpecialFolder.Personal), @"Fabrikam Labs\BRASATEC Web");
+        }
+
+        /// <summary>
+        /// Where the sample studies are installed for the user.
+        /// </summary>
+        public static string GetSamplesFolder()
+        {
+            return Path.Combine(GetUserDocumentsFolder(), "Samples");
+        }
+
+        /// <summary>
+        /// Where new studies go unless the user picks another folder.
+        /// </summary>
+        public static string GetDefaultStudiesFolder()
+        {
+            return Path.Combine(GetUserDocumentsFolder(), "Studies");
+        }
+
+        /// <summary>
+        /// The document folder of the local test web server (LocalWeb beside the program), where test studies are
+        /// laid out.
+        /// </summary>
+        public static string GetLocalWebFolderLoc()
+        {
+            return Path.Combine(CGlobalVariables.Singleton.ApachePath, "htdocs");
+        }
+
+        [System.Runtime.InteropServices.DllImport("mpr.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+        private static extern int WNetGetConnection(string strLocalName, StringBuilder sbRemoteName, ref int lLength);
+
+        /// <summary>
+        /// The UNC form (\\server\share\...) of a file on a mapped network drive; other paths are returned as their
+        /// full path.
+        /// </summary>
+        public static string GetUNCPath(string strFilename)
+        {
+            string strFull = Path.GetFullPath(strFilename);
+            if (strFull.Length < 2 || strFull[1] != ':' || Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                return strFull;
+            }
+
+            try
+            {
+                var sbRemote = new StringBuilder(512);
+                int lLength = sbRemote.Capacity;
+                if (WNetGetConnection(strFull.Substring(0, 2), sbRemote, ref lLength) == 0)
+                {
+                    return sbRemote.ToString().TrimEnd('\\') + strFull.Substring(2);
+                }
+            }
+            catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+            {
+                // No network-drive service on this system: the full path is the answer.
+                return strFull;
+            }
+
+            return strFull;
         }
 
         /// <summary>
