@@ -10,10 +10,11 @@ namespace BRASATEC.ZaldeVia
     /// ones, plus the "at least" / "at most" labels and their position: one text for all attributes, or one per
     /// attribute when LeastMostLabelPerAttributeMode is set. The per-attribute lists follow the attribute list
     /// (HandleActionMessage), and Load takes the attribute count to size them. Stored in the study file as a
-    /// version line followed by the settings.
+    /// version line followed by the settings. The settings panel part (IAcbcQuestionTemplate) is another
+    /// partial file of this class, with the panel it shows.
     /// </summary>
     [Serializable]
-    public class CAcbcMustHaveTemplate : StorableModel<CAcbcMustHaveTemplate>, ITranslatable
+    public partial class CAcbcMustHaveTemplate : StorableModel<CAcbcMustHaveTemplate>, ITranslatable
     {
         private const int CurrentVersion = 1;
 

@@ -63,14 +63,14 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Adds the values of oArray after this array's values; a null array adds nothing.
+        /// Adds the values (another CDoubleArray, a double[] ...) after this array's values; null adds nothing.
         /// </summary>
-        public void Append(CDoubleArray oArray)
+        public void Append(IEnumerable<double> oValues)
         {
-            if (oArray == null)
+            if (oValues == null)
                 return;
 
-            m_adValues.AddRange(oArray.m_adValues);
+            m_adValues.AddRange(oValues);
         }
 
         public void Sort(ESortOrder.Enum enumSortOrder)

@@ -87,14 +87,14 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Adds the values of oArray after this array's values; a null array adds nothing.
+        /// Adds the values (another CLongArray, an int[] ...) after this array's values; null adds nothing.
         /// </summary>
-        public void Append(CLongArray oArray)
+        public void Append(IEnumerable<int> oValues)
         {
-            if (oArray == null)
+            if (oValues == null)
                 return;
 
-            m_alValues.AddRange(oArray.m_alValues);
+            m_alValues.AddRange(oValues);
         }
 
         public void Sort(ESortOrder.Enum enumSortOrder)
