@@ -2,7 +2,6 @@ namespace BRASATEC.ZaldeVia
 {
     using BRASATEC.Application;
     using BRASATEC.ZaldeVia.Data;
-    using BRASATEC.ZaldeVia.Symbols;
     using System;
     using System.Collections.Generic;
     using System.Linq;

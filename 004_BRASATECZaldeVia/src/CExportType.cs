@@ -1,4 +1,3 @@
-using ObjCUtil;
 using BRASATEC.BRASATECAnalysis.Interfaces;
 using BRASATEC.ZaldeVia.Data;
 using System;

@@ -1,8 +1,6 @@
 using System;
 using BRASATEC;
 using BRASATEC.CBC;
-using ParserSeqLib;
-using Tokenizer;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using BRASATEC.ZaldeVia.Import.Studies;
 
-using ZaldeVia.Symbols;
 
 namespace BRASATEC.ZaldeVia
 {

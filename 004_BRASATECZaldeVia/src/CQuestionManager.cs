@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using BRASATEC.Application;
-using StringUtils;
-using Zaldevia.Lib.Extensions;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -5,7 +5,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using BRASATEC.ZaldeVia.Data;
-using SAConstants;
 
 namespace BRASATEC.ZaldeVia
 {
