@@ -4,7 +4,6 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using EAnalysisSettings = BRASATEC.Licensing.EAnalysisSettings;
 using Enumerable = System.Linq.Enumerable;
 using BRASATEC.CBCData;
 using BRASATEC.Application;
