@@ -1,7 +1,5 @@
 using System;
 using BRASATEC;
-using ParserSeqLib;
-using Tokenizer;
 
 namespace BRASATEC.ZaldeVia
 {
