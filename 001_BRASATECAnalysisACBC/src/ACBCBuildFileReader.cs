@@ -332,7 +332,7 @@ namespace BRASATEC.Analysis.ACBC
                 uiNextOffset = uiRespondentDataOffset;
             }
             if (uiDataFileVersion >= 0x00010100
-                && uiRespOffsetOffset < uiNextOffset && uiRespOffsetOffset < uiProjectDataOffset)
+                && uiRespOffsetOffset < uiNextOffset && uiRespOffsetOffset > uiProjectDataOffset)
             {
                 uiNextOffset = uiRespOffsetOffset;
             }
@@ -532,7 +532,7 @@ namespace BRASATEC.Analysis.ACBC
                     lngOffset += 4;
                     resp = new BuildRespondent();
                     resp.ID = this.lstIDs[idx];
-                    lngOffset += resp.Deserialize(viewAccessor, false);
+                    lngOffset += resp.Deserialize(viewAccessor, lngOffset);
 
                     // Stores the bytes consumed when no length came from the offset table.
                     if (dicOffsets[idx].Length == 0)
@@ -586,7 +586,7 @@ namespace BRASATEC.Analysis.ACBC
 
                                 resp.Constraints[i].Level1 = viewAccessor.ReadInt16(lngOffset);
                                 lngOffset += 2;
-                                resp.Constraints[i].Level1 = viewAccessor.ReadInt16(lngOffset);
+                                resp.Constraints[i].Level2 = viewAccessor.ReadInt16(lngOffset);
                                 lngOffset += 2;
                             }
                             else

@@ -1,7 +1,6 @@
 using BRASATEC;
 using BRASATEC.Data.Conjoint;
 using BRASATEC.Data;
-using BRASATEC.Analysis.Core;
 
 
 namespace BRASATEC.Analysis.ACBC

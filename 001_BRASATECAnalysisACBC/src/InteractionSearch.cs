@@ -4,6 +4,7 @@ using System.Linq;
 using BRASATEC.Data.Conjoint;
 using BRASATEC.Analysis.Common;
 using BRASATEC.Data;
+using BRASATEC.Analysis.CBC;
 
 namespace BRASATEC.Analysis.ACBC
 {
@@ -65,15 +66,15 @@ namespace BRASATEC.Analysis.ACBC
                 // default array gives one entry per attribute of the one-attribute table.
                 LogitDataProvider lp = new LogitDataProvider(lstSingleEffect, false, tempmodel, new OmittedLevelOption[tempmodel.AttributeCount]);
 
-                double[] point_estimates, std_errors;
-                Dictionary<string, double> item_fit;
-                string item_fit_warning;
+                double[] point_estimates = null, std_errors = null;
+                Dictionary<string, double> item_fit = null;
+                string item_fit_warning = null;
 
                 ReportGridData reportgrid = new ReportGridData();
 				// A return of 0 means the estimate succeeded. Only then are the baseline
 				// log-likelihood and percent certainty stored. After a failure they keep their
 				// previous values.
-				if (Logit.Estimate(lp, LogitProgressAdapter.Create(progress), reportgrid, out point_estimates, out std_errors, out item_fit, out item_fit_warning) == 0)
+				if (Logit.Estimate(lp, LogitProgressAdapter.Create(progress), reportgrid, ref point_estimates, ref std_errors, ref item_fit, ref item_fit_warning) == 0)
 				{
 				    string summary_text = "Main Effects";
 
@@ -149,7 +150,7 @@ namespace BRASATEC.Analysis.ACBC
 						// Respondents with no usable tasks after coding are left out. The sample
 						// can therefore differ from lstResps, but it is the same for every
 						// scenario.
-						BuildRespondent brResp = lstResps[iResp].ToBuildResp(AttributeModel, OmittedLevels, VariableCodingMethod.EffectCoding, SummedAttribute, null, 1.0, IncludeScreenerParameter, EstimationMethod.Logit, out strSkippedMessage);
+						BuildRespondent brResp = lstResps[iResp].ToBuildResp(AttributeModel, OmittedLevels, VariableCodingMethod.EffectCoding, SummedAttribute, null, 1.0, IncludeScreenerParameter, EstimationMethod.Logit, ref strSkippedMessage);
 						if (brResp.Tasks != null && brResp.Tasks.Length > 0)
 							wrtr.Add(brResp);
 					}
@@ -160,11 +161,11 @@ namespace BRASATEC.Analysis.ACBC
 				// are measured from it.
 				if (bMainEffect) iNumBaselineVariables = lp.NumVariables;
 
-                double[] point_estimates, std_errors;
-                Dictionary<string, double> item_fit;
-                string item_fit_warning;
+                double[] point_estimates = null, std_errors = null;
+                Dictionary<string, double> item_fit = null;
+                string item_fit_warning = null;
 
-				if (Logit.Estimate(lp, LogitProgressAdapter.Create(progress), reportgrid, out point_estimates, out std_errors, out item_fit, out item_fit_warning) == 0)
+				if (Logit.Estimate(lp, LogitProgressAdapter.Create(progress), reportgrid, ref point_estimates, ref std_errors, ref item_fit, ref item_fit_warning) == 0)
 				{
 				    string summary_text = "Main Effects";
 
@@ -341,11 +342,11 @@ namespace BRASATEC.Analysis.ACBC
 
 				LogitDataProvider lp = new LogitDataProvider(resps, false, tempmodel, new OmittedLevelOption[tempmodel.AttributeCount]);
 
-                double[] point_estimates, std_errors;
-                Dictionary<string, double> item_fit;
-                string item_fit_warning;
+                double[] point_estimates = null, std_errors = null;
+                Dictionary<string, double> item_fit = null;
+                string item_fit_warning = null;
 
-				if (Logit.Estimate(lp, LogitProgressAdapter.Create(progress), reportgrid, out point_estimates, out std_errors, out item_fit, out item_fit_warning) == 0)
+				if (Logit.Estimate(lp, LogitProgressAdapter.Create(progress), reportgrid, ref point_estimates, ref std_errors, ref item_fit, ref item_fit_warning) == 0)
 				{
 				    string summary_text = "Main Effects";
 
@@ -458,7 +459,7 @@ namespace BRASATEC.Analysis.ACBC
 				for (int iResp = 0; iResp < lstResps.Count; iResp++)
 				{
 					string strSkippedMessage = string.Empty;
-                    BuildRespondent brResp = lstResps[iResp].ToBuildResp(AttributeModel, OmittedLevels, VariableCodingMethod.EffectCoding, SummedAttribute, null, 1.0, IncludeScreenerParameter, EstimationMethod.Logit, out strSkippedMessage);
+                    BuildRespondent brResp = lstResps[iResp].ToBuildResp(AttributeModel, OmittedLevels, VariableCodingMethod.EffectCoding, SummedAttribute, null, 1.0, IncludeScreenerParameter, EstimationMethod.Logit, ref strSkippedMessage);
 					if (brResp.Tasks != null && brResp.Tasks.Length > 0)
 						wrtr.Add(brResp);
 				}

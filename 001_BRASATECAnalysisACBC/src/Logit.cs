@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using BRASATEC.Data.Conjoint;
 using BRASATEC.Data;
+using BRASATEC.Analysis.CBC;
 using System.Drawing;
 
 namespace BRASATEC.Analysis.ACBC

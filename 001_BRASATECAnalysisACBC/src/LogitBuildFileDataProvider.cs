@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using BRASATEC.Data.Conjoint;
+using BRASATEC.Analysis.CBC;
+using Attribute = BRASATEC.Data.Conjoint.Attribute;
 
 namespace BRASATEC.Analysis.ACBC
 {

@@ -8,6 +8,7 @@ using BRASATEC;
 using BRASATEC.Analysis.HB;
 using BRASATEC.Data;
 using BRASATEC.Data.Conjoint;
+using Attribute = BRASATEC.Data.Conjoint.Attribute;
 
 namespace BRASATEC.Analysis.ACBC
 {

@@ -520,7 +520,8 @@ namespace BRASATEC.ZaldeVia
         #region EstimateLogit()
 
         /// <summary>
-        /// Writes the respondents to a temporary build file, then runs logit on it. Returns null if
+        /// Writes the respondents to a temporary build file, runs logit on it and returns the standard
+        /// errors of the estimates. Returns null if
         /// the run is cancelled. A build error deletes the file and throws with the writer's
         /// message.
         /// </summary>
@@ -580,12 +581,12 @@ namespace BRASATEC.ZaldeVia
             // The build file is passed by path, so the writer must be disposed and flushed before
             // this call. That is why the call sits outside the using block.
             LogitResult enumLogitResult = Logit.Estimate(sBuildFile, oHelper, oHelper, oHelper,
-                                                         ref dStdErrors, ref dUtilities, ref oStatistics, ref sReport);
+                                                         ref dUtilities, ref dStdErrors, ref oStatistics, ref sReport);
 
-            if (enumLogitResult == LogitResult.Cancelled)
+            if (enumLogitResult == LogitResult.Canceled)
                 return null;
 
-            return dUtilities;
+            return dStdErrors;
         }
 
         #endregion

@@ -475,9 +475,9 @@ namespace BRASATEC.ZaldeVia
         public bool Estimate(string strBuildFile, ref BRASATEC.Analysis.ACBC.IMonotoneRegressionUtilities oUtils, ref string strResults)
         {
             FinalFiles = "";
-            // Only a Complete result counts as success; every other EstimationResult counts as
+            // Only a Success result counts as success; every other EstimationResult counts as
             // canceled.
-            return BRASATEC.Analysis.ACBC.MonotoneRegression.Estimate(strBuildFile, m_oSettings, this, ref oUtils, ref strResults) == BRASATEC.Analysis.HB.EstimationResult.Complete;
+            return BRASATEC.Analysis.ACBC.MonotoneRegression.Estimate(strBuildFile, m_oSettings, this, ref oUtils, ref strResults) == BRASATEC.Analysis.HB.EstimationResult.Success;
         }
 
         public CAcbcMonoRegEngine(CAcbcMonoRegSettings oSettings, IReporter oProgress)

@@ -334,6 +334,18 @@ namespace BRASATEC.ZaldeVia
             }
         }
 
+        public void HideProgress()
+        {
+            if (m_oAnalysisDlg.InvokeRequired)
+            {
+                m_oAnalysisDlg.Invoke((Action) HideProgress);
+            }
+            else
+            {
+                m_oAnalysisDlg.ShowStatus = false;
+            }
+        }
+
         #endregion
 
         #region Helper Functions

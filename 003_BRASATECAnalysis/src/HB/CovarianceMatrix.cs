@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using R = BRASATEC.Resources;
 using BRASATEC.Data;
 
 namespace BRASATEC.Analysis.HB

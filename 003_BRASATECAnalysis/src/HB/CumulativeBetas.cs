@@ -1,6 +1,5 @@
 using System.IO.MemoryMappedFiles;
 using System.Linq;
-using BRASATEC.Analysis.Utility;
 
 namespace BRASATEC.Analysis.HB
 {

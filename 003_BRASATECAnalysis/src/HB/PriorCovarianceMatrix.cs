@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using BRASATEC.Data;
 using BRASATEC.Data.Conjoint;
 using DC = BRASATEC.Data.Conjoint;
-using R = BRASATEC.Resources;
 using System.Linq;
-using BRASATEC.Analysis.Utility;
 
 namespace BRASATEC.Analysis.HB
 {
