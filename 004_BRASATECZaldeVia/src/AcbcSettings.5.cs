@@ -3,8 +3,7 @@ namespace BRASATEC.ZaldeVia
     using ActiproSoftware.SyntaxEditor;
     using BRASATEC.Analysis;
     using BRASATEC.Analysis.ACBC;
-    using BRASATEC.Analysis.Hb;
-    using BRASATEC.Analysis.Mm;
+    using BRASATEC.Analysis.HB;
     using BRASATEC.Data;
     using BRASATEC.Data.Conjoint;
     using BRASATEC.Data.Event;

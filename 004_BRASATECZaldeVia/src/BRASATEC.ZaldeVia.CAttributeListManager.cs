@@ -7,7 +7,7 @@ using System.Data;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 
-using BRASATEC.BRASATECAnalysis;
+using BRASATEC.Analysis;
 using BRASATEC.BRASATECApplication;
 using BRASATEC.BRASATECData;
 using BRASATEC.BRASATECForms;

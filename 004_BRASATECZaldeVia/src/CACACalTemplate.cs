@@ -4,19 +4,12 @@ using System.IO;
 using System.Text;
 using System.Web.UI;
 using System.Xml.Serialization;
-using BRASATEC.ACBCAnalysis;
+using BRASATEC.Analysis.ACBC;
 using BRASATEC.CBCData;
-using BRASATEC.ACBCAnalysis.ACBCAnalysisResource;
-using BRASATEC.ACBCAnalysis.ACBCAnalysisQstHelpers;
-using BRASATEC.CBCAnalysis;
-using BRASATEC.CBCAnalysis.CBCAnalysisResource;
-using BRASATEC.CBCAnalysis.CBCAnalysisHelpers;
-using BRASATEC.CBCAnalysis.CBCAnalysisQstHelpers;
+using BRASATEC.Analysis.CBC;
 using BRASATEC.BRASATECScript;
 using BRASATEC.BRASATECData;
-using BRASATEC.BRASATECAnalysis;
-using BRASATEC.ACBCAnalysis.ACBCQstHelpers;
-using BRASATEC.ACBCAnalysis.ACBCAnalysisHelpers;
+using BRASATEC.Analysis;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 
 using CoUtilityLib;
-using BRASATECAnalysis;
+using BRASATEC.Analysis;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -1,6 +1,6 @@
 namespace BRASATEC.ZaldeVia
 {
-    using CBCAnalysis;
+    using BRASATEC.Analysis.CBC;
     using System;
     using System.Linq;
 

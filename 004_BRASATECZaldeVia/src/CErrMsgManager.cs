@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using BRASATEC.Components;
-using BRASATEC.ACBCAnalysis;
+using BRASATEC.Analysis.ACBC;
 
 namespace BRASATEC.ZaldeVia
 {

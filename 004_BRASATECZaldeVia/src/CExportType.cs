@@ -1,5 +1,4 @@
 using ObjCUtil;
-using BRASATEC.BRASATECAnalysis.Interfaces;
 using BRASATEC.ZaldeVia.Data;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,7 @@ namespace BRASATEC.ZaldeVia
 	using System.Windows.Forms;
 	using System.Xml.Linq;
 
-	using BRASATEC.CBC.Analysis;
+	using BRASATEC.Analysis.CBC;
 	using BRASATEC.CBC.Data;
 	using BRASATEC.Data;
 	using BRASATEC.Forms;

@@ -4,10 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Xml.Linq;
-using BRASATEC.BRASATECAnalysis.Managers;
-using BRASATEC.BRASATECAnalysis.Methodology;
-using BRASATEC.BRASATECAnalysis.StatFunctions;
-using BRASATEC.BRASATECAnalysis.StatFunctions.List;
 using BRASATEC.BRASATECData;
 namespace BRASATEC.ZaldeVia
 {

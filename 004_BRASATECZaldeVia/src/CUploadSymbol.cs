@@ -8,7 +8,6 @@ namespace BRASATEC.ZaldeVia
     using System.Runtime.Remoting.Messaging;
     using System.Runtime.Serialization;
     using System.Runtime.Serialization.Formatters.Binary;
-    using BRASATEC.ZaldeVia.Analysis;
     using BRASATEC.ZaldeVia.Data;
 
     /// <summary>

@@ -9,7 +9,6 @@ using Enumerable = System.Linq.Enumerable;
 using BRASATEC.CBCData;
 using BRASATEC.Application;
 using BRASATEC.Analysis.CBC;
-using BRASATEC.CBCAnalysis;
 using BRASATEC.CoCBCHBEngineLib;
 using BRASATEC.CoLegacyFileLib;
 using BRASATEC.Data;

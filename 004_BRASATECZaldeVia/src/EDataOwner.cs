@@ -1,7 +1,6 @@
 using System;
-using CBCAnalysis;
-using BRASATECAnalysis;
-using BRASATECLocalAnalysis;
+using BRASATEC.Analysis.CBC;
+using BRASATEC.Analysis;
 using BRASATECForms;
 using LMD_Library;
 

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using BRASATEC.CoLClassEngine;
-using BRASATEC.BRASATECAnalysis;
+using BRASATEC.Analysis;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -6,7 +6,7 @@ using System.Data.OleDb;
 using System.Drawing;
 using System.Windows.Forms;
 using BRASATEC.Forms.Controls;
-using BRASATEC.ACBCAnalysis;
+using BRASATEC.Analysis.ACBC;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using FarPoint.Win.Spread;
 
 using BRASATEC.Application;
-using BRASATEC.CAnalysis;
 using BRASATEC.CData;
 using BRASATEC.CForms;
 

@@ -1,4 +1,3 @@
-using CBCAnalysis.Data;
 using LegacyData;
 using perltools;
 using BRASATEC.Controls.Dotnet.TreeViewMenuBase;

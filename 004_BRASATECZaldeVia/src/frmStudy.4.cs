@@ -8,7 +8,7 @@ using BRASATEC.Data;
 using BRASATEC.BRASATECForms;
 using BRASATEC.ACA;
 using BRASATEC.ACBC.Data;
-using BRASATEC.AcbcAnalysis;
+using BRASATEC.Analysis.ACBC;
 using IEventListener = BRASATEC.BRASATECForms.IEventListener;
 using WinFormsHelp = System.Windows.Forms.Help;
 using Newtonsoft.Json;
