@@ -287,8 +287,6 @@ namespace BRASATEC.Analysis.ACBC
 			// A BYO choice task is coded only for attributes that are not summed and not
 			// summed-term, that keep at least one level, and that the caller did not exclude.
 			bool[] abValid = new bool[iAttributeCount];
-			// Array.Initialize does not set the elements of a bool array, so the flags start out
-			// false.
 			abValid.Initialize(true);
 			if (iSummedAttribute != -1) abValid[iSummedAttribute] = false;
 			for (int i = 0; i < iAttributeCount; i++)

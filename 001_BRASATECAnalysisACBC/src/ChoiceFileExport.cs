@@ -539,8 +539,6 @@ namespace BRASATEC.Analysis.ACBC
             int originalAttributeCount = AttributeInfo.AttributeCount;
 
             bool[] abValidReverseBYOAttributes = new bool[originalAttributeCount];
-            // Array.Initialize runs a value type's default constructor and does not take a fill
-            // value.
             abValidReverseBYOAttributes.Initialize(true);
 
             if (iSummedAttribute != -1)
