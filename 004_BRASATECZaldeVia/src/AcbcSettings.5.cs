@@ -6,7 +6,6 @@ namespace BRASATEC.ZaldeVia
     using BRASATEC.Analysis.HB;
     using BRASATEC.Data;
     using BRASATEC.Data.Conjoint;
-    using BRASATEC.Data.Event;
     using BRASATEC.Excel;
     using BRASATEC.Karp;
     using BRASATEC.OmniGui;

@@ -5,10 +5,10 @@ using System.Text;
 using System.Web.UI;
 using System.Xml.Serialization;
 using BRASATEC.Analysis.ACBC;
-using BRASATEC.CBCData;
+using BRASATEC.Data.CBC;
 using BRASATEC.Analysis.CBC;
 using BRASATEC.BRASATECScript;
-using BRASATEC.BRASATECData;
+using BRASATEC.Data;
 using BRASATEC.Analysis;
 
 namespace BRASATEC.ZaldeVia

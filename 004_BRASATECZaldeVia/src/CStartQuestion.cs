@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Xml.Linq;
-using BRASATEC.BRASATECData;
+using BRASATEC.Data;
 namespace BRASATEC.ZaldeVia
 {
     /// <summary>

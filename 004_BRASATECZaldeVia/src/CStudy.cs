@@ -7,7 +7,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 
-using BRASATEC.CBCData;
+using BRASATEC.Data.CBC;
 using BRASATEC.Analysis.ACBC;
 using BRASATEC.Application;
 using BRASATEC.Analysis.CBC;

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using FarPoint.Win.Spread;
 
 using BRASATEC.Application;
-using BRASATEC.CData;
+using BRASATEC.Data;
 using BRASATEC.CForms;
 
 namespace BRASATEC.ZaldeVia

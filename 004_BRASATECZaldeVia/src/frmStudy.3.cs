@@ -1,4 +1,4 @@
-using LegacyData;
+using BRASATEC.Data.Legacy;
 using perltools;
 using BRASATEC.Controls.Dotnet.TreeViewMenuBase;
 using BRASATEC.Debug;
