@@ -12,6 +12,11 @@ namespace BRASATEC.Analysis.ACBC
         bool CheckForCancel();
 
         /// <summary>
+        /// The joint utilities of an attribute pair whose interaction is significant.
+        /// </summary>
+        void AddChart(InteractionSearchChart chart);
+
+        /// <summary>
         /// One model: its label, parameter count, log-likelihood, chi-square and p-value against
         /// the main-effects model, gain in percent certainty, and the logit report.
         /// </summary>

@@ -459,7 +459,8 @@ namespace BRASATEC.Analysis.ACBC
 
 			double dRange = 0.1;
 			
-			for (int i = 0, j = 0, c = 0; i < iNumAttributes; ++i)
+			int c = 0;
+			for (int i = 0, j = 0; i < iNumAttributes; ++i)
 			{
 				switch (AttributeInfo.GetAttributeCodingMethod(i))
 				{
@@ -791,7 +792,8 @@ namespace BRASATEC.Analysis.ACBC
 			// Only use effects coding
 			double[] adExpanded = new double[iNumExpandedVariables];
 			
-			for (int i = 0, j = 0, k = 0; i < iNumAttributes; ++i )
+			int k = 0;
+			for (int i = 0, j = 0; i < iNumAttributes; ++i )
 			{
 				switch (AttributeInfo.GetAttributeCodingMethod(i))
 				{

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace BRASATEC.Analysis
 {
@@ -101,6 +102,21 @@ namespace BRASATEC.Analysis
         public static double[] Multiply(this double[][] matrix, double[] vector)
         {
             return MatrixMath.Multiply(matrix, vector);
+        }
+
+        /// <summary>
+        /// The position of the first element that matches, -1 when none does.
+        /// </summary>
+        public static int IndexOf<T>(this IEnumerable<T> items, Func<T, bool> match)
+        {
+            int i = 0;
+            foreach (T item in items)
+            {
+                if (match(item))
+                    return i;
+                i++;
+            }
+            return -1;
         }
 
         /// <summary>

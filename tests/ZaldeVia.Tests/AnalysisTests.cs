@@ -125,10 +125,11 @@ namespace ZaldeVia.Tests
 
                 Assert.Equal(new[] { "Quality", "Price" }, atts.Select(a => a.Label));
                 Assert.All(atts, a => Assert.Equal(AttributeCodingMethod.Linear, a.CodingMethod));
-                Assert.Equal(new[] { AttributeRankOrder.Ascending, AttributeRankOrder.Descending }, atts.Select(a => a.RankOrder));
+                Assert.Equal(AttributeRankOrder.Ascending, atts[0].RankOrder);
+                Assert.Equal(AttributeRankOrder.Descending, atts[1].RankOrder);
                 Assert.Equal(new[] { "$100", "$200", "$300" }, atts[1].Levels.Select(l => l.Label));
                 Assert.Equal(new[] { 100.0, 200.0, 300.0 }, atts[1].Levels.Select(l => l.Value));
-                Assert.Equal(omissions, readOmissions);
+                Assert.Equal(omissions.Select(o => (int)o), readOmissions.Select(o => (int)o));
                 Assert.Equal(new[] { 0, 1 }, interactions.Single());
                 Assert.False(screener);
                 Assert.Equal(1, summed);

@@ -29,7 +29,7 @@ namespace BRASATEC.Data.Conjoint
         /// <summary>Per attribute and level, the amount the level adds to the summed price.</summary>
         public double[][] IncrementalLevelValues { get; set; }
 
-        public IEnumerable<Task> Tasks
+        public IList<Task> Tasks
         {
             get { return m_lstTasks; }
             set
