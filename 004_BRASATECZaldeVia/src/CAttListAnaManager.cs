@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 
-using CoUtilityLib;
 using BRASATEC.Analysis;
 
 namespace BRASATEC.ZaldeVia
