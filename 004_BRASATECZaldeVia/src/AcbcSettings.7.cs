@@ -8,7 +8,7 @@ using FarPoint.Win.Spread;
 using BRASATEC.Analysis;
 using BRASATEC.Analysis.ACBC;
 using BRASATEC.Analysis.CBC;
-using BRASATEC.Data.Conjoint;
+using Constraint = BRASATEC.Data.Conjoint.Constraint;
 using BRASATEC.Application;
 using BRASATEC.Controls;
 using BRASATEC.DataManager;

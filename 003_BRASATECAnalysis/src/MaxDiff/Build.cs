@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using BRASATEC.Data.Conjoint;
 
@@ -18,6 +19,12 @@ namespace BRASATEC.Analysis.MaxDiff
         private int iNumParameters;
         private AnchorMethod eAnchor;
         private MaxDiffIncludedResponses eIncluded;
+
+        private int iRespondents;
+        private int iBestAnswers;
+        private int iWorstAnswers;
+        private int iDirectAnchorAnswers;
+        private Dictionary<DualAnchorResponse, int> dicIndirectAnchorAnswers = new Dictionary<DualAnchorResponse, int>();
 
         private Build()
         {
@@ -54,12 +61,20 @@ namespace BRASATEC.Analysis.MaxDiff
                 bool bHasWorst = bWorst && t.Worst >= 0 && aiItems.Contains(t.Worst) && t.Worst != t.Best;
 
                 if (bHasBest)
+                    iBestAnswers++;
+                if (bHasWorst)
+                    iWorstAnswers++;
+
+                if (bHasBest)
                     lstTasks.Add(CodeChoice(aiItems, 1.0, false, t.Best));
                 if (bHasWorst)
                     lstTasks.Add(CodeChoice(bHasBest ? aiItems.Where(i => i != t.Best).ToArray() : aiItems, -1.0, false, t.Worst));
 
                 if (bIndirect)
                 {
+                    int iCount;
+                    dicIndirectAnchorAnswers.TryGetValue(t.AnchorResponse, out iCount);
+                    dicIndirectAnchorAnswers[t.AnchorResponse] = iCount + 1;
                     switch (t.AnchorResponse)
                     {
                         case DualAnchorResponse.NoneOfTheseWereImportant:
@@ -82,6 +97,8 @@ namespace BRASATEC.Analysis.MaxDiff
             {
                 for (int i = 0; i < resp.ItemAnchorResponses.Length && i < iNumItems; i++)
                 {
+                    if (resp.ItemAnchorResponses[i] != BinaryAnchorResponse.Empty)
+                        iDirectAnchorAnswers++;
                     if (resp.ItemAnchorResponses[i] == BinaryAnchorResponse.Include)
                         lstTasks.Add(CodeChoice(new[] { i }, 1.0, true, i));
                     else if (resp.ItemAnchorResponses[i] == BinaryAnchorResponse.NotInclude)
@@ -89,6 +106,7 @@ namespace BRASATEC.Analysis.MaxDiff
                 }
             }
 
+            iRespondents++;
             return new BuildRespondent
             {
                 ID = resp.ID,
@@ -96,6 +114,41 @@ namespace BRASATEC.Analysis.MaxDiff
                 Demographics = resp.Demographics,
                 Tasks = lstTasks.ToArray()
             };
+        }
+
+        /// <summary>
+        /// Writes what the respondents coded so far contributed, on a new "Build Report" tab:
+        /// counts of respondents, best and worst answers, and anchor answers by kind (labelled
+        /// from anchortext).
+        /// </summary>
+        public void GetBuildReport(IReportGrid grid, IDictionary<DualAnchorResponse, string> anchortext)
+        {
+            grid.AddTab("Build Report");
+            WriteRow(grid, "Items", iNumItems);
+            WriteRow(grid, "Anchoring", eAnchor);
+            WriteRow(grid, "Responses included", eIncluded);
+            WriteRow(grid, "Parameters", iNumParameters);
+            grid.LineFeed(1);
+            WriteRow(grid, "Respondents", iRespondents);
+            WriteRow(grid, "Best answers", iBestAnswers);
+            WriteRow(grid, "Worst answers", iWorstAnswers);
+            if (eAnchor == AnchorMethod.Direct || eAnchor == AnchorMethod.DirectOrIndirect)
+                WriteRow(grid, "Direct anchor answers", iDirectAnchorAnswers);
+            if (eAnchor == AnchorMethod.Indirect || eAnchor == AnchorMethod.DirectOrIndirect)
+                foreach (KeyValuePair<DualAnchorResponse, int> kv in dicIndirectAnchorAnswers.OrderBy(k => k.Key))
+                {
+                    string strLabel;
+                    if (anchortext == null || !anchortext.TryGetValue(kv.Key, out strLabel))
+                        strLabel = kv.Key.ToString();
+                    WriteRow(grid, "Anchor answer: " + strLabel, kv.Value);
+                }
+        }
+
+        private static void WriteRow(IReportGrid grid, string strLabel, object value)
+        {
+            grid.Write(strLabel, StringAlignment.Near, FontStyle.Regular, ReportGridCellStyles.None);
+            grid.Write(value, StringAlignment.Far, FontStyle.Regular, ReportGridCellStyles.None);
+            grid.LineFeed(1);
         }
 
         /// <summary>
