@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using BRASATEC.Analysis.CBC;
-using BRASATEC.Analysis.CBC.Tabulation;
 using BRASATEC.Application;
 using BRASATEC.BusinessLogic;
 using BRASATEC.Data.CBC;

@@ -1,0 +1,472 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using BRASATEC.Data.CBC;
+using BRASATEC.Data.Conjoint;
+
+namespace BRASATEC.Analysis.CBC
+{
+    /// <summary>
+    /// Writes the build file of a CBC estimation: the respondents' tasks coded as choice sets.
+    /// The layout follows the ACBC build file:
+    ///   header     "CBC_BILD", version, then the offsets of the project, respondent, engine,
+    ///              respondent-offset and respondent-id sections (uint32 each, 32 bytes in all)
+    ///   PROJDATA   section length, attribute count, per attribute its label, coding method
+    ///              (enum value) and level labels with values; the interactions; the None option,
+    ///              response type, variable coding, the number of coded columns and of covariates
+    ///   engine     the engine settings bytes, when there are any
+    ///   RESPOFST   the file offset of every respondent record
+    ///   RESPDTID   the respondent ids, each a uint32 byte count and UTF-8 bytes
+    ///   RESPDATA   block size, respondent count, then each record (int32 length, serialized
+    ///              BuildRespondent); the last record ends the file.
+    /// A concept row codes every attribute (levels are 1-based, 0 absent, so the None concept of a
+    /// traditional None task is all zero), then the interactions, then a None column when None is
+    /// estimated. Discrete choice: y is 1 for the chosen concept. Constant sum: y is the share of
+    /// the points. Best-worst: the best (response 1) is chosen among all concepts, the worst
+    /// (response -1) among the rest with the rows negated. A dual-response None answer adds a task
+    /// of the chosen concept against None.
+    /// </summary>
+    public class CBCBuildFileWriter : IDisposable
+    {
+        public enum BuildResult
+        {
+            Success,
+            NO_VALID_DATA
+        }
+
+        public const uint FileVersion = 0x00010000;
+
+        private string strFile;
+        private IAttributeInfo attinfo;
+        private ChoiceTaskNoneOption eNone;
+        private BuildRespondentOptions eOptions;
+        private VariableCodingMethod eCoding;
+        private ChoiceTaskResponseType eResponse;
+        private bool bDemographics;
+        private double dTaskWeight;
+        private byte[] abEngineInfo;
+        private HashSet<int> setExcludedTasks;
+        private int iNumColumns;
+
+        private string strRecordFile;
+        private FileStream fsRecords;
+        private List<long> lstRecordOffsets = new List<long>();
+        private List<string> lstIDs = new List<string>();
+        private int iNumDemographics;
+        private int iNumTasks;
+        private bool bEnded;
+        private StringBuilder strbReport = new StringBuilder();
+
+        private CBCBuildFileWriter()
+        {
+        }
+
+        /// <summary>
+        /// excludedtasks (0-based task positions, may be null) are left out of every respondent;
+        /// dTaskWeight scales constant-sum tasks; engineinfo (may be null) is stored as the engine
+        /// section; covariatelabels (may be null) name the demographics in the report.
+        /// </summary>
+        public static CBCBuildFileWriter Create(string strFile, IAttributeInfo attinfo, IEnumerable<int> excludedtasks,
+            ChoiceTaskNoneOption noneoption, BuildRespondentOptions options, VariableCodingMethod coding,
+            ChoiceTaskResponseType responsetype, bool includedemographics, double taskweight, byte[] engineinfo,
+            IEnumerable<string> covariatelabels)
+        {
+            CBCBuildFileWriter w = new CBCBuildFileWriter
+            {
+                strFile = strFile,
+                attinfo = attinfo,
+                setExcludedTasks = new HashSet<int>(excludedtasks ?? Enumerable.Empty<int>()),
+                eNone = noneoption,
+                eOptions = options,
+                eCoding = coding,
+                eResponse = responsetype,
+                bDemographics = includedemographics,
+                dTaskWeight = taskweight,
+                abEngineInfo = engineinfo
+            };
+            w.iNumColumns = attinfo.GetCodedParameterCount(coding, false, w.EstimatesNone);
+            if (covariatelabels != null)
+                w.strbReport.AppendLine("Covariates: " + string.Join(", ", covariatelabels));
+            w.strRecordFile = Path.GetTempFileName();
+            w.fsRecords = new FileStream(w.strRecordFile, FileMode.Create, FileAccess.ReadWrite);
+            return w;
+        }
+
+        private bool EstimatesNone
+        {
+            get { return eNone != ChoiceTaskNoneOption.DO_NOT_INCLUDE && (eOptions & BuildRespondentOptions.IGNORE_NONE_DATA) == 0; }
+        }
+
+        /// <summary>
+        /// Codes and stores the respondent with its weight. False, with the reason in strError,
+        /// when no task of the respondent can be used.
+        /// </summary>
+        public bool AddRespondent(CBCRespondent resp, double dWeight, ref string strError)
+        {
+            if (bEnded)
+                throw new InvalidOperationException("The build has already ended.");
+
+            List<BuildRespondent.Task> lstTasks = new List<BuildRespondent.Task>();
+            for (int t = 0; t < resp.TaskCount; t++)
+                if (!setExcludedTasks.Contains(t))
+                    lstTasks.AddRange(CodeTask(resp.Tasks[t]));
+
+            if (lstTasks.Count == 0)
+            {
+                strError = String.Format("Respondent {0} has no tasks that can be used.", resp.ID);
+                return false;
+            }
+            if (dWeight <= 0)
+            {
+                strError = String.Format("Respondent {0} has a weight of zero.", resp.ID);
+                return false;
+            }
+
+            BuildRespondent br = new BuildRespondent
+            {
+                ID = resp.ID,
+                Weight = dWeight,
+                Demographics = bDemographics ? resp.Demographics : null,
+                Tasks = lstTasks.ToArray()
+            };
+            if (br.Demographics != null)
+                iNumDemographics = Math.Max(iNumDemographics, br.Demographics.Length);
+
+            byte[] abRecord = br.Serialize();
+            lstRecordOffsets.Add(fsRecords.Position);
+            lstIDs.Add(resp.ID ?? "");
+            fsRecords.Write(BitConverter.GetBytes(abRecord.Length), 0, 4);
+            fsRecords.Write(abRecord, 0, abRecord.Length);
+            iNumTasks += lstTasks.Count;
+            return true;
+        }
+
+        private IEnumerable<BuildRespondent.Task> CodeTask(ChoiceTask task)
+        {
+            List<BuildRespondent.Task> ret = new List<BuildRespondent.Task>();
+            if (task.Concepts == null || task.Responses == null)
+                return ret;
+
+            int iConcepts = task.NumConcepts;
+            double[][] x = new double[iConcepts][];
+            bool[] abNone = new bool[iConcepts];
+            for (int c = 0; c < iConcepts; c++)
+            {
+                abNone[c] = Enumerable.Range(0, task.NumAttributes).All(a => task[c, a] == 0);
+                x[c] = CodeConcept(task, c, abNone[c]);
+            }
+
+            // A traditional None concept that is not estimated is left out of the task.
+            int[] aiRows = Enumerable.Range(0, iConcepts).Where(c => !abNone[c] || EstimatesNone).ToArray();
+            double[] adResp = aiRows.Select(c => task.Responses[c]).ToArray();
+
+            switch (eResponse)
+            {
+                case ChoiceTaskResponseType.CONSTANT_SUM:
+                    {
+                        double dSum = adResp.Where(r => r > 0).Sum();
+                        if (dSum > 0)
+                            ret.Add(MakeTask(aiRows.Select(c => x[c]), adResp.Select(r => dTaskWeight * Math.Max(r, 0) / dSum)));
+                        break;
+                    }
+                case ChoiceTaskResponseType.BEST_WORST:
+                    {
+                        int iBest = Array.IndexOf(adResp, 1.0), iWorst = Array.IndexOf(adResp, -1.0);
+                        bool bBest = iBest >= 0 && (eOptions & BuildRespondentOptions.ONLY_WORST_BEST) == 0;
+                        bool bWorst = iWorst >= 0 && (eOptions & BuildRespondentOptions.ONLY_BEST_WORST) == 0;
+                        if (bBest)
+                            ret.Add(MakeTask(aiRows.Select(c => x[c]), adResp.Select(r => r == 1.0 ? 1.0 : 0.0)));
+                        if (bWorst)
+                        {
+                            int[] aiRest = Enumerable.Range(0, aiRows.Length).Where(i => !bBest || i != iBest).ToArray();
+                            ret.Add(MakeTask(aiRest.Select(i => x[aiRows[i]].Select(v => -v).ToArray()),
+                                             aiRest.Select(i => adResp[i] == -1.0 ? 1.0 : 0.0)));
+                        }
+                        break;
+                    }
+                default:
+                    {
+                        if (adResp.Count(r => r == 1.0) == 1)
+                            ret.Add(MakeTask(aiRows.Select(c => x[c]), adResp));
+                        break;
+                    }
+            }
+
+            // Dual response: the chosen concept against None.
+            if (eNone == ChoiceTaskNoneOption.DUAL_RESPONSE && EstimatesNone && task.DualResponseChoice != DualNoneResponse.MISSING)
+            {
+                int iChosen = Array.IndexOf(task.Responses, 1.0);
+                if (iChosen >= 0)
+                {
+                    double[] adNone = new double[iNumColumns];
+                    adNone[iNumColumns - 1] = 1.0;
+                    bool bBuy = task.DualResponseChoice == DualNoneResponse.SELECTED;
+                    ret.Add(MakeTask(new[] { x[iChosen], adNone }, new[] { bBuy ? 1.0 : 0.0, bBuy ? 0.0 : 1.0 }));
+                }
+            }
+            return ret;
+        }
+
+        private double[] CodeConcept(ChoiceTask task, int c, bool bNone)
+        {
+            List<double> lst = new List<double>();
+            List<double[]> lstCoded = new List<double[]>();
+            for (int a = 0; a < attinfo.AttributeCount; a++)
+            {
+                double[] coded = CodeAttribute(a, a < task.NumAttributes ? task[c, a] : 0);
+                lstCoded.Add(coded);
+                lst.AddRange(coded);
+            }
+            for (int i = 0; i < attinfo.InteractionCount; i++)
+            {
+                int a1 = 0, a2 = 0;
+                attinfo.GetInteraction(i, ref a1, ref a2);
+                foreach (double d1 in lstCoded[a1])
+                    foreach (double d2 in lstCoded[a2])
+                        lst.Add(d1 * d2);
+            }
+            if (EstimatesNone)
+                lst.Add(bNone ? 1.0 : 0.0);
+            return lst.ToArray();
+        }
+
+        /// <summary>
+        /// The columns of one attribute for a 1-based level (0: absent, all zero): effects or
+        /// dummy columns for part-worth codings, the segment lengths up to the level's value for
+        /// piecewise, value and squared value for quadratic, otherwise the centred level value.
+        /// </summary>
+        private double[] CodeAttribute(int a, double dLevel)
+        {
+            int iColumns = attinfo.GetCodedParameterCount(a, eCoding, false);
+            double[] ret = new double[iColumns];
+            int iLevel = Convert.ToInt32(dLevel) - 1;
+            int iLevels = attinfo.GetAttributeLevelCount(a);
+            if (iLevel < 0 || iLevel >= iLevels || iColumns == 0)
+                return ret;
+
+            double[] adValues = attinfo.GetAttributeLevelValues(a, false);
+            double[] adCentred = attinfo.GetAttributeLevelValues(a, true);
+            switch (attinfo.GetAttributeCodingMethod(a))
+            {
+                case AttributeCodingMethod.PartWorth:
+                case AttributeCodingMethod.Dummy:
+                case AttributeCodingMethod.UserSpecified:
+                case AttributeCodingMethod.ManualDummy:
+                    return VariableCoder.Code(eCoding, iLevels, iLevel).Select(v => (double)v).ToArray();
+                case AttributeCodingMethod.Piecewise:
+                case AttributeCodingMethod.Spline:
+                    for (int i = 0; i < iColumns && i + 1 < adValues.Length; i++)
+                        ret[i] = Math.Max(0.0, Math.Min(adValues[iLevel], adValues[i + 1]) - adValues[i]);
+                    return ret;
+                case AttributeCodingMethod.Quadratic:
+                    ret[0] = adCentred[iLevel];
+                    if (iColumns > 1)
+                        ret[1] = adCentred[iLevel] * adCentred[iLevel];
+                    return ret;
+                default:
+                    ret[0] = adCentred[iLevel];
+                    return ret;
+            }
+        }
+
+        private static BuildRespondent.Task MakeTask(IEnumerable<double[]> rows, IEnumerable<double> y)
+        {
+            return new BuildRespondent.Task { Type = TaskType.Standard, X = rows.ToArray(), Y = y.ToArray() };
+        }
+
+        /// <summary>
+        /// Writes the build file. bCheckDesign also reports a deficient pooled design. With no
+        /// respondent the result is NO_VALID_DATA and no file is written.
+        /// </summary>
+        public BuildResult EndBuild(bool bCheckDesign, ref int iNumRespondents, ref int iNumTasks, ref string strMessages)
+        {
+            if (!bEnded)
+            {
+                bEnded = true;
+                if (lstIDs.Count > 0)
+                {
+                    WriteFile();
+                    strbReport.AppendLine(String.Format("Respondents included: {0}", lstIDs.Count));
+                    strbReport.AppendLine(String.Format("Tasks included: {0}", this.iNumTasks));
+                    strbReport.AppendLine(String.Format("Parameters: {0}", iNumColumns));
+                    if (bCheckDesign && IsDesignDeficient())
+                        strbReport.AppendLine("**Warning: The design is deficient and will not converge.  Please check the model before continuing.");
+                }
+                CloseRecords();
+            }
+
+            iNumRespondents = lstIDs.Count;
+            iNumTasks = this.iNumTasks;
+            if (lstIDs.Count == 0)
+            {
+                strMessages = "No valid respondent data were found.";
+                return BuildResult.NO_VALID_DATA;
+            }
+            strMessages = "";
+            return BuildResult.Success;
+        }
+
+        public string GetReport()
+        {
+            return strbReport.ToString();
+        }
+
+        public void Dispose()
+        {
+            if (!bEnded)
+            {
+                int iResps = 0, iTasks = 0;
+                string strMessages = "";
+                EndBuild(false, ref iResps, ref iTasks, ref strMessages);
+            }
+            CloseRecords();
+        }
+
+        private void CloseRecords()
+        {
+            if (fsRecords != null)
+            {
+                fsRecords.Dispose();
+                fsRecords = null;
+                try
+                {
+                    File.Delete(strRecordFile);
+                }
+                catch (IOException)
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// The determinant of the pooled, task-centred X'X; near zero means some parameter cannot
+        /// be estimated.
+        /// </summary>
+        private bool IsDesignDeficient()
+        {
+            double[][] xtx = CollectionExtensions.AllocateMatrix<double>(iNumColumns);
+            fsRecords.Position = 0;
+            using (BinaryReader br = new BinaryReader(fsRecords, Encoding.UTF8, true))
+            {
+                for (int r = 0; r < lstIDs.Count; r++)
+                {
+                    br.ReadInt32();
+                    BuildRespondent resp = new BuildRespondent();
+                    resp.Deserialize(br);
+                    foreach (BuildRespondent.Task t in resp.Tasks)
+                    {
+                        int iRows = t.X.Length;
+                        for (int k = 0; k < iNumColumns; k++)
+                        {
+                            double dMeanK = t.X.Average(row => row[k]);
+                            for (int m = 0; m < iNumColumns; m++)
+                            {
+                                double dMeanM = t.X.Average(row => row[m]);
+                                for (int i = 0; i < iRows; i++)
+                                    xtx[k][m] += (t.X[i][k] - dMeanK) * (t.X[i][m] - dMeanM);
+                            }
+                        }
+                    }
+                }
+            }
+            return MatrixMath.Determinant(xtx) < 1e-10;
+        }
+
+        private void WriteFile()
+        {
+            byte[] abProject = GetProjectSection();
+            byte[] abEngine = abEngineInfo ?? new byte[0];
+
+            uint uiProjectOffset = 32;
+            uint uiEngineOffset = abEngine.Length > 0 ? uiProjectOffset + (uint)abProject.Length : 0;
+            uint uiRespOffsetOffset = uiProjectOffset + (uint)abProject.Length + (uint)abEngine.Length;
+            byte[][] aabIDs = lstIDs.Select(id => Encoding.UTF8.GetBytes(id)).ToArray();
+            uint uiRespIDOffset = uiRespOffsetOffset + 8 + 4 * (uint)lstIDs.Count;
+            uint uiRespondentDataOffset = uiRespIDOffset + 8 + (uint)aabIDs.Sum(b => 4 + b.Length);
+            uint uiFirstRecord = uiRespondentDataOffset + 16;
+
+            using (BinaryWriter bw = new BinaryWriter(File.Create(strFile)))
+            {
+                bw.Write(Encoding.ASCII.GetBytes("CBC_BILD"));
+                bw.Write(FileVersion);
+                bw.Write(uiProjectOffset);
+                bw.Write(uiRespondentDataOffset);
+                bw.Write(uiEngineOffset);
+                bw.Write(uiRespOffsetOffset);
+                bw.Write(uiRespIDOffset);
+                bw.Write(abProject);
+                bw.Write(abEngine);
+
+                bw.Write(Encoding.ASCII.GetBytes("RESPOFST"));
+                foreach (long lOffset in lstRecordOffsets)
+                    bw.Write(Convert.ToUInt32(uiFirstRecord + lOffset));
+
+                bw.Write(Encoding.ASCII.GetBytes("RESPDTID"));
+                foreach (byte[] abID in aabIDs)
+                {
+                    bw.Write((uint)abID.Length);
+                    bw.Write(abID);
+                }
+
+                bw.Write(Encoding.ASCII.GetBytes("RESPDATA"));
+                bw.Write(Convert.ToUInt32(16 + fsRecords.Length));
+                bw.Write(lstIDs.Count);
+                fsRecords.Flush();
+                fsRecords.Position = 0;
+                bw.Flush();
+                fsRecords.CopyTo(bw.BaseStream);
+            }
+        }
+
+        private byte[] GetProjectSection()
+        {
+            using (MemoryStream ms = new MemoryStream())
+            using (BinaryWriter bw = new BinaryWriter(ms))
+            {
+                bw.Write(Encoding.ASCII.GetBytes("PROJDATA"));
+                bw.Write((uint)0);
+                bw.Write(Convert.ToInt16(attinfo.AttributeCount));
+                for (int a = 0; a < attinfo.AttributeCount; a++)
+                {
+                    WriteString(bw, attinfo.GetAttributeLabel(a));
+                    bw.Write((ushort)attinfo.GetAttributeCodingMethod(a));
+                    int iLevels = attinfo.GetAttributeLevelCount(a);
+                    double[] adValues = attinfo.GetAttributeLevelValues(a, false);
+                    bw.Write(Convert.ToInt16(iLevels));
+                    for (int l = 0; l < iLevels; l++)
+                    {
+                        WriteString(bw, attinfo.GetAttributeLevelLabel(a, l));
+                        bw.Write(l < adValues.Length ? adValues[l] : 0.0);
+                    }
+                }
+                bw.Write(Convert.ToInt16(attinfo.InteractionCount));
+                for (int i = 0; i < attinfo.InteractionCount; i++)
+                {
+                    int a1 = 0, a2 = 0;
+                    attinfo.GetInteraction(i, ref a1, ref a2);
+                    bw.Write(Convert.ToInt16(a1));
+                    bw.Write(Convert.ToInt16(a2));
+                }
+                bw.Write((ushort)(EstimatesNone ? eNone : ChoiceTaskNoneOption.DO_NOT_INCLUDE));
+                bw.Write((ushort)eResponse);
+                bw.Write((ushort)eCoding);
+                bw.Write(iNumColumns);
+                bw.Write(iNumDemographics);
+                bw.Flush();
+
+                byte[] ab = ms.ToArray();
+                BitConverter.GetBytes((uint)ab.Length).CopyTo(ab, 8);
+                return ab;
+            }
+        }
+
+        private static void WriteString(BinaryWriter bw, string str)
+        {
+            byte[] ab = Encoding.UTF8.GetBytes(str ?? "");
+            bw.Write(ab.Length);
+            bw.Write(ab);
+        }
+    }
+}
