@@ -1,0 +1,9 @@
+namespace BRASATEC.Analysis.MaxDiff
+{
+    public enum LClassResult
+    {
+        Success,
+        Canceled,
+        Failed
+    }
+}
