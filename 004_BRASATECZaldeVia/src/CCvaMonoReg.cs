@@ -6,7 +6,6 @@ namespace BRASATEC.ZaldeVia
     using System.Windows.Forms;
 
     using BRASATEC.Analysis;
-    using BRASATEC.Utility;
 
     /// <summary>
     /// Runs monotone-regression utility estimation for a CVA exercise, then writes the utility,
