@@ -332,7 +332,7 @@ namespace BRASATEC.Analysis.ACBC
                 uiNextOffset = uiRespondentDataOffset;
             }
             if (uiDataFileVersion >= 0x00010100
-                && uiRespOffsetOffset < uiNextOffset && uiRespOffsetOffset < uiProjectDataOffset)
+                && uiRespOffsetOffset < uiNextOffset && uiRespOffsetOffset > uiProjectDataOffset)
             {
                 uiNextOffset = uiRespOffsetOffset;
             }
@@ -586,7 +586,7 @@ namespace BRASATEC.Analysis.ACBC
 
                                 resp.Constraints[i].Level1 = viewAccessor.ReadInt16(lngOffset);
                                 lngOffset += 2;
-                                resp.Constraints[i].Level1 = viewAccessor.ReadInt16(lngOffset);
+                                resp.Constraints[i].Level2 = viewAccessor.ReadInt16(lngOffset);
                                 lngOffset += 2;
                             }
                             else

@@ -8,6 +8,7 @@ using BRASATEC;
 using BRASATEC.Analysis.HB;
 using BRASATEC.Data;
 using BRASATEC.Data.Conjoint;
+using Attribute = BRASATEC.Data.Conjoint.Attribute;
 
 namespace BRASATEC.Analysis.ACBC
 {
@@ -458,7 +459,8 @@ namespace BRASATEC.Analysis.ACBC
 
 			double dRange = 0.1;
 			
-			for (int i = 0, j = 0, c = 0; i < iNumAttributes; ++i)
+			int c = 0;
+			for (int i = 0, j = 0; i < iNumAttributes; ++i)
 			{
 				switch (AttributeInfo.GetAttributeCodingMethod(i))
 				{
@@ -790,7 +792,8 @@ namespace BRASATEC.Analysis.ACBC
 			// Only use effects coding
 			double[] adExpanded = new double[iNumExpandedVariables];
 			
-			for (int i = 0, j = 0, k = 0; i < iNumAttributes; ++i )
+			int k = 0;
+			for (int i = 0, j = 0; i < iNumAttributes; ++i )
 			{
 				switch (AttributeInfo.GetAttributeCodingMethod(i))
 				{

@@ -7,9 +7,9 @@ using System.Data;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 
-using BRASATEC.BRASATECAnalysis;
 using BRASATEC.Application;
 using BRASATEC.Forms;
+using BRASATEC.Analysis;
 using BRASATEC.Data;
 using FarPoint.CalcEngine;
 using FarPoint.Win.Spread;

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-using BRASATECAnalysis;
+using BRASATEC.Analysis;
 
 namespace BRASATEC.ZaldeVia
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
-using BRASATEC.ACBCAnalysis;
+using BRASATEC.Analysis.ACBC;
 
 namespace BRASATEC.ZaldeVia
 {

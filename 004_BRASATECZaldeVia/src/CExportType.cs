@@ -1,4 +1,3 @@
-using BRASATEC.BRASATECAnalysis.Interfaces;
 using BRASATEC.ZaldeVia.Data;
 using System;
 using System.Collections.Generic;

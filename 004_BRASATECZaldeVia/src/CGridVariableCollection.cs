@@ -9,6 +9,7 @@ namespace BRASATEC.ZaldeVia
 	using System.Windows.Forms;
 	using System.Xml.Linq;
 
+	using BRASATEC.Analysis.CBC;
 	using BRASATEC.Data;
 	using BRASATEC.Forms;
 

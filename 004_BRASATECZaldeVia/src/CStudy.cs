@@ -8,15 +8,14 @@ using System.IO;
 using System.Linq;
 
 using BRASATEC.Data.CBC;
-using BRASATEC.ACBCAnalysis;
+using BRASATEC.Analysis.ACBC;
 using BRASATEC.Application;
-using BRASATEC.CBCAnalysis;
+using BRASATEC.Analysis.CBC;
 using CoCBCHBEngineLib;
 using CoLClassEngineLib;
 using CoLegacyFileLib;
-using BRASATEC.CVAAnalysis;
 using BRASATEC.DataChasing;
-using BRASATEC.MaxDiffAnalysis;
+using BRASATEC.Analysis.MaxDiff;
 using BRASATEC.ZaldeVia;
 
 namespace BRASATEC.ZaldeVia

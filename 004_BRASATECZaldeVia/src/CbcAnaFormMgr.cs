@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Enumerable = System.Linq.Enumerable;
 using BRASATEC.Application;
 using BRASATEC.Analysis.CBC;
-using BRASATEC.CBCAnalysis;
 using CoCBCHBEngineLib;
 using CoLegacyFileLib;
 using BRASATEC.Data;

@@ -1,8 +1,7 @@
 using System;
-using CBCAnalysis;
-using BRASATECAnalysis;
-using BRASATECLocalAnalysis;
 using BRASATEC.Forms;
+using BRASATEC.Analysis.CBC;
+using BRASATEC.Analysis;
 using LMD_Library;
 
 namespace BRASATEC.ZaldeVia

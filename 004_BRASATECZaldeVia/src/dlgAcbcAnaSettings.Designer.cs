@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using CoLClassEngineLib;
-using BRASATEC.BRASATECAnalysis;
+using BRASATEC.Analysis;
 
 namespace BRASATEC.ZaldeVia
 {

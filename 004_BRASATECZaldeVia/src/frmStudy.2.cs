@@ -9,9 +9,9 @@ using Microsoft.Win32;
 
 using BRASATEC.ZaldeVia.Data;
 using CoCBCHBEngineLib;
-using BRASATEC.ACBCAnalysis;
 using BRASATEC.DataAssist;
-using CBCAnalysis;
+using BRASATEC.Analysis.ACBC;
+using BRASATEC.Analysis.CBC;
 using MaxDiff;
 
 namespace BRASATEC.ZaldeVia

@@ -1,4 +1,3 @@
-using CBCAnalysis.Data;
 using BRASATEC.Data.Legacy;
 using System;
 using System.IO;

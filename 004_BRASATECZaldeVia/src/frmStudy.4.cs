@@ -5,7 +5,7 @@ using FarPoint.Win.Spread;
 using CoCBCHBEngineLib;
 using BRASATEC.Data;
 using BRASATEC.Forms;
-using BRASATEC.AcbcAnalysis;
+using BRASATEC.Analysis.ACBC;
 using WinFormsHelp = System.Windows.Forms.Help;
 using Newtonsoft.Json;
 
