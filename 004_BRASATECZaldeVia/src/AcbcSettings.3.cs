@@ -18,16 +18,6 @@ namespace BRASATEC.ZaldeVia
     public partial class AcbcSettings : UserControl, IQuickPrint
     {
         /// <summary>
-        /// Whether the BYO Levels list and the Include In BYO
-        /// column are locked and cannot be edited by the user.
-        /// </summary>
-        enum ContextMenuLevelListOption
-        {
-            Locked,
-            Editable
-        }
-
-        /// <summary>
         /// This event happens when the user clicks on the Edit button in the Conditional Display
         /// tab page, to edit a conditional display.
         /// </summary>

@@ -361,11 +361,17 @@ namespace BRASATEC.ZaldeVia
             }
         }
 
+        /// <summary>
+        /// Whether a change of a level list asks the user first. Locked (the BYO Levels list and the
+        /// Include In BYO column cannot be edited without confirming) is PROMPT; Editable is IGNORE.
+        /// </summary>
         private enum ContextMenuLevelListOption
         {
             PROMPT = 0,
+            Locked = 0,
             CONTINUE = 1,
-            IGNORE = 2
+            IGNORE = 2,
+            Editable = 2
         }
 
         private void mnuAttributes_Opening(object sender, System.ComponentModel.CancelEventArgs e)

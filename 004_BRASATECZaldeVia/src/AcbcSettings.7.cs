@@ -125,11 +125,5 @@ namespace BRASATEC.ZaldeVia
 
             #endregion
         }
-
-        private enum ContextMenuLevelListOption
-        {
-            PROMPT,
-            IGNORE
-        }
     }
 }

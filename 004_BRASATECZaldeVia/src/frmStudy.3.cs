@@ -1,7 +1,6 @@
 using CBCAnalysis.Data;
 using LegacyData;
 using perltools;
-using BRASATEC.Controls.Dotnet.TreeViewMenuBase;
 using BRASATEC.Debug;
 using BRASATEC.DotNetRawDataTableAdapters;
 using System;
@@ -12,7 +11,7 @@ using System.Xml.Linq;
 
 namespace BRASATEC.ZaldeVia
 {
-	public partial class frmStudy : System.Windows.Forms.Form, BRASATEC.Controls.Dotnet.TreeViewMenuBase.IEventListener, BRASATEC.Controls.Dotnet.TreeViewMenuBase.IRecentlyUsedMenu
+	public partial class frmStudy : System.Windows.Forms.Form, IEventListener, IRecentlyUsedMenu
 	{
 		#region Implemented Events, Event Handlers, and Controls
 

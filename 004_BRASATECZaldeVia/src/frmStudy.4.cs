@@ -9,7 +9,6 @@ using BRASATEC.BRASATECForms;
 using BRASATEC.ACA;
 using BRASATEC.ACBC.Data;
 using BRASATEC.AcbcAnalysis;
-using IEventListener = BRASATEC.BRASATECForms.IEventListener;
 using WinFormsHelp = System.Windows.Forms.Help;
 using Newtonsoft.Json;
 using BRASATEC.Licensing;
