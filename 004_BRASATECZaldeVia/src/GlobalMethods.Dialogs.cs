@@ -43,6 +43,7 @@ namespace BRASATEC.ZaldeVia
                 ctlSettings.Dock = DockStyle.Fill;
                 ctlSettings.Exercise = oExercise;
                 ctlSettings.ListManager = CGlobalVariables.Singleton.Study.ListManager;
+                ctlSettings.AcbcManager = CGlobalVariables.Singleton.Study.AcbcManager;
                 ctlSettings.HelpContextId = AcbcSettingsHelpId;
 
                 dlg.Controls.Add(ctlSettings);

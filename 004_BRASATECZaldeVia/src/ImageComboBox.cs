@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -6,32 +7,14 @@ namespace BRASATEC.ZaldeVia
 {
     /// <summary>
     /// A drop-down list whose items show an image from ImageList, chosen by key, before their text.
-    /// Items are added with Add; the inner ComboBox gives the items and the selection.
+    /// Items are added with Add; the inner ComboBox holds them as their texts (strings) and gives
+    /// the selection.
     /// </summary>
     public class ImageComboBox : UserControl
     {
-        /// <summary>
-        /// An item: its text (also its ToString) and the key of its image.
-        /// </summary>
-        public sealed class Item
-        {
-            public Item(string strText, string strImageKey)
-            {
-                Text = strText;
-                ImageKey = strImageKey;
-            }
-
-            public string Text { get; private set; }
-
-            public string ImageKey { get; private set; }
-
-            public override string ToString()
-            {
-                return Text;
-            }
-        }
-
         public event EventHandler SelectedIndexChanged;
+
+        private readonly Dictionary<string, string> m_dictImageKeys = new Dictionary<string, string>();
 
         public ImageComboBox()
         {
@@ -56,7 +39,8 @@ namespace BRASATEC.ZaldeVia
         /// </summary>
         public int Add(string strText, string strImageKey)
         {
-            return ComboBox.Items.Add(new Item(strText, strImageKey));
+            m_dictImageKeys[strText] = strImageKey;
+            return ComboBox.Items.Add(strText);
         }
 
         protected override void OnEnabledChanged(EventArgs e)
@@ -72,10 +56,10 @@ namespace BRASATEC.ZaldeVia
             {
                 object oItem = ComboBox.Items[e.Index];
                 int iTextLeft = e.Bounds.Left + 2;
-                Item oImageItem = oItem as Item;
-                if (ImageList != null && oImageItem != null && ImageList.Images.ContainsKey(oImageItem.ImageKey ?? ""))
+                string strImageKey;
+                if (ImageList != null && m_dictImageKeys.TryGetValue(oItem.ToString(), out strImageKey) && ImageList.Images.ContainsKey(strImageKey ?? ""))
                 {
-                    Image oImage = ImageList.Images[oImageItem.ImageKey];
+                    Image oImage = ImageList.Images[strImageKey];
                     int iTop = e.Bounds.Top + (e.Bounds.Height - oImage.Height) / 2;
                     e.Graphics.DrawImage(oImage, e.Bounds.Left + 2, iTop, oImage.Width, oImage.Height);
                     iTextLeft += oImage.Width + 4;
