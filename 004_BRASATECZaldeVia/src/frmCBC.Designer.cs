@@ -2115,7 +2115,7 @@ namespace BRASATEC.ZaldeVia {
             this.ctlFormatConceptLabel.Size = new System.Drawing.Size(33, 33);
             this.ctlFormatConceptLabel.TabIndex = 3;
             this.ctlFormatConceptLabel.Tag = "";
-            this.ctlFormatConceptLabel.TextPosition = BRASATEC.Interfaces.EInputLabelPosition.Enum.RIGHT;
+            this.ctlFormatConceptLabel.TextPosition = EInputLabelPosition.Enum.RIGHT;
             // 
             // ctlBottomCornerLabel
             // 
