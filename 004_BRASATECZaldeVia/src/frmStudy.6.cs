@@ -210,9 +210,40 @@ namespace BRASATEC.ZaldeVia
             ShowCommandNotAvailable(mnuComposeLists.Text);
         }
 
+        /// <summary>
+        /// Previews the whole questionnaire from a preview copy of the study, as the question
+        /// screens preview a question. A copy with errors shows them instead.
+        /// </summary>
         private void mnuComposePreview_Click(object sender, EventArgs e)
         {
-            ShowCommandNotAvailable(mnuComposePreview.Text);
+            try
+            {
+                CStudy oStudy = CGlobalVariables.Singleton.Study;
+                CStudy oPreviewStudy = oStudy.GetPreviewClone();
+                oPreviewStudy.Name = oStudy.Name;
+                foreach (IQuestion oQuestion in oStudy.QuestionManager)
+                {
+                    oPreviewStudy.QuestionManager.Add(oQuestion.Clone());
+                }
+                oPreviewStudy.PreparePreviewStudy(oStudy);
+
+                CVerifyResultCollection oVerifyResults;
+                if (!oPreviewStudy.StudyVerify(out oVerifyResults))
+                {
+                    return;
+                }
+                if (oVerifyResults.ErrorCount > 0)
+                {
+                    oPreviewStudy.ShowVerifyForm(oVerifyResults, false, false, null, null);
+                    return;
+                }
+
+                new CPreviewManager().PreviewStudy(oPreviewStudy, EPreviewType.Enum.STUDY, 1, "", 0);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "The following preview error occurred:\n\n" + ex.Message, "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            }
         }
 
         private void mnuComposeQASettings_Click(object sender, EventArgs e)
