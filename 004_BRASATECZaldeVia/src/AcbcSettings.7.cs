@@ -124,11 +124,5 @@ namespace BRASATEC.ZaldeVia
 
             #endregion
         }
-
-        private enum ContextMenuLevelListOption
-        {
-            PROMPT,
-            IGNORE
-        }
     }
 }
