@@ -562,6 +562,45 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
+        /// Writes segment variables into the respondent data: each of oNewVars replaces the variable at the same
+        /// position of oOldVars, or is added when oOldVars has none there. A failure is shown to the user over
+        /// oOwner.
+        /// </summary>
+        public static void UpdateSegVarsToDb(System.Windows.Forms.IWin32Window oOwner, List<CSegmentVariable> oOldVars, List<CSegmentVariable> oNewVars)
+        {
+            RespondentsDataTable oActive = RespondentsDataTable.ActiveRespondentsDataTable;
+            RespondentsDataTable oTable = oActive ?? RespondentsDataTable.GetRespondentsDataTable();
+            try
+            {
+                for (int i = 0; i < oNewVars.Count; i++)
+                {
+                    if (i < oOldVars.Count)
+                    {
+                        oTable.UpdateSegmentVariable(oOldVars[i], oNewVars[i]);
+                    }
+                    else
+                    {
+                        oTable.AddSegmentVariable(oNewVars[i]);
+                    }
+
+                    if (!String.IsNullOrEmpty(oTable.LastError))
+                    {
+                        System.Windows.Forms.MessageBox.Show(oOwner, oTable.LastError, GlobalStrings.ST_PROGRAM_TITLE,
+                            System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
+                        return;
+                    }
+                }
+            }
+            finally
+            {
+                if (oActive == null)
+                {
+                    oTable.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
         /// Forgets the open study once it has been closed.
         /// </summary>
         public static void DestroyGlobalStudy()
