@@ -156,6 +156,11 @@ namespace BRASATEC.ZaldeVia
             PS_PROHIBITIONS_HEADER_SIZE,
             PS_COND_REL_HEADER_SIZE,
             PS_ACA_SECTION,
+            // Keys (by name, with "_" and the exercise id) of the ACA question templates already printed.
+            PS_ACA_TEMPLATE,
+            PS_ACA_IMPORTANCE_TEMPLATE,
+            PS_ACA_PAIR_TEMPLATE,
+            PS_ACA_CALIBRATION_TEMPLATE,
             PS_ACA_DESIGN_SETTINGS,
             PS_ACA_ATTRIBUTES_AND_LEVELS,
             PS_ACA_PROHIBITIONS,
