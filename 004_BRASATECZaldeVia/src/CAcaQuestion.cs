@@ -174,7 +174,7 @@ namespace BRASATEC.ZaldeVia
                         // indexed from zero, so one is subtracted here; a rating question numbered
                         // 3 reads the attribute at index 2.
                         int iAttributeNum = oAcaExercise.GetQuestionNum(Name, QuestionType) - 1;
-                        CAcaAttribute oReferencedAttribute = oAcaExercise.AttManager[iAttributeNum];
+                        CAttribute oReferencedAttribute = oAcaExercise.AttManager[iAttributeNum];
                         int iLevelCount = oReferencedAttribute.LevelCount;
 
                         // One upload symbol is made per level of the referenced attribute, named
@@ -211,7 +211,7 @@ namespace BRASATEC.ZaldeVia
                                 CAcaExercise oThisAcaExercise = (CAcaExercise)oValues[1];
                                 int iAttribute = (int)oValues[2];
                                 int iLevel = (int)oValues[3];
-                                CAcaAttribute oThisReferencedAttribute = oThisAcaExercise.AttManager[iAttribute];
+                                CAttribute oThisReferencedAttribute = oThisAcaExercise.AttManager[iAttribute];
                                 string strAttributeText = oThisReferencedAttribute.Label;
 
                                 CExportSymbol oExportSymbol = new CExportSymbol
@@ -365,7 +365,7 @@ namespace BRASATEC.ZaldeVia
                         // from the same attribute, so removal drops exactly the variables that
                         // were created.
                         int iAttributeNum = oExercise.GetQuestionNum(Name, QuestionType);
-                        CAcaAttribute oReferencedAttribute = oExercise.AttManager[iAttributeNum - 1];
+                        CAttribute oReferencedAttribute = oExercise.AttManager[iAttributeNum - 1];
                         int iLevelCount = oReferencedAttribute.LevelCount;
 
                         // Names are built as Name + '_' + x, which gives the same text as the
@@ -405,7 +405,7 @@ namespace BRASATEC.ZaldeVia
                     // LoadUploadSymbols, so the scripting variables match the uploaded symbol
                     // names.
                     int iAttributeNum = oExercise.GetQuestionNum(Name, QuestionType);
-                    CAcaAttribute oReferencedAttribute = oExercise.AttManager[iAttributeNum - 1];
+                    CAttribute oReferencedAttribute = oExercise.AttManager[iAttributeNum - 1];
                     int iLevelCount = oReferencedAttribute.LevelCount;
 
                     // Each rating level symbol is registered under two kinds, as a number and as
