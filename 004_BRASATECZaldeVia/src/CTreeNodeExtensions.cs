@@ -16,7 +16,7 @@ namespace BRASATEC.ZaldeVia
         /// Level order: the root, then all its children, then all grandchildren, each level from
         /// left to right.
         /// </summary>
-        public static IEnumerable<TreeNode> BreadthFirstSearch(TreeNode oRoot)
+        public static IEnumerable<TreeNode> BreadthFirstSearch(this TreeNode oRoot)
         {
             Queue<TreeNode> oQueue = new Queue<TreeNode>();
             oQueue.Enqueue(oRoot);
@@ -37,7 +37,7 @@ namespace BRASATEC.ZaldeVia
         /// Visits a parent before its children, in the same order a recursive left-to-right walk
         /// would.
         /// </summary>
-        public static IEnumerable<TreeNode> DepthFirstSearchPreOrder(TreeNode oRoot)
+        public static IEnumerable<TreeNode> DepthFirstSearchPreOrder(this TreeNode oRoot)
         {
             Stack<TreeNode> oStack = new Stack<TreeNode>();
             oStack.Push(oRoot);
@@ -60,7 +60,7 @@ namespace BRASATEC.ZaldeVia
         /// children are processed. Its copy on the output stack marks it as already expanded, so
         /// the second time it is peeked it is yielded rather than expanded again.
         /// </summary>
-        public static IEnumerable<TreeNode> DepthFirstSearchPostOrder(TreeNode oRoot)
+        public static IEnumerable<TreeNode> DepthFirstSearchPostOrder(this TreeNode oRoot)
         {
             Stack<TreeNode> oNodeStack = new Stack<TreeNode>();
             Stack<TreeNode> oOutputStack = new Stack<TreeNode>();
@@ -103,7 +103,7 @@ namespace BRASATEC.ZaldeVia
         /// </summary>
         /// <param name="oRoot">Root node.</param>
         /// <param name="comparer">Comparing class.</param>
-        public static void Sort(TreeNode oRoot, IComparer<TreeNode> comparer = null)
+        public static void Sort(this TreeNode oRoot, IComparer<TreeNode> comparer = null)
         {
             // Lexicographically
             comparer = comparer ?? new CTreeNodeSorter();
@@ -154,7 +154,7 @@ namespace BRASATEC.ZaldeVia
         /// </summary>
         /// <param name="node">Node to copy.</param>
         /// <returns>Copied node.</returns>
-        public static TreeNode Twin(TreeNode node)
+        public static TreeNode Twin(this TreeNode node)
         {
             // The copy has no children and belongs to no tree. Tag and ContextMenuStrip are
             // assigned, not cloned, so reference values are shared with the source node.

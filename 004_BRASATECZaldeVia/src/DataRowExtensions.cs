@@ -6,31 +6,31 @@ public static class DataRowExtensions {
 	/// A cell counts as empty when it is DBNull or its ToString() is "", so a string of spaces
 	/// still counts as not empty.
 	/// </summary>
-	public static bool IsEmpty(DataRow row, int columnIndex) {
+	public static bool IsEmpty(this DataRow row, int columnIndex) {
 		return row.IsNull(columnIndex) || row[columnIndex].ToString() == "";
 	}
-	public static bool IsEmpty(DataRow row, string columnName) {
+	public static bool IsEmpty(this DataRow row, string columnName) {
 		return row.IsNull(columnName) || row[columnName].ToString() == "";
 	}
-	public static bool IsEmpty(DataRow row, DataColumn column) {
+	public static bool IsEmpty(this DataRow row, DataColumn column) {
 		return row.IsNull(column) || row[column].ToString() == "";
 	}
-	public static bool IsEmpty(DataRow row, DataColumn column, DataRowVersion version) {
+	public static bool IsEmpty(this DataRow row, DataColumn column, DataRowVersion version) {
 		return row.IsNull(column, version) || row[column, version].ToString() == "";
 	}
 	/// <summary>
 	/// NotEmpty is always the exact negation of IsEmpty for the same overload.
 	/// </summary>
-	public static bool NotEmpty(DataRow row, int columnIndex) {
+	public static bool NotEmpty(this DataRow row, int columnIndex) {
 		return !row.IsNull(columnIndex) && row[columnIndex].ToString() != "";
 	}
-	public static bool NotEmpty(DataRow row, string columnName) {
+	public static bool NotEmpty(this DataRow row, string columnName) {
 		return !row.IsNull(columnName) && row[columnName].ToString() != "";
 	}
-	public static bool NotEmpty(DataRow row, DataColumn column) {
+	public static bool NotEmpty(this DataRow row, DataColumn column) {
 		return !row.IsNull(column) && row[column].ToString() != "";
 	}
-	public static bool NotEmpty(DataRow row, DataColumn column, DataRowVersion version) {
+	public static bool NotEmpty(this DataRow row, DataColumn column, DataRowVersion version) {
 		return !row.IsNull(column, version) && row[column, version].ToString() != "";
 	}
 }

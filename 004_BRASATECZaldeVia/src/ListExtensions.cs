@@ -8,7 +8,7 @@ namespace BRASATEC.ZaldeVia
     /// <summary>
     /// This is a Fisher-Yates shuffle in place. Lists with zero or one item are left unchanged.
     /// </summary>
-    public static void Shuffle<T>(List<T> lst, Random r = null)
+    public static void Shuffle<T>(this List<T> lst, Random r = null)
     {
       // A new Random is seeded from the clock, so shuffles created in quick succession can produce
       // the same order. Pass a shared Random to avoid this.
@@ -25,7 +25,7 @@ namespace BRASATEC.ZaldeVia
     /// <summary>
     /// Throws ArgumentOutOfRangeException on the last index.
     /// </summary>
-    public static void MoveDown<T>(List<T> lst, int lIndex)
+    public static void MoveDown<T>(this List<T> lst, int lIndex)
     {
       Swap(lst, lIndex, lIndex + 1);
     }
@@ -33,7 +33,7 @@ namespace BRASATEC.ZaldeVia
     /// <summary>
     /// Throws ArgumentOutOfRangeException at index 0.
     /// </summary>
-    public static void MoveUp<T>(List<T> lst, int lIndex)
+    public static void MoveUp<T>(this List<T> lst, int lIndex)
     {
       Swap(lst, lIndex, lIndex - 1);
     }
@@ -42,7 +42,7 @@ namespace BRASATEC.ZaldeVia
     /// Equal indices leave the list unchanged. Either index out of range throws before anything is
     /// written.
     /// </summary>
-    public static void Swap<T>(List<T> lst, int lIndex1, int lIndex2)
+    public static void Swap<T>(this List<T> lst, int lIndex1, int lIndex2)
     {
       var val = lst[lIndex2];
       lst[lIndex2] = lst[lIndex1];
@@ -52,7 +52,7 @@ namespace BRASATEC.ZaldeVia
     /// <summary>
     /// Shallow copy. Strings are immutable, so the copy is fully independent of the original.
     /// </summary>
-    public static List<string> Clone(List<string> lst)
+    public static List<string> Clone(this List<string> lst)
     {
       return new List<string>(lst);
     }
@@ -61,7 +61,7 @@ namespace BRASATEC.ZaldeVia
     /// Appends to the existing contents rather than replacing them. The expected layout is a
     /// version line (1), a count, then that many items.
     /// </summary>
-    public static void Load<T>(List<T> lst, CStudyFile oStudyFile)
+    public static void Load<T>(this List<T> lst, CStudyFile oStudyFile)
       where T : IPersistant, new()
     {
       if (oStudyFile.Stream.ReadLineInt32() != 1)
@@ -79,7 +79,7 @@ namespace BRASATEC.ZaldeVia
       }
     }
 
-    public static void Save<T>(List<T> lst, CStudyFile oStudyFile)
+    public static void Save<T>(this List<T> lst, CStudyFile oStudyFile)
       where T : IPersistant
     {
       // Writes the version, the count and then the items, in the order Load reads them back.
@@ -96,7 +96,7 @@ namespace BRASATEC.ZaldeVia
     /// An iCount of 0 means "use Capacity", not Count. For example, new List&lt;int&gt;(5).Fill(7)
     /// adds five 7s, while a list with Capacity 0 gets nothing. A negative iCount adds nothing.
     /// </summary>
-    public static void Fill<T>(List<T> lst, T value, int iCount = 0)
+    public static void Fill<T>(this List<T> lst, T value, int iCount = 0)
     {
       iCount = (iCount == 0) ? lst.Capacity : iCount;
 
