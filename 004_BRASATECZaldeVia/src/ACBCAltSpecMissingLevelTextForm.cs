@@ -67,7 +67,7 @@ namespace BRASATEC.ZaldeVia
             for (int i = 0; i < AttributeListManager.Attributes.Count; i++)
             {
                 CBaseAttribute oAttribute = AttributeListManager.Attributes[i] as CBaseAttribute;
-                if (oAttribute == null || oAttribute.AttributeType != BRASATEC.Attribute.EAttributeType.Enum.ACBC)
+                if (oAttribute == null || oAttribute.AttributeType != EAttributeType.Enum.ACBC)
                 {
                     continue;
                 }

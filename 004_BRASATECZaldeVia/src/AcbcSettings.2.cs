@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using BRASATEC.Forms.Controls;
 using BRASATEC.Forms;
@@ -89,10 +90,10 @@ namespace BRASATEC.ZaldeVia
 					int lComboIdx = (int) ((DataGridViewIndexableComboBoxCell) this.dgvAttributes[3, i]).Value;
 					// Preference order only matters once a sequence order is chosen; a preference
 					// order paired with sequence order SEQ_NONE is rejected.
-					if ((int) ComboIdxToPreferenceOrder(lComboIdx) != (int) ((int) eSequenceOrder.Enum.SEQ_NONE))
+					if ((int) ComboIdxToPreferenceOrder(lComboIdx) != (int) ((int) ESequenceOrder.Enum.SEQ_NONE))
 					{
 						lComboIdx = (int) ((DataGridViewIndexableComboBoxCell) this.dgvAttributes[2, i]).Value;
-						if ((int) ComboIdxToSequenceOrder(lComboIdx) == (int) ((int) eSequenceOrder.Enum.SEQ_NONE))
+						if ((int) ComboIdxToSequenceOrder(lComboIdx) == (int) ((int) ESequenceOrder.Enum.SEQ_NONE))
 						{
 							//Preference orders may not be used with a concept separation order of "none"
 							this.tabSettings.SelectTab(0);

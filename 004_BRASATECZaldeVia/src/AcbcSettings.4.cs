@@ -578,7 +578,7 @@ namespace BRASATEC.ZaldeVia
             }
 
             lvViewRelationships.Items.Clear();
-            List<CListItem> attList = ListManager.GetParentListByName(Exercise.AttributeListManager.AttributeListName);
+            CPredefinedList attList = ListManager.GetParentListByName(Exercise.AttributeListManager.AttributeListName);
             for (int i = 0; i < Exercise.AttributeListManager.Attributes.Count; i++)
             {
                 CBaseAttribute a = Exercise.AttributeListManager.Attributes[i] as CBaseAttribute;

@@ -6,7 +6,6 @@ namespace BRASATEC.ZaldeVia
     using BRASATEC.Analysis.HB;
     using BRASATEC.Data;
     using BRASATEC.Data.Conjoint;
-    using BRASATEC.ZaldeVia.CbcLicenseSvc;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;

@@ -9,6 +9,7 @@ using BRASATEC.Forms.Controls;
 using System.Drawing;
 using System.Linq;
 using BRASATEC.Application;
+using BRASATEC.Analysis;
 using BRASATEC.Analysis.ACBC;
 using BRASATEC.Data.Conjoint;
 using System.Web.Script.Serialization;
@@ -339,7 +340,7 @@ namespace BRASATEC.ZaldeVia
 
         #region GetRespondent()
 
-        private static Respondent GetRespondent(DataRow oRespRec, List<bool> oByoLevels, double[][] oIncrementalLevelValues,
+        private Respondent GetRespondent(DataRow oRespRec, List<bool> oByoLevels, double[][] oIncrementalLevelValues,
                                                 int numAttributes, CAcbcExercise oExercise, CAcbcRespRecHelper oHelper,
                                                 JavaScriptSerializer oSerializer, int bytes)
         {
@@ -524,7 +525,7 @@ namespace BRASATEC.ZaldeVia
         /// the run is cancelled. A build error deletes the file and throws with the writer's
         /// message.
         /// </summary>
-        private static double[] EstimateLogit(IAttributeInfo table, IEnumerable<OmittedLevelOption> oOmittedLevels,
+        private double[] EstimateLogit(IAttributeInfo table, IEnumerable<OmittedLevelOption> oOmittedLevels,
                                               int iSummedPriceIdx, IEnumerable<int> oByoExcludedAtts,
                                               bool bScreenerTasksPresent, IEnumerable<Respondent> respondents,
                                               IProgressMeter oCallback)

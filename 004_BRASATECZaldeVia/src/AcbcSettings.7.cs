@@ -10,7 +10,6 @@ using BRASATEC.Analysis.ACBC;
 using BRASATEC.Analysis.CBC;
 using Constraint = BRASATEC.Data.Conjoint.Constraint;
 using BRASATEC.Application;
-using BRASATEC.DataManager;
 
 namespace BRASATEC.ZaldeVia
 {

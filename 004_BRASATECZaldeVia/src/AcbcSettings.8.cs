@@ -52,7 +52,7 @@ namespace BRASATEC.ZaldeVia
 
         #region Design options
 
-        private static object[] GetAcbcDesignOptions()
+        private object[] GetAcbcDesignOptions()
         {
             return new object[] { "Attribute Balance", "Mixed Approach" };
         }
@@ -137,7 +137,7 @@ namespace BRASATEC.ZaldeVia
                     int lListIdx = LevelListNameToComboIdx(oAcbcAttribute.LevelListName);
                     lLevelCombo = lListIdx >= 0 ? lListIdx + StartStandardAttComboIdx : NotAnAttributeComboIdx;
                 }
-                else if (oBaseAttribute != null && oBaseAttribute.AttributeType == BRASATEC.Attribute.EAttributeType.Enum.SUMMED_PRICE)
+                else if (oBaseAttribute != null && oBaseAttribute.AttributeType == EAttributeType.Enum.SUMMED_PRICE)
                 {
                     lLevelCombo = SummedPricingAttComboIdx;
                 }

@@ -288,7 +288,7 @@ public partial class AcbcSettings : UserControl, IQuickPrint
       foreach (IAttribute attribute in this.Exercise.AttributeListManager.Attributes)
       {
         List<string> stringList;
-        if (attribute.AttributeType == BRASATEC.Attribute.EAttributeType.Enum.ACBC)
+        if (attribute.AttributeType == EAttributeType.Enum.ACBC)
           stringList = ((CAcbcAttribute) attribute).LevelPrices.Clone();
         else
           stringList = new List<string>();
@@ -380,14 +380,14 @@ public partial class AcbcSettings : UserControl, IQuickPrint
         {
           attributeListManager.Attributes.Add(new CBaseAttribute()
           {
-            AttributeType = BRASATEC.Attribute.EAttributeType.Enum.PLACEHOLDER
+            AttributeType = EAttributeType.Enum.PLACEHOLDER
           });
         }
         else if (indexableValue1 == 1)
         {
           attributeListManager.Attributes.Add(new CBaseAttribute()
           {
-            AttributeType = BRASATEC.Attribute.EAttributeType.Enum.SUMMED_PRICE
+            AttributeType = EAttributeType.Enum.SUMMED_PRICE
           });
         }
         else
@@ -398,7 +398,7 @@ public partial class AcbcSettings : UserControl, IQuickPrint
           int comboIndex = indexableValue1 - 2;
           CAcbcAttribute attribute = new CAcbcAttribute()
           {
-            LevelListName = AcbcSettings.ComboIdxToLevelListName(comboIndex)
+            LevelListName = this.ComboIdxToLevelListName(comboIndex)
           };
           DataGridViewIndexableComboBoxCell dataGridViewCell1 = (DataGridViewIndexableComboBoxCell) this.dgvAttributes[2, index];
           int comboIndex1 = (int) dataGridViewCell1.Value;
@@ -444,7 +444,7 @@ public partial class AcbcSettings : UserControl, IQuickPrint
       }
       // Pricing fields are written only when a summed price row exists. Otherwise the clone keeps
       // the previous pricing values unchanged.
-      if (attributeListManager.Attributes.AttributeTypeExists(BRASATEC.Attribute.EAttributeType.Enum.SUMMED_PRICE))
+      if (attributeListManager.Attributes.AttributeTypeExists(EAttributeType.Enum.SUMMED_PRICE))
       {
         attributeListManager.SummedPricing.BasePrice = this.ctlBasePrice.Text;
         attributeListManager.SummedPricing.PriceVariationAbove = this.ctlPriceVariationAbove.Text;

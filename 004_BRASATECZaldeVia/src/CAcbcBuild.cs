@@ -1282,7 +1282,7 @@ namespace BRASATEC.ZaldeVia
       private static RespondentsDataView GetDataTable(CAcbcExerciseAna oExerciseAna, dlgAnalysis oParent)
       {
          oParent.Status = "Retrieving respondent data from database";
-         return CAnalyzer.GetDataTable(oParent, oExerciseAna.RespNumbering, oExerciseAna.RespNumVar, new string[0], new string[0], oExerciseAna.RespFilter, filterRespondents:false);
+         return CAnalyzer.GetDataTable(oParent, oExerciseAna.RespNumbering, oExerciseAna.RespNumVar, new string[0], new string[0], oExerciseAna.RespFilter);
       }
 
       private void PrepByo(RespondentRecord oRespRec, Respondent oRespondent)

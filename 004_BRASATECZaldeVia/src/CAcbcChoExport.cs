@@ -11,7 +11,6 @@ using System.Xml.Linq;
 using BRASATEC.ZaldeVia.Data;
 using BRASATEC.Application;
 using BRASATEC.Data;
-using ZaldeVia;
 
 namespace BRASATEC.ZaldeVia
 { 

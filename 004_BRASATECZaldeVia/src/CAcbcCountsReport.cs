@@ -504,8 +504,7 @@ namespace BRASATEC.ZaldeVia
                 m_oExerciseAna.RespNumVar,
                 new string[0], // selected read only vars
                 new string[0], // selected catvar names
-                m_oExerciseAna.RespFilter,
-                restrictToExercise:true
+                m_oExerciseAna.RespFilter
                 );
         }
 

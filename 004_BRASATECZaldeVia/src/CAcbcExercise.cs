@@ -496,7 +496,7 @@ namespace BRASATEC.ZaldeVia
                         }
                         else
                         {
-                            IPrintStudy oPrintStudy = oCurList;
+                            IPrintStudy oPrintStudy = (IPrintStudy)oCurList;
 
                             // Keys are added to the shared settings table only around the nested
                             // call, then removed. Hashtable.Add throws on a duplicate key, so each
@@ -543,7 +543,7 @@ namespace BRASATEC.ZaldeVia
                                             }
                                             else
                                             {
-                                                IPrintStudy oAttrLevListPrintStudy = oCurList;
+                                                IPrintStudy oAttrLevListPrintStudy = (IPrintStudy)oCurList;
 
                                                 dictSettings.Add(PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_LIST_QUESTION_VIEW, null); // same as above call to PrintToFile
                                                 oAttrLevListPrintStudy.PrintToFile(oFile, dictSettings, true);

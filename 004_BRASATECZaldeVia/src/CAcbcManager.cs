@@ -848,7 +848,7 @@ namespace BRASATEC.ZaldeVia
                 "Are you sure you want to delete the specified lists?", oExerciseNames, ref bCancel);
         }
 
-        private void QueryDeleteQuestions(IList colQuestTypeName, ref Boolean bCancel)
+        private void QueryDeleteQuestions(System.Collections.IList colQuestTypeName, ref Boolean bCancel)
         {
             Hashtable oExerciseNames = new Hashtable();
             for (int x = 0; x < colQuestTypeName.Count; x += 2)

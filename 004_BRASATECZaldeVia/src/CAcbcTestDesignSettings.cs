@@ -237,7 +237,7 @@ namespace BRASATEC.ZaldeVia
             // Effects are rebuilt from scratch; attributes that are neither cached nor the summed
             // price attribute get no effect entry.
             Effects.Clear();
-            Data.CPredefinedList attributeList = ((CListManager)CGlobalVariables.Singleton.EventManager.GetListener("CListManager")).GetParentListByName(attributeListManager.AttributeListName);
+            CPredefinedList attributeList = ((CListManager)CGlobalVariables.Singleton.EventManager.GetListener("CListManager")).GetParentListByName(attributeListManager.AttributeListName);
             if (attributeList != null)
             {
                 // Get conversion cache items for this exercise

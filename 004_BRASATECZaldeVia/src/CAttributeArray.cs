@@ -20,13 +20,13 @@ namespace BRASATEC.ZaldeVia
         /// cache and is never loaded into this array.
         /// </summary>
         private const int CurrentVersion = 2;
-        private List<BRASATEC.ACBC.Attributes.IAttribute> m_aoAttributes;
+        private List<IAttribute> m_aoAttributes;
 
         #region Constructors
 
         public CAttributeArray() : base()
         {
-            m_aoAttributes = new List<BRASATEC.ACBC.Attributes.IAttribute>();
+            m_aoAttributes = new List<IAttribute>();
         }
 
         public CAttributeArray(SerializationInfo info, StreamingContext context)
@@ -45,13 +45,13 @@ namespace BRASATEC.ZaldeVia
             oAttArray.ObfuscateKeys = false;
             for (int i = 0; i < m_aoAttributes.Count; i++)
             {
-                ACBC.Attributes.IAttribute oAttribute = m_aoAttributes[i];
+                IAttribute oAttribute = m_aoAttributes[i];
                 if (oAttribute.AttributeType == EAttributeType.Enum.ACBC)
                 {
                     CQstObject oQstAttribute = new CQstObject();
                     oQstAttribute.QstType = "ACBCAtt";
 
-                    ACBC.Attributes.CAcbcAttribute oAcbcAttribute = (ACBC.Attributes.CAcbcAttribute)oAttribute;
+                    CAcbcAttribute oAcbcAttribute = (CAcbcAttribute)oAttribute;
 
                     oQstAttribute.AddItem("level_list", oQstItemFactory.GetNewString(oAcbcAttribute.LevelListName));
                     oQstAttribute.AddItem("sequential_order", oQstItemFactory.GetNewLong((int)oAcbcAttribute.SequenceOrder));
@@ -234,12 +234,12 @@ namespace BRASATEC.ZaldeVia
                 switch (enumAttType)
                 {
                     case EAttributeType.Enum.ACBC:
-                        m_aoAttributes.Add(new ACBC.Attributes.CAcbcAttribute());
+                        m_aoAttributes.Add(new CAcbcAttribute());
                         break;
 
                     case EAttributeType.Enum.SUMMED_PRICE:
                     case EAttributeType.Enum.PLACEHOLDER:
-                        m_aoAttributes.Add(new ACBC.Attributes.CBaseAttribute
+                        m_aoAttributes.Add(new CBaseAttribute
                         {
                             AttributeType = enumAttType
                         });
@@ -292,7 +292,7 @@ namespace BRASATEC.ZaldeVia
 
         public bool AttributeTypeExists(EAttributeType.Enum enumType)
         {
-            return m_aoAttributes.Exists((ACBC.Attributes.IAttribute a) => a.AttributeType == enumType);
+            return m_aoAttributes.Exists((IAttribute a) => a.AttributeType == enumType);
         }
 
         /// <summary>
@@ -364,7 +364,7 @@ namespace BRASATEC.ZaldeVia
             IAttribute iAtt = m_aoAttributes[lAttIdx];
             if (iAtt.AttributeType == EAttributeType.Enum.ACBC)
             {
-                ACBC.Attributes.CAcbcAttribute oAtt = (ACBC.Attributes.CAcbcAttribute)iAtt;
+                CAcbcAttribute oAtt = (CAcbcAttribute)iAtt;
                 oAtt.LevelPrices.Insert(lLevIdx, "");
                 if (oAtt.AltSpecDesigns != null && oAtt.AltSpecDesigns.Count > 0)
                 {

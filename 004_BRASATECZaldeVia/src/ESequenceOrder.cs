@@ -11,6 +11,7 @@ namespace BRASATEC.ZaldeVia
         {
             UNDEFINED = -1,
             NONE,
+            SEQ_NONE = NONE,
             LOW_TO_HIGH,
             HIGH_TO_LOW
         };

@@ -70,5 +70,15 @@ namespace BRASATEC.ZaldeVia
         {
             return value.GetPreferredSize(font).Height;
         }
+
+        /// <summary>
+        /// True when the string is a whole number above zero written in digits only, e.g. "1001",
+        /// so that int.Parse reads it; "0", "-3", "1.5", "12a" and "" are not.
+        /// </summary>
+        public static bool IsPositiveInteger(this string value)
+        {
+            int lValue;
+            return int.TryParse(value, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out lValue) && lValue > 0;
+        }
     }
 }

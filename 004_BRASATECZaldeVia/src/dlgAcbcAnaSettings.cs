@@ -1008,23 +1008,23 @@ namespace BRASATEC.ZaldeVia
 
             if (m_enumSettingsType == EAnalysisSettings.Enum.ACBC_HB)
             {
-                m_oExerciseAna.AcbcHbSettings.NumBurnInIters = txtBurnInIters.TextAsLong;
-                m_oExerciseAna.AcbcHbSettings.NumDraws = txtNumDraws.TextAsLong;
-                m_oExerciseAna.AcbcHbSettings.SaveRandomDraws = chkSaveRandomDraws.Checked;
+                m_oExerciseAna.AcbcHbSettings.NumBurnInIters.Value = txtBurnInIters.TextAsLong;
+                m_oExerciseAna.AcbcHbSettings.NumDraws.Value = txtNumDraws.TextAsLong;
+                m_oExerciseAna.AcbcHbSettings.SaveRandomDraws.Value = chkSaveRandomDraws.Checked;
 
                 // SkipFactorDraws is written only when draws are saved. Otherwise the stored value
                 // is kept.
                 if (m_oExerciseAna.AcbcHbSettings.SaveRandomDraws)
                 {
-                    m_oExerciseAna.AcbcHbSettings.SkipFactorDraws = txtSkipFactorDraws.TextAsLong;
+                    m_oExerciseAna.AcbcHbSettings.SkipFactorDraws.Value = txtSkipFactorDraws.TextAsLong;
                 }
 
-                m_oExerciseAna.AcbcHbSettings.SkipFactorLogFile = txtSkipFactorLogFile.TextAsLong;
-                m_oExerciseAna.AcbcHbSettings.OttersMethod = chkOttersMethod.Checked;
+                m_oExerciseAna.AcbcHbSettings.SkipFactorLogFile.Value = txtSkipFactorLogFile.TextAsLong;
+                m_oExerciseAna.AcbcHbSettings.OttersMethod.Value = chkOttersMethod.Checked;
 
-                m_oExerciseAna.AcbcHbSettings.PriorDegreesOfFreedom = txtPriorDegreesOfFreedom.TextAsLong;
-                m_oExerciseAna.AcbcHbSettings.PriorVariance = txtPriorVariance.TextAsDouble;
-                m_oExerciseAna.AcbcHbSettings.RandomStartingSeed = txtRandomStartingSeed.TextAsLong;
+                m_oExerciseAna.AcbcHbSettings.PriorDegreesOfFreedom.Value = txtPriorDegreesOfFreedom.TextAsLong;
+                m_oExerciseAna.AcbcHbSettings.PriorVariance.Value = txtPriorVariance.TextAsDouble;
+                m_oExerciseAna.AcbcHbSettings.RandomStartingSeed.Value = txtRandomStartingSeed.TextAsLong;
 
                 UIToHbGraph();
             }

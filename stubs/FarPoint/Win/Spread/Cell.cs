@@ -13,24 +13,27 @@ namespace FarPoint.Win.Spread
     internal Cell(SheetView oSheet, int row, int column, int row2, int column2)
     {
       m_oSheet = oSheet;
-      Row = row;
+      RowIndex = row;
       Column = column;
       Row2 = row2;
       Column2 = column2;
     }
 
-    public int Row { get; }
+    internal int RowIndex { get; }
+
+    /// <summary>The (first) row of the cell.</summary>
+    public Row Row => m_oSheet.Rows[RowIndex];
     internal int Column { get; }
     internal int Row2 { get; }
     internal int Column2 { get; }
 
-    private CellInfo First => m_oSheet.PeekCell(Row, Column);
+    private CellInfo First => m_oSheet.PeekCell(RowIndex, Column);
 
     private delegate void CellSetter(CellInfo oInfo);
 
     private void SetAll(CellSetter setter)
     {
-      for (int r = Row; r <= Row2; r++)
+      for (int r = RowIndex; r <= Row2; r++)
       {
         for (int c = Column; c <= Column2; c++)
         {
@@ -48,10 +51,10 @@ namespace FarPoint.Win.Spread
 
     public string Text
     {
-      get { return m_oSheet.GetText(Row, Column); }
+      get { return m_oSheet.GetText(RowIndex, Column); }
       set
       {
-        for (int r = Row; r <= Row2; r++)
+        for (int r = RowIndex; r <= Row2; r++)
         {
           for (int c = Column; c <= Column2; c++)
           {
@@ -75,31 +78,31 @@ namespace FarPoint.Win.Spread
 
     public Color BackColor
     {
-      get { return m_oSheet.GetBackColor(Row, Column); }
+      get { return m_oSheet.GetBackColor(RowIndex, Column); }
       set { SetAll(i => i.BackColor = value); }
     }
 
     public Font Font
     {
-      get { return m_oSheet.GetFont(Row, Column); }
+      get { return m_oSheet.GetFont(RowIndex, Column); }
       set { SetAll(i => i.Font = value); }
     }
 
     public CellHorizontalAlignment HorizontalAlignment
     {
-      get { return m_oSheet.GetHorizontalAlignment(Row, Column); }
+      get { return m_oSheet.GetHorizontalAlignment(RowIndex, Column); }
       set { SetAll(i => i.HorizontalAlignment = value); }
     }
 
     public CellVerticalAlignment VerticalAlignment
     {
-      get { return m_oSheet.GetVerticalAlignment(Row, Column); }
+      get { return m_oSheet.GetVerticalAlignment(RowIndex, Column); }
       set { SetAll(i => i.VerticalAlignment = value); }
     }
 
     public bool Locked
     {
-      get { return m_oSheet.GetLocked(Row, Column); }
+      get { return m_oSheet.GetLocked(RowIndex, Column); }
       set { SetAll(i => i.Locked = value); }
     }
 
