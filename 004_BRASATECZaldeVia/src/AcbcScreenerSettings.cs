@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace BRASATEC.ZaldeVia
+{
+    /// <summary>
+    /// Settings panel of the ACBC screening question (CAcbcScreenerTemplate): question format, attribute
+    /// labels and level display with the acceptance and rejection labels, each in a group that opens and closes.
+    /// </summary>
+    public class AcbcScreenerSettings : UserControl
+    {
+        public readonly CollapsibleGroup groupQuestionFormat = new CollapsibleGroup("Question Format");
+        public readonly CollapsibleGroup groupAttributeLabelsDisplay = new CollapsibleGroup("Attribute Labels Display");
+        public readonly CollapsibleGroup groupLevelDisplay = new CollapsibleGroup("Level Display");
+
+        public readonly TextBox txtQuestionWidth = new TextBox();
+        public readonly TextBox txtTaskWidth = new TextBox();
+        public readonly ComboBox cboTaskAlign = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+        public readonly TextBox txtCellBorder = new TextBox();
+        public readonly TextBox txtConceptBorder = new TextBox();
+        public readonly ComboBox cboShowAttributeColumn = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+        public readonly ScriptTextBox ctlAttColWidth = new ScriptTextBox();
+        public readonly TextFormatEditor ctlAttLabels = new TextFormatEditor { ShowLabel = false };
+        public readonly TextFormatEditor ctlLevLabels = new TextFormatEditor { ShowLabel = false };
+        public readonly ScriptTextBox ctlAcceptanceLabel = new ScriptTextBox();
+        public readonly ScriptTextBox ctlRejectionLabel = new ScriptTextBox();
+        public readonly Label lblAttColWidth;
+
+        public AcbcScreenerSettings()
+        {
+            groupQuestionFormat.AddField("Question Width", txtQuestionWidth);
+            groupQuestionFormat.AddField("Task Width", txtTaskWidth);
+            groupQuestionFormat.AddField("Task Alignment", cboTaskAlign);
+            groupQuestionFormat.AddField("Cell Border", txtCellBorder);
+            groupQuestionFormat.AddField("Concept Border", txtConceptBorder);
+            groupAttributeLabelsDisplay.AddField("Show Attribute Column", cboShowAttributeColumn);
+            lblAttColWidth = groupAttributeLabelsDisplay.AddField("Attribute Column Width", ctlAttColWidth);
+            groupAttributeLabelsDisplay.AddField("Attribute Labels", ctlAttLabels);
+            groupLevelDisplay.AddField("Level Labels", ctlLevLabels);
+            groupLevelDisplay.AddField("Acceptance Label", ctlAcceptanceLabel);
+            groupLevelDisplay.AddField("Rejection Label", ctlRejectionLabel);
+            CollapsibleGroup.Stack(this, groupQuestionFormat, groupAttributeLabelsDisplay, groupLevelDisplay);
+        }
+    }
+}
