@@ -268,23 +268,8 @@ namespace BRASATEC.ZaldeVia
                 {
                     oForm.Action = () =>
                         {
-                            testManager.AddTestManager(oTestExercise.Name, "", 0);
-                            testManager.GetTestManager("")[0].TestDefinition = oTestExercise.NewTestString();
-                            TWinSockServer server = new TWinSockServer("");
-                            int iDesign = 0;
-                            // Runs inside the progress form's worker action and can be cancelled
-                            // through oForm.CancelThread. It receives eventManagerOriginal rather
-                            // than the temporary CEventManager. Each result batch fills the next
-                            // design index, starting at 0.
-                            server.AnalyzeTest(oForm.CancelThread, eventManagerOriginal, dlgAnalysisResults.m_iUPPERCASE_TAB_SHEET_NAMES, Exercise.Name + "_testdesign", "PerlScriptMakerFileList.txt", 80000, ref testManager, outputFolder, oFieldLogic,
-                                (results) =>
-                                {
-                                    spread.AddAnalysisResults(results, 0, iDesign++);
-                                },
-                                delegate(CAnalysisResultNewTest results)
-                                {
-                                    spread.SaveNewDesign(results, 0, 0, 0, CTestManager.m_strINVALID_DESIGN_STRING);
-                                });
+                            testManager.TestStudy(oForm, null, CGlobalVariables.Singleton.Study, Exercise.TestDesignSettings.Respondents, oFieldLogic);
+                            ComputeAndRecordTestResults(oForm, spread, testManager, oTestExercise, oNoProhibEx);
                         };
                     if (oForm.ShowDialog(this) == DialogResult.OK)
                     {
