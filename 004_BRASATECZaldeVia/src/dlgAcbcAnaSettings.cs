@@ -1078,7 +1078,7 @@ namespace BRASATEC.ZaldeVia
 					oChildNode = new CCheckTreeViewNode();
 					oChildNode.Name = (string)m_oAttNamesInRowOrder[i];
 
-					if (m_oExerciseAna.ByoExcludedAtts.Exists(i)) {
+					if (m_oExerciseAna.ByoExcludedAtts.Exists(m_oAttListIndexInRowOrder[i])) {
 						oChildNode.Checked = false;
 					}
 
