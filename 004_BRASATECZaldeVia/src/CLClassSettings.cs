@@ -65,7 +65,7 @@ namespace BRASATEC.ZaldeVia
             UseScaleConstraints.Value  = info.GetBoolean("UseScaleConstraints");
         }
 
-        [System.Diagnostics.ContractInvariantMethod]
+        [System.Diagnostics.Contracts.ContractInvariantMethod]
         private void ObjectInvariant()
         {
         }

@@ -227,7 +227,7 @@ namespace BRASATEC.ZaldeVia {
         }
 
         public IQstItem GetQstObject(CSymbolTables oSymbolTables) {
-            var factory = new global::CQstItemFactory();
+            var factory = new CQstItemFactory();
 
             var oQstObject = new CQstObject {QstType = "PList"};
 

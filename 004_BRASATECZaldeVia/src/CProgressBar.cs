@@ -46,7 +46,7 @@ namespace BRASATEC.ZaldeVia
 
 		public IQstItem GetQstObject(CSymbolTables oSymbolTables)
 		{
-			IQstItemFactory oQstItemFactory = new CQstItemFactory();
+			CQstItemFactory oQstItemFactory = new CQstItemFactory();
 
 			CQstObject oProgressBar = new CQstObject()
 			{

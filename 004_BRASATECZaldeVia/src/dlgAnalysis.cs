@@ -22,6 +22,8 @@ namespace BRASATEC.ZaldeVia
         private readonly ProgressBar prgStatus;
 
         private string m_strComputeCaption = "Compute";
+        private bool m_bComputing;
+        private bool m_bCancelRequested;
 
         public dlgAnalysis()
         {
@@ -46,6 +48,7 @@ namespace BRASATEC.ZaldeVia
             Controls.AddRange(new Control[] { lblExercise, cboExercise, cmdSettings, lblStatus, prgStatus, cmdHelp, cmdCompute, cmdClose });
 
             Load += dlgAnalysis_Load;
+            FormClosing += dlgAnalysis_FormClosing;
             cboExercise.SelectedIndexChanged += (sender, e) => UpdateButtons();
             cmdSettings.Click += cmdSettings_Click;
             cmdCompute.Click += cmdCompute_Click;
@@ -155,9 +158,27 @@ namespace BRASATEC.ZaldeVia
             ShowStatus = false;
         }
 
+        /// <summary>
+        /// Set by the analysis when it fails; Compute clears it before each run.
+        /// </summary>
+        public bool Failed { get; set; }
+
+        public void SendTitleMessage(string strTitle)
+        {
+            Status = strTitle;
+        }
+
         public void SendMessage(string strMessage)
         {
             Status = strMessage;
+        }
+
+        /// <summary>
+        /// True once the user has closed the window while an analysis runs.
+        /// </summary>
+        public bool CheckForCancel()
+        {
+            return m_bCancelRequested;
         }
 
         public void SendProgress(int iPercent)
@@ -242,6 +263,9 @@ namespace BRASATEC.ZaldeVia
 
             Cursor oPreviousCursor = Cursor.Current;
             SetButtonsEnabled(false);
+            Failed = false;
+            m_bCancelRequested = false;
+            m_bComputing = true;
             try
             {
                 Cursor.Current = Cursors.WaitCursor;
@@ -256,10 +280,24 @@ namespace BRASATEC.ZaldeVia
             }
             finally
             {
+                m_bComputing = false;
                 Cursor.Current = oPreviousCursor;
                 ShowStatus = false;
                 SetButtonsEnabled(true);
                 UpdateButtons();
+            }
+        }
+
+        /// <summary>
+        /// Closing the window while an analysis runs asks the analysis to stop instead; the window
+        /// stays open until it has.
+        /// </summary>
+        private void dlgAnalysis_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (m_bComputing)
+            {
+                m_bCancelRequested = true;
+                e.Cancel = true;
             }
         }
 
