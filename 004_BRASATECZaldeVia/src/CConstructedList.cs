@@ -209,7 +209,7 @@ namespace BRASATEC.ZaldeVia {
 		public IQstItem GetQstObject(CSymbolTables oSymbolTables) {
 			// The script is rewritten through the symbol tables before being stored as the list
 			// logic.
-			string strNewScript = Script.STP(oSymbolTables);
+			string strNewScript = ScriptMethods.STP(Script, oSymbolTables);
 			CQstItemFactory oFactory = new CQstItemFactory();
 			CQstObject oQstObject = new CQstObject();
 			oQstObject.QstType = "CList";

@@ -2036,7 +2036,7 @@ namespace BRASATEC.ZaldeVia
                 double dDefinedValue;
                 double dMin = GlobalMethods.StringToDouble(min);
                 double dMax = GlobalMethods.StringToDouble(max);
-                if (GlobalMethods.IsDouble(strDefinedValue, out dDefinedValue))
+                if (GlobalMethods.IsDouble(strDefinedValue, out dDefinedValue, false))
                 {
                     if (dMin <= dDefinedValue && dDefinedValue <= dMax)
                     {
@@ -2210,7 +2210,7 @@ namespace BRASATEC.ZaldeVia
                     if (Respondent.DataAnswers.TryGetValue(strName, out strDefinedValue))
                     {
                         double dAmount;
-                        if (GlobalMethods.IsDouble(strDefinedValue, out dAmount))
+                        if (GlobalMethods.IsDouble(strDefinedValue, out dAmount, false))
                         {
                             dTotal -= dAmount;
                         }

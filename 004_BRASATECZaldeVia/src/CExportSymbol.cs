@@ -301,43 +301,43 @@ namespace BRASATEC.ZaldeVia
                             deflateStream.WriteByte(TypeNumber.Value[label.Value.GetType()]);
                             switch (TypeNumber.Value[label.Value.GetType()])
                             {
-                                case TypeNumber.SByte:
+                                case TypeSbyte:
                                     deflateStream.Write((sbyte) label.Value);
                                     break;
-                                case TypeNumber.Byte:
+                                case TypeByte:
                                     deflateStream.Write((byte) label.Value);
                                     break;
-                                case TypeNumber.Int16:
+                                case TypeInt16:
                                     deflateStream.Write((Int16) label.Value);
                                     break;
-                                case TypeNumber.UInt16:
+                                case TypeUInt16:
                                     deflateStream.Write((UInt16) label.Value);
                                     break;
-                                case TypeNumber.Int32:
+                                case TypeInt32:
                                     deflateStream.Write((Int32) label.Value);
                                     break;
-                                case TypeNumber.UInt32:
+                                case TypeUInt32:
                                     deflateStream.Write((UInt32) label.Value);
                                     break;
-                                case TypeNumber.Int64:
+                                case TypeInt64:
                                     deflateStream.Write((Int64) label.Value);
                                     break;
-                                case TypeNumber.UInt64:
+                                case TypeUInt64:
                                     deflateStream.Write((UInt64) label.Value);
                                     break;
-                                case TypeNumber.Char:
+                                case TypeChar:
                                     deflateStream.Write((Char) label.Value);
                                     break;
-                                case TypeNumber.Single:
+                                case TypeFloat:
                                     deflateStream.Write((Single) label.Value);
                                     break;
-                                case TypeNumber.Double:
+                                case TypeDouble:
                                     deflateStream.Write((Double) label.Value);
                                     break;
-                                case TypeNumber.Decimal:
+                                case TypeDecimal:
                                     deflateStream.Write((Decimal) label.Value);
                                     break;
-                                case TypeNumber.Boolean:
+                                case TypeBoolean:
                                     deflateStream.Write((Boolean) label.Value);
                                     break;
                             }
@@ -416,55 +416,55 @@ namespace BRASATEC.ZaldeVia
                         var type = (byte)uncompressed.ReadByte();
                         switch (type)
                         {
-                            case TypeNumber.SByte:
+                            case TypeSbyte:
                                 value = (sbyte)uncompressed.ReadByte();
                                 break;
 
-                            case TypeNumber.Byte:
+                            case TypeByte:
                                 value = (byte)uncompressed.ReadByte();
                                 break;
 
-                            case TypeNumber.Int16:
+                            case TypeInt16:
                                 value = uncompressed.ReadInt16();
                                 break;
 
-                            case TypeNumber.UInt16:
+                            case TypeUInt16:
                                 value = uncompressed.ReadUInt16();
                                 break;
 
-                            case TypeNumber.Int32:
+                            case TypeInt32:
                                 value = uncompressed.ReadInt32();
                                 break;
 
-                            case TypeNumber.UInt32:
+                            case TypeUInt32:
                                 value = uncompressed.ReadUInt32();
                                 break;
 
-                            case TypeNumber.Int64:
+                            case TypeInt64:
                                 value = uncompressed.ReadInt64();
                                 break;
 
-                            case TypeNumber.UInt64:
+                            case TypeUInt64:
                                 value = uncompressed.ReadUInt64();
                                 break;
 
-                            case TypeNumber.Char:
+                            case TypeChar:
                                 value = uncompressed.ReadChar();
                                 break;
 
-                            case TypeNumber.Single:
+                            case TypeFloat:
                                 value = uncompressed.ReadSingle();
                                 break;
 
-                            case TypeNumber.Double:
+                            case TypeDouble:
                                 value = uncompressed.ReadDouble();
                                 break;
 
-                            case TypeNumber.Decimal:
+                            case TypeDecimal:
                                 value = uncompressed.ReadDecimal();
                                 break;
 
-                            case TypeNumber.Boolean:
+                            case TypeBoolean:
                                 value = uncompressed.ReadBoolean();
                                 break;
                         }

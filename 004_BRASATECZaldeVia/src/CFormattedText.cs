@@ -67,7 +67,7 @@ namespace BRASATEC.ZaldeVia
         public XElement GetElement()
         {
             // Enum fields are written by name, which SetElement reads back with Enum.Parse.
-            return new XElement(ClipboardXmlElementName, new[] {
+            return new XElement(ClipboardXmlElementName, new object[] {
                 new XAttribute("version", m_strClipboardXmlCurrentVersion),
                 new XElement("color", Color),
                 new XElement("size", Size),

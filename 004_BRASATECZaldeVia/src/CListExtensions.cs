@@ -5,7 +5,7 @@ namespace BRASATEC.ZaldeVia
 {
     public static class CListExtensions
     {
-        public static void Shuffle<T>(this List<T> lst, Random r = null)
+        public static void Shuffle<T>(this IList<T> lst, Random r = null)
         {
             r = r ?? new Random();
             for (int i = lst.Count - 1; i >= 0; i--)
@@ -27,7 +27,7 @@ namespace BRASATEC.ZaldeVia
         {
             Swap(lst, lIndex, lIndex - 1);
         }
-        public static void Swap<T>(this List<T> lst, int lIndex1, int lIndex2)
+        public static void Swap<T>(this IList<T> lst, int lIndex1, int lIndex2)
         {
             T temp = lst[lIndex2];
             lst[lIndex2] = lst[lIndex1];

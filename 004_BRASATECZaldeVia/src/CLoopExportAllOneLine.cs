@@ -35,7 +35,7 @@ namespace BRASATEC.ZaldeVia
 		{
 			Contract.Requires(oSymbolTable != null);
 			Contract.Requires(oSymbolTable.Count > 0);
-			Contract.Requires(Contract.ForAll(oSymbolTable, s => s.Exists));
+			Contract.Requires(Contract.ForAll(oSymbolTable, s => s != null));
 
 			m_oWriter.WriteLine(
 				string.Join(",", oSymbolTable.Select(FormatAns))

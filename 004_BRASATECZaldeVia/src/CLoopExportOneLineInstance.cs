@@ -52,7 +52,7 @@ namespace BRASATEC.ZaldeVia
 			// Throws if no loop has the name in Loop.
 			CLoop oLoop = oQuestionMgr.Loops.First(x => x.Name == this.Loop);
 
-			List<CLoop> oAnchorQuestionLoops = oQuestionMgr.GetLoopsGivenQuestionName(oLoop.AnchorQuestions.Question1).Reverse().ToList();
+			List<CLoop> oAnchorQuestionLoops = oQuestionMgr.GetLoopsGivenQuestionName(oLoop.AnchorQuestions.Question1).AsEnumerable().Reverse().ToList();
 
 			//
 			// Write all loop names until the specified loop question.

@@ -266,9 +266,9 @@ namespace BRASATEC.ZaldeVia
 			int lPriceAttributeIdx = oStudyFile.Stream.ReadLineInt32();
 			// A key-only marker with a null value tells later conversion code that at least one
 			// exercise left a price attribute to move.
-			if (!oStudyFile.GetConversionCacheExists(((int)StudyConversionEnums.EConversionCacheKeys.ACBC_SUMMED_PRICE_ATT).ToString()))
+			if (!oStudyFile.GetConversionCacheExists(((int)EEventMessage.Enum.CONVERT_ACBC_ATTRIBUTES).ToString()))
 			{
-				oStudyFile.AddConversionCacheItem(((int)StudyConversionEnums.EConversionCacheKeys.ACBC_SUMMED_PRICE_ATT).ToString(), null);
+				oStudyFile.AddConversionCacheItem(((int)EEventMessage.Enum.CONVERT_ACBC_ATTRIBUTES).ToString(), null);
 			}
 			oStudyFile.AddConversionCacheItem(StudyConversionStrings.STR_CCK_CONVERT_ACBC_SUMMED_PRICE_ATT + lExerciseId, lPriceAttributeIdx);
 
