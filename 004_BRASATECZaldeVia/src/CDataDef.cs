@@ -96,6 +96,22 @@ namespace BRASATEC.ZaldeVia
             return null;
         }
 
+        /// <summary>
+        /// The export symbol of this field's data column, made as its export upload symbol makes it;
+        /// null for a data type that has no export.
+        /// </summary>
+        public CExportSymbol GetExportSymbol(string strSymbolName, ICreateExportSymbols oExportType, CRecodeMap oRecodeMap)
+        {
+            var oUploadSymbols = new List<CUploadSymbol>();
+            LoadUploadSymbols(oUploadSymbols, null, ESymbolUse.Enum.EXPORT);
+            CUploadSymbol oUploadSymbol = oUploadSymbols[0];
+            if (oUploadSymbol.ToExportSymbol == null)
+            {
+                return null;
+            }
+            return oUploadSymbol.ToExportSymbol(oExportType, oRecodeMap, new object[] { strSymbolName })[0];
+        }
+
         public void LoadUploadSymbols(IList<CUploadSymbol> oSymbolTable, IReportProgress oCallback, ESymbolUse.Enum enumType)
         {
             // Exactly one upload symbol is added per call, even when DataType matches no case and

@@ -211,6 +211,15 @@ namespace BRASATEC.ZaldeVia
         #region IDataOwner Members
 
         /// <summary>
+        /// The definitions of one array are all of one kind (pass-in, merged or password fields),
+        /// so the first one gives the category; an empty array has none.
+        /// </summary>
+        public EDataCategory.Enum Category
+        {
+            get { return m_aoDataDefs.Count > 0 ? m_aoDataDefs[0].Category : EDataCategory.Enum.UNDEFINED; }
+        }
+
+        /// <summary>
         /// Name matching is exact and case-sensitive; the first match wins and no match gives null.
         /// </summary>
         public List<CExportSymbol.SValueLabel> GetValueLabels(string strExportName)

@@ -442,6 +442,21 @@ namespace BRASATEC.ZaldeVia {
 		#region Export
 		public override EDataCategory.Enum Category { get { return EDataCategory.Enum.FREE_FORMAT_CHECK_BOX; } }
 
+		/// <summary>
+		/// The symbol of one box's data column: 1 when checked, 0 when not.
+		/// </summary>
+		public override CExportSymbol GetExportSymbol(string strExportName, ICreateExportSymbols oJob, CRecodeMap oRecodeMap) {
+			CExportSymbol oSymbol = new CExportSymbol() {
+				Name = strExportName,
+				ExportType = EExportType.Enum.NUMERIC,
+				VariableLabel = GetVariableLabel(oJob, FreeFormatQuestion)
+			};
+			if (oJob.FixedWidths) {
+				oSymbol.Width = 1;
+			}
+			return oSymbol;
+		}
+
 		public override List<CExportSymbol.SValueLabel> GetValueLabels(string strExportName) {
 			return new List<CExportSymbol.SValueLabel>() {
 				new CExportSymbol.SValueLabel(){ Value = 0, Label = "Unchecked" },

@@ -337,5 +337,18 @@ namespace BRASATEC.ZaldeVia
 		}
 
 		public override EDataCategory.Enum Category { get { return EDataCategory.Enum.FREE_FORMAT_RADIO; } }
+
+		/// <summary>
+		/// The symbol of this variable's data column; its type and width follow DataType.
+		/// </summary>
+		public override CExportSymbol GetExportSymbol(string strExportName, ICreateExportSymbols oProfile, CRecodeMap oRecodeMap) {
+			CExportSymbol oSymbol = new CExportSymbol() {
+				Name = strExportName,
+				ExportType = EExportType.Enum.STRING,
+				VariableLabel = GetVariableLabel(oProfile, FreeFormatQuestion)
+			};
+			SetExportSymbolDataSettings(oSymbol, oProfile.FixedWidths, DataType);
+			return oSymbol;
+		}
 	}
 }

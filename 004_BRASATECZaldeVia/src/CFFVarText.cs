@@ -302,5 +302,21 @@ namespace BRASATEC.ZaldeVia
         }
 
         public override EDataCategory.Enum Category => EDataCategory.Enum.FREE_FORMAT_TEXT;
+
+        /// <summary>
+        /// The symbol of this variable's data column: text, as wide as MaxChars when widths are fixed
+        /// and MaxChars is a plain number.
+        /// </summary>
+        public override CExportSymbol GetExportSymbol(string strExportName, ICreateExportSymbols oProfile, CRecodeMap oRecodeMap)
+        {
+            CExportSymbol oSymbol = new CExportSymbol { Name = strExportName, ExportType = EExportType.Enum.STRING };
+            int iWidth;
+            if (oProfile.FixedWidths && int.TryParse(MaxChars, out iWidth))
+            {
+                oSymbol.Width = iWidth;
+            }
+            oSymbol.VariableLabel = GetVariableLabel(oProfile, FreeFormatQuestion);
+            return oSymbol;
+        }
     }
 }

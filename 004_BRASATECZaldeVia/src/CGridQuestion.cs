@@ -409,7 +409,7 @@ namespace BRASATEC.ZaldeVia
             {
                 // Get the size of the row and col lists
                 int lNumSubVariables = 0;
-                IList oList;
+                CPredefinedList oList;
                 CPredefinedList oPList;
                 // A missing list counts as zero sub-variables, so a grid with unset lists reports
                 // only its other-specify extras.
@@ -3171,6 +3171,42 @@ namespace BRASATEC.ZaldeVia
 
 			return oValueLabels;
 
+		}
+
+		/// <summary>
+		/// The symbol of one grid cell's data column. "_other" columns hold the typed text, open-end
+		/// variables text; select, ranking, numeric and constant-sum variables hold numbers, with 15
+		/// decimal places where decimals are allowed. The variable is found from the "_r"/"_c" index
+		/// along VariableDir, as GetValueLabels finds it.
+		/// </summary>
+		public CExportSymbol GetExportSymbol(string strExportName, ICreateExportSymbols oProfile, CRecodeMap oRecodeMap)
+		{
+			CExportSymbol oSymbol = new CExportSymbol { Name = strExportName, ExportType = EExportType.Enum.NUMERIC };
+			int iVarIdx = GetGridIndex(strExportName, VariableDir == EGridDirection.Enum.ROWS ? "_r" : "_c") - 1;
+			IGridVariable oGridVar = iVarIdx >= 0 && iVarIdx < Variables.Count ? Variables[iVarIdx] : null;
+			CListManager oListMgr = (CListManager)CGlobalVariables.Singleton.EventManager.GetListener("CListManager");
+			CPredefinedList oVarsPList = oListMgr.GetParentListByName(VariableDir == EGridDirection.Enum.ROWS ? RowListName : ColListName);
+			bool bDecimals = (oGridVar is CGridVarNumeric && ((CGridVarNumeric)oGridVar).AllowDecimalValues)
+				|| (oGridVar is CGridVarConstantSum && ((CGridVarConstantSum)oGridVar).AllowDecimals);
+
+			if (strExportName.EndsWith("_other") || (oGridVar != null && oGridVar.VariableType == EGridVariableType.Enum.OPEN_END))
+			{
+				oSymbol.ExportType = EExportType.Enum.STRING;
+				if (oProfile.FixedWidths)
+					oSymbol.Width = 999;
+			}
+			else if (bDecimals)
+			{
+				oSymbol.NumDecimalPlaces = 15;
+				if (oProfile.FixedWidths)
+					oSymbol.Width = 25;
+			}
+			else if (oProfile.FixedWidths)
+			{
+				oSymbol.Width = 9;
+			}
+			oSymbol.VariableLabel = GetVariableLabel(oProfile, oVarsPList != null && iVarIdx >= 0 && iVarIdx < oVarsPList.Count ? oVarsPList[iVarIdx].Label + " " : "");
+			return oSymbol;
 		}
 
 	    /// <summary>

@@ -1050,6 +1050,47 @@ namespace BRASATEC.ZaldeVia
             return null;
         }
 
+        /// <summary>
+        /// The symbol of this question's data column (Name plus any loop suffix): a number with 15
+        /// decimal places when decimals are allowed; fixed widths are 25 for decimals and 9 for
+        /// integers, as for the upload symbols.
+        /// </summary>
+        public CExportSymbol GetExportSymbol(string strExportName, ICreateExportSymbols oProfile, CRecodeMap oRecodeMap)
+        {
+            var oExField = new CExportSymbol
+            {
+                Name = strExportName,
+                ExportType = EExportType.Enum.NUMERIC
+            };
+            if (AllowDecimal)
+            {
+                oExField.NumDecimalPlaces = 15;
+            }
+            if (oProfile.FixedWidths)
+            {
+                oExField.Width = AllowDecimal ? 25 : 9;
+            }
+            string strVarLabel = strExportName + " - ";
+            if (oProfile.SPSSVariableLabelSource.HasFlag(EExportVariableLabelSource.Enum.HEADER1))
+            {
+                strVarLabel += Header1Text.Text + " ";
+            }
+            if (oProfile.SPSSVariableLabelSource.HasFlag(EExportVariableLabelSource.Enum.HEADER2))
+            {
+                strVarLabel += Header2Text.Text + " ";
+            }
+            if (oProfile.SPSSVariableLabelSource.HasFlag(EExportVariableLabelSource.Enum.QUESTION))
+            {
+                strVarLabel += QuestionText.Text + " ";
+            }
+            if (oProfile.StripHtmlFromLabels)
+            {
+                strVarLabel = GlobalMethods.StripHtml(strVarLabel);
+            }
+            oExField.VariableLabel = strVarLabel;
+            return oExField;
+        }
+
         #endregion
 
         /// <summary>

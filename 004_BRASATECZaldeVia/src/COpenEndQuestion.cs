@@ -7,7 +7,7 @@ using System.Xml.Linq;
 namespace BRASATEC.ZaldeVia
 {
 	[Serializable()]
-	public class COpenEndQuestion : DataClipboardModel<COpenEndQuestion>, IPrintStudy, IQuestion
+	public class COpenEndQuestion : DataClipboardModel<COpenEndQuestion>, IPrintStudy, IQuestion, IDataOwner
 	{
 		private const int CurrentVersion = 3;
 		private CSkipArray m_oSkips;
@@ -853,6 +853,33 @@ namespace BRASATEC.ZaldeVia
 		public List<CExportSymbol.SValueLabel> GetValueLabels(string strExportName)
 		{
 			return null;
+		}
+
+		/// <summary>
+		/// The symbol of this question's data column (Name plus any loop suffix): text, MaxChars wide
+		/// when widths are fixed, labelled as the upload symbols label it.
+		/// </summary>
+		public CExportSymbol GetExportSymbol(string strExportName, ICreateExportSymbols oProfile, CRecodeMap oRecodeMap)
+		{
+			CExportSymbol oExportSym = new CExportSymbol { Name = strExportName, ExportType = EExportType.Enum.STRING };
+			if (oProfile.FixedWidths)
+				oExportSym.Width = MaxChars;
+			oExportSym.VariableLabel = GetExportVariableLabel(oProfile, strExportName);
+			return oExportSym;
+		}
+
+		private string GetExportVariableLabel(ICreateExportSymbols oJob, string strExportName)
+		{
+			string strLabel = strExportName + " - ";
+			if (oJob.SPSSVariableLabelSource.HasFlag(EExportVariableLabelSource.Enum.HEADER1))
+				strLabel += Header1Text.Text + " ";
+			if (oJob.SPSSVariableLabelSource.HasFlag(EExportVariableLabelSource.Enum.HEADER2))
+				strLabel += Header2Text.Text + " ";
+			if (oJob.SPSSVariableLabelSource.HasFlag(EExportVariableLabelSource.Enum.QUESTION))
+				strLabel += QuestionText.Text + " ";
+			if (oJob.StripHtmlFromLabels)
+				strLabel = GlobalMethods.StripHtml(strLabel);
+			return strLabel;
 		}
 	}
 }

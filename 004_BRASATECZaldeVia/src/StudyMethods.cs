@@ -295,6 +295,19 @@ namespace BRASATEC.ZaldeVia
 		}
 
 		public override EDataCategory.Enum Category { get { return EDataCategory.Enum.FREE_FORMAT_HIDDEN; } }
+
+		/// <summary>
+		/// The symbol of this variable's data column; its type and width follow DataType.
+		/// </summary>
+		public override CExportSymbol GetExportSymbol(string strExportName, ICreateExportSymbols oProfile, CRecodeMap oRecodeMap) {
+			CExportSymbol oSymbol = new CExportSymbol() {
+				Name = strExportName,
+				ExportType = EExportType.Enum.STRING,
+				VariableLabel = GetVariableLabel(oProfile, FreeFormatQuestion)
+			};
+			SetExportSymbolDataSettings(oSymbol, oProfile.FixedWidths, DataType);
+			return oSymbol;
+		}
 	}
 }
 
@@ -673,5 +686,17 @@ namespace BRASATEC.ZaldeVia
 		}
 
 		public override EDataCategory.Enum Category { get { return EDataCategory.Enum.FREE_FORMAT_NUMERIC; } }
+
+		/// <summary>
+		/// The symbol of this variable's data column: a number, with decimals when AllowDecimals.
+		/// </summary>
+		public override CExportSymbol GetExportSymbol(string strExportName, ICreateExportSymbols oProfile, CRecodeMap oRecodeMap) {
+			CExportSymbol oSymbol = new CExportSymbol() {
+				Name = strExportName,
+				VariableLabel = GetVariableLabel(oProfile, FreeFormatQuestion)
+			};
+			SetExportSymbolDataSettings(oSymbol, oProfile.FixedWidths, AllowDecimals ? EDataType.Enum.NUMERIC : EDataType.Enum.INTEGER);
+			return oSymbol;
+		}
 	}
 }
