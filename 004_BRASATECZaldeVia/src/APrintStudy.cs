@@ -16,6 +16,15 @@ namespace BRASATEC.ZaldeVia
     }
 
     /// <summary>
+    /// GetTreeViewNodes adds no node, so there is none to take from colTreeViewNodes and no print
+    /// setting changes: always false.
+    /// </summary>
+    public bool SetTreeViewNodes(ArrayList colTreeViewNodes, EPrintMethod.Enum enumMethod)
+    {
+      return false;
+    }
+
+    /// <summary>
     /// Empty body: nothing is written to oFile and dictSettings is ignored, even when bForce is
     /// true.
     /// </summary>

@@ -2,7 +2,6 @@ using System;
 using BRASATEC.Forms;
 using BRASATEC.Analysis.CBC;
 using BRASATEC.Analysis;
-using LMD_Library;
 
 namespace BRASATEC.ZaldeVia
 {
@@ -39,6 +38,15 @@ namespace BRASATEC.ZaldeVia
          get;
          private set;
       }
+      #endregion
+
+      #region IDataOwner
+      //---------------------------------------------------------------------------------------
+      public abstract System.Collections.Generic.List<CExportSymbol.SValueLabel> GetValueLabels(string strExportName);
+
+      public abstract CExportSymbol GetExportSymbol(string strSymbolName, ICreateExportSymbols oExportType, CRecodeMap oRecodeMap);
+
+      public abstract void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context);
       #endregion
    }
 

@@ -66,6 +66,15 @@ namespace ActiproSoftware.SyntaxEditor
             m_oDocument.Text = "";
         }
 
+        /// <summary>
+        /// The size the document's text takes when drawn with g in the editor's font, wrapped to
+        /// the width of size.
+        /// </summary>
+        public Size Measure(Graphics g, Size size)
+        {
+            return TextRenderer.MeasureText(g, m_oDocument.Text, Font, size, TextFormatFlags.WordBreak | TextFormatFlags.TextBoxControl);
+        }
+
         public Caret Caret { get; private set; }
         public EditorView SelectedView { get; private set; }
         public IntelliPrompt IntelliPrompt { get; private set; }
