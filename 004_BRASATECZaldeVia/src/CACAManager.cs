@@ -16,7 +16,7 @@ namespace BRASATEC.ZaldeVia
             AcaPS = new CPrintSettings();
         }
 
-        [System.Diagnostics.ContractInvariantMethod]
+        [System.Diagnostics.Contracts.ContractInvariantMethod]
         private void ObjectInvariant()
         {
         }
