@@ -37,16 +37,6 @@ namespace BRASATEC.ZaldeVia
             LanguageAuthoringVariables = new CAuthoringVariables();
             LanguageResources = new CDynamicLanguageResources();
 
-            var apache = ServiceController.GetServices().FirstOrDefault(c => string.Compare(c.ServiceName, "ZALDEVIA8.4.8Apache", StringComparison.OrdinalIgnoreCase) == 0);
-            if (apache == null)
-            {
-                // This may seem drastic to warn the user, but Apache is required to do anything on the 'Locally Hosted Websites' node.
-                // Reinstalling solves the issue and this happens somewhat frequently when the registry gets tweaked (CPLEX install).
-                MessageBox.Show(String.Format("The service '{0}' cannot be found in the system or did not install properly.  Local web will not function unless the '{0}' service is installed.  Please try reinstalling BRASATEC Web or contact Northwind Research for further assistance.", "ZALDEVIA8.4.8Apache"));
-            }
-
-            Apache = apache;
-
             RunningTasks = new List<Task>();
         }
 

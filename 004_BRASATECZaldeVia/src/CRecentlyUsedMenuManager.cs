@@ -159,8 +159,8 @@ namespace BRASATEC.ZaldeVia
         {
             // Only the stored count of entries is kept; slots beyond it, or null, become empty
             // strings so later code can assume no nulls.
-            int iNumberRecent = CGlobalVariables.Singleton.FormSettings.GetSetting<int>("Number_Recent_Studies", 5);
-            m_astrRecentFiles = CGlobalVariables.Singleton.FormSettings.GetSetting<string[]>("Recent_Studies", new string[10]);
+            int iNumberRecent = CGlobalVariables.Singleton.FormSettings.GetSetting("Number_Recent_Studies", 5);
+            m_astrRecentFiles = CGlobalVariables.Singleton.FormSettings.GetSetting("Recent_Studies", new string[10]);
 
             string[] astrTempRecentStudies = new string[10];
             // Copying through a fresh ten-slot array keeps the field at exactly ten entries

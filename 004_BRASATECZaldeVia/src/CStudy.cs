@@ -14,7 +14,6 @@ using BRASATEC.Analysis.CBC;
 using CoCBCHBEngineLib;
 using CoLClassEngineLib;
 using CoLegacyFileLib;
-using BRASATEC.DataChasing;
 using BRASATEC.Analysis.MaxDiff;
 using BRASATEC.ZaldeVia;
 

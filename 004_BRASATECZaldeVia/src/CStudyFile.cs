@@ -12,7 +12,6 @@ namespace BRASATEC.ZaldeVia
 
 	using BRASATEC.ZaldeVia.Data;
 
-	using BRASATEC.ZaldeViaDLL.Signatures;
 
 	/// <summary>
 	/// Thrown when the user declines to open a study saved by a newer version, so callers can tell

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -73,6 +75,143 @@ namespace BRASATEC.ZaldeVia
 
                 oForm.ShowDialog();
                 return lResult;
+            }
+        }
+
+        /// <summary>
+        /// The local web server: Debian's apache2, run as a process of the user (not a system service) with a
+        /// configuration file of its own, written at each start into the user's application data.
+        /// </summary>
+        public const string ApacheProgram = "/usr/sbin/apache2";
+
+        private static string ApacheConfigFolder
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZaldeVia", "apache"); }
+        }
+
+        private static string ApachePidFile
+        {
+            get { return Path.Combine(ApacheConfigFolder, "httpd.pid"); }
+        }
+
+        /// <summary>
+        /// Whether the local web server starts with the program (BRASATEC Web Settings, off unless set).
+        /// </summary>
+        public static bool GetApacheAuto()
+        {
+            return CGlobalVariables.Singleton.FormSettings.GetSetting("BRASATEC_Web_Settings.LocalWebAutoStart", false);
+        }
+
+        /// <summary>
+        /// Starts the local web server on the port of the program's settings, serving the LocalWeb folder
+        /// (strDocumentRoot when given) and running its *.pl files as CGI scripts. Does nothing when the server
+        /// is already running. Returns false, after telling the user why, when it could not be started.
+        /// </summary>
+        public static bool StartApache(string strDocumentRoot)
+        {
+            CGlobalVariables.Singleton.LocalWebPortNumber = CGlobalVariables.Singleton.FormSettings.GetSetting("BRASATEC_Web_Settings.LocalWebPort", ZaldeViaConstants.g_lDefaultLocalWebPortNumber);
+            if (IsApacheRunning())
+            {
+                return true;
+            }
+            if (!File.Exists(ApacheProgram))
+            {
+                MessageBox.Show("The local web server (" + ApacheProgram + ") is not installed.  Local web will not function until it is installed (see README).", GlobalStrings.ST_PROGRAM_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return false;
+            }
+            if (String.IsNullOrEmpty(strDocumentRoot))
+            {
+                strDocumentRoot = CGlobalVariables.Singleton.ApachePath;
+            }
+            Directory.CreateDirectory(strDocumentRoot);
+            Directory.CreateDirectory(ApacheConfigFolder);
+
+            string strConfig = Path.Combine(ApacheConfigFolder, "httpd.conf");
+            File.WriteAllLines(strConfig, new[]
+            {
+                "ServerRoot \"" + ApacheConfigFolder + "\"",
+                "ServerName localhost",
+                "Listen 127.0.0.1:" + CGlobalVariables.Singleton.LocalWebPortNumber,
+                "PidFile \"" + ApachePidFile + "\"",
+                "DefaultRuntimeDir \"" + ApacheConfigFolder + "\"",
+                "ErrorLog \"" + Path.Combine(ApacheConfigFolder, "error.log") + "\"",
+                "LoadModule mpm_prefork_module /usr/lib/apache2/modules/mod_mpm_prefork.so",
+                "LoadModule authz_core_module /usr/lib/apache2/modules/mod_authz_core.so",
+                "LoadModule mime_module /usr/lib/apache2/modules/mod_mime.so",
+                "LoadModule dir_module /usr/lib/apache2/modules/mod_dir.so",
+                "LoadModule cgi_module /usr/lib/apache2/modules/mod_cgi.so",
+                "TypesConfig /etc/mime.types",
+                "DocumentRoot \"" + strDocumentRoot + "\"",
+                "DirectoryIndex index.html",
+                "<Directory \"" + strDocumentRoot + "\">",
+                "    Options +ExecCGI",
+                "    AddHandler cgi-script .pl",
+                "    Require all granted",
+                "</Directory>",
+            });
+
+            string strError;
+            if (!RunApache("-f \"" + strConfig + "\" -k start", out strError))
+            {
+                MessageBox.Show("The local web server could not be started.\n\n" + strError, GlobalStrings.ST_PROGRAM_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Stops the local web server if the program started it.
+        /// </summary>
+        public static void StopApache()
+        {
+            if (!IsApacheRunning())
+            {
+                return;
+            }
+            string strError;
+            RunApache("-f \"" + Path.Combine(ApacheConfigFolder, "httpd.conf") + "\" -k stop", out strError);
+        }
+
+        /// <summary>
+        /// Whether the server's pid file names a running process.
+        /// </summary>
+        private static bool IsApacheRunning()
+        {
+            int lPid;
+            if (!File.Exists(ApachePidFile) || !Int32.TryParse(File.ReadAllText(ApachePidFile).Trim(), out lPid))
+            {
+                return false;
+            }
+            try
+            {
+                using (Process oProcess = Process.GetProcessById(lPid))
+                {
+                    return !oProcess.HasExited;
+                }
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Runs apache2 with strArguments and waits for it (with -k it returns once the server has forked);
+        /// strError gets its error output when it fails.
+        /// </summary>
+        private static bool RunApache(string strArguments, out string strError)
+        {
+            var oStart = new ProcessStartInfo(ApacheProgram, strArguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true,
+                CreateNoWindow = true
+            };
+            using (Process oProcess = Process.Start(oStart))
+            {
+                strError = oProcess.StandardError.ReadToEnd();
+                oProcess.WaitForExit();
+                return oProcess.ExitCode == 0;
             }
         }
 

@@ -9,10 +9,8 @@ using Microsoft.Win32;
 
 using BRASATEC.ZaldeVia.Data;
 using CoCBCHBEngineLib;
-using BRASATEC.DataAssist;
 using BRASATEC.Analysis.ACBC;
 using BRASATEC.Analysis.CBC;
-using MaxDiff;
 
 namespace BRASATEC.ZaldeVia
 {
@@ -221,7 +219,7 @@ namespace BRASATEC.ZaldeVia
 
                         for(int i=0; i < CGlobalVariables.Singleton.Study.MaxDiffManager.Count; i++)
                         {
-                            MaxDiff.CAccumulateMaxDiffPnpData maxDiffData = new MaxDiff.CAccumulateMaxDiffPnpData();
+                            CAccumulateMaxDiffPnpData maxDiffData = new CAccumulateMaxDiffPnpData();
 
                             //Set the exercise for this instance
                             maxDiffData.Exercise = CGlobalVariables.Singleton.Study.MaxDiffManager.GetExercise(i);

@@ -503,7 +503,7 @@ namespace BRASATEC.ZaldeVia
 			string strDesignFullPath = CGlobalVariables.Singleton.Study.Path + "\\" + CGlobalVariables.Singleton.Study.Name + oExercise.DesignFileNameSuffix;
 			// A design file is required only when the exercise has random choice tasks; fixed
 			// tasks alone need no design.
-			if (oExercise.GetNumChoiceTasks(EQuestionType.Enum.CBC_RANDOM_TASK) > 0 && !File.Exists(strDesignFullPath))
+			if (oExercise.GetNumChoiceTasks(EQuestionType.Enum.CBC_RANDOM_TASK, CGlobalVariables.Singleton.Study.QuestionManager) > 0 && !File.Exists(strDesignFullPath))
 			{
 				MessageBox.Show("Paper-and-Pencil interviews cannot be created for exercise '" + oExercise.Name +
 				"' until a design file has been created for the exercise.\n\nPlease generate a design for exercise '" + oExercise.Name + "' and try again.", GlobalStrings.ST_PROGRAM_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Warning);

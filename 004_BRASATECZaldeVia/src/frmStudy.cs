@@ -2,11 +2,8 @@ using System;
 using System.Windows.Forms;
 
 using BRASATEC;
-using BRASATEC.ZaldeVia.Interface;
-using BRASATEC.DataSources;
 using FarPoint.Win.Spread;
 using BRASATEC.Forms;
-using Resources;
 
 namespace BRASATEC.ZaldeVia
 {
