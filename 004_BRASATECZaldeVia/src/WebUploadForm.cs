@@ -1,0 +1,234 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Windows.Forms;
+
+namespace BRASATEC.ZaldeVia
+{
+    /// <summary>
+    /// Field > Upload Survey (and Prepare for Manual Upload): picks the remote account (the program's data
+    /// settings keep the accounts; here they are added and edited) and the study's folder on the server, stored
+    /// in the study's server settings. For a manual upload OK only confirms the choice (the caller writes the
+    /// upload folder); otherwise Upload writes the survey's files and sends them to the account's FTP server.
+    /// </summary>
+    public class WebUploadForm : Form
+    {
+        private readonly ListBox lstAccounts;
+        private readonly PropertyGrid pgAccount;
+        private readonly TextBox txtRemotePath;
+        private readonly Button cmdOK;
+        private CDataSettings m_oDataSettings;
+
+        public WebUploadForm()
+        {
+            Text = "Upload Survey";
+            StartPosition = FormStartPosition.CenterParent;
+            MinimizeBox = false;
+            ShowInTaskbar = false;
+            ClientSize = new Size(620, 480);
+
+            var oLeft = new Panel { Dock = DockStyle.Left, Width = 200, Padding = new Padding(6) };
+            lstAccounts = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
+            lstAccounts.SelectedIndexChanged += (s, e) => pgAccount.SelectedObject = lstAccounts.SelectedItem is AccountItem ? ((AccountItem)lstAccounts.SelectedItem).Account : null;
+            var oAccountButtons = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true };
+            var cmdAdd = new Button { Text = "Add", Width = 80 };
+            cmdAdd.Click += (s, e) => AddAccount();
+            var cmdRemove = new Button { Text = "Remove", Width = 80 };
+            cmdRemove.Click += (s, e) => RemoveAccount();
+            oAccountButtons.Controls.Add(cmdAdd);
+            oAccountButtons.Controls.Add(cmdRemove);
+            oLeft.Controls.Add(lstAccounts);
+            oLeft.Controls.Add(oAccountButtons);
+            oLeft.Controls.Add(new Label { Text = "Remote accounts:", Dock = DockStyle.Top, Height = 18 });
+
+            pgAccount = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false };
+            pgAccount.PropertyValueChanged += (s, e) => lstAccounts.Items[lstAccounts.SelectedIndex] = lstAccounts.SelectedItem;
+
+            var oPathPanel = new Panel { Dock = DockStyle.Bottom, Height = 36 };
+            oPathPanel.Controls.Add(new Label { Text = "Study folder on the server:", Location = new Point(6, 10), AutoSize = true });
+            txtRemotePath = new TextBox { Location = new Point(170, 7), Width = 440 };
+            oPathPanel.Controls.Add(txtRemotePath);
+
+            var oButtons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Padding = new Padding(6) };
+            var cmdCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+            cmdOK = new Button { Text = "Upload", AutoSize = true };
+            cmdOK.Click += cmdOK_Click;
+            oButtons.Controls.Add(cmdCancel);
+            oButtons.Controls.Add(cmdOK);
+
+            Controls.Add(pgAccount);
+            Controls.Add(oLeft);
+            Controls.Add(oPathPanel);
+            Controls.Add(oButtons);
+            AcceptButton = cmdOK;
+            CancelButton = cmdCancel;
+
+            Load += (s, e) => FillForm();
+            FormClosing += (s, e) => StoreSelection();
+        }
+
+        public CServerSettings ServerSettings { get; set; }
+
+        public CDataSettings DataSettings
+        {
+            get { return m_oDataSettings; }
+            set { m_oDataSettings = value; }
+        }
+
+        /// <summary>
+        /// Only prepares a manual upload: OK confirms the account and folder without sending anything.
+        /// </summary>
+        public bool ManualUpload { get; set; }
+
+        private class AccountItem
+        {
+            public CRemoteAccount Account;
+            public override string ToString() { return Account.Name == "" ? "(unnamed)" : Account.Name; }
+        }
+
+        private void FillForm()
+        {
+            if (ManualUpload)
+            {
+                Text = "Prepare for Manual Upload";
+                cmdOK.Text = "OK";
+            }
+            lstAccounts.Items.Clear();
+            foreach (CRemoteAccount oAccount in DataSettings.RemoteAccounts)
+            {
+                var oItem = new AccountItem { Account = oAccount };
+                lstAccounts.Items.Add(oItem);
+                if (oAccount.Name == ServerSettings.SelfHostSelectedAccount)
+                {
+                    lstAccounts.SelectedItem = oItem;
+                }
+            }
+            if (lstAccounts.SelectedIndex < 0 && lstAccounts.Items.Count > 0)
+            {
+                lstAccounts.SelectedIndex = 0;
+            }
+            txtRemotePath.Text = ServerSettings.SelfHostRemoteStudyPath;
+        }
+
+        /// <summary>
+        /// The chosen account and folder go into the settings whichever way the dialog closes.
+        /// </summary>
+        private void StoreSelection()
+        {
+            var oItem = lstAccounts.SelectedItem as AccountItem;
+            ServerSettings.SelfHostSelectedAccount = oItem != null ? oItem.Account.Name : "";
+            ServerSettings.SelfHostRemoteStudyPath = txtRemotePath.Text.Trim();
+        }
+
+        private void AddAccount()
+        {
+            var oAccount = new CRemoteAccount { Name = "Account " + (DataSettings.RemoteAccounts.Count + 1) };
+            DataSettings.RemoteAccounts.Add(oAccount);
+            lstAccounts.SelectedIndex = lstAccounts.Items.Add(new AccountItem { Account = oAccount });
+        }
+
+        private void RemoveAccount()
+        {
+            var oItem = lstAccounts.SelectedItem as AccountItem;
+            if (oItem == null)
+            {
+                return;
+            }
+            DataSettings.RemoteAccounts.Remove(oItem.Account);
+            lstAccounts.Items.Remove(oItem);
+        }
+
+        private void cmdOK_Click(object sender, EventArgs e)
+        {
+            var oItem = lstAccounts.SelectedItem as AccountItem;
+            if (oItem == null)
+            {
+                MessageBox.Show(this, "Please add or choose a remote account.", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+            if (ManualUpload)
+            {
+                DialogResult = DialogResult.OK;
+                return;
+            }
+
+            string strLocal = Path.Combine(Path.GetTempPath(), "ZaldeViaUpload", CGlobalVariables.Singleton.Study.Name);
+            Cursor = Cursors.WaitCursor;
+            try
+            {
+                if (Directory.Exists(strLocal))
+                {
+                    Directory.Delete(strLocal, true);
+                }
+                Directory.CreateDirectory(strLocal);
+                GlobalMethods.PrepareTestStudyFolder(null, CGlobalVariables.Singleton.Study, strLocal);
+                int lFiles = Upload(oItem.Account.FTP, strLocal, txtRemotePath.Text.Trim());
+                Cursor = Cursors.Default;
+                MessageBox.Show(this, lFiles + " file(s) uploaded.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                DialogResult = DialogResult.OK;
+            }
+            catch (Exception ex)
+            {
+                Cursor = Cursors.Default;
+                MessageBox.Show(this, "The upload failed.\n\n" + ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
+        }
+
+        /// <summary>
+        /// Sends every file under strLocal to strRemotePath on the FTP server, making its folders as needed.
+        /// Returns the number of files sent.
+        /// </summary>
+        private static int Upload(CFTPConfiguration oFtp, string strLocal, string strRemotePath)
+        {
+            string strBase = "ftp://" + oFtp.HostName + (oFtp.Port != "" ? ":" + oFtp.Port : "") + "/" + strRemotePath.Trim('/');
+            int lFiles = 0;
+            foreach (string strDir in new[] { strLocal }.Concat(Directory.GetDirectories(strLocal, "*", SearchOption.AllDirectories)))
+            {
+                string strRemoteDir = strBase + RelativePath(strLocal, strDir);
+                try
+                {
+                    FtpRequest(oFtp, strRemoteDir, WebRequestMethods.Ftp.MakeDirectory).Dispose();
+                }
+                catch (WebException)
+                {
+                    // The folder is there already.
+                }
+                foreach (string strFile in Directory.GetFiles(strDir))
+                {
+                    var oRequest = (FtpWebRequest)WebRequest.Create(strRemoteDir + "/" + Path.GetFileName(strFile));
+                    SetUp(oRequest, oFtp, WebRequestMethods.Ftp.UploadFile);
+                    using (Stream oOut = oRequest.GetRequestStream())
+                    using (Stream oIn = File.OpenRead(strFile))
+                    {
+                        oIn.CopyTo(oOut);
+                    }
+                    oRequest.GetResponse().Dispose();
+                    lFiles++;
+                }
+            }
+            return lFiles;
+        }
+
+        private static string RelativePath(string strRoot, string strDir)
+        {
+            return strDir.Substring(strRoot.Length).Replace(Path.DirectorySeparatorChar, '/');
+        }
+
+        private static WebResponse FtpRequest(CFTPConfiguration oFtp, string strUri, string strMethod)
+        {
+            var oRequest = (FtpWebRequest)WebRequest.Create(strUri);
+            SetUp(oRequest, oFtp, strMethod);
+            return oRequest.GetResponse();
+        }
+
+        private static void SetUp(FtpWebRequest oRequest, CFTPConfiguration oFtp, string strMethod)
+        {
+            oRequest.Method = strMethod;
+            oRequest.Credentials = new NetworkCredential(oFtp.UserName, oFtp.Password);
+            oRequest.UsePassive = oFtp.Passive;
+            oRequest.EnableSsl = oFtp.Explicit;
+        }
+    }
+}
