@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Text;
 using System.Windows.Forms;
@@ -61,6 +62,35 @@ namespace BRASATEC.ZaldeVia
                 MessageBox.Show(String.Format(strErrorFormat, ex.Message), strTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Writes a CAPI package of oStudy into strFolder: a zip of the survey as it runs on a CAPI station
+        /// (the survey scripts and the questionnaire written for CAPI), named STUDY_CAPI_N.zip with the study's
+        /// next CAPI package number, which it then counts up and saves. Returns the package's path.
+        /// </summary>
+        public static string CreateCapiPackage(CStudy oStudy, string strFolder)
+        {
+            string strTemp = Path.Combine(Path.GetTempPath(), "ZaldeViaCapi", oStudy.Name);
+            if (Directory.Exists(strTemp))
+            {
+                Directory.Delete(strTemp, true);
+            }
+            Directory.CreateDirectory(strTemp);
+            PrepareTestStudyFolder(null, oStudy, strTemp, true);
+
+            Directory.CreateDirectory(strFolder);
+            string strPackage = Path.Combine(strFolder, oStudy.Name + "_CAPI_" + oStudy.NextCapiIndexNum + ".zip");
+            if (File.Exists(strPackage))
+            {
+                File.Delete(strPackage);
+            }
+            ZipFile.CreateFromDirectory(strTemp, strPackage);
+            Directory.Delete(strTemp, true);
+
+            oStudy.NextCapiIndexNum++;
+            new CStudyFile().Save(oStudy.Filename, oStudy);
+            return strPackage;
         }
 
         /// <summary>
