@@ -303,7 +303,7 @@ public class CSkip : DataClipboardModel<CSkip>
         {
 
             // Logic is translated with the symbol tables before export.
-            string strQstLogic = BRASATEC.BRASATECApplication.ScriptMethods.STP(this.Logic, oSymbolTables);
+            string strQstLogic = ScriptMethods.STP(this.Logic, oSymbolTables);
             oQstObj.AddItem("logic", oFactory.GetNewString(strQstLogic));
         }
         return oQstObj;

@@ -191,7 +191,7 @@ namespace BRASATEC.ZaldeVia
             string[] astrValues = null;
 
             CAttributeManager oAttMgr = oCvaExercise.AttManager;
-            _ = (CQuestionManager)GlobalVariables.CGlobalVariables.Singleton.EventManager.GetListener("CQuestionManager");
+            _ = (CQuestionManager)CGlobalVariables.Singleton.EventManager.GetListener("CQuestionManager");
 
             // get the design attribute settings
             int lNumVersions = oCvaExercise.DesignParams.NumVersions;
@@ -516,7 +516,7 @@ namespace BRASATEC.ZaldeVia
 
             //get required objects
             CAttributeManager oAttMgr = oExercise.AttManager;
-            _ = (CQuestionManager)GlobalVariables.CGlobalVariables.Singleton.EventManager.GetListener("CQuestionManager");
+            _ = (CQuestionManager)CGlobalVariables.Singleton.EventManager.GetListener("CQuestionManager");
 
             // get the design attribute settings
             int lNumVersions = oExercise.DesignParams.NumVersions;

@@ -316,7 +316,7 @@ namespace BRASATEC.ZaldeVia
             // whole study load through the cancel exception before anything is read.
             if (isCurrentVersion && !oStudyFile.ShouldConvert())
             {
-                throw new ISSI.BRASATECException.StudyConversionCancelException("The study load has been canceled.");
+                throw new StudyConversionCancelException("The study load has been canceled.");
             }
 
             loader(oStudyFile);

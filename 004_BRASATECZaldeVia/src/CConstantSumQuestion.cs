@@ -6,7 +6,6 @@ namespace BRASATEC.ZaldeVia
 	using System.Linq;
 	using System.Xml.Linq;
 
-	using BRASATEC.DataFormats;
 
 	[Serializable]
 	public class CConstantSumQuestion : DataClipboardModel<CConstantSumQuestion>, IListQuestion, IPrintStudy, IQuestion, IClipboardXml, ITranslatable, IDataOwner, System.Runtime.Serialization.ISerializable

@@ -624,7 +624,7 @@ namespace BRASATEC.ZaldeVia
 						rankOrder				= AttributeRankOrder.BEST_TO_WORST;
 						break;
 				}
-				Attributes.AddAttribute(new Data.Conjoint.Attribute(a.Label, AttributeCodingMethod.EFFECTS, rankOrder));
+				Attributes.AddAttribute(new BRASATEC.Data.Conjoint.Attribute(a.Label, AttributeCodingMethod.EFFECTS, rankOrder));
 
 				for (int j = 0; j < a.LevelCount; j++)
 				{

@@ -116,7 +116,7 @@ namespace BRASATEC.ZaldeVia
             for (int i = 0; i < oEx.AttManager.Count; i++)
             {
                 CAttribute eAttrib          = oEx.AttManager[i];
-                Data.Conjoint.Attribute a   = new Data.Conjoint.Attribute()
+                BRASATEC.Data.Conjoint.Attribute a = new BRASATEC.Data.Conjoint.Attribute()
                 {
                     CodingMethod            = AttributeCodingMethod.EFFECTS,
                     Label                   = eAttrib.Label,

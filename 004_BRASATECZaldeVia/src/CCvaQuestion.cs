@@ -32,7 +32,7 @@ namespace BRASATEC.ZaldeVia
             // Any non-empty loop suffix is rejected.
             if (strLoopSuffix != "") throw new Exception(this.Name + " is not allowed in a loop.");
 
-            CCVAManager oCVAManager = (CCVAManager)BRASATEC.Globals.CGlobalVariables.Singleton.EventManager.GetListener("CCVAManager");
+            CCVAManager oCVAManager = (CCVAManager)CGlobalVariables.Singleton.EventManager.GetListener("CCVAManager");
             CCvaExercise oExercise = oCVAManager.ExerciseByQName(Name);
             double i, j;
             // i and j receive the scale minimum and maximum, which bound every uploaded rating.
@@ -91,7 +91,7 @@ namespace BRASATEC.ZaldeVia
             oFile.Label2("Type");
             oFile.WriteLine(EQuestionType.EnumToString(QuestionType));
             bool bHeader = dictSettings.Contains(PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_QUESTION_SETTINGS_HEADER_LABELS);
-            CCvaExercise oCVAExercise = (((CCVAManager)BRASATEC.Globals.CGlobalVariables.Singleton.EventManager.GetListener("CCVAManager")).ExerciseByQName(Name));
+            CCvaExercise oCVAExercise = (((CCVAManager)CGlobalVariables.Singleton.EventManager.GetListener("CCVAManager")).ExerciseByQName(Name));
             // Key is 21 plus the exercise id, e.g. "21_3", which keeps it apart from the CBC keys
             // built with 20.
             string CCTemplateKey = 21 + "_" + oCVAExercise.ExerciseId;
@@ -141,7 +141,7 @@ namespace BRASATEC.ZaldeVia
 
         public override CExportSymbol GetExportSymbol(string strExportName, ICreateExportSymbols oJob, CRecodeMap oRecodeMap)
         {
-            CCvaExercise oExercise = ((CCVAManager)BRASATEC.Globals.CGlobalVariables.Singleton.EventManager.GetListener("CCVAManager")).ExerciseByQName(this.Name);
+            CCvaExercise oExercise = ((CCVAManager)CGlobalVariables.Singleton.EventManager.GetListener("CCVAManager")).ExerciseByQName(this.Name);
             CExportSymbol oExport = new CExportSymbol();
             oExport.Name = strExportName;
             oExport.ExportType = EExportType.Enum.NUMERIC;

@@ -85,7 +85,7 @@ namespace BRASATEC.ZaldeVia
                 RenameVariables();
             }
         }
-        public BRASATEC.CBC010.CPrintSettings QuestionPS { get; set; }
+        public CPrintSettings QuestionPS { get; set; }
         /// <summary>
         /// Every read first stamps this question's name onto the skips, so callers always see skips
         /// tied to the current name.
@@ -123,7 +123,7 @@ namespace BRASATEC.ZaldeVia
 			UserHTML = "";
 		}
 
-        public void GetTreeViewNodes(ArrayList colTreeViewNodes, BRASATEC.CBC010.EPrintMethod.Enum enumMethod)
+        public void GetTreeViewNodes(ArrayList colTreeViewNodes, EPrintMethod.Enum enumMethod)
         {
             CCheckTreeViewNode oTreeViewNode = QuestionPS.GetCheckTreeViewNode();
             oTreeViewNode.Name = m_strName;
@@ -135,7 +135,7 @@ namespace BRASATEC.ZaldeVia
 		/// logic, head tag and script sections also depend on their keys being present in
 		/// dictSettings.
 		/// </summary>
-		public void PrintToFile(BRASATEC.CBC010.IPrintToFile oFile, Hashtable dictSettings, bool bForce)
+		public void PrintToFile(IPrintToFile oFile, Hashtable dictSettings, bool bForce)
 		{
 			if (!(QuestionPS.Checked || bForce))
 				return;
@@ -147,13 +147,13 @@ namespace BRASATEC.ZaldeVia
 			oFile.ShortSeparator();
 
 			// Skip Logic
-			if (dictSettings.Contains(BRASATEC.CBC010.PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_QUESTION_SETTINGS_SKIP_LOGIC)) {
+			if (dictSettings.Contains(PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_QUESTION_SETTINGS_SKIP_LOGIC)) {
 				// Only pre-skips print before the content; post-skips print after the footer.
 				m_oSkips.PrintToFile(oFile, dictSettings, bForce, BRASATEC.ZaldeVia.ESkipType.Enum.PRE_SKIP, true);
 			}
 
 			// Headers and Question HTML
-			bool bHeaderLabels = dictSettings.Contains(BRASATEC.CBC010.PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_QUESTION_SETTINGS_HEADER_LABELS);
+			bool bHeaderLabels = dictSettings.Contains(PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_QUESTION_SETTINGS_HEADER_LABELS);
 			if (Header1Text.Text != "") {
 
 				if (bHeaderLabels)
@@ -196,18 +196,18 @@ namespace BRASATEC.ZaldeVia
 			}
 
 			// Skip Logic
-			if (dictSettings.Contains(BRASATEC.CBC010.PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_QUESTION_SETTINGS_SKIP_LOGIC)) {
+			if (dictSettings.Contains(PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_QUESTION_SETTINGS_SKIP_LOGIC)) {
 				m_oSkips.PrintToFile(oFile, dictSettings, bForce, BRASATEC.ZaldeVia.ESkipType.Enum.POST_SKIP, true);
 			}
 
 			// HTML head tag
-			if (dictSettings.Contains(BRASATEC.CBC010.PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_QUESTION_SETTINGS_HEAD_TAG) && HtmlHead != "") {
+			if (dictSettings.Contains(PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_QUESTION_SETTINGS_HEAD_TAG) && HtmlHead != "") {
 				oFile.Label1("HTML <head> Tag");
 				oFile.WriteLine(HtmlHead);
 			}
 
 			// JavaScript
-			if (dictSettings.Contains(BRASATEC.CBC010.PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_QUESTION_SETTINGS_JAVASCRIPT_VERIFICATION) && CallJavaScript && JavaScript != "") {
+			if (dictSettings.Contains(PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_QUESTION_SETTINGS_JAVASCRIPT_VERIFICATION) && CallJavaScript && JavaScript != "") {
 				oFile.Label1("JavaScript Verification");
 				oFile.Label2("Call Order");
 				switch (JavaScriptCallOrder) {
@@ -227,7 +227,7 @@ namespace BRASATEC.ZaldeVia
         /// Takes the first node off the shared list. Nodes must arrive in the same order
         /// GetTreeViewNodes added them, one per question.
         /// </summary>
-        public bool SetTreeViewNodes(ArrayList colTreeViewNodes, BRASATEC.CBC010.EPrintMethod.Enum enumMethod)
+        public bool SetTreeViewNodes(ArrayList colTreeViewNodes, EPrintMethod.Enum enumMethod)
         {
             bool bRtn = false;
             CCheckTreeViewNode oTreeViewNode = (CCheckTreeViewNode)colTreeViewNodes[0];
@@ -453,7 +453,7 @@ namespace BRASATEC.ZaldeVia
             return oQuestObj;
         }
 
-        public void LoadUploadSymbols(IList<CUploadSymbol> oSymbolTable, IReportProgress oCallback, BRASATEC.ExportTransformations.ESymbolUse.Enum enumType, string strLoopSuffix = "")
+        public void LoadUploadSymbols(IList<CUploadSymbol> oSymbolTable, IReportProgress oCallback, ESymbolUse.Enum enumType, string strLoopSuffix = "")
         {
             foreach (IFreeFormatVariable oVariable in m_oVariables)
             {
@@ -809,7 +809,7 @@ namespace BRASATEC.ZaldeVia
         /// Returns the export symbol of the first variable whose name equals the export name, or
         /// null when none does.
         /// </summary>
-        public BRASATEC.ExportTransformations.CExportSymbol GetExportSymbol(string strExportName, BRASATEC.ExportTransformations.ICreateExportSymbols oProfile, BRASATEC.ExportTransformations.CRecodeMap oRecodeMap)
+        public CExportSymbol GetExportSymbol(string strExportName, ICreateExportSymbols oProfile, CRecodeMap oRecodeMap)
         {
             return m_oVariables.Where(t => strExportName.Equals(t.Name)).Select(t => ((IDataOwner)t).GetExportSymbol(strExportName, oProfile, oRecodeMap)).FirstOrDefault();
         }

@@ -5,7 +5,7 @@ using System.Linq;
 using ActiproSoftware.SyntaxEditor;
 using ActiproSoftware.SyntaxEditor.Addons.Dynamic;
 using BRASATEC.ZaldeVia.Data;
-using EIlQuickInfoType = BRASATEC.DesignIntegration.EIlQuickInfoType;
+using EIlQuickInfoType = BRASATEC.ZaldeVia.EIlQuickInfoType;
 namespace BRASATEC.ZaldeVia
 {
 	/// <summary>

@@ -9,9 +9,6 @@ using System.Windows.Forms;
 using System.Threading.Tasks;
 using System.Text.RegularExpressions;
 using System.Runtime.Serialization;
-using CCI.BRASATEC.LanguageSupport;
-using CCI.BRASATEC.Printing;
-using CCI.BRASATEC.QST;
 
 
 namespace BRASATEC.ZaldeVia

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using BRASATEC.ZaldeVia.Import.Studies;
 
 
 namespace BRASATEC.ZaldeVia

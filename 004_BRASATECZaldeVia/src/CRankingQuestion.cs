@@ -7,7 +7,7 @@ using System.Xml.Linq;
 namespace BRASATEC.ZaldeVia
 {
 	[Serializable]
-	public class CRankingQuestion : DataClipboardModel<CRankingQuestion>, IListQuestion
+	public class CRankingQuestion : DataClipboardModel<CRankingQuestion>, IListQuestion, IPrintStudy, IQuestion, IClipboardXml, ITranslatable, IDataOwner, System.Runtime.Serialization.ISerializable
 	{
 		#region " CONSTANTS "
 

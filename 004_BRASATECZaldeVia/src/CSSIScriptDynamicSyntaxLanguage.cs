@@ -7,8 +7,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using ActiproSoftware.SyntaxEditor;
 using ActiproSoftware.SyntaxEditor.Addons.Dynamic;
-using BRASATEC.ZaldeVia.HTMLEditControl;
-using BRASATEC.ZaldeVia.Settings;
 
 namespace BRASATEC.ZaldeVia
 {

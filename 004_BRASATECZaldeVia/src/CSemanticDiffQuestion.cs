@@ -1082,7 +1082,7 @@ namespace BRASATEC.ZaldeVia
 
 					CExportSymbol oCurr = new CExportSymbol
 						{
-							ExportType = DataModel.EExportType.Enum.NUMERIC,
+							ExportType = EExportType.Enum.NUMERIC,
 						};
 
 					int iRecodeValue = index + 1;

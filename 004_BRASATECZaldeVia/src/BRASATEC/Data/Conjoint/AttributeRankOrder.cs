@@ -22,6 +22,7 @@ namespace BRASATEC.Data.Conjoint
         WorstToBest = 1,
         WORST_TO_BEST = 1,
         WorstToBest_MostPreferredIsLow = 1,
+        Worst2Best = 1,
         LeastPreferred = 1,
         Worst = 1,
 
@@ -30,6 +31,7 @@ namespace BRASATEC.Data.Conjoint
         BestToWorst = 2,
         BEST_TO_WORST = 2,
         BestToWorst_MostPreferredIsHigh = 2,
+        Best2Worst = 2,
         MostPreferred = 2,
         Best = 2
     }
