@@ -2511,6 +2511,18 @@ namespace BRASATEC.ZaldeVia
             get { return EDataCategory.Enum.ACA_IMPORTANCE; }
         }
 
+        /// <summary>
+        /// Creates the export symbol of one of this owner's upload symbols, the same one its
+        /// ToExportSymbol delegate creates.
+        /// </summary>
+        public CExportSymbol GetExportSymbol(string strSymbolName, ICreateExportSymbols oExportType, CRecodeMap oRecodeMap)
+        {
+            var oSymbols = new List<CUploadSymbol>();
+            LoadUploadSymbols(oSymbols, new CoReportProgress(), ESymbolUse.Enum.EXPORT);
+            CUploadSymbol oSymbol = oSymbols.Find(s => string.Equals(s.Name, strSymbolName, StringComparison.OrdinalIgnoreCase));
+            return oSymbol.ToExportSymbol(oExportType, oRecodeMap, oSymbol.ToExportSymbolArgs)[0];
+        }
+
         public List<CExportSymbol.SValueLabel> GetValueLabels(string strExportName)
         {
             return null;

@@ -797,6 +797,8 @@ namespace BRASATEC.ZaldeVia
 
         #region IDataOwner Members
 
+        public EDataCategory.Enum Category => EDataCategory.Enum.FREE_FORMAT;
+
         /// <summary>
         /// Returns the value labels of the first variable whose name equals the export name, or
         /// null when none does.

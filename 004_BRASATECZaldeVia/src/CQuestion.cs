@@ -395,6 +395,18 @@ namespace BRASATEC.ZaldeVia
 
 		public virtual EDataCategory.Enum Category => EDataCategory.Enum.SYSTEM;
 
+		/// <summary>
+		/// Creates the export symbol of one of this owner's upload symbols, the same one its
+		/// ToExportSymbol delegate creates.
+		/// </summary>
+		public virtual CExportSymbol GetExportSymbol(string strSymbolName, ICreateExportSymbols oExportType, CRecodeMap oRecodeMap)
+		{
+			var oSymbols = new List<CUploadSymbol>();
+			LoadUploadSymbols(oSymbols, new CoReportProgress(), ESymbolUse.Enum.EXPORT);
+			CUploadSymbol oSymbol = oSymbols.Find(s => string.Equals(s.Name, strSymbolName, StringComparison.OrdinalIgnoreCase));
+			return oSymbol.ToExportSymbol(oExportType, oRecodeMap, oSymbol.ToExportSymbolArgs)[0];
+		}
+
 		public virtual List<CExportSymbol.SValueLabel> GetValueLabels(string strExportName)
 		{
 			return null; // Value managers that do not have labels can return null and no labels will be used.
