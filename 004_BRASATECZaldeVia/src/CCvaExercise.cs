@@ -1134,7 +1134,7 @@ namespace BRASATEC.ZaldeVia
 			}
 		}
 
-		private void QueryDeleteQuestions(IList colQuestTypeName, ref bool bCancel)
+		private void QueryDeleteQuestions(ArrayList colQuestTypeName, ref bool bCancel)
 		{
 			// The list holds alternating pairs of question type and question name, so the loop
 			// steps by 2.

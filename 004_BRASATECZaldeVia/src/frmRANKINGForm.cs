@@ -40,7 +40,7 @@ namespace BRASATEC.ZaldeVia
         private FormattedTextEditor ctrlHeader1;
         private FormattedTextEditor ctrlQuestion;
         private System.Windows.Forms.GroupBox fraRespOptFormat;
-        private FormatEditor ctlRespOptFormat;
+        private TextFormatEditor ctlRespOptFormat;
         private System.Windows.Forms.GroupBox fraRandomizeRespOpts;
         private System.Windows.Forms.Label lblRandomizationHelp;
         private QuestionListManager ctrlRespOptsList;
@@ -592,7 +592,7 @@ namespace BRASATEC.ZaldeVia
             this.ctrlQuestion = new BRASATEC.ZaldeVia.FormattedTextEditor();
             this._tabSettings_Tab2 = new System.Windows.Forms.TabPage();
             this.fraRespOptFormat = new System.Windows.Forms.GroupBox();
-            this.ctlRespOptFormat = new BRASATEC.ZaldeVia.FormatEditor();
+            this.ctlRespOptFormat = new BRASATEC.ZaldeVia.TextFormatEditor();
             this.fraRandomizeRespOpts = new System.Windows.Forms.GroupBox();
             this.picRandRespOpts = new System.Windows.Forms.PictureBox();
             this.chkRandomizeRespOpts = new System.Windows.Forms.CheckBox();
