@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UTF8File;
-using CVADesigner;
 
 namespace BRASATEC.ZaldeVia
 {
