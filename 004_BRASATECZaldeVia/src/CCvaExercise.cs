@@ -1134,7 +1134,7 @@ namespace BRASATEC.ZaldeVia
 			}
 		}
 
-		private void QueryDeleteQuestions(IList colQuestTypeName, ref bool bCancel)
+		private void QueryDeleteQuestions(ArrayList colQuestTypeName, ref bool bCancel)
 		{
 			// The list holds alternating pairs of question type and question name, so the loop
 			// steps by 2.
@@ -1317,6 +1317,18 @@ namespace BRASATEC.ZaldeVia
 		{
 		}
 		public EDataCategory.Enum Category => EDataCategory.Enum.CVA_SYSTEM;
+		/// <summary>
+		/// Creates the export symbol of one of this owner's upload symbols, the same one its
+		/// ToExportSymbol delegate creates.
+		/// </summary>
+		public CExportSymbol GetExportSymbol(string strSymbolName, ICreateExportSymbols oExportType, CRecodeMap oRecodeMap)
+		{
+			var oSymbols = new List<CUploadSymbol>();
+			LoadUploadSymbols(oSymbols, new CoReportProgress(), ESymbolUse.Enum.EXPORT);
+			CUploadSymbol oSymbol = oSymbols.Find(s => string.Equals(s.Name, strSymbolName, StringComparison.OrdinalIgnoreCase));
+			return oSymbol.ToExportSymbol(oExportType, oRecodeMap, oSymbol.ToExportSymbolArgs)[0];
+		}
+
 		public List<CExportSymbol.SValueLabel> GetValueLabels(string strExportName)
 		{
 			return null;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using BRASATEC.ZaldeVia.Import.Studies;
 
 
 namespace BRASATEC.ZaldeVia
@@ -395,6 +394,18 @@ namespace BRASATEC.ZaldeVia
 		}
 
 		public virtual EDataCategory.Enum Category => EDataCategory.Enum.SYSTEM;
+
+		/// <summary>
+		/// Creates the export symbol of one of this owner's upload symbols, the same one its
+		/// ToExportSymbol delegate creates.
+		/// </summary>
+		public virtual CExportSymbol GetExportSymbol(string strSymbolName, ICreateExportSymbols oExportType, CRecodeMap oRecodeMap)
+		{
+			var oSymbols = new List<CUploadSymbol>();
+			LoadUploadSymbols(oSymbols, new CoReportProgress(), ESymbolUse.Enum.EXPORT);
+			CUploadSymbol oSymbol = oSymbols.Find(s => string.Equals(s.Name, strSymbolName, StringComparison.OrdinalIgnoreCase));
+			return oSymbol.ToExportSymbol(oExportType, oRecodeMap, oSymbol.ToExportSymbolArgs)[0];
+		}
 
 		public virtual List<CExportSymbol.SValueLabel> GetValueLabels(string strExportName)
 		{
