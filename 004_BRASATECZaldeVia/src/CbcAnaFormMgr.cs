@@ -16,7 +16,6 @@ using BRASATEC.Data.HB;
 using BRASATEC.Forms;
 using BRASATEC.Forms.Controls;
 using BRASATEC.Forms.Controls.CBC;
-using BRASATEC.ZaldeVia.Controls;
 using BRASATEC.ZaldeVia.Data;
 
 namespace BRASATEC.ZaldeVia

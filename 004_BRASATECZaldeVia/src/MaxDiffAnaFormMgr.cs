@@ -6,7 +6,6 @@ using System.Data;
 using System.Linq;
 
 using BRASATEC.Forms.Controls;
-using BRASATEC.ZaldeVia.Controls;
 using BRASATEC.ZaldeVia.Data;
 using BRASATEC.Analysis.CBC;
 using BRASATEC.Data.HB;
