@@ -694,9 +694,9 @@ namespace BRASATEC.ZaldeVia
             // If any of the three settings does not parse as a number, the constant-sum range
             // check below is skipped entirely.
             if (this.m_oExercise.ResponseType == ECbcResponseType.Enum.CONSTANT_SUM
-                && GlobalMethods.IsDouble(this.m_oExercise.ConstSumTotal, out dTmp)
-                && GlobalMethods.IsDouble(this.m_oExercise.ConstSumErrorOver, out dTmp)
-                && GlobalMethods.IsDouble(this.m_oExercise.ConstSumErrorUnder, out dTmp))
+                && GlobalMethods.IsDouble(this.m_oExercise.ConstSumTotal, out dTmp, false)
+                && GlobalMethods.IsDouble(this.m_oExercise.ConstSumErrorOver, out dTmp, false)
+                && GlobalMethods.IsDouble(this.m_oExercise.ConstSumErrorUnder, out dTmp, false))
             {
                 bIsConstSumValid = true;
                 // Example: total 100, over 5, under 3 gives an accepted range of 97 to 105

@@ -941,18 +941,18 @@ namespace BRASATEC.ZaldeVia
                 List<string> segsStillUnknown = lSosToUse.Select(str => str.Name).ToList();
                 List<string> unknownSegVars = segsToShow.Except(segsStillUnknown).ToList();
 
-                System.Collections.Generic.Dictionary<string, BRASATEC.ZaldeVia.Data.CDataInfo> lPossibleSideVars = oDataTable.GetDataInfo(null, null);
+                System.Collections.Generic.Dictionary<string, CDataInfo> lPossibleSideVars = oDataTable.GetDataInfo(null, null);
                 foreach (string segname in unknownSegVars)
                 {
-                    BRASATEC.ZaldeVia.Data.CDataInfo oSVDataInfo;
+                    CDataInfo oSVDataInfo;
                     lPossibleSideVars.TryGetValue(segname, out oSVDataInfo);
-                    List<BRASATEC.ZaldeVia.Data.CExportSymbol.SValueLabel> lLabels = oSVDataInfo.Owner.GetValueLabels(segname);
+                    List<CExportSymbol.SValueLabel> lLabels = oSVDataInfo.Owner.GetValueLabels(segname);
 
                     CSegmentVariable oNewSV = new CSegmentVariable();
                     oNewSV.Name = segname;
                     oNewSV.DataType = typeof(long);
 
-                    foreach (BRASATEC.ZaldeVia.Data.CExportSymbol.SValueLabel cat in lLabels)
+                    foreach (CExportSymbol.SValueLabel cat in lLabels)
                     {
                         try
                         {

@@ -36,7 +36,7 @@ namespace BRASATEC.ZaldeVia
             CUploadSymbol oSymbol;
             // The exercise is looked up by this question's name through the listener registered as
             // "CCBCManager".
-            CCbcExercise oExercise = (((CCBCManager)BRASATEC.Globals.CGlobalVariables.Singleton.EventManager.GetListener("CCBCManager")).ExerciseByQName(Name));
+            CCbcExercise oExercise = (((CCBCManager)CGlobalVariables.Singleton.EventManager.GetListener("CCBCManager")).ExerciseByQName(Name));
             // Valid responses run from 1 to concepts per task, plus one when a traditional None
             // column is shown. For example, 4 concepts with None gives 1..5.
             int iNumResponses = oExercise.ConceptsPerTask;
@@ -318,7 +318,7 @@ namespace BRASATEC.ZaldeVia
         /// </summary>
         public override void AddVariableSymbolNames(CListManager oListMgr, ref List<string> lstNames)
         {
-            CCbcExercise oExercise = (((CCBCManager)BRASATEC.Globals.CGlobalVariables.Singleton.EventManager.GetListener("CCBCManager")).ExerciseByQName(Name));
+            CCbcExercise oExercise = (((CCBCManager)CGlobalVariables.Singleton.EventManager.GetListener("CCBCManager")).ExerciseByQName(Name));
             if (oExercise.ResponseType == ECbcResponseType.Enum.BEST_WORST) {
                 lstNames.Add(Name + "_b");
                 lstNames.Add(Name + "_w");
@@ -334,7 +334,7 @@ namespace BRASATEC.ZaldeVia
         /// </summary>
         public override void AddVariablesToSymbolTable(CSymbolTableBuilder oTableBuilder)
         {
-            CCbcExercise oExercise = (((CCBCManager)BRASATEC.Globals.CGlobalVariables.Singleton.EventManager.GetListener("CCBCManager")).ExerciseByQName(Name));
+            CCbcExercise oExercise = (((CCBCManager)CGlobalVariables.Singleton.EventManager.GetListener("CCBCManager")).ExerciseByQName(Name));
             switch (oExercise.ResponseType)
             {
                 case ECbcResponseType.Enum.DISCRETE_CHOICE:
@@ -391,7 +391,7 @@ namespace BRASATEC.ZaldeVia
             oFile.Label2("Type");
             oFile.WriteLine(EQuestionType.EnumToString(QuestionType));
             bool bHeader = dictSettings.Contains(PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_QUESTION_SETTINGS_HEADER_LABELS);
-            CCbcExercise oCBCExercise = (((CCBCManager)BRASATEC.Globals.CGlobalVariables.Singleton.EventManager.GetListener("CCBCManager")).ExerciseByQName(Name));
+            CCbcExercise oCBCExercise = (((CCBCManager)CGlobalVariables.Singleton.EventManager.GetListener("CCBCManager")).ExerciseByQName(Name));
             // Key is 20 plus the exercise id, e.g. "20_3". CVA questions use 21, so their keys
             // never collide with these in the shared print table.
             string CBCTemplateKey = 20 + "_" + oCBCExercise.ExerciseId;
@@ -488,7 +488,7 @@ namespace BRASATEC.ZaldeVia
             if (strExportName.Equals(this.Name + "_none"))
             {
                 oValueLabels = new List<CExportSymbol.SValueLabel>();
-                CCbcExercise oExercise = (((CCBCManager)BRASATEC.Globals.CGlobalVariables.Singleton.EventManager.GetListener("CCBCManager")).ExerciseByQName(Name));
+                CCbcExercise oExercise = (((CCBCManager)CGlobalVariables.Singleton.EventManager.GetListener("CCBCManager")).ExerciseByQName(Name));
                 oValueLabels.Add(new CExportSymbol.SValueLabel() { Value = 1, Label = oExercise.NoneOptDualYesText });
                 oValueLabels.Add(new CExportSymbol.SValueLabel() { Value = 2, Label = oExercise.NoneOptDualNoText });
             }

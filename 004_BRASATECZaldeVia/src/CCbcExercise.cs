@@ -1475,6 +1475,25 @@ namespace BRASATEC.ZaldeVia
         {
             return null;
         }
+
+        /// <summary>
+        /// The export column of one of the exercise's data columns, its version seen or its
+        /// design id, built as the upload symbols of LoadUploadSymbols build it.
+        /// </summary>
+        public CExportSymbol GetExportSymbol(string strSymbolName, ICreateExportSymbols oExportType, CRecodeMap oRecodeMap)
+        {
+            bool bVersion = strSymbolName.StartsWith("sys_CBCVersion_", StringComparison.OrdinalIgnoreCase);
+            var oExportSymbol = new CExportSymbol
+            {
+                Name = strSymbolName,
+                ExportType = bVersion ? EExportType.Enum.NUMERIC : EExportType.Enum.STRING,
+                VariableLabel = Name + (bVersion ? " CBC Version seen" : " CBC Design Id")
+            };
+            if (oExportType.FixedWidths)
+                oExportSymbol.Width = bVersion ? (999).ToString().Length : 24 + "sys_CBCDesignID_".Length;
+            oExportSymbol.DataTags.Add(strSymbolName);
+            return oExportSymbol;
+        }
         #region ISerializable Members
 
         public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)

@@ -1740,6 +1740,25 @@ namespace BRASATEC.ZaldeVia
         {
             return null;
         }
+
+        /// <summary>
+        /// The export column of one of the exercise's data columns, its version seen or its
+        /// design id, built as the upload symbols of LoadUploadSymbols build it.
+        /// </summary>
+        public CExportSymbol GetExportSymbol(string strSymbolName, ICreateExportSymbols oExportType, CRecodeMap oRecodeMap)
+        {
+            bool bVersion = strSymbolName.StartsWith("sys_MXDVersion_", StringComparison.OrdinalIgnoreCase);
+            var oExportSymbol = new CExportSymbol
+            {
+                Name = strSymbolName,
+                ExportType = bVersion ? EExportType.Enum.NUMERIC : EExportType.Enum.STRING,
+                VariableLabel = Name + (bVersion ? " MaxDiff Version seen" : " MaxDiff Design Id")
+            };
+            if (oExportType.FixedWidths)
+                oExportSymbol.Width = bVersion ? (999).ToString().Length : 24 + "sys_MXDDesignID_".Length;
+            oExportSymbol.DataTags.Add(strSymbolName);
+            return oExportSymbol;
+        }
         
         #endregion
 

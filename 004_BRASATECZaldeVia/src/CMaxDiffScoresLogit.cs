@@ -415,7 +415,7 @@ namespace BRASATEC.ZaldeVia
 
                 for (int i = 0; i < constraintsFromString.Length; i++)
                 {
-                    Constraint constraint = new Constraint();
+                    var constraint = new BRASATEC.Analysis.MaxDiff.Constraint();
                     constraint.ItemA = constraintsFromString[i][0];
                     constraint.ItemB = constraintsFromString[i][1];
                     constraints.Add(constraint);
