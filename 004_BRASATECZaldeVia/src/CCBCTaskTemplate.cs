@@ -14,7 +14,7 @@ namespace BRASATEC.ZaldeVia
     [Serializable]
     public class CCBCTaskTemplate : StorableModel<CCBCTaskTemplate>
     {
-        private const int CurrentVersion = 1;
+        private const int CurrentVersion = 2;
 
         public CFormattedText Header1 { get; set; }
 
@@ -39,6 +39,39 @@ namespace BRASATEC.ZaldeVia
 
         public string ErrorString { get; set; }
 
+        /// <summary>Background colours of the best and worst rows of best-worst tasks ("" for none).</summary>
+        public string BestBackgroundColor { get; set; }
+
+        public string WorstBackgroundColor { get; set; }
+
+        /// <summary>Best-worst answers are given with graphics instead of radio buttons: the checked and
+        /// unchecked graphic of each column and the graphics' size.</summary>
+        public bool BestWorstGraphicChecked { get; set; }
+
+        public string BestChecked { get; set; }
+
+        public string BestUnchecked { get; set; }
+
+        public string WorstChecked { get; set; }
+
+        public string WorstUnchecked { get; set; }
+
+        public string BestWorstGraphicHeight { get; set; }
+
+        public string BestWorstGraphicWidth { get; set; }
+
+        /// <summary>Formatting of the level texts, of the attribute labels and their column width.</summary>
+        public CFormattedText LevelText { get; set; }
+
+        public CFormattedText AttLabels { get; set; }
+
+        public string AttLabelWidth { get; set; }
+
+        /// <summary>The concept labels are repeated below the concepts too; their formatting.</summary>
+        public bool RepeatConceptLabels { get; set; }
+
+        public CFormattedText ConceptLabelsFormatting { get; set; }
+
         public CCBCTaskTemplate()
         {
             Header1 = new CFormattedText { Text = "If these were your only options, which would you choose?" };
@@ -52,6 +85,20 @@ namespace BRASATEC.ZaldeVia
             ShowConceptLabelsChecked = false;
             IncludeAttLabels = false;
             ErrorString = "";
+            BestBackgroundColor = "";
+            WorstBackgroundColor = "";
+            BestWorstGraphicChecked = false;
+            BestChecked = "";
+            BestUnchecked = "";
+            WorstChecked = "";
+            WorstUnchecked = "";
+            BestWorstGraphicHeight = "";
+            BestWorstGraphicWidth = "";
+            LevelText = new CFormattedText();
+            AttLabels = new CFormattedText();
+            AttLabelWidth = "";
+            RepeatConceptLabels = false;
+            ConceptLabelsFormatting = new CFormattedText();
         }
 
         public CCBCTaskTemplate(SerializationInfo info, StreamingContext context)
@@ -67,6 +114,20 @@ namespace BRASATEC.ZaldeVia
             ShowConceptLabelsChecked = info.GetBoolean("ShowConceptLabelsChecked");
             IncludeAttLabels = info.GetBoolean("IncludeAttLabels");
             ErrorString = info.GetString("ErrorString");
+            BestBackgroundColor = info.GetString("BestBackgroundColor");
+            WorstBackgroundColor = info.GetString("WorstBackgroundColor");
+            BestWorstGraphicChecked = info.GetBoolean("BestWorstGraphicChecked");
+            BestChecked = info.GetString("BestChecked");
+            BestUnchecked = info.GetString("BestUnchecked");
+            WorstChecked = info.GetString("WorstChecked");
+            WorstUnchecked = info.GetString("WorstUnchecked");
+            BestWorstGraphicHeight = info.GetString("BestWorstGraphicHeight");
+            BestWorstGraphicWidth = info.GetString("BestWorstGraphicWidth");
+            LevelText = (CFormattedText)info.GetValue("LevelText", typeof(CFormattedText));
+            AttLabels = (CFormattedText)info.GetValue("AttLabels", typeof(CFormattedText));
+            AttLabelWidth = info.GetString("AttLabelWidth");
+            RepeatConceptLabels = info.GetBoolean("RepeatConceptLabels");
+            ConceptLabelsFormatting = (CFormattedText)info.GetValue("ConceptLabelsFormatting", typeof(CFormattedText));
         }
 
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
@@ -82,6 +143,20 @@ namespace BRASATEC.ZaldeVia
             info.AddValue("ShowConceptLabelsChecked", ShowConceptLabelsChecked);
             info.AddValue("IncludeAttLabels", IncludeAttLabels);
             info.AddValue("ErrorString", ErrorString);
+            info.AddValue("BestBackgroundColor", BestBackgroundColor);
+            info.AddValue("WorstBackgroundColor", WorstBackgroundColor);
+            info.AddValue("BestWorstGraphicChecked", BestWorstGraphicChecked);
+            info.AddValue("BestChecked", BestChecked);
+            info.AddValue("BestUnchecked", BestUnchecked);
+            info.AddValue("WorstChecked", WorstChecked);
+            info.AddValue("WorstUnchecked", WorstUnchecked);
+            info.AddValue("BestWorstGraphicHeight", BestWorstGraphicHeight);
+            info.AddValue("BestWorstGraphicWidth", BestWorstGraphicWidth);
+            info.AddValue("LevelText", LevelText);
+            info.AddValue("AttLabels", AttLabels);
+            info.AddValue("AttLabelWidth", AttLabelWidth);
+            info.AddValue("RepeatConceptLabels", RepeatConceptLabels);
+            info.AddValue("ConceptLabelsFormatting", ConceptLabelsFormatting);
         }
 
         /// <summary>
@@ -125,10 +200,27 @@ namespace BRASATEC.ZaldeVia
                 oQstObject.AddItem("concept_labels", oLabels);
             }
 
+            if (ShowConceptLabelsChecked)
+            {
+                oQstObject.AddItem("repeat_labels", oFactory.GetNewLong(RepeatConceptLabels ? 1 : 0));
+            }
+
             if (oExercise.ResponseType == ECbcResponseType.Enum.BEST_WORST)
             {
                 oQstObject.AddItem("best_label", BestLabel.GetQstObjectTextFormat(oSymbolTables));
                 oQstObject.AddItem("worst_label", WorstLabel.GetQstObjectTextFormat(oSymbolTables));
+                oQstObject.AddItem("best_bgcolor", oFactory.GetNewString(BestBackgroundColor));
+                oQstObject.AddItem("worst_bgcolor", oFactory.GetNewString(WorstBackgroundColor));
+                oQstObject.AddItem("use_best_worst_graphics", oFactory.GetNewLong(BestWorstGraphicChecked ? 1 : 0));
+                if (BestWorstGraphicChecked)
+                {
+                    oQstObject.AddItem("best_selected_graphic", oFactory.GetNewString(ScriptMethods.ESTEP(BestChecked, oSymbolTables)));
+                    oQstObject.AddItem("best_unselected_graphic", oFactory.GetNewString(ScriptMethods.ESTEP(BestUnchecked, oSymbolTables)));
+                    oQstObject.AddItem("worst_selected_graphic", oFactory.GetNewString(ScriptMethods.ESTEP(WorstChecked, oSymbolTables)));
+                    oQstObject.AddItem("worst_unselected_graphic", oFactory.GetNewString(ScriptMethods.ESTEP(WorstUnchecked, oSymbolTables)));
+                    oQstObject.AddItem("graphical_select_height", oFactory.GetNewString(BestWorstGraphicHeight));
+                    oQstObject.AddItem("graphical_select_width", oFactory.GetNewString(BestWorstGraphicWidth));
+                }
             }
 
             if (ErrorString != "")
@@ -174,7 +266,7 @@ namespace BRASATEC.ZaldeVia
         public override void Load(CStudyFile oStudyFile)
         {
             int lVersion = oStudyFile.Stream.ReadLineInt32();
-            if (lVersion != CurrentVersion)
+            if (lVersion < 1 || lVersion > CurrentVersion)
             {
                 throw new Exception(string.Format("Invalid study file version on line {0}.", oStudyFile.Stream.Line));
             }
@@ -190,6 +282,25 @@ namespace BRASATEC.ZaldeVia
             ShowConceptLabelsChecked = oStudyFile.Stream.ReadLineBoolean();
             IncludeAttLabels = oStudyFile.Stream.ReadLineBoolean();
             ErrorString = oStudyFile.Stream.ReadTextBlock();
+
+            // Version 1 files end here and keep the constructor's defaults for the rest.
+            if (lVersion >= 2)
+            {
+                BestBackgroundColor = oStudyFile.Stream.ReadLine();
+                WorstBackgroundColor = oStudyFile.Stream.ReadLine();
+                BestWorstGraphicChecked = oStudyFile.Stream.ReadLineBoolean();
+                BestChecked = oStudyFile.Stream.ReadLine();
+                BestUnchecked = oStudyFile.Stream.ReadLine();
+                WorstChecked = oStudyFile.Stream.ReadLine();
+                WorstUnchecked = oStudyFile.Stream.ReadLine();
+                BestWorstGraphicHeight = oStudyFile.Stream.ReadLine();
+                BestWorstGraphicWidth = oStudyFile.Stream.ReadLine();
+                LevelText.Load(oStudyFile);
+                AttLabels.Load(oStudyFile);
+                AttLabelWidth = oStudyFile.Stream.ReadLine();
+                RepeatConceptLabels = oStudyFile.Stream.ReadLineBoolean();
+                ConceptLabelsFormatting.Load(oStudyFile);
+            }
         }
 
         /// <summary>
@@ -209,6 +320,20 @@ namespace BRASATEC.ZaldeVia
             oStudyFile.Stream.WriteLine(ShowConceptLabelsChecked);
             oStudyFile.Stream.WriteLine(IncludeAttLabels);
             oStudyFile.Stream.WriteTextBlock(ErrorString);
+            oStudyFile.Stream.WriteLine(BestBackgroundColor);
+            oStudyFile.Stream.WriteLine(WorstBackgroundColor);
+            oStudyFile.Stream.WriteLine(BestWorstGraphicChecked);
+            oStudyFile.Stream.WriteLine(BestChecked);
+            oStudyFile.Stream.WriteLine(BestUnchecked);
+            oStudyFile.Stream.WriteLine(WorstChecked);
+            oStudyFile.Stream.WriteLine(WorstUnchecked);
+            oStudyFile.Stream.WriteLine(BestWorstGraphicHeight);
+            oStudyFile.Stream.WriteLine(BestWorstGraphicWidth);
+            LevelText.Save(oStudyFile);
+            AttLabels.Save(oStudyFile);
+            oStudyFile.Stream.WriteLine(AttLabelWidth);
+            oStudyFile.Stream.WriteLine(RepeatConceptLabels);
+            ConceptLabelsFormatting.Save(oStudyFile);
         }
 
         public override CCBCTaskTemplate Clone()
@@ -225,7 +350,21 @@ namespace BRASATEC.ZaldeVia
                 ConceptLabels = new List<string>(ConceptLabels),
                 ShowConceptLabelsChecked = ShowConceptLabelsChecked,
                 IncludeAttLabels = IncludeAttLabels,
-                ErrorString = ErrorString
+                ErrorString = ErrorString,
+                BestBackgroundColor = BestBackgroundColor,
+                WorstBackgroundColor = WorstBackgroundColor,
+                BestWorstGraphicChecked = BestWorstGraphicChecked,
+                BestChecked = BestChecked,
+                BestUnchecked = BestUnchecked,
+                WorstChecked = WorstChecked,
+                WorstUnchecked = WorstUnchecked,
+                BestWorstGraphicHeight = BestWorstGraphicHeight,
+                BestWorstGraphicWidth = BestWorstGraphicWidth,
+                LevelText = LevelText.Clone(),
+                AttLabels = AttLabels.Clone(),
+                AttLabelWidth = AttLabelWidth,
+                RepeatConceptLabels = RepeatConceptLabels,
+                ConceptLabelsFormatting = ConceptLabelsFormatting.Clone()
             };
         }
     }
