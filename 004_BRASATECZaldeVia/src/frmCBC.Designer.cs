@@ -1173,7 +1173,7 @@ namespace BRASATEC.ZaldeVia {
             this.lblDesignHelp.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.lblDesignHelp.Size = new System.Drawing.Size(298, 160);
             this.lblDesignHelp.TabIndex = 0;
-            this.lblDesignHelp.Text = STR_HELP_DEFAULT;
+            this.lblDesignHelp.Text = m_strDesignHelpDefault;
             // 
             // fraExperimentalDesign
             // 

@@ -1,0 +1,168 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace BRASATEC.ZaldeVia
+{
+    /// <summary>
+    /// The CBC exercise screen's checks of the design fields (the field's own limits, set by its
+    /// MaxLength), the check that asks before a changed design makes the design file out of date,
+    /// and the Rename and Preview buttons.
+    /// </summary>
+    public partial class frmCBC
+    {
+        #region Design Checks
+
+        private bool VerifyNumRTasks()
+        {
+            return ctlNumRTasks.VerifyBetween(lblNumRTasks.Text, 0, 999);
+        }
+
+        private bool VerifyNumFTasks()
+        {
+            return ctlNumFTasks.VerifyBetween(lblNumFTasks.Text, 0, 999);
+        }
+
+        private bool VerifyConceptsPerTask()
+        {
+            return ctlConceptsPerTask.VerifyBetween(lblConceptsPerTask.Text, 1, 999);
+        }
+
+        private bool VerifyNumDesigns()
+        {
+            return ctlNumDesigns.VerifyBetween(lblNumDesigns.Text, 1, 999);
+        }
+
+        private bool VerifyDesignSeed()
+        {
+            return ctlDesignSeed.VerifyBetween(lblDesignSeed.Text, 1, 999999999);
+        }
+
+        /// <summary>
+        /// The random tasks' design depends on the number of random tasks, the concepts per task,
+        /// the generation method, the versions, the seed and the design type (with its partial
+        /// profile range). When one of them differs from the exercise's, the exercise asks before
+        /// its design files are deleted; a no keeps the screen open.
+        /// </summary>
+        private bool VerifyInvalidateDesignFile()
+        {
+            ECbcDesignType.Enum designType = ControlToDesignType();
+            bool bChanged = ctlNumRTasks.TextAsLong != Exercise.GetNumChoiceTasks(EQuestionType.Enum.CBC_RANDOM_TASK, null)
+                || ctlConceptsPerTask.TextAsLong != Exercise.ConceptsPerTask
+                || ETaskGenerationMethod.OptionToEnum(cboDesignMethod.SelectedIndex) != Exercise.TaskGenerationMethod
+                || ctlNumDesigns.TextAsLong != Exercise.NumDesigns
+                || ctlDesignSeed.TextAsLong != Exercise.DesignSeed
+                || designType != Exercise.DesignType
+                || (designType == ECbcDesignType.Enum.PARTIAL_PROFILE
+                    && (ctlRotateStart.TextAsLong - 1 != Exercise.PartialProfileFirstAtt
+                        || ctlRotateEnd.TextAsLong - 1 != Exercise.PartialProfileLastAtt
+                        || ctlNumAtts.TextAsLong != Exercise.PartialProfileNumAtts));
+            return !bChanged || Exercise.AllowInvalidateDesignFile();
+        }
+
+        #endregion
+
+        #region Rename and Preview
+
+        /// <summary>
+        /// Asks for a new exercise name. The listeners check it first (a refused name is reported
+        /// and nothing changes); then the rename goes out as a question rename, which renames the
+        /// exercise, its task questions and its design files.
+        /// </summary>
+        private void cmdRename_Click(object sender, EventArgs e)
+        {
+            string strOldName = Exercise.Name;
+            string strNewName;
+            using (var frmRename = new Form())
+            {
+                var txtName = new TextBox { Text = strOldName, Location = new Point(8, 28), Size = new Size(264, 20) };
+                var cmdRenameOK = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(106, 58), Size = new Size(80, 25) };
+                var cmdRenameCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(192, 58), Size = new Size(80, 25) };
+                frmRename.Text = "Rename Exercise";
+                frmRename.ClientSize = new Size(280, 91);
+                frmRename.FormBorderStyle = FormBorderStyle.FixedDialog;
+                frmRename.MinimizeBox = false;
+                frmRename.MaximizeBox = false;
+                frmRename.ShowInTaskbar = false;
+                frmRename.StartPosition = FormStartPosition.CenterParent;
+                frmRename.AcceptButton = cmdRenameOK;
+                frmRename.CancelButton = cmdRenameCancel;
+                frmRename.Controls.AddRange(new Control[] { new Label { Text = "New name for " + strOldName + ":", AutoSize = true, Location = new Point(8, 8) }, txtName, cmdRenameOK, cmdRenameCancel });
+                if (frmRename.ShowDialog(this) != DialogResult.OK)
+                {
+                    return;
+                }
+                strNewName = txtName.Text.Trim();
+            }
+            if (strNewName == "" || strNewName == strOldName)
+            {
+                return;
+            }
+
+            bool bCancel = false;
+            string strError = "";
+            CGlobalVariables.Singleton.EventManager.InitiateQueryMessage(EEventMessage.Enum.RENAME_QUESTION, ref bCancel, ref strError, strOldName, strNewName);
+            if (bCancel)
+            {
+                MessageBox.Show(this, strError, "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+            CGlobalVariables.Singleton.EventManager.InitiateActionMessage(EEventMessage.Enum.RENAME_QUESTION, strOldName, strNewName);
+            Text = "CBC Exercise Settings - " + Exercise.Name;
+        }
+
+        /// <summary>
+        /// Shows the exercise's first task as respondents see it: the screen is verified and
+        /// saved, and a preview study is built from clones of the exercise and its questions.
+        /// </summary>
+        private void cmdPreview_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                if (!Verify())
+                {
+                    return;
+                }
+                Save();
+
+                CStudy study = (CStudy)CGlobalVariables.Singleton.EventManager.GetListener("CStudy");
+                CQuestionManager questionManager = (CQuestionManager)CGlobalVariables.Singleton.EventManager.GetListener("CQuestionManager");
+                CStudy previewStudy = study.GetPreviewClone();
+                previewStudy.Name = study.Name;
+                previewStudy.CBCManager.Add(Exercise.Clone());
+                string strFirstTask = "";
+                int idx = questionManager.GetNextQuestionWithPrefix(Exercise.Name + "_", -1);
+                while (idx != -1)
+                {
+                    IQuestion question = questionManager[idx];
+                    if (strFirstTask == "")
+                    {
+                        strFirstTask = question.Name;
+                    }
+                    previewStudy.QuestionManager.Add(question.Clone());
+                    idx = questionManager.GetNextQuestionWithPrefix(Exercise.Name + "_", idx);
+                }
+                previewStudy.PreparePreviewStudy(study);
+
+                CVerifyResultCollection verifyResults;
+                if (!previewStudy.StudyVerify(out verifyResults))
+                {
+                    return;
+                }
+                if (verifyResults.ErrorCount > 0)
+                {
+                    previewStudy.ShowVerifyForm(verifyResults, false, false, null, null);
+                    return;
+                }
+
+                new CPreviewManager().PreviewStudy(previewStudy, EPreviewType.Enum.QUESTION, 1, strFirstTask, 0);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("The following preview error occurred:\n\n" + ex.Message, "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            }
+        }
+
+        #endregion
+    }
+}
