@@ -188,7 +188,7 @@ namespace BRASATEC.ZaldeVia
                 fpResults.SetRowHeight(0, 15.25);
                 fpResults.SetColWidth(0, 2);
 
-                PaintResults(oUtils, m_oExerciseAna, oList, oRespNums, fpResults, oSettings, lNumSets, iTotalIters, fitOverall, iterPerSec);
+                PaintResults(oUtils, m_oExerciseAna, oPList, oRespNums, fpResults, oSettings, lNumSets, iTotalIters, fitOverall, iterPerSec);
 
                 // Jumps to the raw-scores sheet, whose index is 3 when anchored (after the
                 // probability and interval sheets) and 2 otherwise; it must match "sheets" in
