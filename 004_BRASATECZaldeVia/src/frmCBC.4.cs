@@ -164,5 +164,26 @@ namespace BRASATEC.ZaldeVia
         }
 
         #endregion
+
+        #region Settings Dialogs
+
+        /// <summary>
+        /// Picks the attribute the concepts are sorted by; the exercise takes it on OK. Verify
+        /// asks for one whenever sorting is on.
+        /// </summary>
+        private void cmdConceptSortSettings_Click(object sender, EventArgs e)
+        {
+            using (var dlgSort = new dlgCbcConceptSortSettings())
+            {
+                dlgSort.AttLabels = Exercise.AttManager.GetAttLabels();
+                dlgSort.SortAttribute = Exercise.ConceptSortAttribute;
+                if (dlgSort.ShowDialog(this) == DialogResult.OK)
+                {
+                    Exercise.ConceptSortAttribute = dlgSort.SortAttribute;
+                }
+            }
+        }
+
+        #endregion
     }
 }
