@@ -184,6 +184,37 @@ namespace BRASATEC.ZaldeVia
             }
         }
 
+
+        /// <summary>
+        /// Edits the texts of the none option chosen on the screen; the exercise takes them on
+        /// OK. Verify asks for the traditional text when that option is used.
+        /// </summary>
+        private void cmdNoneOptionSettings_Click(object sender, EventArgs e)
+        {
+            using (var dlgNone = new dlgCbcNoneOptionSettings())
+            {
+                dlgNone.NoneOption = ControlToNoneOption();
+                dlgNone.ShelfFacing = ControlToUseShelfFacing();
+                dlgNone.TradText = Exercise.NoneOptTradText;
+                dlgNone.TradAlign = Exercise.NoneOptTradAlign;
+                dlgNone.TradPosition = Exercise.DSFNoneOptTradPosition;
+                dlgNone.DualText = Exercise.NoneOptDualText.Clone();
+                dlgNone.DualYesText = Exercise.NoneOptDualYesText;
+                dlgNone.DualNoText = Exercise.NoneOptDualNoText;
+                dlgNone.DualErrorString = Exercise.NoneOptDualErrorString;
+                if (dlgNone.ShowDialog(this) == DialogResult.OK)
+                {
+                    Exercise.NoneOptTradText = dlgNone.TradText;
+                    Exercise.NoneOptTradAlign = dlgNone.TradAlign;
+                    Exercise.DSFNoneOptTradPosition = dlgNone.TradPosition;
+                    Exercise.NoneOptDualText = dlgNone.DualText;
+                    Exercise.NoneOptDualYesText = dlgNone.DualYesText;
+                    Exercise.NoneOptDualNoText = dlgNone.DualNoText;
+                    Exercise.NoneOptDualErrorString = dlgNone.DualErrorString;
+                }
+            }
+        }
+
         #endregion
     }
 }
