@@ -471,6 +471,17 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
+        /// Restores what IsAdvancedDefault checks: the covariate settings and a new default prior
+        /// covariance matrix, no longer in use.
+        /// </summary>
+        public void ResetAdvancedToDefault()
+        {
+            CovariatesSettings.Reset();
+            UseCustomPriorCovarianceMatrix.Value = UseCustomPriorCovarianceMatrix.Default;
+            PriorCovarianceMatrixInfo = new PriorCovarianceMatrixInfo();
+        }
+
+        /// <summary>
         /// Leaves CovariatesSettings unchanged. The prior matrix is replaced by a new default
         /// instance rather than edited in place.
         /// </summary>

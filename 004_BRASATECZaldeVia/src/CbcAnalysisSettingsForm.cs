@@ -399,7 +399,7 @@ namespace BRASATEC.ZaldeVia
                     node.PropertyBag.Add("helpid", "cbc_hb_estimation_settings");
 
                     // Initialize the covariates
-                    if (m_oExerciseAna.HBSettings.AlphaMatrixInfo.XmlCovariates.Length == 0)
+                    if (m_oExerciseAna.HBSettings.CovariatesSettings.AlphaMatrixInfo.XmlCovariates.Length == 0)
                         RefreshCovariates(lstDataCols, dctDataInfo);
 
                     ctlHbEstimationSettings.Initialize(m_oExerciseAna.HBSettings);
@@ -535,7 +535,7 @@ namespace BRASATEC.ZaldeVia
             }
 
             // Replaces the whole covariate array, dropping any earlier per-covariate choices.
-            m_oExerciseAna.HBSettings.AlphaMatrixInfo.XmlCovariates = aryCovariates.ToArray();
+            m_oExerciseAna.HBSettings.CovariatesSettings.AlphaMatrixInfo.XmlCovariates = aryCovariates.ToArray();
         }
 
         #region Event Handlers
