@@ -96,7 +96,7 @@ namespace BRASATEC.Analysis.CBC
 
         private bool EstimatesNone
         {
-            get { return eNone != ChoiceTaskNoneOption.DO_NOT_INCLUDE && (eOptions & BuildRespondentOptions.IGNORE_NONE_DATA) == 0; }
+            get { return CBCBuildExtensions.EstimatesNone(eNone, eOptions); }
         }
 
         /// <summary>
@@ -108,10 +108,8 @@ namespace BRASATEC.Analysis.CBC
             if (bEnded)
                 throw new InvalidOperationException("The build has already ended.");
 
-            List<BuildRespondent.Task> lstTasks = new List<BuildRespondent.Task>();
-            for (int t = 0; t < resp.TaskCount; t++)
-                if (!setExcludedTasks.Contains(t))
-                    lstTasks.AddRange(CodeTask(resp.Tasks[t]));
+            BuildRespondent br = resp.ToBuildResp(attinfo, setExcludedTasks, eResponse, eNone, eCoding, eOptions, dTaskWeight);
+            List<BuildRespondent.Task> lstTasks = br.Tasks.ToList();
 
             if (lstTasks.Count == 0)
             {
@@ -124,13 +122,8 @@ namespace BRASATEC.Analysis.CBC
                 return false;
             }
 
-            BuildRespondent br = new BuildRespondent
-            {
-                ID = resp.ID,
-                Weight = dWeight,
-                Demographics = bDemographics ? resp.Demographics : null,
-                Tasks = lstTasks.ToArray()
-            };
+            br.Weight = dWeight;
+            br.Demographics = bDemographics ? resp.Demographics : null;
             if (br.Demographics != null)
                 iNumDemographics = Math.Max(iNumDemographics, br.Demographics.Length);
 
@@ -141,139 +134,6 @@ namespace BRASATEC.Analysis.CBC
             fsRecords.Write(abRecord, 0, abRecord.Length);
             iNumTasks += lstTasks.Count;
             return true;
-        }
-
-        private IEnumerable<BuildRespondent.Task> CodeTask(ChoiceTask task)
-        {
-            List<BuildRespondent.Task> ret = new List<BuildRespondent.Task>();
-            if (task.Concepts == null || task.Responses == null)
-                return ret;
-
-            int iConcepts = task.NumConcepts;
-            double[][] x = new double[iConcepts][];
-            bool[] abNone = new bool[iConcepts];
-            for (int c = 0; c < iConcepts; c++)
-            {
-                abNone[c] = Enumerable.Range(0, task.NumAttributes).All(a => task[c, a] == 0);
-                x[c] = CodeConcept(task, c, abNone[c]);
-            }
-
-            // A traditional None concept that is not estimated is left out of the task.
-            int[] aiRows = Enumerable.Range(0, iConcepts).Where(c => !abNone[c] || EstimatesNone).ToArray();
-            double[] adResp = aiRows.Select(c => task.Responses[c]).ToArray();
-
-            switch (eResponse)
-            {
-                case ChoiceTaskResponseType.CONSTANT_SUM:
-                    {
-                        double dSum = adResp.Where(r => r > 0).Sum();
-                        if (dSum > 0)
-                            ret.Add(MakeTask(aiRows.Select(c => x[c]), adResp.Select(r => dTaskWeight * Math.Max(r, 0) / dSum)));
-                        break;
-                    }
-                case ChoiceTaskResponseType.BEST_WORST:
-                    {
-                        int iBest = Array.IndexOf(adResp, 1.0), iWorst = Array.IndexOf(adResp, -1.0);
-                        bool bBest = iBest >= 0 && (eOptions & BuildRespondentOptions.ONLY_WORST_BEST) == 0;
-                        bool bWorst = iWorst >= 0 && (eOptions & BuildRespondentOptions.ONLY_BEST_WORST) == 0;
-                        if (bBest)
-                            ret.Add(MakeTask(aiRows.Select(c => x[c]), adResp.Select(r => r == 1.0 ? 1.0 : 0.0)));
-                        if (bWorst)
-                        {
-                            int[] aiRest = Enumerable.Range(0, aiRows.Length).Where(i => !bBest || i != iBest).ToArray();
-                            ret.Add(MakeTask(aiRest.Select(i => x[aiRows[i]].Select(v => -v).ToArray()),
-                                             aiRest.Select(i => adResp[i] == -1.0 ? 1.0 : 0.0)));
-                        }
-                        break;
-                    }
-                default:
-                    {
-                        if (adResp.Count(r => r == 1.0) == 1)
-                            ret.Add(MakeTask(aiRows.Select(c => x[c]), adResp));
-                        break;
-                    }
-            }
-
-            // Dual response: the chosen concept against None.
-            if (eNone == ChoiceTaskNoneOption.DUAL_RESPONSE && EstimatesNone && task.DualResponseChoice != DualNoneResponse.MISSING)
-            {
-                int iChosen = Array.IndexOf(task.Responses, 1.0);
-                if (iChosen >= 0)
-                {
-                    double[] adNone = new double[iNumColumns];
-                    adNone[iNumColumns - 1] = 1.0;
-                    bool bBuy = task.DualResponseChoice == DualNoneResponse.SELECTED;
-                    ret.Add(MakeTask(new[] { x[iChosen], adNone }, new[] { bBuy ? 1.0 : 0.0, bBuy ? 0.0 : 1.0 }));
-                }
-            }
-            return ret;
-        }
-
-        private double[] CodeConcept(ChoiceTask task, int c, bool bNone)
-        {
-            List<double> lst = new List<double>();
-            List<double[]> lstCoded = new List<double[]>();
-            for (int a = 0; a < attinfo.AttributeCount; a++)
-            {
-                double[] coded = CodeAttribute(a, a < task.NumAttributes ? task[c, a] : 0);
-                lstCoded.Add(coded);
-                lst.AddRange(coded);
-            }
-            for (int i = 0; i < attinfo.InteractionCount; i++)
-            {
-                int a1 = 0, a2 = 0;
-                attinfo.GetInteraction(i, ref a1, ref a2);
-                foreach (double d1 in lstCoded[a1])
-                    foreach (double d2 in lstCoded[a2])
-                        lst.Add(d1 * d2);
-            }
-            if (EstimatesNone)
-                lst.Add(bNone ? 1.0 : 0.0);
-            return lst.ToArray();
-        }
-
-        /// <summary>
-        /// The columns of one attribute for a 1-based level (0: absent, all zero): effects or
-        /// dummy columns for part-worth codings, the segment lengths up to the level's value for
-        /// piecewise, value and squared value for quadratic, otherwise the centred level value.
-        /// </summary>
-        private double[] CodeAttribute(int a, double dLevel)
-        {
-            int iColumns = attinfo.GetCodedParameterCount(a, eCoding, false);
-            double[] ret = new double[iColumns];
-            int iLevel = Convert.ToInt32(dLevel) - 1;
-            int iLevels = attinfo.GetAttributeLevelCount(a);
-            if (iLevel < 0 || iLevel >= iLevels || iColumns == 0)
-                return ret;
-
-            double[] adValues = attinfo.GetAttributeLevelValues(a, false);
-            double[] adCentred = attinfo.GetAttributeLevelValues(a, true);
-            switch (attinfo.GetAttributeCodingMethod(a))
-            {
-                case AttributeCodingMethod.PartWorth:
-                case AttributeCodingMethod.Dummy:
-                case AttributeCodingMethod.UserSpecified:
-                case AttributeCodingMethod.ManualDummy:
-                    return VariableCoder.Code(eCoding, iLevels, iLevel).Select(v => (double)v).ToArray();
-                case AttributeCodingMethod.Piecewise:
-                case AttributeCodingMethod.Spline:
-                    for (int i = 0; i < iColumns && i + 1 < adValues.Length; i++)
-                        ret[i] = Math.Max(0.0, Math.Min(adValues[iLevel], adValues[i + 1]) - adValues[i]);
-                    return ret;
-                case AttributeCodingMethod.Quadratic:
-                    ret[0] = adCentred[iLevel];
-                    if (iColumns > 1)
-                        ret[1] = adCentred[iLevel] * adCentred[iLevel];
-                    return ret;
-                default:
-                    ret[0] = adCentred[iLevel];
-                    return ret;
-            }
-        }
-
-        private static BuildRespondent.Task MakeTask(IEnumerable<double[]> rows, IEnumerable<double> y)
-        {
-            return new BuildRespondent.Task { Type = TaskType.Standard, X = rows.ToArray(), Y = y.ToArray() };
         }
 
         /// <summary>
