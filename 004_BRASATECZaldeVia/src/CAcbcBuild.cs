@@ -126,6 +126,19 @@ namespace BRASATEC.ZaldeVia
 
       public string CalibFile { get; private set; }
 
+      /// <summary>
+      /// The interaction search's input, filled by Build for ACBC_INTERACTION_SEARCH: the
+      /// respondents, the attribute table (without the analysis's interactions), the omitted-level
+      /// options and the summed price attribute (-1 when there is none).
+      /// </summary>
+      public List<Respondent> Respondents { get; } = new List<Respondent>();
+
+      public AttributeTable SearchAttributeTable { get; private set; }
+
+      public IEnumerable<OmittedLevelOption> SearchOmittedLevels { get; private set; }
+
+      public int SearchSummedAttribute { get; private set; }
+
       public int Precision
       {
          get { return 5; }
@@ -456,7 +469,12 @@ namespace BRASATEC.ZaldeVia
          }
 
          // Have to add interactions before adding respondents since respondents call knownIncrementals()
-         AddInteractions(attTable);
+         // The interaction search adds its own pairs, one at a time.
+         if (m_enumType != EAnalysisSettings.Enum.ACBC_INTERACTION_SEARCH)
+            AddInteractions(attTable);
+         SearchAttributeTable = attTable;
+         SearchOmittedLevels = omittedLevelOptions;
+         SearchSummedAttribute = summedPriceAttIdx;
 
          bool byoIncluded = false, screenerIncluded = false, tournamentIncluded = false;
          if (m_oExerciseAna.IncludeScreener)
@@ -580,6 +598,10 @@ namespace BRASATEC.ZaldeVia
                      {
                         success = true;
                      }
+                     break;
+                  case EAnalysisSettings.Enum.ACBC_INTERACTION_SEARCH:
+                     Respondents.Add(respondent);
+                     success = true;
                      break;
                   case EAnalysisSettings.Enum.ACBC_MONOREG:
                   case EAnalysisSettings.Enum.ACBC_HB:
