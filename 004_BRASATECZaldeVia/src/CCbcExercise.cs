@@ -2250,7 +2250,7 @@ namespace BRASATEC.ZaldeVia
             string strCurrPage = "";
             string strNewPageNameMangled = "";
 
-            IQuestion oQuestion;
+            CQuestion oQuestion;
             CQuestionManager oQuestMgr = (CQuestionManager)CGlobalVariables.Singleton.EventManager.GetListener("CQuestionManager");
             CNameManager oNameMgr = (CNameManager)CGlobalVariables.Singleton.EventManager.GetListener("CNameManager");
             // Adding and removing are driven by comparing the requested count with the tasks that

@@ -489,7 +489,7 @@ namespace BRASATEC.ZaldeVia
             oFile.Write((short)0);
 
             // Write the output type...
-            oFile.Write(GraphData.DclusterIntervalZonesUnprojected.ToInt16());
+            oFile.Write(GraphData.AverageImportances.ToInt16());
 
             AlphaMatrixInfo oAlphaMatrixInfo = m_oExerciseAna.HBSettings.CovariatesSettings.AlphaMatrixInfo;
             // Every branch writes two flags: covariates on or off, then custom prior alpha on or

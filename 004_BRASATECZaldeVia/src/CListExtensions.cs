@@ -17,13 +17,13 @@ namespace BRASATEC.ZaldeVia
             }
         }
 
-        public static void MoveDown<T>(this List<T> lst, int lIndex)
+        public static void MoveDown<T>(this IList<T> lst, int lIndex)
         {
-            // Throws ArgumentOutOfRangeException on the last item; MoveUp likewise throws on the
-            // first.
+            // Throws on the last item (ArgumentOutOfRangeException for a list, IndexOutOfRangeException
+            // for an array); MoveUp likewise throws on the first.
             Swap(lst, lIndex, lIndex + 1);
         }
-        public static void MoveUp<T>(this List<T> lst, int lIndex)
+        public static void MoveUp<T>(this IList<T> lst, int lIndex)
         {
             Swap(lst, lIndex, lIndex - 1);
         }

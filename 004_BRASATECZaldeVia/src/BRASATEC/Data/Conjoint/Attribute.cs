@@ -42,6 +42,11 @@ namespace BRASATEC.Data.Conjoint
             Levels = (Levels ?? new AttributeLevel[0]).Concat(new[] { level }).ToArray();
         }
 
+        public void RemoveLevel(int level)
+        {
+            Levels = Levels.Where((l, i) => i != level).ToArray();
+        }
+
         public Attribute Clone()
         {
             return new Attribute(Label, CodingMethod, RankOrder)

@@ -61,6 +61,15 @@ namespace BRASATEC.Data.Conjoint
             AddAttribute(new Attribute(label, codingMethod, rankOrder));
         }
 
+        /// <summary>
+        /// Drops the attribute; the interactions keep their attribute indices, so the caller
+        /// removes those that named it.
+        /// </summary>
+        public void RemoveAttribute(int attribute)
+        {
+            Attributes = Attributes.Where((a, i) => i != attribute).ToArray();
+        }
+
         public void AddAttributeLevel(int attribute, string label, double value)
         {
             Attributes[attribute].AddLevel(new AttributeLevel(label, value));
