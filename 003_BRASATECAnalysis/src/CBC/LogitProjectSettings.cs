@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+
+using BRASATEC.Application;
+
 namespace BRASATEC.Analysis.CBC
 {
     /// <summary>
@@ -6,7 +10,7 @@ namespace BRASATEC.Analysis.CBC
     /// standard report, None estimated when present, no respondent weights, best and worst
     /// answers both coded.
     /// </summary>
-    public class LogitProjectSettings
+    public class LogitProjectSettings : ISupportErrorQueries
     {
         public LogitProjectSettings()
         {
@@ -66,6 +70,24 @@ namespace BRASATEC.Analysis.CBC
         public bool UseRespondentWeightsDefault
         {
             get { return false; }
+        }
+    
+        /// <summary>
+        /// Each numeric setting must lie in the range its defaults give.
+        /// </summary>
+        public IEnumerable<ErrorQueryInfo> QueryErrors(object obj = null)
+        {
+            var errors = new ErrorQueryList();
+            SettingDefaults<int> oIterations = MaxIterationsDefaults;
+            if (MaxIterations < oIterations.Minimum || MaxIterations > oIterations.Maximum)
+                errors.Add("Error: The 'Maximum iterations' ({0}) must be between {1} and {2}.", MaxIterations, oIterations.Minimum, oIterations.Maximum);
+            SettingDefaults<double> oConvergence = ConvergenceLimitDefaults;
+            if (ConvergenceLimit < oConvergence.Minimum || ConvergenceLimit > oConvergence.Maximum)
+                errors.Add("Error: The 'Convergence limit' ({0}) must be between {1} and {2}.", ConvergenceLimit, oConvergence.Minimum, oConvergence.Maximum);
+            SettingDefaults<double> oStep = StepValueDefaults;
+            if (StepValue < oStep.Minimum || StepValue > oStep.Maximum)
+                errors.Add("Error: The 'Step size' ({0}) must be between {1} and {2}.", StepValue, oStep.Minimum, oStep.Maximum);
+            return errors;
         }
     }
 }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 
+using BRASATEC.Application;
+
 namespace BRASATEC.Data.Conjoint
 {
     /// <summary>
@@ -10,7 +12,7 @@ namespace BRASATEC.Data.Conjoint
     /// the fly by the estimators: attributes, interactions and the codings offered for them.
     /// </summary>
     [Serializable]
-    public class AttributeTable : IAttributeInfo
+    public class AttributeTable : IAttributeInfo, ISupportErrorQueries
     {
         public AttributeTable()
         {
@@ -184,6 +186,53 @@ namespace BRASATEC.Data.Conjoint
                 default:
                     return 1;
             }
+        }
+
+        /// <summary>
+        /// Each attribute's coding must be one the table offers; a coding on the level values
+        /// needs levels with different values (log-linear: positive values). An interaction must
+        /// name two attributes of the table; one with an excluded attribute is only a warning.
+        /// </summary>
+        public IEnumerable<ErrorQueryInfo> QueryErrors(object obj = null)
+        {
+            var errors = new ErrorQueryList();
+            for (int i = 0; i < AttributeCount; i++)
+            {
+                Attribute attribute = Attributes[i];
+                AttributeCodingMethod coding = attribute.CodingMethod;
+                if (coding == AttributeCodingMethod.Excluded)
+                    continue;
+                if (AvailableCodingMethods != null && AvailableCodingMethods.Length > 0 && !AvailableCodingMethods.Contains(coding))
+                {
+                    errors.Add("Error: The coding method of attribute {0} ('{1}') is not available for this analysis.", i + 1, attribute.Label);
+                    continue;
+                }
+                switch (coding)
+                {
+                    case AttributeCodingMethod.Linear:
+                    case AttributeCodingMethod.LogLinear:
+                    case AttributeCodingMethod.Piecewise:
+                    case AttributeCodingMethod.Quadratic:
+                        double[] values = GetAttributeLevelValues(i);
+                        if (values.Distinct().Count() < 2)
+                            errors.Add("Error: Attribute {0} ('{1}') is coded on its level values, which need at least two different values.", i + 1, attribute.Label);
+                        else if (coding == AttributeCodingMethod.LogLinear && values.Any(v => v <= 0))
+                            errors.Add("Error: Attribute {0} ('{1}') is log-linear coded, so its level values must all be greater than zero.", i + 1, attribute.Label);
+                        break;
+                }
+            }
+            for (int i = 0; i < InteractionCount; i++)
+            {
+                AttributeInteraction interaction = Interactions[i];
+                if (interaction.Attribute1 < 0 || interaction.Attribute1 >= AttributeCount
+                    || interaction.Attribute2 < 0 || interaction.Attribute2 >= AttributeCount)
+                    errors.Add("Error: Interaction {0} names an attribute that is not in the table.", i + 1);
+                else if (Attributes[interaction.Attribute1].CodingMethod == AttributeCodingMethod.Excluded
+                    || Attributes[interaction.Attribute2].CodingMethod == AttributeCodingMethod.Excluded)
+                    errors.Add(ErrorQueryType.Warning, "Warning: Interaction {0} ({1} x {2}) includes an excluded attribute and is not estimated.",
+                        i + 1, Attributes[interaction.Attribute1].Label, Attributes[interaction.Attribute2].Label);
+            }
+            return errors;
         }
 
         /// <summary>
