@@ -190,7 +190,7 @@ namespace BRASATEC.Data.Conjoint
 
         /// <summary>
         /// Each attribute's coding must be one the table offers; a coding on the level values
-        /// needs levels with different values (log-linear: positive values). An interaction must
+        /// needs levels with two different values (quadratic: three; log-linear: positive values). An interaction must
         /// name two attributes of the table; one with an excluded attribute is only a warning.
         /// </summary>
         public IEnumerable<ErrorQueryInfo> QueryErrors(object obj = null)
@@ -214,8 +214,9 @@ namespace BRASATEC.Data.Conjoint
                     case AttributeCodingMethod.Piecewise:
                     case AttributeCodingMethod.Quadratic:
                         double[] values = GetAttributeLevelValues(i);
-                        if (values.Distinct().Count() < 2)
-                            errors.Add("Error: Attribute {0} ('{1}') is coded on its level values, which need at least two different values.", i + 1, attribute.Label);
+                        int needed = coding == AttributeCodingMethod.Quadratic ? 3 : 2;
+                        if (values.Distinct().Count() < needed)
+                            errors.Add("Error: Attribute {0} ('{1}') is coded on its level values, which need at least {2} different values.", i + 1, attribute.Label, needed);
                         else if (coding == AttributeCodingMethod.LogLinear && values.Any(v => v <= 0))
                             errors.Add("Error: Attribute {0} ('{1}') is log-linear coded, so its level values must all be greater than zero.", i + 1, attribute.Label);
                         break;
