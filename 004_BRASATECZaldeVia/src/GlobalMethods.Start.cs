@@ -65,7 +65,7 @@ namespace BRASATEC.ZaldeVia
                     if (lNumber == lDefaultButton)
                     {
                         oForm.AcceptButton = oButton;
-                        oForm.ActiveControl = oButton;
+                        oForm.Shown += (sender, e) => oForm.ActiveControl = oButton;
                     }
                     oCancel = oButton;
                 }
