@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 
 namespace BRASATEC.ZaldeVia
 {
@@ -12,66 +11,50 @@ namespace BRASATEC.ZaldeVia
     /// </summary>
     public static partial class GlobalMethods
     {
-        public static bool IsSampleCBCStudy(bool bShowMessage)
+        public static bool IsSampleCBCStudy(bool bCheckName)
         {
-            return IsSampleStudy("cbc", oStudy => oStudy.CBCManager, bShowMessage);
+            return IsSampleStudy("cbc", oStudy => oStudy.CBCManager, bCheckName);
         }
 
-        public static bool IsSampleCVAStudy(bool bShowMessage)
+        public static bool IsSampleCVAStudy(bool bCheckName)
         {
-            return IsSampleStudy("cva", oStudy => oStudy.CVAManager, bShowMessage);
+            return IsSampleStudy("cva", oStudy => oStudy.CVAManager, bCheckName);
         }
 
-        public static bool IsSampleMaxDiffStudy(bool bShowMessage)
+        public static bool IsSampleMaxDiffStudy(bool bCheckName)
         {
-            return IsSampleStudy("mxd", oStudy => oStudy.MaxDiffManager, bShowMessage);
+            return IsSampleStudy("mxd", oStudy => oStudy.MaxDiffManager, bCheckName);
         }
 
-        public static bool IsSampleAcbcStudy(bool bShowMessage)
+        public static bool IsSampleAcbcStudy(bool bCheckName)
         {
-            return IsSampleStudy("acbc", oStudy => oStudy.AcbcManager, bShowMessage);
+            return IsSampleStudy("acbc", oStudy => oStudy.AcbcManager, bCheckName);
         }
 
         /// <summary>
-        /// Compares the exercise text of the open study with that of the sample study strName; bShowMessage
-        /// tells the user why a study is not taken for the sample.
+        /// Compares the exercise text of the open study with that of the sample study strName. bCheckName also
+        /// requires the study to be named strName (the analysis checks compare the name themselves and pass false).
         /// </summary>
-        private static bool IsSampleStudy(string strName, Func<CStudy, ITranslatable> fnExercises, bool bShowMessage)
+        private static bool IsSampleStudy(string strName, Func<CStudy, ITranslatable> fnExercises, bool bCheckName)
         {
             CStudy oStudy = CGlobalVariables.Singleton.Study;
             string strSample = Path.Combine(Path.Combine(GetSamplesFolder(), strName), strName + ".brasatec");
-            string strReason = null;
-            if (oStudy == null)
+            if (oStudy == null || (bCheckName && oStudy.Name != strName) || !File.Exists(strSample))
             {
-                strReason = "No study is open.";
-            }
-            else if (!File.Exists(strSample))
-            {
-                strReason = "The sample study '" + strSample + "' is missing.";
-            }
-            else
-            {
-                CStudy oSample = new CStudy();
-                oSample.Setup(EStudyMode.Enum.PREVIEW);
-                try
-                {
-                    new CStudyFile().Load(strSample, oSample);
-                    if (!ExerciseText(fnExercises(oStudy)).SequenceEqual(ExerciseText(fnExercises(oSample))))
-                    {
-                        strReason = "The study's exercises differ from those of the sample study '" + strSample + "'.";
-                    }
-                }
-                catch (Exception ex)
-                {
-                    strReason = "The sample study '" + strSample + "' could not be read: " + ex.Message;
-                }
+                return false;
             }
 
-            if (strReason != null && bShowMessage)
+            CStudy oSample = new CStudy();
+            oSample.Setup(EStudyMode.Enum.PREVIEW);
+            try
             {
-                MessageBox.Show(strReason, GlobalStrings.ST_PROGRAM_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                new CStudyFile().Load(strSample, oSample);
             }
-            return strReason == null;
+            catch (Exception)
+            {
+                return false;
+            }
+            return ExerciseText(fnExercises(oStudy)).SequenceEqual(ExerciseText(fnExercises(oSample)));
         }
 
         /// <summary>

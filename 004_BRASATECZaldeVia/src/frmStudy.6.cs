@@ -30,6 +30,7 @@ namespace BRASATEC.ZaldeVia
 
             CStudy oStudy = CGlobalVariables.Singleton.Study;
             this.Text = oStudy.Name;
+            tvStudy.Nodes.Add(m_strStudyKey, "Study");
             UpdateTreeView(oStudy.QuestionManager.GetCiwSize());
             tvStudy.ExpandAll();
             UpdateMenuStatus();
