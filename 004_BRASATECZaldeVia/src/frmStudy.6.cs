@@ -51,6 +51,7 @@ namespace BRASATEC.ZaldeVia
             try
             {
                 CGlobalVariables.Singleton.RecentlyUsedMenuManager.Unregister(ref m_lRecentlyUsedMenuID);
+                Unregister();
 
                 CStudy oStudy = CGlobalVariables.Singleton.Study;
                 if (oStudy != null && oStudy.StudyForm == this)
