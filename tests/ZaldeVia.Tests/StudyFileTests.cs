@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Linq;
+using BRASATEC.ZaldeVia;
+using Xunit;
+
+namespace ZaldeVia.Tests
+{
+    public class StudyFileTests : IDisposable
+    {
+        private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "zv-study-" + Guid.NewGuid().ToString("N"));
+
+        public StudyFileTests()
+        {
+            Directory.CreateDirectory(m_strDir);
+            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
+            CGlobalVariables.Singleton.EventManager = new CEventManager();
+            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
+        }
+
+        public void Dispose()
+        {
+            CGlobalVariables.Singleton.Study = null;
+            Directory.Delete(m_strDir, true);
+        }
+
+        /// <summary>
+        /// As frmZaldeVia.NewStudy: a study set up, registered and created in its file.
+        /// </summary>
+        private static CStudy NewStudy(string strFile)
+        {
+            var oStudy = new CStudy();
+            oStudy.Setup(EStudyMode.Enum.NORMAL);
+            oStudy.Register();
+            CGlobalVariables.Singleton.Study = oStudy;
+            oStudy.NewStudy(strFile);
+            return oStudy;
+        }
+
+        private static void AddQuestion(CStudy oStudy, string strName, string strList)
+        {
+            string strError = "";
+            oStudy.NameManager.AddNameNoVerify(strName, ENameType.Enum.QUESTION, ref strError);
+            oStudy.QuestionManager.Add(new CSelectQuestion { Name = strName, ListName = strList });
+        }
+
+        [Fact]
+        public void NewStudyIsSavedAndLoadedWithQuestionsListsAndExercises()
+        {
+            string strFile = Path.Combine(m_strDir, "shop.brasatec");
+            CStudy oStudy = NewStudy(strFile);
+
+            var oColors = new CPredefinedList("Colors");
+            foreach (string strColor in new[] { "Red", "Green", "Blue" })
+            {
+                oColors.Add(new CListItem { Text = strColor });
+            }
+            oStudy.ListManager.Add(oColors);
+            oStudy.ListManager.Add(new CConstructedList { Name = "Liked", Parent = "Colors", Script = "AIC(Q1)" });
+            AddQuestion(oStudy, "Q1", "Colors");
+            AddQuestion(oStudy, "Q2", "Liked");
+            var oExercise = new CCbcExercise { Name = "Shoes", ExerciseId = oStudy.CBCManager.GetNextExerciseId() };
+            oStudy.CBCManager.Add(oExercise);
+            Assert.True(new CStudyFile().Save(strFile, oStudy));
+            oStudy.TearDown();
+
+            var oLoaded = new CStudy();
+            oLoaded.Setup(EStudyMode.Enum.NORMAL);
+            oLoaded.OpenStudy(strFile);
+
+            var oNames = Enumerable.Range(0, oLoaded.QuestionManager.Count).Select(i => oLoaded.QuestionManager[i].Name).ToList();
+            Assert.Contains("Q1", oNames);
+            Assert.Equal("Liked", ((CSelectQuestion)oLoaded.QuestionManager[oNames.IndexOf("Q2")]).ListName);
+            Assert.Equal(new[] { "Red", "Green", "Blue" }, ((CPredefinedList)oLoaded.ListManager.GetListByName("Colors")).Select(i => i.Text));
+            Assert.Equal("Colors", oLoaded.ListManager.GetParentListByName("Liked").Name);
+            Assert.Equal("Shoes", Assert.Single(Enumerable.Range(0, oLoaded.CBCManager.Count).Select(oLoaded.CBCManager.GetExercise)).Name);
+        }
+
+        [Fact]
+        public void StudyVerifyReportsDuplicateQuestionName()
+        {
+            CStudy oStudy = NewStudy(Path.Combine(m_strDir, "dup.brasatec"));
+            var oColors = new CPredefinedList("Colors");
+            oColors.Add(new CListItem { Text = "Red" });
+            oStudy.ListManager.Add(oColors);
+            AddQuestion(oStudy, "Q1", "Colors");
+            string strError = "";
+            Assert.False(oStudy.NameManager.AddNameIfVerified("Q1", ENameType.Enum.QUESTION, ref strError));
+            // A duplicate that gets past the name check (as from a study file) is caught by the verify.
+            oStudy.QuestionManager.Add(new CSelectQuestion { Name = "Q1", ListName = "Colors" });
+
+            Assert.True(oStudy.StudyVerify(out CVerifyResultCollection oResults));
+            Assert.Contains(oResults, r => r.ErrorLevel == 2 && r.ErrorMessage.Contains("Q1"));
+        }
+    }
+}
