@@ -61,6 +61,9 @@ namespace ZaldeVia.Tests
             AddQuestion(oStudy, "Q2", "Liked");
             var oExercise = new CCbcExercise { Name = "Shoes", ExerciseId = oStudy.CBCManager.GetNextExerciseId() };
             oStudy.CBCManager.Add(oExercise);
+            oExercise.Analysis = (CCbcExerciseAna)oExercise.CreateExerciseAna();
+            oExercise.Analysis.HBSettings.NumBurnInIterations.Value = 1234;
+            oExercise.Analysis.HBSettings.CovariatesSettings.PriorVariance.Value = 0.5;
             Assert.True(new CStudyFile().Save(strFile, oStudy));
             oStudy.TearDown();
 
@@ -73,7 +76,10 @@ namespace ZaldeVia.Tests
             Assert.Equal("Liked", ((CSelectQuestion)oLoaded.QuestionManager[oNames.IndexOf("Q2")]).ListName);
             Assert.Equal(new[] { "Red", "Green", "Blue" }, ((CPredefinedList)oLoaded.ListManager.GetListByName("Colors")).Select(i => i.Text));
             Assert.Equal("Colors", oLoaded.ListManager.GetParentListByName("Liked").Name);
-            Assert.Equal("Shoes", Assert.Single(Enumerable.Range(0, oLoaded.CBCManager.Count).Select(oLoaded.CBCManager.GetExercise)).Name);
+            var oLoadedExercise = (CCbcExercise)Assert.Single(Enumerable.Range(0, oLoaded.CBCManager.Count).Select(oLoaded.CBCManager.GetExercise));
+            Assert.Equal("Shoes", oLoadedExercise.Name);
+            Assert.Equal(oExercise.Analysis.HBSettings, oLoadedExercise.Analysis.HBSettings);
+            Assert.Equal(0.5, oLoadedExercise.Analysis.HBSettings.CovariatesSettings.PriorVariance.Value);
         }
 
         [Fact]
