@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using BRASATEC.ZaldeVia;
+using Xunit;
+
+namespace ZaldeVia.Tests
+{
+    public class TestMenuTests
+    {
+        /// <summary>
+        /// Test > Generate Data's path: the test copy's survey script is answered by the data
+        /// generator, and the respondents land in the test copy's database.
+        /// </summary>
+        [Fact]
+        public void TestStudyFindsGeneratedRespondentsInTheDatabase()
+        {
+            string strFolder = Path.Combine(Path.GetTempPath(), "zvtm" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(strFolder);
+            CGlobalVariables.Singleton.EventManager = new CEventManager();
+            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
+            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
+            CStudy oStudy = new CStudy();
+            oStudy.Setup(EStudyMode.Enum.NORMAL);
+            CGlobalVariables.Singleton.Study = oStudy;
+            oStudy.NewStudy(Path.Combine(strFolder, "tmstudy.brasatec"));
+            oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
+            oStudy.QuestionManager.Add(new CQuestion { QuestionType = EQuestionType.Enum.PAGE_BREAK });
+            oStudy.QuestionManager.Add(new COpenEndQuestion { Name = "Why" });
+
+            CTestManager oTestManager = new CTestManager();
+            try
+            {
+                oTestManager.TestStudy(null, null, oStudy, 3, new Dictionary<string, List<string>>());
+
+                Assert.Equal("", oTestManager.Errors);
+                DataTable oData = oTestManager.GetTestData(oStudy.Name);
+                Assert.Equal(3, oData.Rows.Count);
+                Assert.All(oData.Rows.Cast<DataRow>(), r => Assert.InRange(Convert.ToInt32(r["Age"]), 0, 100));
+                Assert.All(oData.Rows.Cast<DataRow>(), r => Assert.Equal(5L, Convert.ToInt64(r["sys_RespStatus"])));
+            }
+            finally
+            {
+                CGlobalVariables.Singleton.Study = null;
+                Directory.Delete(strFolder, true);
+                if (Directory.Exists(oTestManager.StudyPath))
+                {
+                    Directory.Delete(oTestManager.StudyPath, true);
+                }
+            }
+        }
+    }
+}
