@@ -17,7 +17,10 @@ namespace ZaldeVia.Tests
         [Fact]
         public void TestStudyFindsGeneratedRespondentsInTheDatabase()
         {
-            string strFolder = Path.Combine(Path.GetTempPath(), "zvtm" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            // The study writes some paths with backslashes (MONO_IOMAP maps them); without it those
+            // files land beside the study folder, so both go in one folder that is deleted after.
+            string strTemp = Path.Combine(Path.GetTempPath(), "zvtm" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            string strFolder = Path.Combine(strTemp, "study");
             Directory.CreateDirectory(strFolder);
             CGlobalVariables.Singleton.EventManager = new CEventManager();
             CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
@@ -44,7 +47,7 @@ namespace ZaldeVia.Tests
             finally
             {
                 CGlobalVariables.Singleton.Study = null;
-                Directory.Delete(strFolder, true);
+                Directory.Delete(strTemp, true);
                 if (Directory.Exists(oTestManager.StudyPath))
                 {
                     Directory.Delete(oTestManager.StudyPath, true);
