@@ -15,7 +15,8 @@ namespace BRASATEC.ZaldeVia
     /// in the local web server's folder (ApachePath\STUDY, served at localhost on LocalWebPortNumber);
     /// Generate Data uses CTestManager's test copy in the temp folder, whose answers Download Data
     /// brings into the study's data and Reset removes again. A test copy holds the survey runtime's
-    /// scripts (SurveyRuntime\*.pl beside the program) and the questionnaire, admin\STUDY_qst.cgi.
+    /// scripts (SurveyRuntime\*.pl beside the program) and the questionnaire, admin\STUDY_qst.cgi
+    /// (its list names in admin\STUDY_lists.txt).
     /// </summary>
     public static partial class GlobalMethods
     {
@@ -58,6 +59,9 @@ namespace BRASATEC.ZaldeVia
             {
                 oWriter.WriteQst(oStudy, Path.Combine(strAdminPath, oStudy.Name + "_qst.cgi"), bForCapi, TestLayoutVersion, TestPasswordVersion);
             }
+            // The questionnaire's list section holds the lists in the study's order without their
+            // names, which questions use; the survey runtime reads the names from this file.
+            File.WriteAllLines(Path.Combine(strAdminPath, oStudy.Name + "_lists.txt"), Enumerable.Range(0, oStudy.ListManager.Count).Select(i => oStudy.ListManager[i].Name));
         }
 
         /// <summary>

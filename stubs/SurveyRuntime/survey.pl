@@ -1,9 +1,9 @@
 #!/usr/bin/perl
 # Stands in for the survey runtime that a published survey runs on its web server (the survey's CGI
 # script). It reads the questionnaire the program writes (admin/STUDY_qst.cgi beside it, CQstWriter's
-# format), serves each page's questions as an HTML form whose fields carry the names the program's
-# data generator answers (CDataGeneratorResponder), describes the page's data fields for it in a
-# <script id="zv_fields"> block, and stores the answers in admin/STUDY.sqlite, table STUDY_data1 (one
+# format, with the list names in admin/STUDY_lists.txt), serves each page's questions as an HTML
+# form whose fields carry the names the program's data generator answers (CDataGeneratorResponder),
+# describes the page's data fields for it in a <script id="zv_fields"> block, and stores the answers in admin/STUDY.sqlite, table STUDY_data1 (one
 # row a respondent), where CTestManager.GetTestData reads them. Needs DBI and DBD::SQLite.
 # Form fields: zv_resp (respondent number) and zv_page (the page answered) are hidden; no zv_resp
 # starts a new respondent. zv_test carries the test-mode settings (CRunSurveyOptions.ToPerlTestModeSettings):
@@ -63,6 +63,7 @@ sub read_questionnaire {
     %K = $head[6] ? %CODE : map { $_ => $_ } keys %CODE;
     my @off = map { $_ + 0 } split /,/, $offsets;
     my $lists = $off[0] ? section($all, $off[0]) : {};
+    $lists = list_names($lists, dirname($file) . "/$head[0]_lists.txt") if ref $lists eq 'ARRAY';
     my @pages;
     for my $pg (@{ section($all, length($header) + length($offsets) + 2) }) {
         my @quests;
@@ -104,10 +105,21 @@ sub question {
     return $q;
 }
 
-# [value, text] of a list's items; the list section holds the lists by name.
+# The list section holds the lists in the study's order, without names; the program writes their
+# names, one a line in that order, beside the questionnaire (STUDY_lists.txt). Returns them by name.
+sub list_names {
+    my ($lists, $file) = @_;
+    open my $fh, '<:encoding(UTF-8)', $file or return {};
+    chomp(my @names = <$fh>);
+    close $fh;
+    s/\r$// for @names;
+    return { map { $names[$_] => $lists->[$_] } grep { defined $names[$_] } 0 .. $#$lists };
+}
+
+# [value, text] of a list's items; the lists are keyed by name.
 sub list_items {
     my ($lists, $name) = @_;
-    my $list = ref $lists eq 'ARRAY' ? undef : $lists->{ $name // '' };
+    my $list = $lists->{ $name // '' };
     return [] unless $list;
     $list = $lists->{ $list->{ $K{parent} } } if !$list->{ $K{items} } && $list->{ $K{parent} };
     my $i = 0;

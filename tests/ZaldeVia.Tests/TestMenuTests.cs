@@ -29,7 +29,14 @@ namespace ZaldeVia.Tests
             oStudy.Setup(EStudyMode.Enum.NORMAL);
             CGlobalVariables.Singleton.Study = oStudy;
             oStudy.NewStudy(Path.Combine(strFolder, "tmstudy.brasatec"));
+            CPredefinedList oColors = new CPredefinedList("Colors");
+            foreach (string strColor in new[] { "Red", "Green", "Blue" })
+            {
+                oColors.Add(new CListItem { Text = strColor });
+            }
+            oStudy.ListManager.Add(oColors);
             oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
+            oStudy.QuestionManager.Add(new CSelectQuestion { Name = "Color", ListName = "Colors", SelectType = ESelectQuestionType.Enum.RADIO });
             oStudy.QuestionManager.Add(new CQuestion { QuestionType = EQuestionType.Enum.PAGE_BREAK });
             oStudy.QuestionManager.Add(new COpenEndQuestion { Name = "Why" });
 
@@ -42,6 +49,7 @@ namespace ZaldeVia.Tests
                 DataTable oData = oTestManager.GetTestData(oStudy.Name);
                 Assert.Equal(3, oData.Rows.Count);
                 Assert.All(oData.Rows.Cast<DataRow>(), r => Assert.InRange(Convert.ToInt32(r["Age"]), 0, 100));
+                Assert.All(oData.Rows.Cast<DataRow>(), r => Assert.InRange(Convert.ToInt32(r["Color"]), 1, 3));
                 Assert.All(oData.Rows.Cast<DataRow>(), r => Assert.Equal(5L, Convert.ToInt64(r["sys_RespStatus"])));
             }
             finally
