@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using BRASATEC.ZaldeVia;
 using Xunit;
 
+// The tests share the program's singletons (CGlobalVariables) and its settings files.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ZaldeVia.Tests
 {
     public class EventManagerTests
