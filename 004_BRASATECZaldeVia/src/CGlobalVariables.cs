@@ -19,8 +19,8 @@ namespace BRASATEC.ZaldeVia
     {
         private CGlobalVariables()
         {
-            ApachePath = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "LocalWeb");
-            ApplicationPath = Path.GetDirectoryName(Application.ExecutablePath);
+            ApachePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LocalWeb");
+            ApplicationPath = AppDomain.CurrentDomain.BaseDirectory;
             CurrentDirectory = "";
             CurrentGraphicsDirectory = "";
             DataSettings = new CDataSettings();
@@ -46,7 +46,7 @@ namespace BRASATEC.ZaldeVia
         static SyntaxLanguage LoadLanguageFromXml(string strXMLFile)
         {
             SyntaxEditor edit = new SyntaxEditor();
-            edit.Document.LoadLanguageFromXml(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "Resources", strXMLFile), 0);
+            edit.Document.LoadLanguageFromXml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", strXMLFile), 0);
             SyntaxLanguage oLang = edit.Document.Language;
 
             return oLang;

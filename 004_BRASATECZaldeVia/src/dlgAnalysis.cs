@@ -24,6 +24,7 @@ namespace BRASATEC.ZaldeVia
         private string m_strComputeCaption = "Compute";
         private bool m_bComputing;
         private bool m_bCancelRequested;
+        private BRASATEC.ZaldeVia.Data.RespondentsDataTable m_oOpenedData;
 
         public dlgAnalysis()
         {
@@ -49,6 +50,7 @@ namespace BRASATEC.ZaldeVia
 
             Load += dlgAnalysis_Load;
             FormClosing += dlgAnalysis_FormClosing;
+            FormClosed += dlgAnalysis_FormClosed;
             cboExercise.SelectedIndexChanged += (sender, e) => UpdateButtons();
             cmdSettings.Click += cmdSettings_Click;
             cmdCompute.Click += cmdCompute_Click;
@@ -194,8 +196,19 @@ namespace BRASATEC.ZaldeVia
 
         #region Events
 
+        /// <summary>
+        /// The settings screens and the analyzers read the study's data through
+        /// RespondentsDataTable.ActiveRespondentsDataTable; while none is open, the dialog opens the
+        /// study's data file as the active table and closes it again in FormClosed.
+        /// </summary>
         private void dlgAnalysis_Load(object sender, EventArgs e)
         {
+            if (BRASATEC.ZaldeVia.Data.RespondentsDataTable.ActiveRespondentsDataTable == null)
+            {
+                m_oOpenedData = BRASATEC.ZaldeVia.Data.RespondentsDataTable.GetRespondentsDataTable();
+                BRASATEC.ZaldeVia.Data.RespondentsDataTable.ActiveRespondentsDataTable = m_oOpenedData;
+            }
+
             cboExercise.Items.Clear();
             for (int i = 0; i < ExerciseMgr.Count; i++)
             {
@@ -298,6 +311,16 @@ namespace BRASATEC.ZaldeVia
             {
                 m_bCancelRequested = true;
                 e.Cancel = true;
+            }
+        }
+
+        private void dlgAnalysis_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            if (m_oOpenedData != null)
+            {
+                BRASATEC.ZaldeVia.Data.RespondentsDataTable.ActiveRespondentsDataTable = null;
+                m_oOpenedData.Dispose();
+                m_oOpenedData = null;
             }
         }
 

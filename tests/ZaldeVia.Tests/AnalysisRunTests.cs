@@ -1,0 +1,191 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using BRASATEC.ZaldeVia;
+using BRASATEC.ZaldeVia.Data;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+using Xunit;
+
+namespace ZaldeVia.Tests
+{
+    /// <summary>
+    /// Analyses run as frmStudy.HandleAnalysisClick runs them: the analysis dialog with the
+    /// analyzer, Compute on the first exercise. The program runs as its demo; CBC counts and
+    /// logit are allowed there on a study that is not a sample study with up to 5 respondents.
+    /// </summary>
+    public class AnalysisRunTests : IDisposable
+    {
+        private readonly string m_strFolder;
+        private readonly CStudy m_oStudy;
+
+        /// <summary>
+        /// A new study "shoes" with a CBC exercise of two attributes (Brand: A/B, Color: Red/Blue),
+        /// two fixed tasks of two concepts each, no None, and four respondents.
+        /// Task 1 shows A-Red vs B-Blue, task 2 shows A-Blue vs B-Red.
+        /// </summary>
+        public AnalysisRunTests()
+        {
+            m_strFolder = Path.Combine(Path.GetTempPath(), "zvan" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(m_strFolder);
+            CGlobalVariables.Singleton.EventManager = new CEventManager();
+            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
+            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
+            m_oStudy = new CStudy();
+            m_oStudy.Setup(EStudyMode.Enum.NORMAL);
+            CGlobalVariables.Singleton.Study = m_oStudy;
+            m_oStudy.NewStudy(Path.Combine(m_strFolder, "shoes.brasatec"));
+
+            var oExercise = new CCbcExercise { Name = "shoes", NoneOption = ENoneAlternative.Enum.DO_NOT_INCLUDE };
+            oExercise.ConceptsPerTask = 2;
+            string[][] aLevels = { new[] { "A", "B" }, new[] { "Red", "Blue" } };
+            string[] aAtts = { "Brand", "Color" };
+            for (int a = 0; a < 2; a++)
+            {
+                oExercise.AttManager.Add(new CAttribute { Text = aAtts[a] });
+                foreach (string strLevel in aLevels[a])
+                {
+                    oExercise.AttManager.AddLevel(new CLevel { Text = strLevel }, a);
+                }
+            }
+            string strError = "";
+            m_oStudy.NameManager.AddNameNoVerify(oExercise.Name, ENameType.Enum.EXERCISE, ref strError);
+            m_oStudy.CBCManager.Add(oExercise);
+            oExercise.SetChoiceTasks(EQuestionType.Enum.CBC_FIXED_TASK, 2, -1);
+            oExercise.FixedTaskDesignManager.SetNumConjointTasks(2);
+            oExercise.FixedTaskDesignManager.SetNumConjointConcepts(2, 2);
+            int[][][] aDesign = { new[] { new[] { 0, 0 }, new[] { 1, 1 } }, new[] { new[] { 0, 1 }, new[] { 1, 0 } } };
+            for (int t = 0; t < 2; t++)
+                for (int c = 0; c < 2; c++)
+                    for (int a = 0; a < 2; a++)
+                        oExercise.FixedTaskDesignManager[t][c][a] = aDesign[t][c][a];
+
+            // New settings leave fixed tasks out (holdouts); the settings' task filter takes them in.
+            var oExerciseAna = (CCbcExerciseAna)oExercise.CreateExerciseAna();
+            oExerciseAna.TasksNotIncluded.Clear();
+            m_oStudy.CBCManager.SetExerciseAnaById(oExercise.ExerciseId, oExerciseAna);
+        }
+
+        /// <summary>
+        /// Writes the respondents' answers (the concept chosen in each fixed task) to the study's data.
+        /// </summary>
+        private void AddRespondents(int[][] aChoices)
+        {
+            using (RespondentsDataTable oData = RespondentsDataTable.GetRespondentsDataTable())
+            {
+                string[] aColumns = { "sys_RespNum", "sys_RespStatus", "sys_CBCDesignID_shoes", "sys_CBCVersion_shoes", "shoes_Fixed1", "shoes_Fixed2" };
+                foreach (string strColumn in aColumns)
+                {
+                    oData.AddColumn(new DataColumn(strColumn, typeof(long)), strColumn.StartsWith("sys_") ? RespondentsDataTable.VariableType.AutoField : RespondentsDataTable.VariableType.Collected);
+                }
+                for (int r = 0; r < aChoices.Length; r++)
+                {
+                    string[] astrValues = new string[oData.ColumnCount];
+                    foreach (DataColumn oColumn in oData.Schema.Columns)
+                    {
+                        int i = Array.IndexOf(aColumns, oColumn.ColumnName);
+                        string strValue = i == 0 ? (r + 1).ToString() : i == 1 ? "5" : i <= 3 ? "1" : aChoices[r][i - 4].ToString();
+                        astrValues[Convert.ToInt32(oColumn.ExtendedProperties["data_index"])] = strValue;
+                    }
+                    oData.AddRespondent(r + 1, astrValues);
+                }
+                oData.Commit();
+            }
+        }
+
+        /// <summary>
+        /// Opens the analysis dialog as HandleAnalysisClick does, presses Compute and closes the
+        /// results window and any message the analysis shows; returns the texts of the messages.
+        /// </summary>
+        private static string Run(IAnalyzer oAnalyzer, EAnalysisSettings.Enum enumSettingsUI, string strComputeCaption)
+        {
+            string strMessages = "";
+            using (var oTimer = new Timer { Interval = 200 })
+            using (var dlgSettings = new dlgAnalysis
+            {
+                Analyzer = oAnalyzer,
+                ComputeCaption = strComputeCaption,
+                SettingsUI = enumSettingsUI,
+                ExerciseMgr = CGlobalVariables.Singleton.Study.CBCManager,
+                ExerciseAnaMgr = CGlobalVariables.Singleton.Study.CBCManager
+            })
+            {
+                oTimer.Tick += (s, e) =>
+                {
+                    foreach (Form oForm in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (oForm is dlgAnalysisResults)
+                        {
+                            oForm.Close();
+                        }
+                        else if (oForm != dlgSettings && oForm.Modal)
+                        {
+                            // Mono's message box keeps its text in a field, not in a control.
+                            strMessages += oForm.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(oForm) + "\n";
+                            oForm.Close();
+                        }
+                    }
+                };
+                dlgSettings.Shown += (s, e) =>
+                {
+                    oTimer.Start();
+                    dlgSettings.Controls.OfType<Button>().Single(b => b.Text == strComputeCaption).PerformClick();
+                    dlgSettings.Close();
+                };
+                dlgSettings.ShowDialog();
+                (oAnalyzer as IDisposable)?.Dispose();
+            }
+            return strMessages;
+        }
+
+        private static ISheet OpenSheet(string strFile)
+        {
+            using (var oStream = File.OpenRead(strFile))
+            {
+                return new XSSFWorkbook(oStream).GetSheetAt(0);
+            }
+        }
+
+        private static string Cell(ISheet oSheet, int iRow, int iCol)
+        {
+            ICell oCell = oSheet.GetRow(iRow)?.GetCell(iCol);
+            return oCell == null ? "" : oCell.CellType == CellType.Numeric ? oCell.NumericCellValue.ToString() : oCell.StringCellValue;
+        }
+
+        /// <summary>
+        /// Brand A is chosen in 6 of its 8 showings (0.75), Red in 4 of 8 (0.5).
+        /// </summary>
+        [Fact]
+        public void CbcCountsReportGivesChoiceProportions()
+        {
+            AddRespondents(new[] { new[] { 1, 1 }, new[] { 1, 1 }, new[] { 2, 1 }, new[] { 1, 2 } });
+
+            string strMessages = Run(new CCBCCounts(), EAnalysisSettings.Enum.CBC_COUNTS, "Compute");
+
+            string strFile = Path.Combine(m_strFolder, "shoes_counts", "shoes_counts_report.xlsx");
+            Assert.True(File.Exists(strFile), strMessages);
+            ISheet oSheet = OpenSheet(strFile);
+            var oLabels = Enumerable.Range(0, oSheet.LastRowNum + 1).Select(r => Cell(oSheet, r, 0)).ToList();
+            int iA = oLabels.IndexOf("A");
+            int iRed = oLabels.IndexOf("Red");
+            Assert.Equal("4", Cell(oSheet, iA - 1, 1));
+            Assert.Equal(0.75, double.Parse(Cell(oSheet, iA, 1)), 3);
+            Assert.Equal(0.25, double.Parse(Cell(oSheet, iA + 1, 1)), 3);
+            Assert.Equal(0.5, double.Parse(Cell(oSheet, iRed, 1)), 3);
+        }
+
+        public void Dispose()
+        {
+            CGlobalVariables.Singleton.Study = null;
+            try
+            {
+                Directory.Delete(m_strFolder, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
