@@ -176,6 +176,25 @@ namespace ZaldeVia.Tests
             Assert.Equal(0.5, double.Parse(Cell(oSheet, iRed, 1)), 3);
         }
 
+        /// <summary>
+        /// Concept 1 is chosen in 3 of 4 answers to both tasks; Brand and Color each differ in
+        /// both tasks, so the logit effects are A = ln(3)/2 and Red = 0.
+        /// </summary>
+        [Fact]
+        public void CbcLogitReportGivesUtilities()
+        {
+            AddRespondents(new[] { new[] { 1, 1 }, new[] { 1, 1 }, new[] { 2, 1 }, new[] { 1, 2 } });
+
+            string strMessages = Run(new CCBCLogit(), EAnalysisSettings.Enum.CBC_LOGIT, "Calculate");
+
+            string strFile = Path.Combine(m_strFolder, "shoes_logit", "shoes_logit_report.xlsx");
+            Assert.True(File.Exists(strFile), strMessages);
+            ISheet oSheet = OpenSheet(strFile);
+            var oLabels = Enumerable.Range(0, oSheet.LastRowNum + 1).Select(r => Cell(oSheet, r, 0)).ToList();
+            Assert.Equal(Math.Log(3) / 2, double.Parse(Cell(oSheet, oLabels.IndexOf("A"), 1)), 4);
+            Assert.Equal(0, double.Parse(Cell(oSheet, oLabels.IndexOf("Red"), 1)), 4);
+        }
+
         public void Dispose()
         {
             CGlobalVariables.Singleton.Study = null;
