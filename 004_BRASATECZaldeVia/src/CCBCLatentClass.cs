@@ -135,9 +135,9 @@ namespace BRASATEC.ZaldeVia
 
         public override void Dispose()
         {
-            m_oProgressForm.Dispose();
-            m_oAnalysisDlg.Dispose();
-            m_oResults.Dispose();
+            m_oProgressForm?.Dispose();
+            m_oAnalysisDlg?.Dispose();
+            m_oResults?.Dispose();
         }
 
         private bool MakeLatentClassBuildFile(List<IQuestion> oConjointTasks, CCBCDesignFile oDesignFile)

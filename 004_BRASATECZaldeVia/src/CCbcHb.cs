@@ -186,7 +186,7 @@ namespace BRASATEC.ZaldeVia
 
         public override void Dispose()
         {
-            m_oAnalysisDlg.Dispose();
+            m_oAnalysisDlg?.Dispose();
         }
 
         private void CreateValFile()

@@ -96,21 +96,13 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
-        /// Opens the analysis dialog as HandleAnalysisClick does, presses Compute and closes the
-        /// results window and any message the analysis shows; returns the texts of the messages.
+        /// Runs fAction with a timer that closes every message box the program shows, and returns
+        /// the messages' texts.
         /// </summary>
-        private static string Run(IAnalyzer oAnalyzer, EAnalysisSettings.Enum enumSettingsUI, string strComputeCaption)
+        private static string CloseMessages(Action fAction, Func<Form, bool> fKeep)
         {
             string strMessages = "";
             using (var oTimer = new Timer { Interval = 200 })
-            using (var dlgSettings = new dlgAnalysis
-            {
-                Analyzer = oAnalyzer,
-                ComputeCaption = strComputeCaption,
-                SettingsUI = enumSettingsUI,
-                ExerciseMgr = CGlobalVariables.Singleton.Study.CBCManager,
-                ExerciseAnaMgr = CGlobalVariables.Singleton.Study.CBCManager
-            })
             {
                 oTimer.Tick += (s, e) =>
                 {
@@ -120,7 +112,7 @@ namespace ZaldeVia.Tests
                         {
                             oForm.Close();
                         }
-                        else if (oForm != dlgSettings && oForm.Modal)
+                        else if (oForm.Modal && !fKeep(oForm))
                         {
                             // Mono's message box keeps its text in a field, not in a control.
                             strMessages += oForm.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(oForm) + "\n";
@@ -128,16 +120,41 @@ namespace ZaldeVia.Tests
                         }
                     }
                 };
+                oTimer.Start();
+                fAction();
+            }
+            return strMessages;
+        }
+
+        /// <summary>
+        /// Opens the analysis dialog as HandleAnalysisClick does, presses Compute and closes the
+        /// results window and any message the analysis shows; returns the texts of the messages.
+        /// </summary>
+        private static string Run(IAnalyzer oAnalyzer, EAnalysisSettings.Enum enumSettingsUI, string strComputeCaption)
+        {
+            using (var dlgSettings = new dlgAnalysis
+            {
+                Analyzer = oAnalyzer,
+                ComputeCaption = strComputeCaption,
+                SettingsUI = enumSettingsUI,
+                ExerciseMgr = CGlobalVariables.Singleton.Study.CBCManager,
+                ExerciseAnaMgr = CGlobalVariables.Singleton.Study.CBCManager
+            })
+            {
                 dlgSettings.Shown += (s, e) =>
                 {
-                    oTimer.Start();
                     dlgSettings.Controls.OfType<Button>().Single(b => b.Text == strComputeCaption).PerformClick();
                     dlgSettings.Close();
                 };
-                dlgSettings.ShowDialog();
-                (oAnalyzer as IDisposable)?.Dispose();
+                try
+                {
+                    return CloseMessages(() => dlgSettings.ShowDialog(), f => f == dlgSettings);
+                }
+                finally
+                {
+                    (oAnalyzer as IDisposable)?.Dispose();
+                }
             }
-            return strMessages;
         }
 
         private static ISheet OpenSheet(string strFile)
