@@ -73,20 +73,31 @@ namespace ZaldeVia.Tests
         /// </summary>
         private void AddRespondents(int[][] aChoices)
         {
+            WriteData(new[] { "sys_CBCDesignID_shoes", "sys_CBCVersion_shoes", "shoes_Fixed1", "shoes_Fixed2" },
+                aChoices.Select(a => new object[] { 1L, 1L, (long)a[0], (long)a[1] }).ToArray());
+        }
+
+        /// <summary>
+        /// Writes one respondent a row (numbered from 1, status 5 = complete) with the given columns'
+        /// values to the study's data; a string value makes a text column.
+        /// </summary>
+        private static void WriteData(string[] aColumns, object[][] aRows)
+        {
+            aColumns = new[] { "sys_RespNum", "sys_RespStatus" }.Concat(aColumns).ToArray();
             using (RespondentsDataTable oData = RespondentsDataTable.GetRespondentsDataTable())
             {
-                string[] aColumns = { "sys_RespNum", "sys_RespStatus", "sys_CBCDesignID_shoes", "sys_CBCVersion_shoes", "shoes_Fixed1", "shoes_Fixed2" };
-                foreach (string strColumn in aColumns)
+                for (int i = 0; i < aColumns.Length; i++)
                 {
-                    oData.AddColumn(new DataColumn(strColumn, typeof(long)), strColumn.StartsWith("sys_") ? RespondentsDataTable.VariableType.AutoField : RespondentsDataTable.VariableType.Collected);
+                    Type oType = i < 2 ? typeof(long) : aRows[0][i - 2].GetType();
+                    oData.AddColumn(new DataColumn(aColumns[i], oType), aColumns[i].StartsWith("sys_") ? RespondentsDataTable.VariableType.AutoField : RespondentsDataTable.VariableType.Collected);
                 }
-                for (int r = 0; r < aChoices.Length; r++)
+                for (int r = 0; r < aRows.Length; r++)
                 {
                     string[] astrValues = new string[oData.ColumnCount];
                     foreach (DataColumn oColumn in oData.Schema.Columns)
                     {
                         int i = Array.IndexOf(aColumns, oColumn.ColumnName);
-                        string strValue = i == 0 ? (r + 1).ToString() : i == 1 ? "5" : i <= 3 ? "1" : aChoices[r][i - 4].ToString();
+                        string strValue = i == 0 ? (r + 1).ToString() : i == 1 ? "5" : aRows[r][i - 2].ToString();
                         astrValues[Convert.ToInt32(oColumn.ExtendedProperties["data_index"])] = strValue;
                     }
                     oData.AddRespondent(r + 1, astrValues);
@@ -130,15 +141,16 @@ namespace ZaldeVia.Tests
         /// Opens the analysis dialog as HandleAnalysisClick does, presses Compute and closes the
         /// results window and any message the analysis shows; returns the texts of the messages.
         /// </summary>
-        private static string Run(IAnalyzer oAnalyzer, EAnalysisSettings.Enum enumSettingsUI, string strComputeCaption)
+        private static string Run(IAnalyzer oAnalyzer, EAnalysisSettings.Enum enumSettingsUI, string strComputeCaption,
+            IExerciseManager oExMgr = null, IAnaManager oAnaMgr = null)
         {
             using (var dlgSettings = new dlgAnalysis
             {
                 Analyzer = oAnalyzer,
                 ComputeCaption = strComputeCaption,
                 SettingsUI = enumSettingsUI,
-                ExerciseMgr = CGlobalVariables.Singleton.Study.CBCManager,
-                ExerciseAnaMgr = CGlobalVariables.Singleton.Study.CBCManager
+                ExerciseMgr = oExMgr ?? CGlobalVariables.Singleton.Study.CBCManager,
+                ExerciseAnaMgr = oAnaMgr ?? CGlobalVariables.Singleton.Study.CBCManager
             })
             {
                 dlgSettings.Shown += (s, e) =>
@@ -210,6 +222,61 @@ namespace ZaldeVia.Tests
             var oLabels = Enumerable.Range(0, oSheet.LastRowNum + 1).Select(r => Cell(oSheet, r, 0)).ToList();
             Assert.Equal(Math.Log(3) / 2, double.Parse(Cell(oSheet, oLabels.IndexOf("A"), 1)), 4);
             Assert.Equal(0, double.Parse(Cell(oSheet, oLabels.IndexOf("Red"), 1)), 4);
+        }
+
+        /// <summary>
+        /// A MaxDiff exercise "fruit" on the list Apple, Banana, Cherry, Date: one version of four
+        /// sets of three items. Three respondents pick the first-listed item of a set as best and the
+        /// last as worst, one the other way round, so the scores fall from Apple to Date.
+        /// </summary>
+        [Fact]
+        public void MaxDiffLogitReportOrdersItemScores()
+        {
+            var oList = new CPredefinedList("fruitlist");
+            foreach (string strItem in new[] { "Apple", "Banana", "Cherry", "Date" })
+            {
+                oList.Add(new CListItem { Text = strItem });
+            }
+            m_oStudy.ListManager.Add(oList);
+            var oExercise = new CMaxDiffExercise { Name = "fruit", ListName = "fruitlist", ExerciseId = m_oStudy.MaxDiffManager.GetNextExerciseId() };
+            oExercise.DesignParams.NumItems = 4;
+            oExercise.DesignParams.NumItemsPerSet = 3;
+            oExercise.DesignParams.NumVersions = 1;
+            string strError = "";
+            m_oStudy.NameManager.AddNameNoVerify(oExercise.Name, ENameType.Enum.EXERCISE, ref strError);
+            m_oStudy.MaxDiffManager.Add(oExercise);
+            m_oStudy.MaxDiffManager.SetQuestions("fruit", 4, 0);
+
+            // The design file as CMaxDiffDesignFile reads it: version, exercise, design, origin
+            // (generated), designer version, then versions, sets, items per set and the items.
+            int[][] aSets = { new[] { 0, 1, 2 }, new[] { 1, 2, 3 }, new[] { 0, 2, 3 }, new[] { 0, 1, 3 } };
+            var oFile = new UTF8File.CoBinaryFile();
+            oFile.Create(m_oStudy.Path + "\\" + m_oStudy.Name + oExercise.DesignFileNameSuffix);
+            foreach (int i in new[] { 1, oExercise.ExerciseId, (int)oExercise.DesignParams.DesignId, 1 })
+            {
+                oFile.WriteInt(i);
+            }
+            oFile.WriteByte(1);
+            foreach (int i in new[] { 1, 4, 3 }.Concat(aSets.SelectMany(a => a)))
+            {
+                oFile.WriteShort((short)i);
+            }
+            oFile.Close();
+
+            string strDesign = "MXD" + oExercise.ExerciseId + "_" + oExercise.DesignParams.DesignId + "_1";
+            var aColumns = new[] { "sys_MXDDesignID_fruit", "sys_MXDVersion_fruit" }.Concat(
+                Enumerable.Range(1, 4).SelectMany(n => new[] { "fruit_" + n + "_b", "fruit_" + n + "_w" })).ToArray();
+            WriteData(aColumns, Enumerable.Range(0, 4).Select(r => new object[] { strDesign, 1L }.Concat(
+                aSets.SelectMany(a => r < 3 ? new object[] { a[0] + 1L, a[2] + 1L } : new object[] { a[2] + 1L, a[0] + 1L })).ToArray()).ToArray());
+
+            string strMessages = Run(new CMaxDiffScoresLogit(), EAnalysisSettings.Enum.MAXDIFF_LOGIT, "Calculate", m_oStudy.MaxDiffManager, m_oStudy.MaxDiffAnaManager);
+
+            string strReport = Path.Combine(m_strFolder, "fruit_scores_logit", "fruit_scores_logit_report.xlsx");
+            Assert.True(File.Exists(strReport), strMessages);
+            ISheet oSheet = OpenSheet(strReport);
+            var oLabels = Enumerable.Range(0, oSheet.LastRowNum + 1).Select(r => Cell(oSheet, r, 0)).ToList();
+            var aScores = new[] { "Apple", "Banana", "Cherry", "Date" }.Select(l => double.Parse(Cell(oSheet, oLabels.IndexOf(l), 1))).ToArray();
+            Assert.True(aScores[0] > aScores[1] && aScores[1] > aScores[2] && aScores[2] > aScores[3], string.Join(" ", aScores));
         }
 
         public void Dispose()
