@@ -123,6 +123,10 @@ namespace ZaldeVia.Tests
                         {
                             oForm.Close();
                         }
+                        else if (oForm is Report2Form)
+                        {
+                            oForm.AcceptButton.PerformClick();
+                        }
                         else if (oForm.Modal && !fKeep(oForm))
                         {
                             // Mono's message box keeps its text in a field, not in a control.
@@ -277,6 +281,43 @@ namespace ZaldeVia.Tests
             var oLabels = Enumerable.Range(0, oSheet.LastRowNum + 1).Select(r => Cell(oSheet, r, 0)).ToList();
             var aScores = new[] { "Apple", "Banana", "Cherry", "Date" }.Select(l => double.Parse(Cell(oSheet, oLabels.IndexOf(l), 1))).ToArray();
             Assert.True(aScores[0] > aScores[1] && aScores[1] > aScores[2] && aScores[2] > aScores[3], string.Join(" ", aScores));
+        }
+
+        /// <summary>
+        /// A CVA exercise "bikes" (Brand: A/B, Color: Red/Blue) of four single-concept tasks, its
+        /// design imported from a CSV as the program imports one, and four respondents' ratings: the
+        /// build succeeds, and the OLS engine, which the demo has no licence for, refuses to unlock.
+        /// </summary>
+        [Fact]
+        public void CvaOlsEndsAtEngineUnlockRefusal()
+        {
+            var oExercise = new CCvaExercise { Name = "bikes", ExerciseId = m_oStudy.CVAManager.GetNextExerciseId() };
+            string[][] aLevels = { new[] { "A", "B" }, new[] { "Red", "Blue" } };
+            for (int a = 0; a < 2; a++)
+            {
+                oExercise.AttManager.Add(new CAttribute { Text = a == 0 ? "Brand" : "Color" });
+                foreach (string strLevel in aLevels[a])
+                {
+                    oExercise.AttManager.AddLevel(new CLevel { Text = strLevel }, a);
+                }
+            }
+            oExercise.DesignParams.TaskType = ECvaWebTaskType.Enum.SINGLE;
+            oExercise.DesignParams.NumTasks = 4;
+            oExercise.DesignParams.NumVersions = 1;
+            string strError = "";
+            m_oStudy.NameManager.AddNameNoVerify(oExercise.Name, ENameType.Enum.EXERCISE, ref strError);
+            m_oStudy.CVAManager.Add(oExercise);
+            m_oStudy.CVAManager.SetExerciseAnaById(oExercise.ExerciseId, oExercise.CreateExerciseAna());
+            string strCsv = Path.Combine(m_strFolder, "bikes_design.csv");
+            File.WriteAllLines(strCsv, new[] { "1,1,1,1,1", "1,2,1,1,2", "1,3,1,2,1", "1,4,1,2,2" });
+            new CCVADesignFile().ImportDesignFile(strCsv, false, Path.Combine(m_oStudy.Path, m_oStudy.Name + oExercise.DesignFileNameSuffix), oExercise);
+            WriteData(new[] { "sys_CVAVersion_bikes", "bikes_1", "bikes_2", "bikes_3", "bikes_4" },
+                Enumerable.Range(0, 4).Select(r => new object[] { 1L, 9L - r, 7L, 5L, 3L + r }).ToArray());
+
+            string strMessages = Run(new CCvaOls(), EAnalysisSettings.Enum.CVA_OLS, "Calculate", m_oStudy.CVAManager, m_oStudy.CVAManager);
+
+            Assert.Contains("The CVA OLS Engine could not be unlocked.", strMessages);
+            Assert.False(File.Exists(Path.Combine(m_strFolder, "bikes_ols", "bikes_ols_report.xlsx")));
         }
 
         public void Dispose()
