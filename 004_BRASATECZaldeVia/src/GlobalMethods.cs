@@ -601,10 +601,14 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Forgets the open study once it has been closed.
+        /// Forgets the open study once it has been closed; its managers stop listening for events.
         /// </summary>
         public static void DestroyGlobalStudy()
         {
+            if (CGlobalVariables.Singleton.Study != null)
+            {
+                CGlobalVariables.Singleton.Study.TearDown();
+            }
             CGlobalVariables.Singleton.Study = null;
         }
 
