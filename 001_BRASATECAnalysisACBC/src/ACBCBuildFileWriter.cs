@@ -115,11 +115,7 @@ namespace BRASATEC.Analysis.ACBC
             if (!string.IsNullOrEmpty(strWarnings))
                 lstWarnings.Add(String.Format("Respondent {0}: {1}", br.ID, strWarnings));
 
-            byte[] abRecord = br.Serialize();
-            lstRecordOffsets.Add(fsRecords.Position);
-            lstIDs.Add(br.ID);
-            fsRecords.Write(BitConverter.GetBytes(abRecord.Length), 0, 4);
-            fsRecords.Write(abRecord, 0, abRecord.Length);
+            StoreRecord(fsRecords, lstRecordOffsets, lstIDs, br.ID, br.Serialize());
 
             iNumTasks += br.Tasks.Length;
             iNumVariables = br.Tasks[0].X.ColumnCount();
@@ -216,6 +212,26 @@ namespace BRASATEC.Analysis.ACBC
 
         private void CloseRecords()
         {
+            DeleteRecords(ref fsRecords, strRecordFile);
+        }
+
+        /// <summary>
+        /// Stores a serialized respondent record (int32 length, then the bytes) at the end of the
+        /// temporary record file, with its offset in the file and its id.
+        /// </summary>
+        internal static void StoreRecord(FileStream fsRecords, List<long> lstRecordOffsets, List<string> lstIDs, string strID, byte[] abRecord)
+        {
+            lstRecordOffsets.Add(fsRecords.Position);
+            lstIDs.Add(strID);
+            fsRecords.Write(BitConverter.GetBytes(abRecord.Length), 0, 4);
+            fsRecords.Write(abRecord, 0, abRecord.Length);
+        }
+
+        /// <summary>
+        /// Closes and deletes the temporary record file, once.
+        /// </summary>
+        internal static void DeleteRecords(ref FileStream fsRecords, string strRecordFile)
+        {
             if (fsRecords != null)
             {
                 fsRecords.Dispose();
@@ -262,7 +278,17 @@ namespace BRASATEC.Analysis.ACBC
 
         private void WriteFile()
         {
-            byte[] abProject = GetProjectSection();
+            WriteBuildFile(strFile, "ACBCBILD", FileVersion, GetProjectSection(), abEngineInfo, lstRecordOffsets, lstIDs, fsRecords);
+        }
+
+        /// <summary>
+        /// Writes a build file of the layout above: strSignature (8 ASCII characters) and uiVersion
+        /// head it, abProject is the project section, abEngineInfo (may be null) the engine
+        /// section; the records come from the temporary record file.
+        /// </summary>
+        internal static void WriteBuildFile(string strFile, string strSignature, uint uiVersion, byte[] abProject, byte[] abEngineInfo,
+            List<long> lstRecordOffsets, List<string> lstIDs, FileStream fsRecords)
+        {
             byte[] abEngine = abEngineInfo ?? new byte[0];
 
             uint uiProjectOffset = 32;
@@ -276,8 +302,8 @@ namespace BRASATEC.Analysis.ACBC
 
             using (BinaryWriter bw = new BinaryWriter(File.Create(strFile)))
             {
-                bw.Write(Encoding.ASCII.GetBytes("ACBCBILD"));
-                bw.Write(FileVersion);
+                bw.Write(Encoding.ASCII.GetBytes(strSignature));
+                bw.Write(uiVersion);
                 bw.Write(uiProjectOffset);
                 bw.Write(uiRespondentDataOffset);
                 bw.Write(uiEngineOffset);
@@ -311,6 +337,34 @@ namespace BRASATEC.Analysis.ACBC
 
         private byte[] GetProjectSection()
         {
+            return GetProjectSection(attinfo, (bw, i) =>
+            {
+                AttributeRankOrder eOrder = attinfo.GetAttributeRankOrder(i);
+                bw.Write((ushort)(eOrder == AttributeRankOrder.Descending ? 0 : eOrder == AttributeRankOrder.Ascending ? 1 : 2));
+
+                int iCode = Array.IndexOf(aeCodingCodes, attinfo.GetAttributeCodingMethod(i));
+                if (iCode < 0)
+                    throw new Exception(String.Format("The coding of attribute {0} cannot be written to a build file.", i + 1));
+                bw.Write((ushort)iCode);
+
+                OmittedLevelOption eOmitted = i < lstOmissions.Count ? lstOmissions[i] : OmittedLevelOption.NoLevelsOmitted;
+                bw.Write((ushort)(eOmitted == OmittedLevelOption.LevelsOmitted ? 1
+                    : eOmitted == OmittedLevelOption.WorstLevelsOmitted ? 2
+                    : eOmitted == OmittedLevelOption.NotAvailableOmitted ? 3 : 0));
+            }, bw =>
+            {
+                bw.Write((byte)(bIncludeScreener ? 1 : 0));
+                bw.Write(iSummedAttribute);
+            });
+        }
+
+        /// <summary>
+        /// The project section: "PROJDATA", its length, the attribute count, per attribute its
+        /// label, what writeAttribute writes of it, and its levels with their values; then the
+        /// interactions and what writeModel writes.
+        /// </summary>
+        internal static byte[] GetProjectSection(IAttributeInfo attinfo, Action<BinaryWriter, int> writeAttribute, Action<BinaryWriter> writeModel)
+        {
             using (MemoryStream ms = new MemoryStream())
             using (BinaryWriter bw = new BinaryWriter(ms))
             {
@@ -321,19 +375,7 @@ namespace BRASATEC.Analysis.ACBC
                 for (int i = 0; i < attinfo.AttributeCount; i++)
                 {
                     WriteString(bw, attinfo.GetAttributeLabel(i));
-
-                    AttributeRankOrder eOrder = attinfo.GetAttributeRankOrder(i);
-                    bw.Write((ushort)(eOrder == AttributeRankOrder.Descending ? 0 : eOrder == AttributeRankOrder.Ascending ? 1 : 2));
-
-                    int iCode = Array.IndexOf(aeCodingCodes, attinfo.GetAttributeCodingMethod(i));
-                    if (iCode < 0)
-                        throw new Exception(String.Format("The coding of attribute {0} cannot be written to a build file.", i + 1));
-                    bw.Write((ushort)iCode);
-
-                    OmittedLevelOption eOmitted = i < lstOmissions.Count ? lstOmissions[i] : OmittedLevelOption.NoLevelsOmitted;
-                    bw.Write((ushort)(eOmitted == OmittedLevelOption.LevelsOmitted ? 1
-                        : eOmitted == OmittedLevelOption.WorstLevelsOmitted ? 2
-                        : eOmitted == OmittedLevelOption.NotAvailableOmitted ? 3 : 0));
+                    writeAttribute(bw, i);
 
                     int iLevels = attinfo.GetAttributeLevelCount(i);
                     double[] adValues = attinfo.GetAttributeLevelValues(i).ToArray();
@@ -354,8 +396,7 @@ namespace BRASATEC.Analysis.ACBC
                     bw.Write(Convert.ToInt16(b));
                 }
 
-                bw.Write((byte)(bIncludeScreener ? 1 : 0));
-                bw.Write(iSummedAttribute);
+                writeModel(bw);
                 bw.Flush();
 
                 byte[] ab = ms.ToArray();

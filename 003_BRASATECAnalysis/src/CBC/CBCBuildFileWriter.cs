@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using BRASATEC.Analysis.ACBC;
 using BRASATEC.Data.CBC;
 using BRASATEC.Data.Conjoint;
 
@@ -127,11 +128,7 @@ namespace BRASATEC.Analysis.CBC
             if (br.Demographics != null)
                 iNumDemographics = Math.Max(iNumDemographics, br.Demographics.Length);
 
-            byte[] abRecord = br.Serialize();
-            lstRecordOffsets.Add(fsRecords.Position);
-            lstIDs.Add(resp.ID ?? "");
-            fsRecords.Write(BitConverter.GetBytes(abRecord.Length), 0, 4);
-            fsRecords.Write(abRecord, 0, abRecord.Length);
+            ACBCBuildFileWriter.StoreRecord(fsRecords, lstRecordOffsets, lstIDs, resp.ID ?? "", br.Serialize());
             iNumTasks += lstTasks.Count;
             return true;
         }
@@ -186,18 +183,7 @@ namespace BRASATEC.Analysis.CBC
 
         private void CloseRecords()
         {
-            if (fsRecords != null)
-            {
-                fsRecords.Dispose();
-                fsRecords = null;
-                try
-                {
-                    File.Delete(strRecordFile);
-                }
-                catch (IOException)
-                {
-                }
-            }
+            ACBCBuildFileWriter.DeleteRecords(ref fsRecords, strRecordFile);
         }
 
         /// <summary>
@@ -236,97 +222,21 @@ namespace BRASATEC.Analysis.CBC
 
         private void WriteFile()
         {
-            byte[] abProject = GetProjectSection();
-            byte[] abEngine = abEngineInfo ?? new byte[0];
-
-            uint uiProjectOffset = 32;
-            uint uiEngineOffset = abEngine.Length > 0 ? uiProjectOffset + (uint)abProject.Length : 0;
-            uint uiRespOffsetOffset = uiProjectOffset + (uint)abProject.Length + (uint)abEngine.Length;
-            byte[][] aabIDs = lstIDs.Select(id => Encoding.UTF8.GetBytes(id)).ToArray();
-            uint uiRespIDOffset = uiRespOffsetOffset + 8 + 4 * (uint)lstIDs.Count;
-            uint uiRespondentDataOffset = uiRespIDOffset + 8 + (uint)aabIDs.Sum(b => 4 + b.Length);
-            uint uiFirstRecord = uiRespondentDataOffset + 16;
-
-            using (BinaryWriter bw = new BinaryWriter(File.Create(strFile)))
-            {
-                bw.Write(Encoding.ASCII.GetBytes("CBC_BILD"));
-                bw.Write(FileVersion);
-                bw.Write(uiProjectOffset);
-                bw.Write(uiRespondentDataOffset);
-                bw.Write(uiEngineOffset);
-                bw.Write(uiRespOffsetOffset);
-                bw.Write(uiRespIDOffset);
-                bw.Write(abProject);
-                bw.Write(abEngine);
-
-                bw.Write(Encoding.ASCII.GetBytes("RESPOFST"));
-                foreach (long lOffset in lstRecordOffsets)
-                    bw.Write(Convert.ToUInt32(uiFirstRecord + lOffset));
-
-                bw.Write(Encoding.ASCII.GetBytes("RESPDTID"));
-                foreach (byte[] abID in aabIDs)
-                {
-                    bw.Write((uint)abID.Length);
-                    bw.Write(abID);
-                }
-
-                bw.Write(Encoding.ASCII.GetBytes("RESPDATA"));
-                bw.Write(Convert.ToUInt32(16 + fsRecords.Length));
-                bw.Write(lstIDs.Count);
-                fsRecords.Flush();
-                fsRecords.Position = 0;
-                bw.Flush();
-                fsRecords.CopyTo(bw.BaseStream);
-            }
+            ACBCBuildFileWriter.WriteBuildFile(strFile, "CBC_BILD", FileVersion, GetProjectSection(), abEngineInfo, lstRecordOffsets, lstIDs, fsRecords);
         }
 
         private byte[] GetProjectSection()
         {
-            using (MemoryStream ms = new MemoryStream())
-            using (BinaryWriter bw = new BinaryWriter(ms))
-            {
-                bw.Write(Encoding.ASCII.GetBytes("PROJDATA"));
-                bw.Write((uint)0);
-                bw.Write(Convert.ToInt16(attinfo.AttributeCount));
-                for (int a = 0; a < attinfo.AttributeCount; a++)
+            return ACBCBuildFileWriter.GetProjectSection(attinfo,
+                (bw, a) => bw.Write((ushort)attinfo.GetAttributeCodingMethod(a)),
+                bw =>
                 {
-                    WriteString(bw, attinfo.GetAttributeLabel(a));
-                    bw.Write((ushort)attinfo.GetAttributeCodingMethod(a));
-                    int iLevels = attinfo.GetAttributeLevelCount(a);
-                    double[] adValues = attinfo.GetAttributeLevelValues(a, false);
-                    bw.Write(Convert.ToInt16(iLevels));
-                    for (int l = 0; l < iLevels; l++)
-                    {
-                        WriteString(bw, attinfo.GetAttributeLevelLabel(a, l));
-                        bw.Write(l < adValues.Length ? adValues[l] : 0.0);
-                    }
-                }
-                bw.Write(Convert.ToInt16(attinfo.InteractionCount));
-                for (int i = 0; i < attinfo.InteractionCount; i++)
-                {
-                    int a1 = 0, a2 = 0;
-                    attinfo.GetInteraction(i, ref a1, ref a2);
-                    bw.Write(Convert.ToInt16(a1));
-                    bw.Write(Convert.ToInt16(a2));
-                }
-                bw.Write((ushort)(EstimatesNone ? eNone : ChoiceTaskNoneOption.DO_NOT_INCLUDE));
-                bw.Write((ushort)eResponse);
-                bw.Write((ushort)eCoding);
-                bw.Write(iNumColumns);
-                bw.Write(iNumDemographics);
-                bw.Flush();
-
-                byte[] ab = ms.ToArray();
-                BitConverter.GetBytes((uint)ab.Length).CopyTo(ab, 8);
-                return ab;
-            }
-        }
-
-        private static void WriteString(BinaryWriter bw, string str)
-        {
-            byte[] ab = Encoding.UTF8.GetBytes(str ?? "");
-            bw.Write(ab.Length);
-            bw.Write(ab);
+                    bw.Write((ushort)(EstimatesNone ? eNone : ChoiceTaskNoneOption.DO_NOT_INCLUDE));
+                    bw.Write((ushort)eResponse);
+                    bw.Write((ushort)eCoding);
+                    bw.Write(iNumColumns);
+                    bw.Write(iNumDemographics);
+                });
         }
     }
 }
