@@ -71,43 +71,11 @@ namespace BRASATEC.ZaldeVia
         /// </summary>
         private void cmdRename_Click(object sender, EventArgs e)
         {
-            string strOldName = Exercise.Name;
             string strNewName;
-            using (var frmRename = new Form())
-            {
-                var txtName = new TextBox { Text = strOldName, Location = new Point(8, 28), Size = new Size(264, 20) };
-                var cmdRenameOK = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(106, 58), Size = new Size(80, 25) };
-                var cmdRenameCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(192, 58), Size = new Size(80, 25) };
-                frmRename.Text = "Rename Exercise";
-                frmRename.ClientSize = new Size(280, 91);
-                frmRename.FormBorderStyle = FormBorderStyle.FixedDialog;
-                frmRename.MinimizeBox = false;
-                frmRename.MaximizeBox = false;
-                frmRename.ShowInTaskbar = false;
-                frmRename.StartPosition = FormStartPosition.CenterParent;
-                frmRename.AcceptButton = cmdRenameOK;
-                frmRename.CancelButton = cmdRenameCancel;
-                frmRename.Controls.AddRange(new Control[] { new Label { Text = "New name for " + strOldName + ":", AutoSize = true, Location = new Point(8, 8) }, txtName, cmdRenameOK, cmdRenameCancel });
-                if (frmRename.ShowDialog(this) != DialogResult.OK)
-                {
-                    return;
-                }
-                strNewName = txtName.Text.Trim();
-            }
-            if (strNewName == "" || strNewName == strOldName)
+            if (!GlobalMethods.RenameQuestion(Exercise.Name, "Rename Exercise", this, out strNewName))
             {
                 return;
             }
-
-            bool bCancel = false;
-            string strError = "";
-            CGlobalVariables.Singleton.EventManager.InitiateQueryMessage(EEventMessage.Enum.RENAME_QUESTION, ref bCancel, ref strError, strOldName, strNewName);
-            if (bCancel)
-            {
-                MessageBox.Show(this, strError, "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                return;
-            }
-            CGlobalVariables.Singleton.EventManager.InitiateActionMessage(EEventMessage.Enum.RENAME_QUESTION, strOldName, strNewName);
             Text = "CBC Exercise Settings - " + Exercise.Name;
         }
 
