@@ -27,28 +27,8 @@ namespace BRASATEC.ZaldeVia
                 throw new ArgumentException("Calibration needs at least two concepts, each with a utility and a rating.");
             }
 
-            int n = adUtilities.Length;
-            double dMeanU = 0.0;
-            double dMeanY = 0.0;
-            for (int i = 0; i < n; i++)
-            {
-                dMeanU += adUtilities[i];
-                dMeanY += adRatings[i];
-            }
-            dMeanU /= n;
-            dMeanY /= n;
-
-            double dSuu = 0.0;
-            double dSuy = 0.0;
-            double dSyy = 0.0;
-            for (int i = 0; i < n; i++)
-            {
-                double dU = adUtilities[i] - dMeanU;
-                double dY = adRatings[i] - dMeanY;
-                dSuu += dU * dU;
-                dSuy += dU * dY;
-                dSyy += dY * dY;
-            }
+            double dMeanU, dMeanY, dSuu, dSuy, dSyy;
+            Regress(adUtilities, adRatings, out dMeanU, out dMeanY, out dSuu, out dSuy, out dSyy);
 
             // When the ratings do not change with the utilities (equal ratings or equal utilities),
             // no utility is tied to the threshold; the None utility is then placed at the concepts'
@@ -96,28 +76,8 @@ namespace BRASATEC.ZaldeVia
                 adLogits[i] = Math.Log(p / (1.0 - p));
             }
 
-            int n = adConceptUtilities.Length;
-            double dMeanU = 0.0;
-            double dMeanY = 0.0;
-            for (int i = 0; i < n; i++)
-            {
-                dMeanU += adConceptUtilities[i];
-                dMeanY += adLogits[i];
-            }
-            dMeanU /= n;
-            dMeanY /= n;
-
-            double dSuu = 0.0;
-            double dSuy = 0.0;
-            double dSyy = 0.0;
-            for (int i = 0; i < n; i++)
-            {
-                double dU = adConceptUtilities[i] - dMeanU;
-                double dY = adLogits[i] - dMeanY;
-                dSuu += dU * dU;
-                dSuy += dU * dY;
-                dSyy += dY * dY;
-            }
+            double dMeanU, dMeanY, dSuu, dSuy, dSyy;
+            Regress(adConceptUtilities, adLogits, out dMeanU, out dMeanY, out dSuu, out dSuy, out dSyy);
 
             // Without variation there is no slope to rescale by; the utilities stay as they are.
             if (dSuu == 0.0 || dSyy == 0.0)
@@ -133,6 +93,36 @@ namespace BRASATEC.ZaldeVia
             for (int i = 0; i < adUtilities.Length; i++)
             {
                 adUtilities[i] = adUtilities[i] * dSlope + dShare;
+            }
+        }
+
+        /// <summary>
+        /// The means of the utilities and the answers, and the sums of squares and cross products
+        /// of their deviations from those means, for the regression of the answers on the utilities.
+        /// </summary>
+        private static void Regress(double[] adU, double[] adY, out double dMeanU, out double dMeanY, out double dSuu, out double dSuy, out double dSyy)
+        {
+            int n = adU.Length;
+            dMeanU = 0.0;
+            dMeanY = 0.0;
+            for (int i = 0; i < n; i++)
+            {
+                dMeanU += adU[i];
+                dMeanY += adY[i];
+            }
+            dMeanU /= n;
+            dMeanY /= n;
+
+            dSuu = 0.0;
+            dSuy = 0.0;
+            dSyy = 0.0;
+            for (int i = 0; i < n; i++)
+            {
+                double dU = adU[i] - dMeanU;
+                double dY = adY[i] - dMeanY;
+                dSuu += dU * dU;
+                dSuy += dU * dY;
+                dSyy += dY * dY;
             }
         }
     }
