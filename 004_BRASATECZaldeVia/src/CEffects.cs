@@ -137,28 +137,45 @@ namespace BRASATEC.ZaldeVia
 
         public void Load(CStudyFile oStudyFile)
         {
-            int lVersion = oStudyFile.Stream.ReadLineInt32();
-            if (lVersion != CurrentVersion)
+            LoadPairs(oStudyFile, CurrentVersion, m_aoPairs);
+        }
+
+        public void Save(CStudyFile oStudyFile)
+        {
+            SavePairs(oStudyFile, CurrentVersion, m_aoPairs);
+        }
+
+        /// <summary>
+        /// Reads a pair list as Save writes it (version line, count line, one "a,b" line a pair)
+        /// into aoPairs; a version other than lVersion is refused.
+        /// </summary>
+        internal static void LoadPairs(CStudyFile oStudyFile, int lVersion, List<KeyValuePair<int, int>> aoPairs)
+        {
+            int lFileVersion = oStudyFile.Stream.ReadLineInt32();
+            if (lFileVersion != lVersion)
             {
                 throw new Exception(String.Format("Invalid study file version on line {0}.", oStudyFile.Stream.Line));
             }
 
-            m_aoPairs.Clear();
+            aoPairs.Clear();
             int lCount = oStudyFile.Stream.ReadLineInt32();
             for (int i = 0; i < lCount; i++)
             {
                 int[] alPair;
                 int lNumValues;
                 oStudyFile.Stream.ReadLineInt32Array(out alPair, out lNumValues);
-                m_aoPairs.Add(new KeyValuePair<int, int>(alPair[0], alPair[1]));
+                aoPairs.Add(new KeyValuePair<int, int>(alPair[0], alPair[1]));
             }
         }
 
-        public void Save(CStudyFile oStudyFile)
+        /// <summary>
+        /// Writes a pair list: the version line, the count line, one "a,b" line a pair.
+        /// </summary>
+        internal static void SavePairs(CStudyFile oStudyFile, int lVersion, List<KeyValuePair<int, int>> aoPairs)
         {
-            oStudyFile.Stream.WriteLine(CurrentVersion);
-            oStudyFile.Stream.WriteLine(m_aoPairs.Count);
-            foreach (KeyValuePair<int, int> oPair in m_aoPairs)
+            oStudyFile.Stream.WriteLine(lVersion);
+            oStudyFile.Stream.WriteLine(aoPairs.Count);
+            foreach (KeyValuePair<int, int> oPair in aoPairs)
             {
                 oStudyFile.Stream.WriteLineInt32Array(new[] { oPair.Key, oPair.Value }, 2);
             }

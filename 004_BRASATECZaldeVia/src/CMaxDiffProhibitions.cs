@@ -102,31 +102,12 @@ namespace BRASATEC.ZaldeVia
 
         public void Load(CStudyFile oStudyFile)
         {
-            int lVersion = oStudyFile.Stream.ReadLineInt32();
-            if (lVersion != CurrentVersion)
-            {
-                throw new Exception(String.Format("Invalid study file version on line {0}.", oStudyFile.Stream.Line));
-            }
-
-            m_aoPairs.Clear();
-            int lCount = oStudyFile.Stream.ReadLineInt32();
-            for (int i = 0; i < lCount; i++)
-            {
-                int[] alPair;
-                int lNumValues;
-                oStudyFile.Stream.ReadLineInt32Array(out alPair, out lNumValues);
-                m_aoPairs.Add(new KeyValuePair<int, int>(alPair[0], alPair[1]));
-            }
+            CEffects.LoadPairs(oStudyFile, CurrentVersion, m_aoPairs);
         }
 
         public void Save(CStudyFile oStudyFile)
         {
-            oStudyFile.Stream.WriteLine(CurrentVersion);
-            oStudyFile.Stream.WriteLine(m_aoPairs.Count);
-            foreach (KeyValuePair<int, int> oPair in m_aoPairs)
-            {
-                oStudyFile.Stream.WriteLineInt32Array(new[] { oPair.Key, oPair.Value }, 2);
-            }
+            CEffects.SavePairs(oStudyFile, CurrentVersion, m_aoPairs);
         }
     }
 }
