@@ -20,6 +20,8 @@ namespace BRASATEC.ZaldeVia
         private readonly TabControl tabMain;
         private readonly RadioButton[] m_aoMethods;
         private readonly TextBox txtLog;
+        private readonly ComboBox cboMaxDiffAnswers;
+        private readonly ComboBox cboCvaAnswers;
         private readonly Label lblSummary;
 
         public DataManagementForm()
@@ -43,6 +45,10 @@ namespace BRASATEC.ZaldeVia
                 new RadioButton { Text = "From paper-and-pencil CSV files", AutoSize = true },
             };
             oMethods.Controls.AddRange(m_aoMethods);
+            // How the paper-and-pencil answers were written down (CAccumulatePnpData's answer types).
+            cboMaxDiffAnswers = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 320, Items = { "MaxDiff answers: positions in the set", "MaxDiff answers: item numbers" }, SelectedIndex = 0 };
+            cboCvaAnswers = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 320, Items = { "CVA answers: ratings", "CVA answers: card numbers" }, SelectedIndex = 0 };
+            oMethods.Controls.AddRange(new Control[] { cboMaxDiffAnswers, cboCvaAnswers });
             var cmdAccumulate = new Button { Text = "Get Data...", AutoSize = true };
             cmdAccumulate.Click += (s, e) => Accumulate();
             oMethods.Controls.Add(cmdAccumulate);
@@ -127,55 +133,71 @@ namespace BRASATEC.ZaldeVia
             {
                 using (var dlgOpen = new OpenFileDialog { Multiselect = true, InitialDirectory = CGlobalVariables.Singleton.Study.Path })
                 {
-                    dlgOpen.Filter = lMethod == 1 ? "Data Files (*.dat)|*.dat|All Files (*.*)|*.*" : "CSV Files (*.csv)|*.csv|All Files (*.*)|*.*";
+                    dlgOpen.Filter = lMethod == 1 ? "CAPI Data Files (*.sqlite;*.dat)|*.sqlite;*.dat|All Files (*.*)|*.*" : "CSV Files (*.csv)|*.csv|All Files (*.*)|*.*";
                     if (dlgOpen.ShowDialog(this) != DialogResult.OK)
                     {
                         return;
                     }
                     astrFiles = dlgOpen.FileNames;
                 }
-                oReader = lMethod == 1 ? (IAccumulate)new CAccumulateDatFiles() : new CAccumulateCsvFiles();
+                // A CAPI station's survey stores its answers in admin\STUDY.sqlite; older stations wrote .dat files.
+                oReader = lMethod == 1 ? (astrFiles[0].EndsWith(".dat", StringComparison.OrdinalIgnoreCase) ? new CAccumulateDatFiles() : (IAccumulate)new CAccumulateSqliteFiles())
+                    : lMethod == 3 ? new CAccumulatePnpData { MaxDiffAnswerType = (EMaxdiffPaperAndPencilAnswerType.Enum)(cboMaxDiffAnswers.SelectedIndex + 1), CvaAnswerType = (ECvaPaperAndPencilAnswerType.Enum)(cboCvaAnswers.SelectedIndex + 1) }
+                    : new CAccumulateCsvFiles();
             }
 
-            var oProgress = new CoReportProgress();
+            // The files are read on the progress window's worker thread; their records go into the
+            // study's data afterwards, on this thread.
             var oLog = new List<string>();
-            Cursor = Cursors.WaitCursor;
-            try
+            var oRead = new List<Tuple<string, string[], List<string[]>>>();
+            bool bRead = false;
+            using (var oProgress = new TextProgressForm { Text = Text, CancelEnable = true, ProgressBarStyle = ProgressBarStyle.Continuous })
             {
-                using (oReader)
+                oProgress.Action = () =>
                 {
-                    oReader.Parent = new CAccumulate { FileNames = astrFiles, Callback = oProgress };
-                    if (!oReader.PrepAccumulate())
+                    using (oReader)
                     {
-                        oLog.Add("Getting the data was stopped.");
-                    }
-                    else
-                    {
+                        oReader.Parent = new CAccumulate { FileNames = astrFiles, Callback = oProgress };
+                        oProgress.SendTitleMessage(oReader.AccumulateFeature);
+                        if (!oReader.PrepAccumulate())
+                        {
+                            return;
+                        }
                         try
                         {
                             foreach (string strFile in oReader.Parent.FileNames)
                             {
+                                oProgress.SendMessage("Reading " + Path.GetFileName(strFile));
                                 oReader.Open(strFile);
-                                int lCount = Merge(oReader.GetFieldHeaders(), oReader);
-                                oLog.Add(String.Format("{0}: {1} respondent(s)", Path.GetFileName(strFile), lCount));
+                                oRead.Add(Tuple.Create(strFile, oReader.GetFieldHeaders(), oReader.ToList()));
                             }
+                            bRead = true;
                         }
                         finally
                         {
                             oReader.CleanUpAccumulate();
                         }
                     }
+                };
+                DialogResult enumResult = oProgress.ShowDialog(this);
+                if (!bRead)
+                {
+                    oLog.Add(enumResult == DialogResult.Abort ? "Getting the data failed." : "Getting the data was stopped.");
+                    oRead.Clear();
+                }
+            }
+            try
+            {
+                foreach (var oFile in oRead)
+                {
+                    oLog.Add(String.Format("{0}: {1} respondent(s)", Path.GetFileName(oFile.Item1), Merge(oFile.Item2, oFile.Item3)));
                 }
             }
             catch (Exception ex)
             {
                 oLog.Add("Getting the data failed: " + ex.Message);
             }
-            finally
-            {
-                Cursor = Cursors.Default;
-            }
-            txtLog.Lines = oProgress.Messages.Concat(oLog).ToArray();
+            txtLog.Lines = oLog.ToArray();
         }
 
         /// <summary>

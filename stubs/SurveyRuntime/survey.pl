@@ -147,6 +147,8 @@ sub open_data {
     my $dbh = DBI->connect("dbi:SQLite:dbname=$file", '', '', { RaiseError => 1, AutoCommit => 1 });
     $dbh->do("CREATE TABLE IF NOT EXISTS `$table` (`sys_RespNum` INTEGER PRIMARY KEY AUTOINCREMENT, "
         . "`sys_StartTime` INTEGER, `sys_EndTime` INTEGER, `sys_RespStatus` INTEGER)");
+    # The respondents' constructed lists (none in the stand-in), which CAPI accumulation reads.
+    $dbh->do("CREATE TABLE IF NOT EXISTS `${study}_clists` (`sys_RespNum` INTEGER, `list_name` TEXT, `value` TEXT)");
     my %have = map { $_->[1] => 1 } @{ $dbh->selectall_arrayref("PRAGMA table_info(`$table`)") };
     for my $var (map { @{ $_->{vars} } } map { @$_ } @$pages) {
         $dbh->do("ALTER TABLE `$table` ADD COLUMN `$var->[0]` TEXT") unless $have{ $var->[0] }++;
