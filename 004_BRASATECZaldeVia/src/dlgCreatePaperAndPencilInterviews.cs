@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace BRASATEC.ZaldeVia
@@ -9,7 +10,7 @@ namespace BRASATEC.ZaldeVia
     /// <summary>
     /// Creates the paper-and-pencil interviews of one exercise: one questionnaire file a design version, printed
     /// from the caller's subset study (the exercise and its questions), into OutputFolder as
-    /// STUDY_EXERCISE_VersionN.txt. Created_Renamed tells the caller whether the interviews were written.
+    /// STUDY_EXERCISE_VersionN.txt, each with its version's tasks from the exercise's design file. Created_Renamed tells the caller whether the interviews were written.
     /// </summary>
     public class dlgCreatePaperAndPencilInterviews : Form
     {
@@ -89,6 +90,7 @@ namespace BRASATEC.ZaldeVia
                     var oFile = new CPrintToText();
                     oFile.StartPrint(Path.Combine(strFolder, StudyName + "_" + ExerciseName + "_Version" + lVersion + ".txt"), StudyName);
                     oFile.Header1("Exercise " + ExerciseName + ", version " + lVersion + " (design seed " + DesignSeed + ")");
+                    PrintVersionTasks(oFile, lVersion - 1);
                     Study.PrintToFile(oFile, new Hashtable(), false);
                     oFile.EndPrint();
                 }
@@ -106,6 +108,81 @@ namespace BRASATEC.ZaldeVia
             }
             MessageBox.Show(this, numVersions.Value + " interview version(s) written to\n\n" + strFolder, Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
             DialogResult = DialogResult.OK;
+        }
+
+        /// <summary>
+        /// Prints the tasks of one version (from 0) as the exercise's design file sets them: the items of each
+        /// MaxDiff set, or the attribute levels of each concept of the CBC and CVA tasks. An exercise without
+        /// a design file (a CBC exercise of fixed tasks only) prints none.
+        /// </summary>
+        private void PrintVersionTasks(CPrintToText oFile, int lVersion)
+        {
+            string strDesignPath = CGlobalVariables.Singleton.Study.Path + "\\" + StudyName;
+            if (Study.MaxDiffManager.Count > 0)
+            {
+                CMaxDiffExercise oExercise = Study.MaxDiffManager.GetExercise(0);
+                if (!File.Exists(strDesignPath + oExercise.DesignFileNameSuffix))
+                {
+                    return;
+                }
+                var oDesign = new CMaxDiffDesignFile();
+                oDesign.ReadDesignFile(strDesignPath + oExercise.DesignFileNameSuffix);
+                int[,] alSets = oDesign.GetVersion(lVersion);
+                CPredefinedList oList = CGlobalVariables.Singleton.Study.ListManager.GetParentListByName(oExercise.ListName);
+                for (int lSet = 0; lSet < oDesign.NumSets; lSet++)
+                {
+                    oFile.Header2(oExercise.Name + "_" + (lSet + 1));
+                    oFile.NumberedList(Enumerable.Range(0, oDesign.NumItemsPerSet).Select(p => alSets[lSet, p]).Select(i => (oList != null && i < oList.Count ? oList[i].Text : "") + " (item " + (i + 1) + ")").ToList());
+                }
+                return;
+            }
+            CAttributeManager oAttributes;
+            int lNumTasks;
+            int[] alVersion = null;
+            if (Study.CBCManager.Count > 0)
+            {
+                CCbcExercise oExercise = Study.CBCManager.GetExercise(0);
+                if (!File.Exists(strDesignPath + oExercise.DesignFileNameSuffix))
+                {
+                    return;
+                }
+                var oDesign = new CCBCDesignFile();
+                oDesign.ReadDesignFile(strDesignPath + oExercise.DesignFileNameSuffix);
+                oDesign.GetVersion(lVersion, out alVersion);
+                oAttributes = oExercise.AttManager;
+                lNumTasks = oDesign.NumTasks;
+            }
+            else
+            {
+                CCvaExercise oExercise = Study.CVAManager.GetExercise(0);
+                if (!File.Exists(strDesignPath + oExercise.DesignFileNameSuffix))
+                {
+                    return;
+                }
+                var oDesign = new CCVADesignFile();
+                oDesign.ReadDesignFile(strDesignPath + oExercise.DesignFileNameSuffix);
+                oDesign.GetVersion(lVersion, ref alVersion);
+                oAttributes = oExercise.AttManager;
+                lNumTasks = oDesign.NumTasks;
+            }
+            // The design holds task by task, concept by concept, one zero-based level a attribute (-1: not shown).
+            int lNumConcepts = alVersion.Length / Math.Max(1, lNumTasks * oAttributes.Count);
+            for (int lTask = 0; lTask < lNumTasks; lTask++)
+            {
+                oFile.Header2("Task " + (lTask + 1));
+                for (int lConcept = 0; lConcept < lNumConcepts; lConcept++)
+                {
+                    oFile.Label1("Concept " + (lConcept + 1));
+                    for (int lAtt = 0; lAtt < oAttributes.Count; lAtt++)
+                    {
+                        int lLevel = alVersion[(lTask * lNumConcepts + lConcept) * oAttributes.Count + lAtt];
+                        if (lLevel >= 0 && lLevel < oAttributes[lAtt].LevelCount)
+                        {
+                            oFile.TabbedText(oAttributes[lAtt].Label + ": " + oAttributes[lAtt].GetLevel(lLevel).Text);
+                        }
+                    }
+                }
+            }
         }
     }
 }
