@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using BRASATEC.ZaldeVia;
+using BRASATEC.ZaldeVia.Data;
+using Xunit;
+
+namespace ZaldeVia.Tests
+{
+    /// <summary>
+    /// Field > Get Data (Data Management's Get Data tab) from the web server, from a CAPI station's data file and
+    /// from paper-and-pencil CSV files, and Field > Create Paper &amp; Pencil Interviews, on a new study "gd".
+    /// </summary>
+    public class GetDataTests : IDisposable
+    {
+        private readonly string m_strFolder;
+        private readonly CStudy m_oStudy;
+        private readonly List<string> m_oBoxes = new List<string>();
+
+        public GetDataTests()
+        {
+            m_strFolder = Path.Combine(Path.GetTempPath(), "zvgd" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(m_strFolder);
+            CGlobalVariables.Singleton.EventManager = new CEventManager();
+            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
+            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
+            m_oStudy = new CStudy();
+            m_oStudy.Setup(EStudyMode.Enum.NORMAL);
+            CGlobalVariables.Singleton.Study = m_oStudy;
+            m_oStudy.NewStudy(Path.Combine(m_strFolder, "gd.brasatec"));
+        }
+
+        public void Dispose()
+        {
+            CGlobalVariables.Singleton.Study = null;
+            Directory.Delete(m_strFolder, true);
+        }
+
+        /// <summary>
+        /// The user's side of the windows that open while a handler runs: the file dialog gets strFile and
+        /// is answered Open, a message box's text is kept in m_oBoxes and it is answered with its first button.
+        /// </summary>
+        private EventHandler User(string strFile)
+        {
+            return (s, e) =>
+            {
+                foreach (Form oForm in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
+                {
+                    FieldInfo fiText = oForm.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                    List<Control> oControls = All(oForm).ToList();
+                    if (fiText != null)
+                    {
+                        m_oBoxes.Add((string)fiText.GetValue(oForm));
+                        oControls.OfType<Button>().First().PerformClick();
+                    }
+                    else if (oForm.GetType().Name == "DialogForm")
+                    {
+                        oControls.OfType<ComboBox>().First(c => c.Visible && c.DropDownStyle == ComboBoxStyle.DropDown).Text = strFile;
+                        oControls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                    }
+                }
+            };
+        }
+
+        private static IEnumerable<Control> All(Control oParent)
+        {
+            return oParent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
+        /// <summary>
+        /// Data Management opened on Get Data with the method (0 web server, 1 CAPI, 3 paper and pencil), its
+        /// Get Data button pressed; strFile is picked in the file dialog. Returns the tab's log.
+        /// </summary>
+        private string GetData(int lMethod, string strFile)
+        {
+            EventHandler oUser = User(strFile);
+            Application.Idle += oUser;
+            try
+            {
+                using (var oForm = new DataManagementForm { AccumulateMethod = lMethod })
+                {
+                    oForm.Show();
+                    All(oForm).OfType<Button>().First(b => b.Text == "Get Data...").PerformClick();
+                    return All(oForm).OfType<TextBox>().First(t => t.Multiline).Text;
+                }
+            }
+            finally
+            {
+                Application.Idle -= oUser;
+            }
+        }
+
+        private static string Value(long lRespNum, string strColumn)
+        {
+            using (RespondentsDataTable oData = RespondentsDataTable.GetRespondentsDataTable())
+            {
+                return oData.SelectRespondent(lRespNum).GetString(strColumn);
+            }
+        }
+
+        /// <summary>
+        /// Test Survey answered twice in the local web server, then Get Data from the test copy's admin module.
+        /// </summary>
+        [Fact]
+        public void GetDataFromTheWebServerBringsTheSurveysRespondents()
+        {
+            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
+            CGlobalVariables.Singleton.FormSettings.Load();
+            EventHandler oUser = User("");
+            Application.Idle += oUser;
+            GlobalMethods.MenuTestTestSurvey(false);
+            Application.Idle -= oUser;
+            string strSurvey = "http://localhost:" + CGlobalVariables.Singleton.LocalWebPortNumber + "/gd/";
+            try
+            {
+                using (var oBrowser = new WebClient())
+                {
+                    foreach (string strAge in new[] { "31", "47" })
+                    {
+                        string strPage = oBrowser.DownloadString(strSurvey + "survey.pl");
+                        while (!strPage.Contains("zv_finished"))
+                        {
+                            oBrowser.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                            strPage = oBrowser.UploadString(strSurvey + "survey.pl", "Age=" + strAge + "&" + String.Join("&",
+                                Regex.Matches(strPage, "name=\"(zv_resp|zv_page)\" value=\"(\\d+)\"").Cast<Match>().Select(m => m.Groups[1].Value + "=" + m.Groups[2].Value)));
+                        }
+                    }
+                }
+                m_oStudy.DownloadData.AdminModuleURL = strSurvey + "admin.pl";
+
+                string strLog = GetData(0, "");
+
+                Assert.Equal("gd_data.csv: 2 respondent(s)", strLog);
+                Assert.Equal(new[] { 1L, 2L }, RespondentsDataTable.GetRespondentsDataTable().RespondentNumbers.OrderBy(n => n));
+                Assert.Equal("47", Value(2, "Age"));
+            }
+            finally
+            {
+                GlobalMethods.StopApache();
+                Directory.Delete(Path.Combine(CGlobalVariables.Singleton.ApachePath, "gd"), true);
+            }
+        }
+
+        /// <summary>
+        /// A CAPI station's data file (admin/STUDY.sqlite, as the survey stores it; here made by Generate Data)
+        /// accumulated through Field > Accumulate CAPI Data Files.
+        /// </summary>
+        [Fact]
+        public void AccumulateCapiDataReadsTheStationsSqliteFile()
+        {
+            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
+            var oStation = new CTestManager();
+            oStation.TestStudy(null, null, m_oStudy, 3, new Dictionary<string, List<string>>());
+            string strFile = Path.Combine(m_strFolder, "station1.sqlite");
+            File.Copy(Path.Combine(oStation.StudyPath, "admin", "gd.sqlite"), strFile);
+            Directory.Delete(oStation.StudyPath, true);
+
+            string strLog = GetData(1, strFile);
+
+            Assert.Equal("station1.csv: 3 respondent(s)", strLog);
+            Assert.InRange(int.Parse(Value(3, "Age")), 0, 100);
+        }
+
+        /// <summary>
+        /// A MaxDiff exercise "fruit" on Apple, Banana, Cherry, Date: best and worst, two sets of three items,
+        /// two versions, its design file as CMaxDiffDesignFile reads it (version 1: {1,2,3} {2,3,4}; version 2:
+        /// {4,3,1} {1,2,4}).
+        /// </summary>
+        private CMaxDiffExercise AddMaxDiffExercise()
+        {
+            var oList = new CPredefinedList("fruitlist");
+            foreach (string strItem in new[] { "Apple", "Banana", "Cherry", "Date" })
+            {
+                oList.Add(new CListItem { Text = strItem });
+            }
+            m_oStudy.ListManager.Add(oList);
+            var oExercise = new CMaxDiffExercise { Name = "fruit", ListName = "fruitlist", ExerciseId = m_oStudy.MaxDiffManager.GetNextExerciseId(), MaxDiffResponseType = EMaxdiffResponses.Enum.BEST_AND_WORST };
+            oExercise.DesignParams.NumItems = 4;
+            oExercise.DesignParams.NumItemsPerSet = 3;
+            oExercise.DesignParams.NumVersions = 2;
+            string strError = "";
+            m_oStudy.NameManager.AddNameNoVerify(oExercise.Name, ENameType.Enum.EXERCISE, ref strError);
+            m_oStudy.MaxDiffManager.Add(oExercise);
+            m_oStudy.MaxDiffManager.SetQuestions("fruit", 2, 0);
+
+            var oFile = new UTF8File.CoBinaryFile();
+            oFile.Create(m_oStudy.Path + "\\" + m_oStudy.Name + oExercise.DesignFileNameSuffix);
+            foreach (int i in new[] { 1, oExercise.ExerciseId, (int)oExercise.DesignParams.DesignId, 1 })
+            {
+                oFile.WriteInt(i);
+            }
+            oFile.WriteByte(1);
+            foreach (int i in new[] { 2, 2, 3, 0, 1, 2, 1, 2, 3, 3, 2, 0, 0, 1, 3 })
+            {
+                oFile.WriteShort((short)i);
+            }
+            oFile.Close();
+            return oExercise;
+        }
+
+        /// <summary>
+        /// Paper-and-pencil answers given as positions in the set: the data gets the design id and the item
+        /// numbers; a position past the set's size is reported and nothing is accumulated.
+        /// </summary>
+        [Fact]
+        public void AccumulatePaperAndPencilMaxDiffTurnsPositionsIntoItemNumbers()
+        {
+            CMaxDiffExercise oExercise = AddMaxDiffExercise();
+            string strHeader = "sys_RespNum,sys_MXDVersion_fruit,fruit_1_b,fruit_1_w,fruit_2_b,fruit_2_w\n";
+            string strFile = Path.Combine(m_strFolder, "pnp.csv");
+            File.WriteAllText(strFile, strHeader + "101,1,1,3,2,1\n102,2,1,2,3,1\n");
+
+            Assert.Equal("pnp.csv: 2 respondent(s)", GetData(3, strFile));
+            Assert.Equal("MXD1_" + oExercise.DesignParams.DesignId + "_1", Value(101, "sys_MXDDesignID_fruit"));
+            Assert.Equal(new[] { "1", "3", "3", "2" }, new[] { "fruit_1_b", "fruit_1_w", "fruit_2_b", "fruit_2_w" }.Select(c => Value(101, c)));
+            Assert.Equal(new[] { "4", "3", "4", "1" }, new[] { "fruit_1_b", "fruit_1_w", "fruit_2_b", "fruit_2_w" }.Select(c => Value(102, c)));
+
+            File.WriteAllText(strFile, strHeader + "103,1,4,3,2,1\n");
+            Assert.Equal("Getting the data failed.", GetData(3, strFile));
+            Assert.Contains(m_oBoxes, s => s.Contains("An invalid value exists in the field 'fruit_1_b' on line 2."));
+        }
+
+        /// <summary>
+        /// Create Paper &amp; Pencil Interviews' dialog on the exercise's subset of the study, as frmStudy makes it:
+        /// each version's file lists the items of each set from the design file.
+        /// </summary>
+        [Fact]
+        public void PaperAndPencilInterviewsShowEachSetsItems()
+        {
+            CMaxDiffExercise oExercise = AddMaxDiffExercise();
+            CStudy oSubset = m_oStudy.GetPreviewClone();
+            oSubset.Name = m_oStudy.Name;
+            oSubset.MaxDiffManager.Add(oExercise.Clone());
+            string strFolder = Path.Combine(m_strFolder, "Paper-and-Pencil", "fruit");
+            EventHandler oUser = User("");
+            Application.Idle += oUser;
+            try
+            {
+                using (var oDialog = new dlgCreatePaperAndPencilInterviews { NumberOfVersions = 2, OutputFolder = strFolder, ExerciseName = "fruit", StudyName = "gd", Study = oSubset })
+                {
+                    oDialog.Show();
+                    All(oDialog).OfType<Button>().First(b => b.Text == "Create").PerformClick();
+                }
+            }
+            finally
+            {
+                Application.Idle -= oUser;
+            }
+
+            string strVersion2 = File.ReadAllText(Path.Combine(strFolder, "gd_fruit_Version2.txt"));
+            Assert.Matches("fruit_1\\s+=+\\s+1\tDate \\(item 4\\)\\s+2\tCherry \\(item 3\\)\\s+3\tApple \\(item 1\\)", strVersion2);
+            Assert.Matches("fruit_2\\s+=+\\s+1\tApple \\(item 1\\)\\s+2\tBanana \\(item 2\\)\\s+3\tDate \\(item 4\\)", strVersion2);
+        }
+    }
+}
