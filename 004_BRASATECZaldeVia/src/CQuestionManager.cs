@@ -2915,108 +2915,100 @@ namespace BRASATEC.ZaldeVia
             ShowVariableNamesGPS.Save(oStudyFile);
         }
 
+        /// <summary>
+        /// A new question of the class that holds the type (an exercise question or page break carries the
+        /// type it is given); null for a type no class holds.
+        /// </summary>
+        public static IQuestion CreateQuestion(EQuestionType.Enum enumQuestionType)
+        {
+            switch (enumQuestionType)
+            {
+                case EQuestionType.Enum.START:
+                    return new CStartQuestion();
+                case EQuestionType.Enum.TEXT:
+                    return new CTextQuestion();
+                case EQuestionType.Enum.TERMINATING:
+                    return new CTerminatingQuestion();
+                case EQuestionType.Enum.NUMERIC:
+                    return new CNumericQuestion();
+                case EQuestionType.Enum.OPEN_END:
+                    return new COpenEndQuestion();
+                case EQuestionType.Enum.FREE_FORMAT:
+                    return new CFreeFormatQuestion();
+                case EQuestionType.Enum.CBC_RANDOM_TASK:
+                case EQuestionType.Enum.CBC_FIXED_TASK:
+                    {
+                        var oCBCQuestion = new CCBCQuestion();
+                        oCBCQuestion.QuestionType = enumQuestionType;
+                        return oCBCQuestion;
+                    }
+                case EQuestionType.Enum.CVA:
+                    {
+                        var cvaQuestion = new CCvaQuestion();
+                        cvaQuestion.QuestionType = enumQuestionType;
+                        return cvaQuestion;
+                    }
+                case EQuestionType.Enum.ACA_RATING:
+                case EQuestionType.Enum.ACA_IMPORTANCE:
+                case EQuestionType.Enum.ACA_PAIR:
+                case EQuestionType.Enum.ACA_CALIBRATION:
+                    {
+                        var acaQuestion = new CAcaQuestion();
+                        acaQuestion.QuestionType = enumQuestionType;
+                        return acaQuestion;
+                    }
+                case EQuestionType.Enum.MAXDIFF:
+                    {
+                        var maxDiffQuestion = new CMaxDiffQuestion();
+                        maxDiffQuestion.QuestionType = enumQuestionType;
+                        return maxDiffQuestion;
+                    }
+                case EQuestionType.Enum.ACBC_BYO:
+                case EQuestionType.Enum.ACBC_SCREENING:
+                case EQuestionType.Enum.ACBC_MUST_HAVE:
+                case EQuestionType.Enum.ACBC_UNACCEPTABLE:
+                case EQuestionType.Enum.ACBC_CHOICE_TASK:
+                case EQuestionType.Enum.ACBC_CALIBRATION:
+                    {
+                        var oAcbcQuestion = new CAcbcQuestion();
+                        oAcbcQuestion.QuestionType = enumQuestionType;
+                        return oAcbcQuestion;
+                    }
+                case EQuestionType.Enum.SELECT:
+                    return new CSelectQuestion();
+                case EQuestionType.Enum.GRID:
+                    return new CGridQuestion();
+                case EQuestionType.Enum.CONSTANT_SUM:
+                    return new CConstantSumQuestion();
+                case EQuestionType.Enum.RANKING:
+                    return new CRankingQuestion();
+                case EQuestionType.Enum.QUOTA:
+                    return new CQuotaQuestion();
+                case EQuestionType.Enum.PAGE_BREAK:
+                    {
+                        var questPageBreak = new CQuestion();
+                        questPageBreak.QuestionType = enumQuestionType;
+                        return questPageBreak;
+                    }
+                case EQuestionType.Enum.SEMANTIC_DIFF:
+                    return new CSemanticDiffQuestion();
+            }
+            return null;
+        }
+
         private void ReadStudyFileCurrentVersion(CStudyFile oStudyFile)
         {
             string strError = "", strMangledName = "";
 
             int lQuestions = oStudyFile.Stream.ReadLineInt32();
             // The list is filled to the saved count with nulls first, and each slot is then
-            // replaced. A type code with no case below leaves the slot null, and the Load call
-            // after the switch then fails.
+            // replaced. A type code CreateQuestion has no class for leaves the slot null, and the
+            // Load call after it then fails.
             m_aoQuestions = lQuestions > 0 ? new List<IQuestion>(new IQuestion[lQuestions]) : new List<IQuestion>();
             for (int lIdx = 0; lIdx < m_aoQuestions.Count; lIdx++)
             {
                 EQuestionType.Enum enumQuestionType = (EQuestionType.Enum)oStudyFile.Stream.ReadLineInt32();
-                switch (enumQuestionType)
-                {
-                    case EQuestionType.Enum.START:
-                        m_aoQuestions[lIdx] = new CStartQuestion();
-                        break;
-                    case EQuestionType.Enum.TEXT:
-                        m_aoQuestions[lIdx] = new CTextQuestion();
-                        break;
-                    case EQuestionType.Enum.TERMINATING:
-                        m_aoQuestions[lIdx] = new CTerminatingQuestion();
-                        break;
-                    case EQuestionType.Enum.NUMERIC:
-                        m_aoQuestions[lIdx] = new CNumericQuestion();
-                        break;
-                    case EQuestionType.Enum.OPEN_END:
-                        m_aoQuestions[lIdx] = new COpenEndQuestion();
-                        break;
-                    case EQuestionType.Enum.FREE_FORMAT:
-                        m_aoQuestions[lIdx] = new CFreeFormatQuestion();
-                        break;
-                    case EQuestionType.Enum.CBC_RANDOM_TASK:
-                    case EQuestionType.Enum.CBC_FIXED_TASK:
-                        {
-                            var oCBCQuestion = new CCBCQuestion();
-                            oCBCQuestion.QuestionType = enumQuestionType;
-                            m_aoQuestions[lIdx] = oCBCQuestion;
-                        }
-                        break;
-                    case EQuestionType.Enum.CVA:
-                        {
-                            var cvaQuestion = new CCvaQuestion();
-                            cvaQuestion.QuestionType = enumQuestionType;
-                            m_aoQuestions[lIdx] = cvaQuestion;
-                        }
-                        break;
-                    case EQuestionType.Enum.ACA_RATING:
-                    case EQuestionType.Enum.ACA_IMPORTANCE:
-                    case EQuestionType.Enum.ACA_PAIR:
-                    case EQuestionType.Enum.ACA_CALIBRATION:
-                        {
-                            var acaQuestion = new CAcaQuestion();
-                            acaQuestion.QuestionType = enumQuestionType;
-                            m_aoQuestions[lIdx] = acaQuestion;
-                        }
-                        break;
-                    case EQuestionType.Enum.MAXDIFF:
-                        {
-                            var maxDiffQuestion = new CMaxDiffQuestion();
-                            maxDiffQuestion.QuestionType = enumQuestionType;
-                            m_aoQuestions[lIdx] = maxDiffQuestion;
-                        }
-                        break;
-                    case EQuestionType.Enum.ACBC_BYO:
-                    case EQuestionType.Enum.ACBC_SCREENING:
-                    case EQuestionType.Enum.ACBC_MUST_HAVE:
-                    case EQuestionType.Enum.ACBC_UNACCEPTABLE:
-                    case EQuestionType.Enum.ACBC_CHOICE_TASK:
-                    case EQuestionType.Enum.ACBC_CALIBRATION:
-                        {
-                            var oAcbcQuestion = new CAcbcQuestion();
-                            oAcbcQuestion.QuestionType = enumQuestionType;
-                            m_aoQuestions[lIdx] = oAcbcQuestion;
-                        }
-                        break;
-                    case EQuestionType.Enum.SELECT:
-                        m_aoQuestions[lIdx] = new CSelectQuestion();
-                        break;
-                    case EQuestionType.Enum.GRID:
-                        m_aoQuestions[lIdx] = new CGridQuestion();
-                        break;
-                    case EQuestionType.Enum.CONSTANT_SUM:
-                        m_aoQuestions[lIdx] = new CConstantSumQuestion();
-                        break;
-                    case EQuestionType.Enum.RANKING:
-                        m_aoQuestions[lIdx] = new CRankingQuestion();
-                        break;
-                    case EQuestionType.Enum.QUOTA:
-                        m_aoQuestions[lIdx] = new CQuotaQuestion();
-                        break;
-                    case EQuestionType.Enum.PAGE_BREAK:
-                        {
-                            var questPageBreak = new CQuestion();
-                            questPageBreak.QuestionType = enumQuestionType;
-                            m_aoQuestions[lIdx] = questPageBreak;
-                        }
-                        break;
-                    case EQuestionType.Enum.SEMANTIC_DIFF:
-                        m_aoQuestions[lIdx] = new CSemanticDiffQuestion();
-                        break;
-                }
+                m_aoQuestions[lIdx] = CreateQuestion(enumQuestionType);
                 m_aoQuestions[lIdx].Load(oStudyFile);
             }
 

@@ -53,6 +53,16 @@ namespace BRASATEC.ZaldeVia
                 }
                 strNewName = txtName.Text.Trim();
             }
+            return RenameQuestion(strOldName, strNewName, owner);
+        }
+
+        /// <summary>
+        /// Renames the question strOldName to strNewName through the listeners: they check the new name
+        /// first (a refused name is reported over owner and nothing changes), then the rename goes out to
+        /// them. An empty or unchanged name does nothing. Returns whether it was renamed.
+        /// </summary>
+        public static bool RenameQuestion(string strOldName, string strNewName, IWin32Window owner)
+        {
             if (strNewName == "" || strNewName == strOldName)
             {
                 return false;

@@ -417,11 +417,12 @@ namespace BRASATEC.ZaldeVia
 
         /// <summary>
         /// Question types whose names the question manager registers with the name manager: all but the
-        /// exercise questions, whose exercises register them.
+        /// Start question (a reserved name, which a new study does not register either) and the exercise
+        /// questions, whose exercises register them.
         /// </summary>
         public static bool IsQTypeManagedByNameMgr(EQuestionType.Enum enumType)
         {
-            return !IsExerciseQuestionType(enumType);
+            return enumType != EQuestionType.Enum.START && !IsExerciseQuestionType(enumType);
         }
 
         /// <summary>
@@ -433,7 +434,10 @@ namespace BRASATEC.ZaldeVia
             return enumType != EQuestionType.Enum.PAGE_BREAK && !IsExerciseQuestionType(enumType);
         }
 
-        private static bool IsExerciseQuestionType(EQuestionType.Enum enumType)
+        /// <summary>
+        /// The questions an exercise creates, names and opens in its own settings screen.
+        /// </summary>
+        public static bool IsExerciseQuestionType(EQuestionType.Enum enumType)
         {
             switch (enumType)
             {
