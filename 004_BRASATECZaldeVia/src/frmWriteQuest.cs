@@ -204,6 +204,7 @@ namespace BRASATEC.ZaldeVia
         private void AddExercise(int lType)
         {
             int lIdx = InsertIndex;
+            int lCount = Study.QuestionManager.Count;
             string strError = "", strName = "";
             Study.NameManager.AddMangle(m_astrExerciseTypes[lType], ENameType.Enum.EXERCISE, ref strError, ref strName);
             switch (lType)
@@ -245,7 +246,8 @@ namespace BRASATEC.ZaldeVia
                     Study.MaxDiffManager.SetQuestions(strName, m_lNewRandomTasks, lIdx);
                     break;
             }
-            FillList(lIdx);
+            // The exercise's last new row is selected, so that what is added next follows the exercise.
+            FillList(lIdx + Study.QuestionManager.Count - lCount - 1);
             Study.UpdateTreeView();
         }
 
@@ -330,6 +332,11 @@ namespace BRASATEC.ZaldeVia
                 var cmdOK = new Button { Text = "OK" };
                 cmdOK.Click += (s, e) =>
                 {
+                    // The Start question keeps its name, as the question manager keeps it on a rename.
+                    if (oCopy.QuestionType == EQuestionType.Enum.START)
+                    {
+                        oCopy.Name = strOldName;
+                    }
                     if (oCopy.Name == strOldName || GlobalMethods.RenameQuestion(strOldName, oCopy.Name, dlg))
                     {
                         dlg.DialogResult = DialogResult.OK;
