@@ -414,7 +414,7 @@ namespace BRASATEC.ZaldeVia
         /// Writes the .val file: each attribute's text on one line, followed by its analysis
         /// values.
         /// </summary>
-        private static void CreateValFile(string strValFile, CAttributeManager oAttMgr, CAcbcExerciseAna oExerciseAna)
+        internal static void CreateValFile(string strValFile, CAttributeManager oAttMgr, CAcbcExerciseAna oExerciseAna)
         {
             if (File.Exists(strValFile))
             {

@@ -108,7 +108,7 @@ namespace BRASATEC.ZaldeVia
         /// Mirrors the exercise attributes as effects-coded entries. Each level's value is its
         /// 1-based position, so the third level gets 3.0.
         /// </summary>
-        private static IAttributeInfo GetAttributeTable(CCvaExercise oEx)
+        internal static IAttributeInfo GetAttributeTable(CCvaExercise oEx)
         {
             //--- create the attribute table
             IAttributeInfo att              = new AttributeTable() { AvailableCodingMethods = new AttributeCodingMethod[] { AttributeCodingMethod.EFFECTS } };

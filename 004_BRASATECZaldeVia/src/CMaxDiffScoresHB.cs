@@ -377,7 +377,7 @@ namespace BRASATEC.ZaldeVia
         /// </summary>
         /// <param name="fpResults">FarPoint grid</param>
         /// <param name="oSettings">Counts of respondents, choices and responses by position.</param>
-        private void PaintDataSummary(CFarPointSpread fpResults,
+        internal static void PaintDataSummary(CFarPointSpread fpResults,
                                       CMaxDiffSettings oSettings)
         {
             bool bIncludeWorst = oSettings.IncludeWorst;

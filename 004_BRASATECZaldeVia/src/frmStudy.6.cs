@@ -99,7 +99,8 @@ namespace BRASATEC.ZaldeVia
 
         private void mnuAnalysisAcbcHb_Click(object sender, EventArgs e)
         {
-            ShowAnalysisNotAvailable(EAnalysisSettings.Enum.ACBC_HB);
+            RunAnalysis(new CAcbcHb(), EAnalysisSettings.Enum.ACBC_HB, "Calculate",
+                CGlobalVariables.Singleton.Study.AcbcManager, CGlobalVariables.Singleton.Study.AcbcManager);
         }
 
         private void mnuAnalysisAcbcMonoReg_Click(object sender, EventArgs e)
@@ -152,7 +153,8 @@ namespace BRASATEC.ZaldeVia
 
         private void mnuAnalysisCvaHb_Click(object sender, EventArgs e)
         {
-            ShowAnalysisNotAvailable(EAnalysisSettings.Enum.CVA_HB);
+            RunAnalysis(new CCvaHb(), EAnalysisSettings.Enum.CVA_HB, "Calculate",
+                CGlobalVariables.Singleton.Study.CVAManager, CGlobalVariables.Singleton.Study.CVAManager);
         }
 
         private void mnuAnalysisCvaMonoReg_Click(object sender, EventArgs e)
@@ -169,7 +171,8 @@ namespace BRASATEC.ZaldeVia
 
         private void mnuAnalysisMaxDiffCounts_Click(object sender, EventArgs e)
         {
-            ShowAnalysisNotAvailable(EAnalysisSettings.Enum.MAXDIFF_COUNTS);
+            RunAnalysis(new CMaxDiffCounts(), EAnalysisSettings.Enum.MAXDIFF_COUNTS, "Compute",
+                CGlobalVariables.Singleton.Study.MaxDiffManager, CGlobalVariables.Singleton.Study.MaxDiffAnaManager);
         }
 
         /// <summary>

@@ -21,6 +21,9 @@ namespace ZaldeVia.Tests
         private readonly string m_strFolder;
         private readonly CStudy m_oStudy;
 
+        internal string Folder => m_strFolder;
+        internal CStudy Study => m_oStudy;
+
         /// <summary>
         /// A new study "shoes" with a CBC exercise of two attributes (Brand: A/B, Color: Red/Blue),
         /// two fixed tasks of two concepts each, no None, and four respondents.
@@ -81,7 +84,7 @@ namespace ZaldeVia.Tests
         /// Writes one respondent a row (numbered from 1, status 5 = complete) with the given columns'
         /// values to the study's data; a string value makes a text column.
         /// </summary>
-        private static void WriteData(string[] aColumns, object[][] aRows)
+        internal static void WriteData(string[] aColumns, object[][] aRows)
         {
             aColumns = new[] { "sys_RespNum", "sys_RespStatus" }.Concat(aColumns).ToArray();
             using (RespondentsDataTable oData = RespondentsDataTable.GetRespondentsDataTable())
@@ -110,7 +113,7 @@ namespace ZaldeVia.Tests
         /// Runs fAction with a timer that closes every message box the program shows, and returns
         /// the messages' texts.
         /// </summary>
-        private static string CloseMessages(Action fAction, Func<Form, bool> fKeep)
+        internal static string CloseMessages(Action fAction, Func<Form, bool> fKeep)
         {
             string strMessages = "";
             using (var oTimer = new Timer { Interval = 200 })
@@ -145,7 +148,7 @@ namespace ZaldeVia.Tests
         /// Opens the analysis dialog as HandleAnalysisClick does, presses Compute and closes the
         /// results window and any message the analysis shows; returns the texts of the messages.
         /// </summary>
-        private static string Run(IAnalyzer oAnalyzer, EAnalysisSettings.Enum enumSettingsUI, string strComputeCaption,
+        internal static string Run(IAnalyzer oAnalyzer, EAnalysisSettings.Enum enumSettingsUI, string strComputeCaption,
             IExerciseManager oExMgr = null, IAnaManager oAnaMgr = null)
         {
             using (var dlgSettings = new dlgAnalysis
@@ -173,7 +176,7 @@ namespace ZaldeVia.Tests
             }
         }
 
-        private static ISheet OpenSheet(string strFile)
+        internal static ISheet OpenSheet(string strFile)
         {
             using (var oStream = File.OpenRead(strFile))
             {
@@ -181,7 +184,7 @@ namespace ZaldeVia.Tests
             }
         }
 
-        private static string Cell(ISheet oSheet, int iRow, int iCol)
+        internal static string Cell(ISheet oSheet, int iRow, int iCol)
         {
             ICell oCell = oSheet.GetRow(iRow)?.GetCell(iCol);
             return oCell == null ? "" : oCell.CellType == CellType.Numeric ? oCell.NumericCellValue.ToString() : oCell.StringCellValue;
@@ -229,33 +232,32 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
-        /// A MaxDiff exercise "fruit" on the list Apple, Banana, Cherry, Date: one version of four
+        /// Adds a MaxDiff exercise "fruit" on the list Apple, Banana, Cherry, Date: one version of four
         /// sets of three items. Three respondents pick the first-listed item of a set as best and the
-        /// last as worst, one the other way round, so the scores fall from Apple to Date.
+        /// last as worst, one the other way round.
         /// </summary>
-        [Fact]
-        public void MaxDiffLogitReportOrdersItemScores()
+        internal static void AddFruitExercise(CStudy oStudy)
         {
             var oList = new CPredefinedList("fruitlist");
             foreach (string strItem in new[] { "Apple", "Banana", "Cherry", "Date" })
             {
                 oList.Add(new CListItem { Text = strItem });
             }
-            m_oStudy.ListManager.Add(oList);
-            var oExercise = new CMaxDiffExercise { Name = "fruit", ListName = "fruitlist", ExerciseId = m_oStudy.MaxDiffManager.GetNextExerciseId() };
+            oStudy.ListManager.Add(oList);
+            var oExercise = new CMaxDiffExercise { Name = "fruit", ListName = "fruitlist", ExerciseId = oStudy.MaxDiffManager.GetNextExerciseId() };
             oExercise.DesignParams.NumItems = 4;
             oExercise.DesignParams.NumItemsPerSet = 3;
             oExercise.DesignParams.NumVersions = 1;
             string strError = "";
-            m_oStudy.NameManager.AddNameNoVerify(oExercise.Name, ENameType.Enum.EXERCISE, ref strError);
-            m_oStudy.MaxDiffManager.Add(oExercise);
-            m_oStudy.MaxDiffManager.SetQuestions("fruit", 4, 0);
+            oStudy.NameManager.AddNameNoVerify(oExercise.Name, ENameType.Enum.EXERCISE, ref strError);
+            oStudy.MaxDiffManager.Add(oExercise);
+            oStudy.MaxDiffManager.SetQuestions("fruit", 4, 0);
 
             // The design file as CMaxDiffDesignFile reads it: version, exercise, design, origin
             // (generated), designer version, then versions, sets, items per set and the items.
             int[][] aSets = { new[] { 0, 1, 2 }, new[] { 1, 2, 3 }, new[] { 0, 2, 3 }, new[] { 0, 1, 3 } };
             var oFile = new UTF8File.CoBinaryFile();
-            oFile.Create(m_oStudy.Path + "\\" + m_oStudy.Name + oExercise.DesignFileNameSuffix);
+            oFile.Create(oStudy.Path + "\\" + oStudy.Name + oExercise.DesignFileNameSuffix);
             foreach (int i in new[] { 1, oExercise.ExerciseId, (int)oExercise.DesignParams.DesignId, 1 })
             {
                 oFile.WriteInt(i);
@@ -272,6 +274,15 @@ namespace ZaldeVia.Tests
                 Enumerable.Range(1, 4).SelectMany(n => new[] { "fruit_" + n + "_b", "fruit_" + n + "_w" })).ToArray();
             WriteData(aColumns, Enumerable.Range(0, 4).Select(r => new object[] { strDesign, 1L }.Concat(
                 aSets.SelectMany(a => r < 3 ? new object[] { a[0] + 1L, a[2] + 1L } : new object[] { a[2] + 1L, a[0] + 1L })).ToArray()).ToArray());
+        }
+
+        /// <summary>
+        /// The fruit MaxDiff exercise (AddFruitExercise): the scores fall from Apple to Date.
+        /// </summary>
+        [Fact]
+        public void MaxDiffLogitReportOrdersItemScores()
+        {
+            AddFruitExercise(m_oStudy);
 
             string strMessages = Run(new CMaxDiffScoresLogit(), EAnalysisSettings.Enum.MAXDIFF_LOGIT, "Calculate", m_oStudy.MaxDiffManager, m_oStudy.MaxDiffAnaManager);
 
@@ -284,14 +295,12 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
-        /// A CVA exercise "bikes" (Brand: A/B, Color: Red/Blue) of four single-concept tasks, its
-        /// design imported from a CSV as the program imports one, and four respondents' ratings: the
-        /// build succeeds, and the OLS engine, which the demo has no licence for, refuses to unlock.
+        /// Adds a CVA exercise "bikes" (Brand: A/B, Color: Red/Blue) of four single-concept tasks, its
+        /// design imported from a CSV as the program imports one, and four respondents' ratings.
         /// </summary>
-        [Fact]
-        public void CvaOlsEndsAtEngineUnlockRefusal()
+        internal static void AddBikesExercise(CStudy oStudy)
         {
-            var oExercise = new CCvaExercise { Name = "bikes", ExerciseId = m_oStudy.CVAManager.GetNextExerciseId() };
+            var oExercise = new CCvaExercise { Name = "bikes", ExerciseId = oStudy.CVAManager.GetNextExerciseId() };
             string[][] aLevels = { new[] { "A", "B" }, new[] { "Red", "Blue" } };
             for (int a = 0; a < 2; a++)
             {
@@ -305,14 +314,24 @@ namespace ZaldeVia.Tests
             oExercise.DesignParams.NumTasks = 4;
             oExercise.DesignParams.NumVersions = 1;
             string strError = "";
-            m_oStudy.NameManager.AddNameNoVerify(oExercise.Name, ENameType.Enum.EXERCISE, ref strError);
-            m_oStudy.CVAManager.Add(oExercise);
-            m_oStudy.CVAManager.SetExerciseAnaById(oExercise.ExerciseId, oExercise.CreateExerciseAna());
-            string strCsv = Path.Combine(m_strFolder, "bikes_design.csv");
+            oStudy.NameManager.AddNameNoVerify(oExercise.Name, ENameType.Enum.EXERCISE, ref strError);
+            oStudy.CVAManager.Add(oExercise);
+            oStudy.CVAManager.SetExerciseAnaById(oExercise.ExerciseId, oExercise.CreateExerciseAna());
+            string strCsv = Path.Combine(oStudy.Path, "bikes_design.csv");
             File.WriteAllLines(strCsv, new[] { "1,1,1,1,1", "1,2,1,1,2", "1,3,1,2,1", "1,4,1,2,2" });
-            new CCVADesignFile().ImportDesignFile(strCsv, false, Path.Combine(m_oStudy.Path, m_oStudy.Name + oExercise.DesignFileNameSuffix), oExercise);
+            new CCVADesignFile().ImportDesignFile(strCsv, false, Path.Combine(oStudy.Path, oStudy.Name + oExercise.DesignFileNameSuffix), oExercise);
             WriteData(new[] { "sys_CVAVersion_bikes", "bikes_1", "bikes_2", "bikes_3", "bikes_4" },
                 Enumerable.Range(0, 4).Select(r => new object[] { 1L, 9L - r, 7L, 5L, 3L + r }).ToArray());
+        }
+
+        /// <summary>
+        /// On the bikes CVA exercise (AddBikesExercise) the build succeeds, and the OLS engine,
+        /// which the demo has no licence for, refuses to unlock.
+        /// </summary>
+        [Fact]
+        public void CvaOlsEndsAtEngineUnlockRefusal()
+        {
+            AddBikesExercise(m_oStudy);
 
             string strMessages = Run(new CCvaOls(), EAnalysisSettings.Enum.CVA_OLS, "Calculate", m_oStudy.CVAManager, m_oStudy.CVAManager);
 

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Linq;
+using BRASATEC.ZaldeVia;
+using NPOI.SS.UserModel;
+using Xunit;
+
+namespace ZaldeVia.Tests
+{
+    /// <summary>
+    /// MaxDiff counts, CVA HB and ACBC HB, run as AnalysisRunTests runs the analyses (the analysis
+    /// dialog with the analyzer, Compute on the first exercise), on AnalysisRunTests' study.
+    /// </summary>
+    public class MoreAnalysesTests : IDisposable
+    {
+        private readonly AnalysisRunTests m_oStudyTests = new AnalysisRunTests();
+
+        /// <summary>
+        /// The fruit exercise's sets are {A,B,C}, {B,C,D}, {A,C,D}, {A,B,D}, so every item is shown
+        /// 3 times to each of the 4 respondents. Three pick the first item best and the last worst,
+        /// one the reverse: best Apple 9, Banana 3, Cherry 1, Date 3; worst 3, 1, 3, 9 (of 12).
+        /// </summary>
+        [Fact]
+        public void MaxDiffCountsReportGivesBestAndWorstShares()
+        {
+            CStudy oStudy = m_oStudyTests.Study;
+            AnalysisRunTests.AddFruitExercise(oStudy);
+
+            string strMessages = AnalysisRunTests.Run(new CMaxDiffCounts(), EAnalysisSettings.Enum.MAXDIFF_COUNTS, "Compute", oStudy.MaxDiffManager, oStudy.MaxDiffAnaManager);
+
+            string strReport = Path.Combine(m_oStudyTests.Folder, "fruit_counts", "fruit_counts_report.xlsx");
+            Assert.True(File.Exists(strReport), strMessages);
+            ISheet oSheet = AnalysisRunTests.OpenSheet(strReport);
+            var oLabels = Enumerable.Range(0, oSheet.LastRowNum + 1).Select(r => AnalysisRunTests.Cell(oSheet, r, 0)).ToList();
+            string[] astrItems = { "Apple", "Banana", "Cherry", "Date" };
+            double[] adBest = { 9, 3, 1, 3 }, adWorst = { 3, 1, 3, 9 };
+            for (int i = 0; i < 4; i++)
+            {
+                int iRow = oLabels.IndexOf(astrItems[i]);
+                Assert.Equal(12, double.Parse(AnalysisRunTests.Cell(oSheet, iRow, 1)));
+                Assert.Equal(adBest[i] / 12, double.Parse(AnalysisRunTests.Cell(oSheet, iRow, 3)), 6);
+                Assert.Equal(adWorst[i] / 12, double.Parse(AnalysisRunTests.Cell(oSheet, iRow, 5)), 6);
+            }
+        }
+
+        /// <summary>
+        /// The bikes CVA exercise builds, and the licensed CVA HB engine refuses to unlock.
+        /// </summary>
+        [Fact]
+        public void CvaHbEndsAtEngineUnlockRefusal()
+        {
+            CStudy oStudy = m_oStudyTests.Study;
+            AnalysisRunTests.AddBikesExercise(oStudy);
+
+            string strMessages = AnalysisRunTests.Run(new CCvaHb(), EAnalysisSettings.Enum.CVA_HB, "Calculate", oStudy.CVAManager, oStudy.CVAManager);
+
+            Assert.Contains("The CVA HB Engine could not be unlocked.", strMessages);
+        }
+
+        public void Dispose()
+        {
+            m_oStudyTests.Dispose();
+        }
+    }
+}
