@@ -414,6 +414,15 @@ namespace BRASATEC.Analysis.ACBC
                         case 5:
                             atts[i].CodingMethod = AttributeCodingMethod.Spline;
                             break;
+                        case 6:
+                            atts[i].CodingMethod = AttributeCodingMethod.PartWorth;
+                            break;
+                        case 7:
+                            atts[i].CodingMethod = AttributeCodingMethod.LogLinear;
+                            break;
+                        case 8:
+                            atts[i].CodingMethod = AttributeCodingMethod.PriorAndFixed;
+                            break;
                     }
 
                     UInt16 uiOmitted = viewAccessor.ReadUInt16(iOffset);

@@ -34,12 +34,14 @@ namespace BRASATEC.Analysis.ACBC
 
         /// <summary>
         /// Attribute codings in the order of their codes in the project section (the reader's
-        /// order).
+        /// order). Excluded (9) reads back as the reader's default coding, which is Excluded.
         /// </summary>
         private static readonly AttributeCodingMethod[] aeCodingCodes =
         {
             AttributeCodingMethod.Linear, AttributeCodingMethod.Quadratic, AttributeCodingMethod.Cubic,
-            AttributeCodingMethod.Square_Root, AttributeCodingMethod.Piecewise, AttributeCodingMethod.Spline
+            AttributeCodingMethod.Square_Root, AttributeCodingMethod.Piecewise, AttributeCodingMethod.Spline,
+            AttributeCodingMethod.PartWorth, AttributeCodingMethod.LogLinear, AttributeCodingMethod.PriorAndFixed,
+            AttributeCodingMethod.Excluded
         };
 
         private string strFile;
@@ -173,6 +175,7 @@ namespace BRASATEC.Analysis.ACBC
         /// </summary>
         public void GetReport(IReportGrid grid)
         {
+            grid.AddTab("Build Report");
             grid.Write("Build Summary", StringAlignment.Near, FontStyle.Bold, ReportGridCellStyles.None);
             grid.LineFeed(2);
             grid.Write("Respondents included", StringAlignment.Near, FontStyle.Regular, ReportGridCellStyles.None);
