@@ -42,7 +42,8 @@ namespace BRASATEC.ZaldeVia
                     oReadyForm.OkCaption = "Estimate Utilities";
                     oReadyForm.CancelCaption = "Quit";
                     oReadyForm.ReadOnly = true;
-                    oReadyForm.Report = oBuild.BuildReport + Environment.NewLine + "The data will be written to the following file: " + strBaseName + ".hbu";
+                    oReadyForm.Report = oBuild.BuildReport + Environment.NewLine + "Respondents included: " + oBuild.NumRespsIncluded + ", parameters: " + oBuild.NumVariables
+                        + Environment.NewLine + "The data will be written to the following file: " + strBaseName + ".hbu";
                     oReadyForm.ShowDialog(oAnalysisDlg);
                     if (oReadyForm.DialogResult == DialogResult.Cancel)
                     {
