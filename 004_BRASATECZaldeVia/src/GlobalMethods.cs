@@ -417,11 +417,11 @@ namespace BRASATEC.ZaldeVia
 
         /// <summary>
         /// Question types whose names the question manager registers with the name manager: all but the
-        /// exercise questions, whose exercises register them.
+        /// Start question, whose name is reserved, and the exercise questions, whose exercises register them.
         /// </summary>
         public static bool IsQTypeManagedByNameMgr(EQuestionType.Enum enumType)
         {
-            return !IsExerciseQuestionType(enumType);
+            return enumType != EQuestionType.Enum.START && !IsExerciseQuestionType(enumType);
         }
 
         /// <summary>
@@ -870,18 +870,20 @@ namespace BRASATEC.ZaldeVia
 
         /// <summary>
         /// Runs the shell's verb (Open, explore ...) on a file or folder; returns "" or the error message.
+        /// On Unix, where Mono's shell execute does not hand a URL on, xdg-open opens the file, folder or URL.
         /// </summary>
         public static string ShellExecute(string strVerb, string strFile, ProcessWindowStyle enumStyle, string strArguments = "", string strWorkingDirectory = "")
         {
             try
             {
-                var oStartInfo = new ProcessStartInfo(strFile)
+                bool bUnix = Environment.OSVersion.Platform == PlatformID.Unix;
+                var oStartInfo = new ProcessStartInfo(bUnix ? "xdg-open" : strFile)
                 {
                     Verb = strVerb,
                     WindowStyle = enumStyle,
-                    Arguments = strArguments ?? "",
+                    Arguments = bUnix ? "\"" + strFile + "\"" : strArguments ?? "",
                     WorkingDirectory = strWorkingDirectory ?? "",
-                    UseShellExecute = true
+                    UseShellExecute = !bUnix
                 };
                 Process.Start(oStartInfo);
                 return "";
