@@ -47,8 +47,17 @@ namespace BRASATEC.ZaldeVia
       //Hide the process window.
       psi.WindowStyle = ProcessWindowStyle.Hidden;
 
-      //Verify that the process started.
-      if (Process.Start(psi) == null)
+      //Verify that the process started; a program that cannot be found also leaves no help open.
+      bool bStarted;
+      try
+      {
+        bStarted = Process.Start(psi) != null;
+      }
+      catch (System.ComponentModel.Win32Exception)
+      {
+        bStarted = false;
+      }
+      if (!bStarted)
       {
         MessageBox.Show("Could not find the Online Help.  If you need further assistance, please contact Fabrikam Labs.", "Online Help missing",
           MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
