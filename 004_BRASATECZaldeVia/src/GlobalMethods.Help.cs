@@ -15,11 +15,14 @@ namespace BRASATEC.ZaldeVia
         private const string WebSite = "http://www.fabrikamlabs.example/";
         private const string TutorialsFolder = "Tutorials";
 
+        /// <summary>
+        /// About / License: the licence form, after which the licences are read again and the study
+        /// window shows what they allow.
+        /// </summary>
         public static void HelpAboutMenu_Click()
         {
-            string strLicense = CGlobalVariables.Singleton.LicenseManager != null && CGlobalVariables.Singleton.LicenseManager.IsDemo ? "Demo version" : "Licensed version";
-            MessageBox.Show(GlobalStrings.ST_PROGRAM_TITLE + "\nVersion " + Application.ProductVersion + "\n" + strLicense,
-                "About " + GlobalStrings.ST_PROGRAM_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            CGlobalVariables.Singleton.LicenseManager.UpdateLicenses();
+            CGlobalVariables.Singleton.EventManager.InitiateActionMessage(EEventMessage.Enum.UPDATED_LICENSE_INFO);
         }
 
         public static void HelpAcademicRestriction_Click()
