@@ -105,14 +105,21 @@ namespace BRASATEC.ZaldeVia
         /// <summary>
         /// Starts the local web server on the port of the program's settings, serving the LocalWeb folder
         /// (strDocumentRoot when given) and running its *.pl files as CGI scripts. Does nothing when the server
-        /// is already running. Returns false, after telling the user why, when it could not be started.
+        /// is already running on that port; one running on another port (the setting changed since it started) is
+        /// stopped and started again. Returns false, after telling the user why, when it could not be started.
         /// </summary>
         public static bool StartApache(string strDocumentRoot)
         {
             CGlobalVariables.Singleton.LocalWebPortNumber = CGlobalVariables.Singleton.FormSettings.GetSetting("BRASATEC_Web_Settings.LocalWebPort", ZaldeViaConstants.g_lDefaultLocalWebPortNumber);
+            string strListen = "Listen 127.0.0.1:" + CGlobalVariables.Singleton.LocalWebPortNumber;
             if (IsApacheRunning())
             {
-                return true;
+                // The running server listens where its configuration, written when it started, says.
+                if (File.ReadAllLines(Path.Combine(ApacheConfigFolder, "httpd.conf")).Contains(strListen))
+                {
+                    return true;
+                }
+                StopApache();
             }
             if (!File.Exists(ApacheProgram))
             {
@@ -131,7 +138,7 @@ namespace BRASATEC.ZaldeVia
             {
                 "ServerRoot \"" + ApacheConfigFolder + "\"",
                 "ServerName localhost",
-                "Listen 127.0.0.1:" + CGlobalVariables.Singleton.LocalWebPortNumber,
+                strListen,
                 "PidFile \"" + ApachePidFile + "\"",
                 "DefaultRuntimeDir \"" + ApacheConfigFolder + "\"",
                 "ErrorLog \"" + Path.Combine(ApacheConfigFolder, "error.log") + "\"",
@@ -170,6 +177,11 @@ namespace BRASATEC.ZaldeVia
             }
             string strError;
             RunApache("-f \"" + Path.Combine(ApacheConfigFolder, "httpd.conf") + "\" -k stop", out strError);
+            // -k stop only signals the server; it removes its pid file once it has stopped (10 s at most).
+            for (int i = 0; i < 100 && IsApacheRunning(); i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
         }
 
         /// <summary>
