@@ -5,6 +5,7 @@ using System.Xml.Linq;
 namespace BRASATEC.ZaldeVia;
 
 [Serializable()]
+[System.ComponentModel.TypeConverter(typeof(System.ComponentModel.ExpandableObjectConverter))]
 public class CSimpleBrowser : StorableModel<CSimpleBrowser>
 {
     public CFormattedText Body { get; set; }

@@ -11,6 +11,7 @@ namespace BRASATEC.ZaldeVia
     /// two.
     /// </summary>
     [Serializable]
+    [System.ComponentModel.TypeConverter(typeof(CErrMsgManagerConverter))]
     public class CErrMsgManager : StorableModel<CErrMsgManager>, IPrintStudy, ITranslatable
     {
 

@@ -12,6 +12,7 @@ namespace BRASATEC.ZaldeVia
     /// formatting object.
     /// </summary>
     [Serializable]
+    [System.ComponentModel.TypeConverter(typeof(System.ComponentModel.ExpandableObjectConverter))]
     public class CFormattedText : IClipboardXml, ISerializable, ICloneable<CFormattedText>, ICloneable, IEquatable<CFormattedText>
     {
         /// <summary>

@@ -6,6 +6,7 @@ using System.Text;
 namespace BRASATEC.ZaldeVia
 {
 	[Serializable]
+	[System.ComponentModel.TypeConverter(typeof(System.ComponentModel.ExpandableObjectConverter))]
 	public class CProgressBar : StorableModel<CProgressBar>
 	{
 		// ---------- Constructor/Destructor ----------
