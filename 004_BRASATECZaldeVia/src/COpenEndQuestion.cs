@@ -7,7 +7,7 @@ using System.Xml.Linq;
 namespace BRASATEC.ZaldeVia
 {
 	[Serializable()]
-	public class COpenEndQuestion : DataClipboardModel<COpenEndQuestion>, IPrintStudy, IQuestion, IDataOwner
+	public class COpenEndQuestion : DataClipboardModel<COpenEndQuestion>, IPrintStudy, IQuestion, IDataOwner, ITranslatable
 	{
 		private const int CurrentVersion = 3;
 		private CSkipArray m_oSkips;

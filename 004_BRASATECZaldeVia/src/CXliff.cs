@@ -376,7 +376,8 @@ namespace BRASATEC.ZaldeVia
                 schemaName = executingAssembly.GetManifestResourceNames().First(s => s.EndsWith("xliff-core-1.2-transitional.xsd"));
                 schemas.Add(XmlSchema.Read(executingAssembly.GetManifestResourceStream(schemaName),
                 (x, args) => sb.Append(args.Message)));
-                xliff.Validate(schemas, (x, args) => sb.Append(args.Message));
+                // Without a handler, the first error against the XLIFF schema throws, so the user is asked.
+                xliff.Validate(schemas, null);
 
             }
             catch (Exception ex)

@@ -110,7 +110,7 @@ namespace ZaldeVia.Tests
         /// Runs fAction with a timer that closes every message box the program shows, and returns
         /// the messages' texts.
         /// </summary>
-        private static string CloseMessages(Action fAction, Func<Form, bool> fKeep)
+        internal static string CloseMessages(Action fAction, Func<Form, bool> fKeep)
         {
             string strMessages = "";
             using (var oTimer = new Timer { Interval = 200 })

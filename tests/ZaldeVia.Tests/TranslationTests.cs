@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using BRASATEC.ZaldeVia;
+using Xunit;
+
+namespace ZaldeVia.Tests
+{
+    public class TranslationTests : IDisposable
+    {
+        private static readonly XNamespace Xlf = "urn:oasis:names:tc:xliff:document:1.2";
+        private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "zv-xlf-" + Guid.NewGuid().ToString("N"));
+
+        public TranslationTests()
+        {
+            Directory.CreateDirectory(m_strDir);
+            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
+            CGlobalVariables.Singleton.EventManager = new CEventManager();
+            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
+        }
+
+        public void Dispose()
+        {
+            CGlobalVariables.Singleton.Study = null;
+            Directory.Delete(m_strDir, true);
+        }
+
+        /// <summary>
+        /// File > Translation as the export form and the import report form run it: the export of a
+        /// study with a list and select, numeric and open-end questions holds the open-end's texts;
+        /// three changed targets come into the study and stay after reopening; a file with a broken
+        /// element is refused with the validation message.
+        /// </summary>
+        [Fact]
+        public void ExportThenImportPutsChangedTextsIntoTheStudy()
+        {
+            string strStudyFile = Path.Combine(m_strDir, "tr.brasatec");
+            var oStudy = new CStudy();
+            oStudy.Setup(EStudyMode.Enum.NORMAL);
+            oStudy.Register();
+            CGlobalVariables.Singleton.Study = oStudy;
+            oStudy.NewStudy(strStudyFile);
+            var oColors = new CPredefinedList("Colors");
+            oColors.Add(new CListItem { Text = "Red" });
+            oColors.Add(new CListItem { Text = "Blue" });
+            oStudy.ListManager.Add(oColors);
+            oStudy.QuestionManager.Add(new CSelectQuestion { Name = "Color", ListName = "Colors" });
+            oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
+            var oWhy = new COpenEndQuestion { Name = "Why" };
+            oWhy.QuestionText.Text = "Why this color?";
+            oStudy.QuestionManager.Add(oWhy);
+            string strXlf = Path.Combine(m_strDir, "tr_de.xlf");
+
+            var oExport = new CXliff { SourceLanguage = "en", TargetLanguage = "de", StudyName = oStudy.Name };
+            oStudy.SaveToLangFile(oExport, new CoReportProgress(), "");
+            oExport.Save(strXlf);
+            XDocument oFile = XDocument.Load(strXlf);
+            Func<string, XElement> fUnit = s => oFile.Descendants(Xlf + "trans-unit").Single(u => (string)u.Attribute("id") == s);
+            Assert.Equal("Why this color?", (string)fUnit("Why_BodyText").Element(Xlf + "source"));
+            fUnit("Why_BodyText").Element(Xlf + "target").Value = "Warum diese Farbe?";
+            fUnit("Colors_1").Element(Xlf + "target").Value = "Rot";
+            fUnit("Colors_2").Element(Xlf + "target").Value = "Blau";
+            oFile.Save(strXlf);
+            string strMessages = AnalysisRunTests.CloseMessages(() =>
+            {
+                using (var oImport = new ImportLanguageReportForm { FullPath = strXlf })
+                {
+                    oImport.ShowDialog();
+                }
+            }, f => false);
+            oStudy.TearDown();
+            var oReopened = new CStudy();
+            oReopened.Setup(EStudyMode.Enum.NORMAL);
+            oReopened.OpenStudy(strStudyFile);
+            fUnit("Colors_1").Element(Xlf + "target").Name = Xlf + "tagret";
+            oFile.Save(strXlf);
+            var oBroken = new CXliff();
+            // "Import anyway?" is answered No; the message that follows is closed and read.
+            string strBroken = AnalysisRunTests.CloseMessages(() => Assert.False(oBroken.Load(strXlf)), f =>
+            {
+                Button oNo = f.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "No");
+                oNo?.PerformClick();
+                return oNo != null;
+            });
+
+            Assert.Equal("", strMessages.Trim());
+            Assert.Equal(new[] { "Rot", "Blau" }, ((CPredefinedList)oReopened.ListManager.GetListByName("Colors")).Select(i => i.Text));
+            Assert.Equal("Warum diese Farbe?", ((COpenEndQuestion)oReopened.QuestionManager[oReopened.QuestionManager.GetQuestionIndex("Why")]).QuestionText.Text);
+            Assert.Contains("tagret", strBroken);
+        }
+    }
+}
