@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using BRASATEC.ZaldeVia;
+using Xunit;
+
+namespace ZaldeVia.Tests
+{
+    public class MendsTests : IDisposable
+    {
+        private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "zv-mends-" + Guid.NewGuid().ToString("N"));
+
+        public MendsTests()
+        {
+            Directory.CreateDirectory(m_strDir);
+            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
+            CGlobalVariables.Singleton.EventManager = new CEventManager();
+            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
+        }
+
+        public void Dispose()
+        {
+            CGlobalVariables.Singleton.Study = null;
+            Directory.Delete(m_strDir, true);
+        }
+
+        /// <summary>
+        /// A new study saved and opened again passes Check for Errors without a reserved-name error
+        /// for its Start question.
+        /// </summary>
+        [Fact]
+        public void ReopenedStudyHasNoStartNameError()
+        {
+            string strFile = Path.Combine(m_strDir, "reopen.brasatec");
+            var oStudy = new CStudy();
+            oStudy.Setup(EStudyMode.Enum.NORMAL);
+            oStudy.Register();
+            CGlobalVariables.Singleton.Study = oStudy;
+            oStudy.NewStudy(strFile);
+            Assert.True(new CStudyFile().Save(strFile, oStudy));
+            oStudy.TearDown();
+            var oReopened = new CStudy();
+            oReopened.Setup(EStudyMode.Enum.NORMAL);
+            oReopened.Register();
+            CGlobalVariables.Singleton.Study = oReopened;
+            oReopened.OpenStudy(strFile);
+
+            Assert.True(oReopened.StudyVerify(out CVerifyResultCollection oResults));
+            Assert.DoesNotContain(oResults, r => r.ErrorMessage.Contains("'Start'"));
+        }
+
+        private static int FreePort()
+        {
+            var oListener = new TcpListener(IPAddress.Loopback, 0);
+            oListener.Start();
+            int lPort = ((IPEndPoint)oListener.LocalEndpoint).Port;
+            oListener.Stop();
+            return lPort;
+        }
+
+        /// <summary>
+        /// The local web server started on one port and then asked for after the port setting
+        /// changed answers on the new port.
+        /// </summary>
+        [Fact]
+        public void StartApacheAfterPortChangeAnswersOnTheNewPort()
+        {
+            File.WriteAllText(Path.Combine(m_strDir, "index.html"), "zv-port");
+            CFormsSettings oSettings = CGlobalVariables.Singleton.FormSettings;
+            oSettings.Load();
+            int lOldSetting = oSettings.GetSetting("BRASATEC_Web_Settings.LocalWebPort", ZaldeViaConstants.g_lDefaultLocalWebPortNumber);
+            try
+            {
+                oSettings.SetSetting("BRASATEC_Web_Settings.LocalWebPort", FreePort());
+                Assert.True(GlobalMethods.StartApache(m_strDir));
+                int lNewPort = FreePort();
+                oSettings.SetSetting("BRASATEC_Web_Settings.LocalWebPort", lNewPort);
+                Assert.True(GlobalMethods.StartApache(m_strDir));
+
+                Assert.Equal("zv-port", new WebClient().DownloadString("http://127.0.0.1:" + lNewPort + "/"));
+            }
+            finally
+            {
+                GlobalMethods.StopApache();
+                oSettings.SetSetting("BRASATEC_Web_Settings.LocalWebPort", lOldSetting);
+            }
+        }
+    }
+}
