@@ -163,6 +163,7 @@ namespace BRASATEC.ZaldeVia
                 MessageBox.Show("The local web server could not be started.\n\n" + strError, GlobalStrings.ST_PROGRAM_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
             }
+            WaitForApache(true);
             return true;
         }
 
@@ -177,8 +178,16 @@ namespace BRASATEC.ZaldeVia
             }
             string strError;
             RunApache("-f \"" + Path.Combine(ApacheConfigFolder, "httpd.conf") + "\" -k stop", out strError);
-            // -k stop only signals the server; it removes its pid file once it has stopped (10 s at most).
-            for (int i = 0; i < 100 && IsApacheRunning(); i++)
+            WaitForApache(false);
+        }
+
+        /// <summary>
+        /// -k start and -k stop return before the server has started or stopped: waits (10 s at most) until
+        /// its pid file, written once it listens and removed once it has stopped, tells bRunning.
+        /// </summary>
+        private static void WaitForApache(bool bRunning)
+        {
+            for (int i = 0; i < 100 && IsApacheRunning() != bRunning; i++)
             {
                 System.Threading.Thread.Sleep(100);
             }
