@@ -105,14 +105,21 @@ namespace BRASATEC.ZaldeVia
         /// <summary>
         /// Starts the local web server on the port of the program's settings, serving the LocalWeb folder
         /// (strDocumentRoot when given) and running its *.pl files as CGI scripts. Does nothing when the server
-        /// is already running. Returns false, after telling the user why, when it could not be started.
+        /// is already running on that port; one running on another port (the setting changed since it started) is
+        /// stopped and started again. Returns false, after telling the user why, when it could not be started.
         /// </summary>
         public static bool StartApache(string strDocumentRoot)
         {
             CGlobalVariables.Singleton.LocalWebPortNumber = CGlobalVariables.Singleton.FormSettings.GetSetting("BRASATEC_Web_Settings.LocalWebPort", ZaldeViaConstants.g_lDefaultLocalWebPortNumber);
+            string strListen = "Listen 127.0.0.1:" + CGlobalVariables.Singleton.LocalWebPortNumber;
             if (IsApacheRunning())
             {
-                return true;
+                // The running server listens where its configuration, written when it started, says.
+                if (File.ReadAllLines(Path.Combine(ApacheConfigFolder, "httpd.conf")).Contains(strListen))
+                {
+                    return true;
+                }
+                StopApache();
             }
             if (!File.Exists(ApacheProgram))
             {
@@ -131,7 +138,7 @@ namespace BRASATEC.ZaldeVia
             {
                 "ServerRoot \"" + ApacheConfigFolder + "\"",
                 "ServerName localhost",
-                "Listen 127.0.0.1:" + CGlobalVariables.Singleton.LocalWebPortNumber,
+                strListen,
                 "PidFile \"" + ApachePidFile + "\"",
                 "DefaultRuntimeDir \"" + ApacheConfigFolder + "\"",
                 "ErrorLog \"" + Path.Combine(ApacheConfigFolder, "error.log") + "\"",
@@ -156,6 +163,7 @@ namespace BRASATEC.ZaldeVia
                 MessageBox.Show("The local web server could not be started.\n\n" + strError, GlobalStrings.ST_PROGRAM_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
             }
+            WaitForApache(true);
             return true;
         }
 
@@ -170,6 +178,19 @@ namespace BRASATEC.ZaldeVia
             }
             string strError;
             RunApache("-f \"" + Path.Combine(ApacheConfigFolder, "httpd.conf") + "\" -k stop", out strError);
+            WaitForApache(false);
+        }
+
+        /// <summary>
+        /// -k start and -k stop return before the server has started or stopped: waits (10 s at most) until
+        /// its pid file, written once it listens and removed once it has stopped, tells bRunning.
+        /// </summary>
+        private static void WaitForApache(bool bRunning)
+        {
+            for (int i = 0; i < 100 && IsApacheRunning() != bRunning; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
         }
 
         /// <summary>

@@ -874,18 +874,20 @@ namespace BRASATEC.ZaldeVia
 
         /// <summary>
         /// Runs the shell's verb (Open, explore ...) on a file or folder; returns "" or the error message.
+        /// On Unix, where Mono's shell execute does not hand a URL on, xdg-open opens the file, folder or URL.
         /// </summary>
         public static string ShellExecute(string strVerb, string strFile, ProcessWindowStyle enumStyle, string strArguments = "", string strWorkingDirectory = "")
         {
             try
             {
-                var oStartInfo = new ProcessStartInfo(strFile)
+                bool bUnix = Environment.OSVersion.Platform == PlatformID.Unix;
+                var oStartInfo = new ProcessStartInfo(bUnix ? "xdg-open" : strFile)
                 {
                     Verb = strVerb,
                     WindowStyle = enumStyle,
-                    Arguments = strArguments ?? "",
+                    Arguments = bUnix ? "\"" + strFile + "\"" : strArguments ?? "",
                     WorkingDirectory = strWorkingDirectory ?? "",
-                    UseShellExecute = true
+                    UseShellExecute = !bUnix
                 };
                 Process.Start(oStartInfo);
                 return "";
