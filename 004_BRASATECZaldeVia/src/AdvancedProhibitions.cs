@@ -286,7 +286,17 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
-            dgvPairs.EndEdit();
+            // Ending the edit changes the cell's value again; the value-changed handler must not
+            // store the pair once more while it is stored here.
+            m_bLoading = true;
+            try
+            {
+                dgvPairs.EndEdit();
+            }
+            finally
+            {
+                m_bLoading = false;
+            }
             m_oProhibitions.RemovePairs(m_lShownAtt1, m_lShownAtt2);
             for (int lRow = 0; lRow < dgvPairs.RowCount; lRow++)
             {

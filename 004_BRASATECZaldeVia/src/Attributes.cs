@@ -10,7 +10,8 @@ namespace BRASATEC.ZaldeVia
     /// Edits the attributes and levels of a conjoint exercise in place in its attribute manager:
     /// attributes on the left, the levels of the selected attribute on the right, each with add,
     /// delete and move buttons (names are edited in the lists). The manager's Handle* methods keep
-    /// prohibitions and conditional relationships in step with every change. "Prohibitions..."
+    /// prohibitions and conditional relationships in step with every change; with an ExerciseKey
+    /// each change is asked of and made by the exercise, through the study's messages. "Prohibitions..."
     /// edits the prohibitions; a change that would invalidate a design file is asked of the
     /// ProhibitionsUIUser first.
     /// </summary>
@@ -153,7 +154,10 @@ namespace BRASATEC.ZaldeVia
             }
             int lAtt = AttributeManager.Count;
             CAttribute oAttribute = new CAttribute { Text = "Attribute " + (lAtt + 1) };
-            AttributeManager.HandleInsertAtt(oAttribute, lAtt);
+            if (!Change(EEventMessage.Enum.ADD_ATTRIBUTES, () => AttributeManager.HandleInsertAtt(oAttribute, lAtt), lAtt, new[] { oAttribute }))
+            {
+                return;
+            }
             ShowAttributes(lAtt);
             lvAttributes.Items[lAtt].BeginEdit();
         }
@@ -167,20 +171,23 @@ namespace BRASATEC.ZaldeVia
             }
             bool bCancel = false;
             string strError = "";
-            AttributeManager.QueryDeleteAttributes(new List<int> { lAtt }, ref bCancel, ref strError);
-            if (bCancel)
+            if (string.IsNullOrEmpty(ExerciseKey))
             {
-                if (!string.IsNullOrEmpty(strError))
+                AttributeManager.QueryDeleteAttributes(new List<int> { lAtt }, ref bCancel, ref strError);
+                if (bCancel)
                 {
-                    MessageBox.Show(FindForm(), strError, "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    ShowRefusal(strError);
+                    return;
                 }
-                return;
+                if (AttributeManager.ProhibitionManager.UsesAtt(lAtt) && !AllowProhibitionChange())
+                {
+                    return;
+                }
             }
-            if (AttributeManager.ProhibitionManager.UsesAtt(lAtt) && !AllowProhibitionChange())
+            if (!Change(EEventMessage.Enum.DELETE_ATTRIBUTES, () => AttributeManager.HandleRemoveAtt(lAtt), new List<int> { lAtt }))
             {
                 return;
             }
-            AttributeManager.HandleRemoveAtt(lAtt);
             ShowAttributes(Math.Min(lAtt, AttributeManager.Count - 1));
         }
 
@@ -192,13 +199,16 @@ namespace BRASATEC.ZaldeVia
                 return;
             }
             bool bCancel = false;
-            AttributeManager.QueryAddLevels(lAtt, ref bCancel);
-            if (bCancel)
+            if (string.IsNullOrEmpty(ExerciseKey))
+            {
+                AttributeManager.QueryAddLevels(lAtt, ref bCancel);
+            }
+            int lLev = AttributeManager[lAtt].LevelCount;
+            CLevel oLevel = new CLevel { Text = "Level " + (lLev + 1) };
+            if (bCancel || !Change(EEventMessage.Enum.ADD_LEVELS, () => AttributeManager.HandleInsertLev(oLevel, lAtt, lLev), lAtt, lLev, new[] { oLevel }))
             {
                 return;
             }
-            int lLev = AttributeManager[lAtt].LevelCount;
-            AttributeManager.HandleInsertLev(new CLevel { Text = "Level " + (lLev + 1) }, lAtt, lLev);
             ShowLevels();
             lvLevels.Items[lLev].Selected = true;
             lvLevels.Items[lLev].BeginEdit();
@@ -214,20 +224,23 @@ namespace BRASATEC.ZaldeVia
             }
             bool bCancel = false;
             string strError = "";
-            AttributeManager.QueryDeleteLevels(lAtt, new List<int> { lLev }, ref bCancel, ref strError);
-            if (bCancel)
+            if (string.IsNullOrEmpty(ExerciseKey))
             {
-                if (!string.IsNullOrEmpty(strError))
+                AttributeManager.QueryDeleteLevels(lAtt, new List<int> { lLev }, ref bCancel, ref strError);
+                if (bCancel)
                 {
-                    MessageBox.Show(FindForm(), strError, "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    ShowRefusal(strError);
+                    return;
                 }
-                return;
+                if (AttributeManager.ProhibitionManager.UsesLev(lAtt, lLev) && !AllowProhibitionChange())
+                {
+                    return;
+                }
             }
-            if (AttributeManager.ProhibitionManager.UsesLev(lAtt, lLev) && !AllowProhibitionChange())
+            if (!Change(EEventMessage.Enum.DELETE_LEVELS, () => AttributeManager.HandleRemoveLev(lAtt, lLev), lAtt, new List<int> { lLev }))
             {
                 return;
             }
-            AttributeManager.HandleRemoveLev(lAtt, lLev);
             ShowLevels();
         }
 
@@ -257,6 +270,7 @@ namespace BRASATEC.ZaldeVia
                 ctlProhibitions.HelpContextId = ProhibitionsUIUser?.PairsTabHelpId;
                 ctlProhibitions.Initialize();
                 ctlProhibitions.AttributeManager = oCopy;
+                ctlProhibitions.Load_Renamed();
                 cmdOK.Click += (o, args) =>
                 {
                     if (ctlProhibitions.Verify(false))
@@ -282,11 +296,17 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
+            EAprioriRanking.Enum enumOld = AttributeManager[lAtt].APrioriRanking;
             switch (cboRanking.SelectedIndex)
             {
                 case 1: AttributeManager[lAtt].APrioriRanking = EAprioriRanking.Enum.WORST_TO_BEST; break;
                 case 2: AttributeManager[lAtt].APrioriRanking = EAprioriRanking.Enum.BEST_TO_WORST; break;
                 default: AttributeManager[lAtt].APrioriRanking = EAprioriRanking.Enum.NONE; break;
+            }
+            if (!Change(EEventMessage.Enum.APRIORI_ATTRIBUTES, () => { }, lAtt))
+            {
+                AttributeManager[lAtt].APrioriRanking = enumOld;
+                ShowLevels();
             }
         }
 
@@ -299,6 +319,40 @@ namespace BRASATEC.ZaldeVia
             return ProhibitionsUIUser == null || ProhibitionsUIUser.AllowProhibitionsInvalidateDesignFile();
         }
 
+        /// <summary>
+        /// Makes a change of the attributes. With an ExerciseKey the change is the message
+        /// enumMessage {ExerciseKey, aArgs...} to the study's listeners: the exercise may refuse it
+        /// (its reason is shown), else it makes the change and keeps its design and everything tied
+        /// to its attributes in step. Without one, actDirect makes it. Returns whether it was made.
+        /// </summary>
+        private bool Change(EEventMessage.Enum enumMessage, Action actDirect, params object[] aArgs)
+        {
+            if (string.IsNullOrEmpty(ExerciseKey))
+            {
+                actDirect();
+                return true;
+            }
+            object[] aMessage = new object[] { ExerciseKey }.Concat(aArgs).ToArray();
+            bool bCancel = false;
+            string strError = "";
+            CGlobalVariables.Singleton.EventManager.InitiateQueryMessage(enumMessage, ref bCancel, ref strError, aMessage);
+            if (bCancel)
+            {
+                ShowRefusal(strError);
+                return false;
+            }
+            CGlobalVariables.Singleton.EventManager.InitiateActionMessage(enumMessage, aMessage);
+            return true;
+        }
+
+        private void ShowRefusal(string strError)
+        {
+            if (!string.IsNullOrEmpty(strError))
+            {
+                MessageBox.Show(FindForm(), strError, "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
+        }
+
         private void MoveAttribute(int lStep)
         {
             int lAtt = SelectedAttribute();
@@ -306,13 +360,12 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
-            if (lStep < 0)
+            bool bMoved = lStep < 0
+                ? Change(EEventMessage.Enum.MOVE_ATTRIBUTES_UP, () => AttributeManager.HandleMoveAttUp(lAtt), new List<int> { lAtt })
+                : Change(EEventMessage.Enum.MOVE_ATTRIBUTES_DOWN, () => AttributeManager.HandleMoveAttDown(lAtt), new List<int> { lAtt });
+            if (!bMoved)
             {
-                AttributeManager.HandleMoveAttUp(lAtt);
-            }
-            else
-            {
-                AttributeManager.HandleMoveAttDown(lAtt);
+                return;
             }
             ShowAttributes(lAtt + lStep);
         }
@@ -325,13 +378,12 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
-            if (lStep < 0)
+            bool bMoved = lStep < 0
+                ? Change(EEventMessage.Enum.MOVE_LEVELS_UP, () => AttributeManager.HandleMoveLevUp(lAtt, lLev), lAtt, new List<int> { lLev })
+                : Change(EEventMessage.Enum.MOVE_LEVELS_DOWN, () => AttributeManager.HandleMoveLevDown(lAtt, lLev), lAtt, new List<int> { lLev });
+            if (!bMoved)
             {
-                AttributeManager.HandleMoveLevUp(lAtt, lLev);
-            }
-            else
-            {
-                AttributeManager.HandleMoveLevDown(lAtt, lLev);
+                return;
             }
             ShowLevels();
             lvLevels.Items[lLev + lStep].Selected = true;

@@ -6,7 +6,7 @@ namespace BRASATEC.ZaldeVia
 {
     /// <summary>
     /// Makes CVA tasks at random for a demo/preview design: each concept gets one level of every
-    /// attribute (level numbers are 1-based), and a task is drawn again while it breaks a
+    /// attribute (level numbers are 0-based), and a task is drawn again while it breaks a
     /// prohibition, has too few or too many null levels in a concept, shows two equal concepts, or
     /// (when asked) is obvious: one concept is at least as good on every attribute with an a
     /// priori order and equal on the others.
@@ -90,7 +90,7 @@ namespace BRASATEC.ZaldeVia
                 var alTask = new int[lConcepts * lAtts];
                 for (int i = 0; i < alTask.Length; i++)
                 {
-                    alTask[i] = m_oRandom.Next(m_alNumLevs[i % lAtts]) + 1;
+                    alTask[i] = m_oRandom.Next(m_alNumLevs[i % lAtts]);
                 }
                 if (IsValid(alTask, lConcepts, lAtts) && !(bThrowOutObviousTasks && lConcepts == 2 && IsObvious(alTask, lAtts)))
                 {
@@ -108,7 +108,7 @@ namespace BRASATEC.ZaldeVia
                 int lNulls = 0;
                 for (int i = 0; i < m_alNullLevs.Length; i += 2)
                 {
-                    if (alTask[c * lAtts + m_alNullLevs[i]] == m_alNullLevs[i + 1] + 1)
+                    if (alTask[c * lAtts + m_alNullLevs[i]] == m_alNullLevs[i + 1])
                     {
                         lNulls++;
                     }
@@ -148,7 +148,7 @@ namespace BRASATEC.ZaldeVia
         {
             for (int i = 0; i < alAttLevs.Length; i += 2)
             {
-                if (alTask[lConcept * lAtts + alAttLevs[i]] != alAttLevs[i + 1] + 1)
+                if (alTask[lConcept * lAtts + alAttLevs[i]] != alAttLevs[i + 1])
                 {
                     return false;
                 }

@@ -44,6 +44,8 @@ namespace BRASATEC.ZaldeVia
                 ctlSettings.Exercise = oExercise;
                 ctlSettings.ListManager = CGlobalVariables.Singleton.Study.ListManager;
                 ctlSettings.AcbcManager = CGlobalVariables.Singleton.Study.AcbcManager;
+                // Questions the exercise does not have yet go at the end of the questionnaire.
+                ctlSettings.PreferredQIdx = CGlobalVariables.Singleton.Study.QuestionManager.Count;
                 ctlSettings.HelpContextId = AcbcSettingsHelpId;
 
                 dlg.Controls.Add(ctlSettings);
@@ -80,13 +82,20 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// The CVA, MaxDiff and ACA exercise screens are not part of this program: the user is told
-        /// so, and the exercise is left unchanged.
+        /// The CVA exercise screen keeps its settings in the exercise when closed with OK.
         /// </summary>
         public static DialogResult ShowCvaSettingsDlg(int lExerciseId)
         {
-            return ShowSettingsNotAvailable("CVA", CGlobalVariables.Singleton.Study.CVAManager.ExerciseById(lExerciseId).Name);
+            using (frmCVA frm = new frmCVA { Exercise = CGlobalVariables.Singleton.Study.CVAManager.ExerciseById(lExerciseId) })
+            {
+                return frm.ShowDialog(CGlobalVariables.Singleton.FrmApp);
+            }
         }
+
+        /// <summary>
+        /// The MaxDiff and ACA exercise screens are not part of this program: the user is told so,
+        /// and the exercise is left unchanged.
+        /// </summary>
 
         public static DialogResult ShowMaxDiffSettingsDlg(int lExerciseId)
         {

@@ -707,7 +707,7 @@ namespace BRASATEC.ZaldeVia
                 tabSettings.SelectedIndex = 3;
                 return false;
             }
-            if (!VerifyPartialProfileParams())
+            if (ControlToDesignType() == ECbcDesignType.Enum.PARTIAL_PROFILE && !VerifyPartialProfileParams())
             {
                 tabSettings.SelectedIndex = 3;
                 return false;

@@ -1,7 +1,7 @@
 // Stands in for the CoCVATestDesigner coclass of the CVA design COM library (CoCVADesignLib): tests
 // a CVA design by counting how often each level is shown (and, on request, each pair of levels of
 // two attributes), and warns about levels that are never shown or versions of the wrong length.
-// A version holds, task by task and concept by concept, one level number (1-based, 0 = attribute
+// A version holds, task by task and concept by concept, one level number (0-based, -1 = attribute
 // not shown) an attribute.
 using System;
 using System.Collections.Generic;
@@ -104,16 +104,16 @@ namespace CoCVADesignLib
                     for (int a = 0; a < lNumAtts; a++)
                     {
                         int lLev = alVersion[c * lNumAtts + a];
-                        if (lLev < 0 || lLev > m_alNumLevels[a])
+                        if (lLev >= m_alNumLevels[a])
                         {
-                            warnings.Append("Version " + (v + 1) + ", concept " + (c + 1) + ": level " + lLev + " of " + AttLabel(a) + " does not exist.\n");
+                            warnings.Append("Version " + (v + 1) + ", concept " + (c + 1) + ": level " + (lLev + 1) + " of " + AttLabel(a) + " does not exist.\n");
                             continue;
                         }
-                        if (lLev == 0)
+                        if (lLev < 0)
                         {
                             continue;
                         }
-                        aalCounts[a][lLev - 1]++;
+                        aalCounts[a][lLev]++;
                         if (!m_bShowTwoWay)
                         {
                             continue;
@@ -121,9 +121,9 @@ namespace CoCVADesignLib
                         for (int b = a + 1; b < lNumAtts; b++)
                         {
                             int lLev2 = alVersion[c * lNumAtts + b];
-                            if (lLev2 > 0 && lLev2 <= m_alNumLevels[b])
+                            if (lLev2 >= 0 && lLev2 < m_alNumLevels[b])
                             {
-                                var oKey = Tuple.Create(a, lLev - 1, b, lLev2 - 1);
+                                var oKey = Tuple.Create(a, lLev, b, lLev2);
                                 long lCount;
                                 oPairCounts.TryGetValue(oKey, out lCount);
                                 oPairCounts[oKey] = lCount + 1;
