@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Xml.Linq;
 
 namespace BRASATEC.ZaldeVia
@@ -14,6 +15,7 @@ namespace BRASATEC.ZaldeVia
         public string Name { get; set; }
 
         /// <summary>The FTP connection; null for an account that has only a database.</summary>
+        [TypeConverter(typeof(ExpandableObjectConverter))]
         public CFTPConfiguration FTP { get; set; }
 
         /// <summary>The database; null for an account that has only an FTP connection.</summary>

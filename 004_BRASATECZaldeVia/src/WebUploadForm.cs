@@ -3,6 +3,8 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Windows.Forms;
 
 namespace BRASATEC.ZaldeVia
@@ -124,7 +126,14 @@ namespace BRASATEC.ZaldeVia
 
         private void AddAccount()
         {
-            var oAccount = new CRemoteAccount { Name = "Account " + (DataSettings.RemoteAccounts.Count + 1) };
+            var oAccount = new CRemoteAccount
+            {
+                Name = "Account " + (DataSettings.RemoteAccounts.Count + 1),
+                FTP = new CFTPConfiguration(),
+                AdminPath = ZaldeViaConstants.g_strDefaultAdminPath,
+                CgiBinPath = ZaldeViaConstants.g_strDefaultCgiBinPath,
+                GraphicsPath = ZaldeViaConstants.g_strDefaultPerlGraphicsPath
+            };
             DataSettings.RemoteAccounts.Add(oAccount);
             lstAccounts.SelectedIndex = lstAccounts.Items.Add(new AccountItem { Account = oAccount });
         }
@@ -153,6 +162,11 @@ namespace BRASATEC.ZaldeVia
                 DialogResult = DialogResult.OK;
                 return;
             }
+            if (oItem.Account.FTP == null)
+            {
+                MessageBox.Show(this, "The account has no FTP connection.", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
 
             string strLocal = Path.Combine(Path.GetTempPath(), "ZaldeViaUpload", CGlobalVariables.Singleton.Study.Name);
             Cursor = Cursors.WaitCursor;
@@ -164,7 +178,7 @@ namespace BRASATEC.ZaldeVia
                 }
                 Directory.CreateDirectory(strLocal);
                 GlobalMethods.PrepareTestStudyFolder(null, CGlobalVariables.Singleton.Study, strLocal);
-                int lFiles = Upload(oItem.Account.FTP, strLocal, txtRemotePath.Text.Trim());
+                int lFiles = Upload(oItem.Account, strLocal, Path.Combine(CGlobalVariables.Singleton.Study.Path, "graphics"), txtRemotePath.Text.Trim());
                 Cursor = Cursors.Default;
                 MessageBox.Show(this, lFiles + " file(s) uploaded.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 DialogResult = DialogResult.OK;
@@ -177,50 +191,109 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Sends every file under strLocal to strRemotePath on the FTP server, making its folders as needed.
-        /// Returns the number of files sent.
+        /// Sends the survey written into strLocal to the account's FTP server: its scripts into the account's
+        /// cgi-bin folder (below strRemotePath, the study's folder), its admin folder into the admin folder and
+        /// the files of strGraphics into the graphics folder (both below the cgi-bin folder), each folder made
+        /// with its permissions. Returns the number of files sent.
         /// </summary>
-        private static int Upload(CFTPConfiguration oFtp, string strLocal, string strRemotePath)
+        public static int Upload(CRemoteAccount oAccount, string strLocal, string strGraphics, string strRemotePath)
         {
-            string strBase = "ftp://" + oFtp.HostName + (oFtp.Port != "" ? ":" + oFtp.Port : "") + "/" + strRemotePath.Trim('/');
-            int lFiles = 0;
-            foreach (string strDir in new[] { strLocal }.Concat(Directory.GetDirectories(strLocal, "*", SearchOption.AllDirectories)))
+            CFTPConfiguration oFtp = oAccount.FTP;
+            var oStudy = new Uri("ftp://" + oFtp.HostName + (oFtp.Port != "" ? ":" + oFtp.Port : "") + "/" + strRemotePath.Trim('/') + "/");
+            Uri oCgiBin = RemoteFolder(oStudy, oAccount.CgiBinPath);
+            MakeFolder(oFtp, oStudy, oFtp.RemoteStudyFolderPermissions);
+            return SendFolder(oFtp, strLocal, oCgiBin, oFtp.CgiBinFolderPermissions, false)
+                + SendFolder(oFtp, Path.Combine(strLocal, "admin"), RemoteFolder(oCgiBin, oAccount.AdminPath), oFtp.AdminFolderPermissions, true)
+                + SendFolder(oFtp, strGraphics, RemoteFolder(oCgiBin, oAccount.GraphicsPath), oFtp.GraphicsFolderPermissions, true);
+        }
+
+        /// <summary>
+        /// The folder strPath (relative, as "../admin/", or blank for oBase itself) names from oBase.
+        /// </summary>
+        private static Uri RemoteFolder(Uri oBase, string strPath)
+        {
+            return strPath.Trim('/') == "" ? oBase : new Uri(oBase, strPath.TrimEnd('/') + "/");
+        }
+
+        /// <summary>
+        /// Makes oFolder with strPermissions and sends strDir's files into it (and, with bSubfolders, its
+        /// subfolders into subfolders). A missing strDir only makes the folder.
+        /// </summary>
+        private static int SendFolder(CFTPConfiguration oFtp, string strDir, Uri oFolder, string strPermissions, bool bSubfolders)
+        {
+            MakeFolder(oFtp, oFolder, strPermissions);
+            if (!Directory.Exists(strDir))
             {
-                string strRemoteDir = strBase + RelativePath(strLocal, strDir);
-                try
+                return 0;
+            }
+            int lFiles = 0;
+            foreach (string strFile in Directory.GetFiles(strDir))
+            {
+                var oRequest = (FtpWebRequest)WebRequest.Create(new Uri(oFolder, Uri.EscapeDataString(Path.GetFileName(strFile))));
+                SetUp(oRequest, oFtp, WebRequestMethods.Ftp.UploadFile);
+                using (Stream oOut = oRequest.GetRequestStream())
+                using (Stream oIn = File.OpenRead(strFile))
                 {
-                    FtpRequest(oFtp, strRemoteDir, WebRequestMethods.Ftp.MakeDirectory).Dispose();
+                    oIn.CopyTo(oOut);
                 }
-                catch (WebException)
-                {
-                    // The folder is there already.
-                }
-                foreach (string strFile in Directory.GetFiles(strDir))
-                {
-                    var oRequest = (FtpWebRequest)WebRequest.Create(strRemoteDir + "/" + Path.GetFileName(strFile));
-                    SetUp(oRequest, oFtp, WebRequestMethods.Ftp.UploadFile);
-                    using (Stream oOut = oRequest.GetRequestStream())
-                    using (Stream oIn = File.OpenRead(strFile))
-                    {
-                        oIn.CopyTo(oOut);
-                    }
-                    oRequest.GetResponse().Dispose();
-                    lFiles++;
-                }
+                oRequest.GetResponse().Dispose();
+                lFiles++;
+            }
+            foreach (string strSub in bSubfolders ? Directory.GetDirectories(strDir) : new string[0])
+            {
+                lFiles += SendFolder(oFtp, strSub, new Uri(oFolder, Uri.EscapeDataString(Path.GetFileName(strSub)) + "/"), strPermissions, true);
             }
             return lFiles;
         }
 
-        private static string RelativePath(string strRoot, string strDir)
+        /// <summary>
+        /// Makes oFolder on the server (one already there is kept) and sets its permissions with SITE CHMOD,
+        /// which a server without it may refuse: the upload goes on.
+        /// </summary>
+        private static void MakeFolder(CFTPConfiguration oFtp, Uri oFolder, string strPermissions)
         {
-            return strDir.Substring(strRoot.Length).Replace(Path.DirectorySeparatorChar, '/');
+            string strPath = Uri.UnescapeDataString(oFolder.AbsolutePath).Trim('/');
+            using (var oClient = new TcpClient(oFolder.Host, oFolder.Port))
+            using (var oReader = new StreamReader(oClient.GetStream(), Encoding.ASCII))
+            using (var oWriter = new StreamWriter(oClient.GetStream(), Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true })
+            {
+                FtpCommand(oReader, oWriter, null);
+                int lReply = FtpCommand(oReader, oWriter, "USER " + oFtp.UserName);
+                if (CFTPReply.IsPositiveIntermediate(lReply))
+                {
+                    lReply = FtpCommand(oReader, oWriter, "PASS " + oFtp.Password);
+                }
+                if (!CFTPReply.IsPositiveCompletion(lReply))
+                {
+                    throw new WebException("The FTP server refused the login (" + lReply + ").");
+                }
+                FtpCommand(oReader, oWriter, "MKD " + strPath);
+                FtpCommand(oReader, oWriter, "SITE CHMOD " + strPermissions + " " + strPath);
+                FtpCommand(oReader, oWriter, "QUIT");
+            }
         }
 
-        private static WebResponse FtpRequest(CFTPConfiguration oFtp, string strUri, string strMethod)
+        /// <summary>
+        /// Sends strCommand (none: reads the greeting) and returns the reply's code, read past the lines of a
+        /// multi-line reply.
+        /// </summary>
+        private static int FtpCommand(StreamReader oReader, StreamWriter oWriter, string strCommand)
         {
-            var oRequest = (FtpWebRequest)WebRequest.Create(strUri);
-            SetUp(oRequest, oFtp, strMethod);
-            return oRequest.GetResponse();
+            if (strCommand != null)
+            {
+                oWriter.WriteLine(strCommand);
+            }
+            string strLine = oReader.ReadLine();
+            if (strLine != null && strLine.Length > 3 && strLine[3] == '-')
+            {
+                string strLast = strLine.Substring(0, 3) + " ";
+                while (strLine != null && !strLine.StartsWith(strLast))
+                {
+                    strLine = oReader.ReadLine();
+                }
+            }
+            int lReply;
+            return strLine != null && strLine.Length >= 3 && int.TryParse(strLine.Substring(0, 3), out lReply) ? lReply : CFTPReply.UNKNOWN;
         }
 
         private static void SetUp(FtpWebRequest oRequest, CFTPConfiguration oFtp, string strMethod)

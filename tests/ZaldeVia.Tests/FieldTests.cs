@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using BRASATEC.ZaldeVia;
+using Xunit;
+
+namespace ZaldeVia.Tests
+{
+    public class FieldTests : IDisposable
+    {
+        private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "zvfield" + Guid.NewGuid().ToString("N").Substring(0, 8));
+
+        public FieldTests()
+        {
+            Directory.CreateDirectory(m_strDir);
+            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
+            CGlobalVariables.Singleton.EventManager = new CEventManager();
+            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
+        }
+
+        public void Dispose()
+        {
+            CGlobalVariables.Singleton.Study = null;
+            Directory.Delete(m_strDir, true);
+        }
+
+        /// <summary>
+        /// A tiny FTP server of one user: it records the folders made (with the permissions SITE CHMOD
+        /// gave them) and the files stored, by path from its root.
+        /// </summary>
+        private class FtpServer
+        {
+            public readonly ConcurrentDictionary<string, string> Entries = new ConcurrentDictionary<string, string>();
+            public readonly int Port;
+            private readonly TcpListener m_oListener = new TcpListener(IPAddress.Loopback, 0);
+
+            public FtpServer()
+            {
+                m_oListener.Start();
+                Port = ((IPEndPoint)m_oListener.LocalEndpoint).Port;
+                new Thread(() => { while (true) { TcpClient oClient = m_oListener.AcceptTcpClient(); new Thread(() => Serve(oClient)) { IsBackground = true }.Start(); } }) { IsBackground = true }.Start();
+            }
+
+            private void Serve(TcpClient oClient)
+            {
+                var oReader = new StreamReader(oClient.GetStream());
+                var oWriter = new StreamWriter(oClient.GetStream()) { NewLine = "\r\n", AutoFlush = true };
+                string strCwd = "/";
+                TcpListener oData = null;
+                oWriter.WriteLine("220 ready");
+                for (string strLine; (strLine = oReader.ReadLine()) != null;)
+                {
+                    string[] astrParts = strLine.Split(new[] { ' ' }, 2);
+                    string strArg = astrParts.Length > 1 ? astrParts[1] : "";
+                    Func<string, string> Full = p => Path.GetFullPath(Path.Combine(strCwd, p)).TrimEnd('/');
+                    switch (astrParts[0].ToUpperInvariant())
+                    {
+                        case "USER": oWriter.WriteLine("331 password"); break;
+                        case "PASS": oWriter.WriteLine(strArg == "secret" ? "230 in" : "530 no"); break;
+                        case "PWD": oWriter.WriteLine("257 \"" + strCwd + "\""); break;
+                        case "CWD": strCwd = Full(strArg) + "/"; oWriter.WriteLine("250 ok"); break;
+                        case "MKD": Entries[Full(strArg)] = "dir"; oWriter.WriteLine("257 made"); break;
+                        case "SITE":
+                            string[] astrChmod = strArg.Split(new[] { ' ' }, 3);
+                            Entries[Full(astrChmod[2])] = astrChmod[1];
+                            oWriter.WriteLine("200 chmod");
+                            break;
+                        case "PASV":
+                            oData = new TcpListener(IPAddress.Loopback, 0);
+                            oData.Start();
+                            int lPort = ((IPEndPoint)oData.LocalEndpoint).Port;
+                            oWriter.WriteLine("227 Entering Passive Mode (127,0,0,1," + (lPort / 256) + "," + (lPort % 256) + ")");
+                            break;
+                        case "STOR":
+                            oWriter.WriteLine("150 send");
+                            using (TcpClient oConnection = oData.AcceptTcpClient())
+                            {
+                                Entries[Full(strArg)] = new StreamReader(oConnection.GetStream()).ReadToEnd();
+                            }
+                            oData.Stop();
+                            oWriter.WriteLine("226 stored");
+                            break;
+                        case "QUIT": oWriter.WriteLine("221 bye"); oClient.Close(); return;
+                        default: oWriter.WriteLine("200 ok"); break;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Web Server Management's upload of a new account's survey sends the scripts, the admin files and
+        /// the graphics into the account's folders, with the folders' permissions set.
+        /// </summary>
+        [Fact]
+        public void UploadPutsTheFilesInTheAccountsFoldersWithTheirPermissions()
+        {
+            var oServer = new FtpServer();
+            string strLocal = Path.Combine(m_strDir, "upload");
+            Directory.CreateDirectory(Path.Combine(strLocal, "admin"));
+            File.WriteAllText(Path.Combine(strLocal, "survey.pl"), "script");
+            File.WriteAllText(Path.Combine(strLocal, "admin", "s_qst.cgi"), "qst");
+            Directory.CreateDirectory(Path.Combine(m_strDir, "graphics"));
+            File.WriteAllText(Path.Combine(m_strDir, "graphics", "logo.gif"), "gif");
+            var oAccount = new CRemoteAccount
+            {
+                FTP = new CFTPConfiguration { HostName = "127.0.0.1", Port = oServer.Port.ToString(), UserName = "zv", Password = "secret" },
+                AdminPath = ZaldeViaConstants.g_strDefaultAdminPath,
+                CgiBinPath = ZaldeViaConstants.g_strDefaultCgiBinPath,
+                GraphicsPath = ZaldeViaConstants.g_strDefaultPerlGraphicsPath
+            };
+
+            Assert.Equal(3, WebUploadForm.Upload(oAccount, strLocal, Path.Combine(m_strDir, "graphics"), "/s"));
+
+            Assert.Equal("707", oServer.Entries["/s"]);
+            Assert.Equal("701", oServer.Entries["/s/cgi-bin"]);
+            Assert.Equal("703", oServer.Entries["/s/admin"]);
+            Assert.Equal("707", oServer.Entries["/s/graphics"]);
+            Assert.Equal("script", oServer.Entries["/s/cgi-bin/survey.pl"]);
+            Assert.Equal("qst", oServer.Entries["/s/admin/s_qst.cgi"]);
+            Assert.Equal("gif", oServer.Entries["/s/graphics/logo.gif"]);
+        }
+    }
+}
