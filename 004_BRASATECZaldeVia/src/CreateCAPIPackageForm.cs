@@ -7,7 +7,7 @@ namespace BRASATEC.ZaldeVia
 {
     /// <summary>
     /// Field > Create CAPI Package: writes the chosen number of CAPI packages of the open study (one a CAPI
-    /// station) into a folder, by default the study's "CAPI Packages" folder.
+    /// station) into a folder, by default the study's folder, where a design change looks for them.
     /// </summary>
     public class CreateCAPIPackageForm : Form
     {
@@ -25,7 +25,7 @@ namespace BRASATEC.ZaldeVia
             ClientSize = new Size(500, 120);
 
             Controls.Add(new Label { Text = "Output folder:", Location = new Point(12, 15), AutoSize = true });
-            txtFolder = new TextBox { Location = new Point(130, 12), Width = 270, Text = Path.Combine(CGlobalVariables.Singleton.Study.Path, "CAPI Packages") };
+            txtFolder = new TextBox { Location = new Point(130, 12), Width = 270, Text = CGlobalVariables.Singleton.Study.Path };
             var cmdBrowse = new Button { Text = "Browse...", Location = new Point(410, 11) };
             cmdBrowse.Click += (s, e) =>
             {

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.IO.Compression;
 using System.Net;
 using System.Text;
 using System.Windows.Forms;
@@ -65,9 +64,11 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Writes a CAPI package of oStudy into strFolder: a zip of the survey as it runs on a CAPI station
-        /// (the survey scripts and the questionnaire written for CAPI), named STUDY_CAPI_N.zip with the study's
-        /// next CAPI package number, which it then counts up and saves. Returns the package's path.
+        /// Writes a CAPI package of oStudy into strFolder: a CCapiFile of the survey as it runs on a CAPI station
+        /// (the survey scripts and the questionnaire written for CAPI), named STUDY_CAPI_N.capi with the study's
+        /// next CAPI package number N, which is also the number the station's internal respondent numbers begin
+        /// with, so each station numbers its respondents apart; the number is then counted up and saved. Returns
+        /// the package's path.
         /// </summary>
         public static string CreateCapiPackage(CStudy oStudy, string strFolder)
         {
@@ -80,12 +81,12 @@ namespace BRASATEC.ZaldeVia
             PrepareTestStudyFolder(null, oStudy, strTemp, true);
 
             Directory.CreateDirectory(strFolder);
-            string strPackage = Path.Combine(strFolder, oStudy.Name + "_CAPI_" + oStudy.NextCapiIndexNum + ".zip");
-            if (File.Exists(strPackage))
+            string strPackage = Path.Combine(strFolder, oStudy.Name + "_CAPI_" + oStudy.NextCapiIndexNum + CAPI_PACKAGE_EXTENSION);
+            using (var oCapiFile = new CCapiFile())
             {
-                File.Delete(strPackage);
+                oCapiFile.CreateFile(strPackage, oStudy.Name + " CAPI " + oStudy.NextCapiIndexNum, oStudy.NextCapiIndexNum.ToString(), oStudy.Name);
+                oCapiFile.PackageStudyFiles(strTemp);
             }
-            ZipFile.CreateFromDirectory(strTemp, strPackage);
             Directory.Delete(strTemp, true);
 
             oStudy.NextCapiIndexNum++;

@@ -122,5 +122,39 @@ namespace ZaldeVia.Tests
             Assert.Equal("qst", oServer.Entries["/s/admin/s_qst.cgi"]);
             Assert.Equal("gif", oServer.Entries["/s/graphics/logo.gif"]);
         }
+
+        private CStudy NewStudy(string strName)
+        {
+            var oStudy = new CStudy();
+            oStudy.Setup(EStudyMode.Enum.NORMAL);
+            CGlobalVariables.Singleton.Study = oStudy;
+            Directory.CreateDirectory(Path.Combine(m_strDir, strName));
+            oStudy.NewStudy(Path.Combine(m_strDir, strName, strName + ".brasatec"));
+            oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
+            return oStudy;
+        }
+
+        /// <summary>
+        /// Two CAPI packages of a study are CAPI package files of the study whose stations begin their
+        /// respondent numbers apart.
+        /// </summary>
+        [Fact]
+        public void CapiPackagesNumberTheirRespondentsApart()
+        {
+            CStudy oStudy = NewStudy("capi");
+            string[] astrFirst = new string[2];
+            for (int i = 0; i < 2; i++)
+            {
+                using (var oCapiFile = new CCapiFile())
+                {
+                    oCapiFile.OpenFile(GlobalMethods.CreateCapiPackage(oStudy, oStudy.Path));
+                    Assert.Equal("capi", oCapiFile.StudyName);
+                    astrFirst[i] = oCapiFile.FirstRespNum;
+                }
+            }
+
+            Assert.True(GlobalMethods.CapiPackageFilesExist());
+            Assert.NotEqual(astrFirst[0], astrFirst[1]);
+        }
     }
 }
