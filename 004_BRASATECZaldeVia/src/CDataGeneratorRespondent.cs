@@ -27,6 +27,12 @@ namespace BRASATEC.ZaldeVia
 
         public int RespondentNumber { get; private set; }
 
+        /// <summary>
+        /// The survey's test-mode settings (CRunSurveyOptions.ToPerlTestModeSettings, zv_test), sent
+        /// when the survey starts the respondent; null sends none.
+        /// </summary>
+        public string TestModeSettings { get; set; }
+
         public int PageNumber { get; private set; }
 
         /// <summary>
@@ -61,6 +67,10 @@ namespace BRASATEC.ZaldeVia
         public void GetFirstPage()
         {
             m_oDriver.UrlArguments.Clear();
+            if (TestModeSettings != null)
+            {
+                m_oDriver.UrlArguments["zv_test"] = TestModeSettings;
+            }
             m_oDriver.Get();
             ReadPage();
         }

@@ -8,8 +8,8 @@ namespace BRASATEC.ZaldeVia
 {
     /// <summary>
     /// Field > Generate Data: edits the data generator's settings (Settings) and generates respondents with
-    /// them into a copy of the study's survey in the temp folder. Remote marks a run for the survey on the web
-    /// server rather than the local test; the engine decides where the respondents go.
+    /// them: Remote (Field's run) answers the survey on the web server at the settings' Url, otherwise a
+    /// copy of the study's survey in the temp folder.
     /// </summary>
     public class DataGeneratorForm : Form
     {
@@ -54,12 +54,15 @@ namespace BRASATEC.ZaldeVia
             try
             {
                 string strHtDocs = Path.GetTempPath();
-                string strStudyPath = Path.Combine(strHtDocs, oStudy.Name);
-                if (Directory.Exists(strStudyPath))
+                string strStudyPath = Remote ? Settings.Url : Path.Combine(strHtDocs, oStudy.Name);
+                if (!Remote)
                 {
-                    Directory.Delete(strStudyPath, true);
+                    if (Directory.Exists(strStudyPath))
+                    {
+                        Directory.Delete(strStudyPath, true);
+                    }
+                    GlobalMethods.PrepareTestStudyFolder(null, oStudy, strStudyPath);
                 }
-                GlobalMethods.PrepareTestStudyFolder(null, oStudy, strStudyPath);
 
                 Dictionary<string, List<string>> oFieldLogic = Settings.UseDefinedValues
                     ? CDataGeneratorFieldLogic.ValuesToLogic(Settings.DefinedValues, ScriptMethods.GetAuthoringVariableSymbolTable())

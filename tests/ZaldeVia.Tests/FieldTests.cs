@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Concurrent;
+using System.Data;
+using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Windows.Forms;
 using BRASATEC.ZaldeVia;
 using Xunit;
 
@@ -155,6 +159,53 @@ namespace ZaldeVia.Tests
 
             Assert.True(GlobalMethods.CapiPackageFilesExist());
             Assert.NotEqual(astrFirst[0], astrFirst[1]);
+        }
+
+        /// <summary>
+        /// Field > Generate Data answers the survey the local web server serves at the settings' Url with the
+        /// settings' respondents, and leaves Test > Generate Data's copy alone.
+        /// </summary>
+        [Fact]
+        public void FieldGenerateDataAnswersTheSurveyAtItsUrl()
+        {
+            CStudy oStudy = NewStudy("fieldgen");
+            string strTestCopy = Path.Combine(Path.GetTempPath(), oStudy.Name);
+            Directory.CreateDirectory(strTestCopy);
+            File.WriteAllText(Path.Combine(strTestCopy, "kept.txt"), "");
+            GlobalMethods.PrepareTestStudyFolder(null, oStudy, Path.Combine(m_strDir, "web", oStudy.Name));
+            CFormsSettings oSettings = CGlobalVariables.Singleton.FormSettings;
+            oSettings.Load();
+            int lOldPort = oSettings.GetSetting("BRASATEC_Web_Settings.LocalWebPort", ZaldeViaConstants.g_lDefaultLocalWebPortNumber);
+            var oListener = new TcpListener(IPAddress.Loopback, 0);
+            oListener.Start();
+            int lPort = ((IPEndPoint)oListener.LocalEndpoint).Port;
+            oListener.Stop();
+            try
+            {
+                oSettings.SetSetting("BRASATEC_Web_Settings.LocalWebPort", lPort);
+                Assert.True(GlobalMethods.StartApache(Path.Combine(m_strDir, "web")));
+                var oGenerator = new CDataGeneratorSettings { Url = "http://127.0.0.1:" + lPort + "/fieldgen/survey.pl", TotalRespondents = 3, SimultaneousRespondents = 2 };
+                using (var oForm = new DataGeneratorForm { Remote = true, Settings = oGenerator })
+                {
+                    oForm.Show();
+                    oForm.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(b => b.Text == "Generate").PerformClick();
+                    Assert.StartsWith("Generated 3", oForm.Controls.OfType<TextBox>().Single().Text);
+                }
+
+                var oData = new DataTable();
+                using (var oDatabase = new SQLiteConnection("Data Source=" + Path.Combine(m_strDir, "web", "fieldgen", "admin", "fieldgen.sqlite")))
+                {
+                    new SQLiteDataAdapter("SELECT sys_RespStatus FROM fieldgen_data1", oDatabase).Fill(oData);
+                }
+                Assert.Equal(new long[] { 5, 5, 5 }, oData.Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r[0])));
+                Assert.True(File.Exists(Path.Combine(strTestCopy, "kept.txt")));
+            }
+            finally
+            {
+                GlobalMethods.StopApache();
+                oSettings.SetSetting("BRASATEC_Web_Settings.LocalWebPort", lOldPort);
+                Directory.Delete(strTestCopy, true);
+            }
         }
     }
 }
