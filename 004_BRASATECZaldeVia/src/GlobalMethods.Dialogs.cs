@@ -90,12 +90,18 @@ namespace BRASATEC.ZaldeVia
 
         public static DialogResult ShowMaxDiffSettingsDlg(int lExerciseId)
         {
-            return ShowSettingsNotAvailable("MaxDiff", CGlobalVariables.Singleton.Study.MaxDiffManager.ExerciseById(lExerciseId).Name);
+            using (frmMaxDiff frm = new frmMaxDiff { Exercise = CGlobalVariables.Singleton.Study.MaxDiffManager.ExerciseById(lExerciseId) })
+            {
+                return frm.ShowDialog(CGlobalVariables.Singleton.FrmApp);
+            }
         }
 
         public static DialogResult ShowACASettingsDlg(int lExerciseId)
         {
-            return ShowSettingsNotAvailable("ACA", CGlobalVariables.Singleton.Study.ACAManager.ExerciseById(lExerciseId).Name);
+            using (frmACA frm = new frmACA { Exercise = CGlobalVariables.Singleton.Study.ACAManager.ExerciseById(lExerciseId) })
+            {
+                return frm.ShowDialog(CGlobalVariables.Singleton.FrmApp);
+            }
         }
 
         private static DialogResult ShowSettingsNotAvailable(string strExerciseType, string strExerciseName)

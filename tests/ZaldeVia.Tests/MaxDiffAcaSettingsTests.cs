@@ -1,0 +1,166 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using BRASATEC.MaxDiffDesign;
+using BRASATEC.ZaldeVia;
+using Xunit;
+
+namespace ZaldeVia.Tests
+{
+    /// <summary>
+    /// The MaxDiff and ACA exercise settings screens, as the study tree opens them, and the MaxDiff designer.
+    /// </summary>
+    public class MaxDiffAcaSettingsTests : IDisposable
+    {
+        private readonly string m_strFile = Path.Combine(Path.GetTempPath(), "zv-mdaca-" + Guid.NewGuid().ToString("N"), "mdaca.brasatec");
+
+        public MaxDiffAcaSettingsTests()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(m_strFile));
+            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
+            CGlobalVariables.Singleton.EventManager = new CEventManager();
+            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
+        }
+
+        public void Dispose()
+        {
+            CGlobalVariables.Singleton.Study = null;
+            Directory.Delete(Path.GetDirectoryName(m_strFile), true);
+        }
+
+        private CStudy OpenStudy(bool bNew)
+        {
+            CGlobalVariables.Singleton.Study?.TearDown();
+            var oStudy = new CStudy();
+            oStudy.Setup(EStudyMode.Enum.NORMAL);
+            oStudy.Register();
+            CGlobalVariables.Singleton.Study = oStudy;
+            if (bNew)
+                oStudy.NewStudy(m_strFile);
+            else
+                oStudy.OpenStudy(m_strFile);
+            return oStudy;
+        }
+
+        /// <summary>
+        /// Shows the screen, runs fAction once it is shown (closing the messages it shows) and, as the study
+        /// tree does on OK, saves the study.
+        /// </summary>
+        private static void RunScreen(Form frm, Action fAction)
+        {
+            DialogResult eResult = DialogResult.None;
+            frm.Shown += (s, e) => fAction();
+            AnalysisRunTests.CloseMessages(() => eResult = frm.ShowDialog(), f => f == frm);
+            Assert.Equal(DialogResult.OK, eResult);
+            new CStudyFile().Save(CGlobalVariables.Singleton.Study.Filename, CGlobalVariables.Singleton.Study);
+        }
+
+        private static T[] Find<T>(Control oParent)
+        {
+            return oParent.Controls.OfType<T>().Concat(oParent.Controls.Cast<Control>().SelectMany(Find<T>)).ToArray();
+        }
+
+        private static Button Button(Control oParent, string strText)
+        {
+            return Find<Button>(oParent).First(b => b.Text == strText);
+        }
+
+        /// <summary>
+        /// A new MaxDiff exercise gets five items, three a set, five sets and two versions and a design
+        /// through its screen; the reopened study keeps them and the design file reads as the analyses read it.
+        /// </summary>
+        [Fact]
+        public void MaxDiffScreenKeepsItemsAndWritesTheDesign()
+        {
+            CStudy oStudy = OpenStudy(true);
+            var oExercise = new CMaxDiffExercise { Name = "MaxDiff", ExerciseId = oStudy.MaxDiffManager.GetNextExerciseId() };
+            oStudy.MaxDiffManager.Add(oExercise);
+            oStudy.MaxDiffManager.SetQuestions("MaxDiff", 12, oStudy.QuestionManager.Count);
+
+            using (var frm = new frmMaxDiff { Exercise = oExercise })
+            {
+                RunScreen(frm, () =>
+                {
+                    frm.Controls.OfType<TextBox>().Single().Lines = new[] { "Price", "Taste", "Brand", "Size", "Color" };
+                    NumericUpDown[] anud = frm.Controls.OfType<NumericUpDown>().ToArray();
+                    anud[0].Value = 3;
+                    anud[1].Value = 5;
+                    anud[2].Value = 2;
+                    Button(frm, "Generate Design").PerformClick();
+                    Button(frm, "OK").PerformClick();
+                });
+            }
+
+            oStudy = OpenStudy(false);
+            CMaxDiffExercise oLoaded = oStudy.MaxDiffManager.GetExercise(0);
+            Assert.Equal(new[] { "Price", "Taste", "Brand", "Size", "Color" }, ((CPredefinedList)oStudy.ListManager.GetListByName(oLoaded.ListName)).Select(o => o.Text));
+            Assert.Equal(5, oStudy.MaxDiffManager.GetNumSetsById(oLoaded.ExerciseId));
+            var oDesign = new CMaxDiffDesignFile();
+            oDesign.ReadDesignFile(oStudy.Path + "\\" + oStudy.Name + oLoaded.DesignFileNameSuffix);
+            Assert.Equal(new[] { (int)oLoaded.DesignParams.DesignId, 2, 5, 3 }, new[] { oDesign.DesignId, oDesign.NumVersions, oDesign.NumSets, oDesign.NumItemsPerSet });
+        }
+
+        /// <summary>
+        /// The designer shows every item of a version about equally often (within one), never twice in
+        /// a set, and never a prohibited pair together.
+        /// </summary>
+        [Fact]
+        public void DesignerBalancesItemsAndKeepsProhibitions()
+        {
+            OpenStudy(true);
+            var oParams = new CMaxDiffDesignParams { NumItems = 6, NumItemsPerSet = 3, NumVersions = 3, DesignSeed = 7 };
+            var oProhibitions = new CMaxDiffProhibitions();
+            oProhibitions.Add(0, 1);
+            oParams.Prohibitions = oProhibitions;
+
+            foreach (int[,] alVersion in new CMaxDiffDesigner().GenerateDesign(oParams, 5))
+            {
+                var aalSets = Enumerable.Range(0, 5).Select(s => Enumerable.Range(0, 3).Select(p => alVersion[s, p]).ToArray()).ToArray();
+                Assert.All(aalSets, a => Assert.Equal(3, a.Distinct().Count()));
+                Assert.DoesNotContain(aalSets, a => a.Contains(0) && a.Contains(1));
+                int[] alShown = Enumerable.Range(0, 6).Select(i => aalSets.Count(a => a.Contains(i))).ToArray();
+                Assert.True(alShown.Max() - alShown.Min() <= 1, string.Join(",", alShown));
+            }
+        }
+
+        /// <summary>
+        /// A new ACA exercise gets two attributes of two levels, the recommended pairs and calibration
+        /// settings and a pairs template setting through its screen; the reopened study keeps them.
+        /// </summary>
+        [Fact]
+        public void AcaScreenKeepsAttributesAndSettings()
+        {
+            CStudy oStudy = OpenStudy(true);
+            var oExercise = new CAcaExercise { Name = "ACA", ExerciseId = oStudy.ACAManager.GetNextExerciseId() };
+            oStudy.ACAManager.Add(oExercise);
+
+            using (var frm = new frmACA { Exercise = oExercise })
+            {
+                RunScreen(frm, () =>
+                {
+                    Button[] acmd = Find<Button>(Find<Attributes>(frm).Single()).Where(b => b.Text == "Add").ToArray();
+                    // A click moves the focus to the button, which ends the name being edited.
+                    foreach (int i in new[] { 0, 1, 1, 0, 1, 1 })
+                    {
+                        acmd[i].Focus();
+                        acmd[i].PerformClick();
+                    }
+                    Find<TabControl>(frm)[0].SelectedIndex = 1;
+                    Button(frm, "Recommended").PerformClick();
+                    ((CACAParTemplate)Find<PropertyGrid>(frm)[2].SelectedObject).QuestWidth = "600";
+                    Button(frm, "OK").PerformClick();
+                });
+            }
+
+            oStudy = OpenStudy(false);
+            CAcaExercise oLoaded = oStudy.ACAManager.ExerciseById(oExercise.ExerciseId);
+            Assert.Equal(new[] { "Attribute 1", "Attribute 2" }, Enumerable.Range(0, oLoaded.AttManager.Count).Select(a => oLoaded.AttManager[a].Text));
+            Assert.Equal(4, oLoaded.AttManager.LevelCount);
+            Assert.Equal(new[] { 2, 2, 2, 4, 2 }, new[] { oLoaded.ParMaxAtts, oLoaded.ParNumAttsAtFirstStage, oLoaded.ParNumAttsAtLastStage, oLoaded.ParNumPairsPerStage, oLoaded.CalMaxAtts });
+            Assert.Equal(10, oLoaded.GetNumACAQuestions(EQuestionType.Enum.ACA_PAIR, oStudy.QuestionManager));
+            Assert.Equal(3, oLoaded.GetNumACAQuestions(EQuestionType.Enum.ACA_CALIBRATION, oStudy.QuestionManager));
+            Assert.Equal("600", oLoaded.ACAParTemplate.QuestWidth);
+        }
+    }
+}
