@@ -99,6 +99,13 @@ namespace ZaldeVia.Tests
             var oDesign = new CMaxDiffDesignFile();
             oDesign.ReadDesignFile(oStudy.Path + "\\" + oStudy.Name + oLoaded.DesignFileNameSuffix);
             Assert.Equal(new[] { (int)oLoaded.DesignParams.DesignId, 2, 5, 3 }, new[] { oDesign.DesignId, oDesign.NumVersions, oDesign.NumSets, oDesign.NumItemsPerSet });
+
+            // One respondent a version picks each set's first item best and its last worst; the counts read the design.
+            string strDesign = "MXD" + oLoaded.ExerciseId + "_" + oLoaded.DesignParams.DesignId + "_1";
+            AnalysisRunTests.WriteData(new[] { "sys_MXDDesignID_MaxDiff", "sys_MXDVersion_MaxDiff" }.Concat(Enumerable.Range(1, 5).SelectMany(n => new[] { "MaxDiff_" + n + "_b", "MaxDiff_" + n + "_w" })).ToArray(),
+                Enumerable.Range(0, 2).Select(v => new object[] { strDesign, v + 1L }.Concat(Enumerable.Range(0, 5).SelectMany(n => new object[] { oDesign.GetVersion(v)[n, 0] + 1L, oDesign.GetVersion(v)[n, 2] + 1L })).ToArray()).ToArray());
+            string strMessages = AnalysisRunTests.Run(new CMaxDiffCounts(), EAnalysisSettings.Enum.MAXDIFF_COUNTS, "Compute", oStudy.MaxDiffManager, oStudy.MaxDiffAnaManager);
+            Assert.True(File.Exists(Path.Combine(oStudy.Path, "MaxDiff_counts", "MaxDiff_counts_report.xlsx")), strMessages);
         }
 
         /// <summary>
