@@ -88,6 +88,9 @@ namespace BRASATEC.ZaldeVia
             return ShowSettingsNotAvailable("CVA", CGlobalVariables.Singleton.Study.CVAManager.ExerciseById(lExerciseId).Name);
         }
 
+        /// <summary>
+        /// The MaxDiff exercise screen applies its settings to the exercise before it closes with OK.
+        /// </summary>
         public static DialogResult ShowMaxDiffSettingsDlg(int lExerciseId)
         {
             using (frmMaxDiff frm = new frmMaxDiff { Exercise = CGlobalVariables.Singleton.Study.MaxDiffManager.ExerciseById(lExerciseId) })
@@ -96,6 +99,9 @@ namespace BRASATEC.ZaldeVia
             }
         }
 
+        /// <summary>
+        /// The ACA exercise screen writes its settings into the exercise when closed with OK.
+        /// </summary>
         public static DialogResult ShowACASettingsDlg(int lExerciseId)
         {
             using (frmACA frm = new frmACA { Exercise = CGlobalVariables.Singleton.Study.ACAManager.ExerciseById(lExerciseId) })

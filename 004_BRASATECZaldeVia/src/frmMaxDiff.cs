@@ -182,6 +182,7 @@ namespace BRASATEC.ZaldeVia
             }
             // The applied settings are kept: the screen now closes with OK, which saves the study.
             cmdCancel.Enabled = false;
+            FormClosing += (o, args) => DialogResult = DialogResult.OK;
             MessageBox.Show(this, "The design was written to " + strFile + ".", "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 

@@ -115,7 +115,6 @@ namespace ZaldeVia.Tests
         [Fact]
         public void DesignerBalancesItemsAndKeepsProhibitions()
         {
-            OpenStudy(true);
             var oParams = new CMaxDiffDesignParams { NumItems = 6, NumItemsPerSet = 3, NumVersions = 3, DesignSeed = 7 };
             var oProhibitions = new CMaxDiffProhibitions();
             oProhibitions.Add(0, 1);
