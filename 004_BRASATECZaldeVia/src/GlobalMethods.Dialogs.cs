@@ -93,26 +93,25 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// The MaxDiff and ACA exercise screens are not part of this program: the user is told so,
-        /// and the exercise is left unchanged.
+        /// The MaxDiff exercise screen applies its settings to the exercise before it closes with OK.
         /// </summary>
-
         public static DialogResult ShowMaxDiffSettingsDlg(int lExerciseId)
         {
-            return ShowSettingsNotAvailable("MaxDiff", CGlobalVariables.Singleton.Study.MaxDiffManager.ExerciseById(lExerciseId).Name);
+            using (frmMaxDiff frm = new frmMaxDiff { Exercise = CGlobalVariables.Singleton.Study.MaxDiffManager.ExerciseById(lExerciseId) })
+            {
+                return frm.ShowDialog(CGlobalVariables.Singleton.FrmApp);
+            }
         }
 
+        /// <summary>
+        /// The ACA exercise screen writes its settings into the exercise when closed with OK.
+        /// </summary>
         public static DialogResult ShowACASettingsDlg(int lExerciseId)
         {
-            return ShowSettingsNotAvailable("ACA", CGlobalVariables.Singleton.Study.ACAManager.ExerciseById(lExerciseId).Name);
-        }
-
-        private static DialogResult ShowSettingsNotAvailable(string strExerciseType, string strExerciseName)
-        {
-            MessageBox.Show(CGlobalVariables.Singleton.FrmApp,
-                "The settings of the " + strExerciseType + " exercise '" + strExerciseName + "' cannot be edited in this version.",
-                "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Information);
-            return DialogResult.Cancel;
+            using (frmACA frm = new frmACA { Exercise = CGlobalVariables.Singleton.Study.ACAManager.ExerciseById(lExerciseId) })
+            {
+                return frm.ShowDialog(CGlobalVariables.Singleton.FrmApp);
+            }
         }
     }
 }
