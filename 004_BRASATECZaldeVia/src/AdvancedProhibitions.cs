@@ -268,6 +268,9 @@ namespace BRASATEC.ZaldeVia
                         dgvPairs[l2, lRow].Value = abProhibited[l1, l2];
                     }
                 }
+                // The first cell went into editing before its value was set: leaving that edit
+                // keeps the value, which ending it would overwrite.
+                dgvPairs.CancelEdit();
                 m_lShownAtt1 = a1;
                 m_lShownAtt2 = a2;
             }

@@ -194,5 +194,37 @@ namespace ZaldeVia.Tests
             Assert.Equal(2, oLoaded.AttManager.Count);
             Assert.Equal(1, oLoaded.AttManager.ProhibitionManager.Count);
         }
+
+        /// <summary>
+        /// The prohibitions grid given its attributes again while shown, as ACBC's Prohibitions tab
+        /// is on each visit and on OK, keeps the prohibition it shows.
+        /// </summary>
+        [Fact]
+        public void ProhibitionShownAgainIsKept()
+        {
+            var oAttMgr = new CAttributeManager();
+            for (int a = 0; a < 2; a++)
+            {
+                oAttMgr.HandleInsertAtt(new CAttribute { Text = "Attribute " + a }, a);
+                oAttMgr.HandleInsertLev(new CLevel { Text = "A" }, a, 0);
+                oAttMgr.HandleInsertLev(new CLevel { Text = "B" }, a, 1);
+            }
+            var oProhibition = new CProhibition();
+            oProhibition.AddAttLev(0, 0);
+            oProhibition.AddAttLev(1, 0);
+            oAttMgr.ProhibitionManager.Add(oProhibition);
+            using (var frm = new Form())
+            using (var ctlProhibitions = new AdvancedProhibitions())
+            {
+                frm.Controls.Add(ctlProhibitions);
+                ctlProhibitions.Initialize();
+                ctlProhibitions.AttributeManager = oAttMgr;
+                ctlProhibitions.Load_Renamed();
+                frm.Show();
+                ctlProhibitions.AttributeManager = oAttMgr;
+                ctlProhibitions.Save();
+            }
+            Assert.Equal(1, oAttMgr.ProhibitionManager.Count);
+        }
     }
 }
