@@ -9,9 +9,9 @@ namespace BRASATEC.ZaldeVia
     /// <summary>
     /// Edits the attributes and levels of a conjoint exercise in place in its attribute manager:
     /// attributes on the left, the levels of the selected attribute on the right, each with add,
-    /// delete and move buttons (names are edited in the lists). The manager's Handle* methods keep
-    /// prohibitions and conditional relationships in step with every change; with an ExerciseKey
-    /// each change is asked of and made by the exercise, through the study's messages. "Prohibitions..."
+    /// delete and move buttons (names are edited in the lists). Each change is asked of and made by
+    /// the exercise of ExerciseKey through the study's messages; its attribute manager's Handle*
+    /// methods keep prohibitions and conditional relationships in step. "Prohibitions..."
     /// edits the prohibitions; a change that would invalidate a design file is asked of the
     /// ProhibitionsUIUser first.
     /// </summary>
@@ -154,7 +154,7 @@ namespace BRASATEC.ZaldeVia
             }
             int lAtt = AttributeManager.Count;
             CAttribute oAttribute = new CAttribute { Text = "Attribute " + (lAtt + 1) };
-            if (!Change(EEventMessage.Enum.ADD_ATTRIBUTES, () => AttributeManager.HandleInsertAtt(oAttribute, lAtt), lAtt, new[] { oAttribute }))
+            if (!Change(EEventMessage.Enum.ADD_ATTRIBUTES, lAtt, new[] { oAttribute }))
             {
                 return;
             }
@@ -169,22 +169,7 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
-            bool bCancel = false;
-            string strError = "";
-            if (string.IsNullOrEmpty(ExerciseKey))
-            {
-                AttributeManager.QueryDeleteAttributes(new List<int> { lAtt }, ref bCancel, ref strError);
-                if (bCancel)
-                {
-                    ShowRefusal(strError);
-                    return;
-                }
-                if (AttributeManager.ProhibitionManager.UsesAtt(lAtt) && !AllowProhibitionChange())
-                {
-                    return;
-                }
-            }
-            if (!Change(EEventMessage.Enum.DELETE_ATTRIBUTES, () => AttributeManager.HandleRemoveAtt(lAtt), new List<int> { lAtt }))
+            if (!Change(EEventMessage.Enum.DELETE_ATTRIBUTES, new List<int> { lAtt }))
             {
                 return;
             }
@@ -198,14 +183,8 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
-            bool bCancel = false;
-            if (string.IsNullOrEmpty(ExerciseKey))
-            {
-                AttributeManager.QueryAddLevels(lAtt, ref bCancel);
-            }
             int lLev = AttributeManager[lAtt].LevelCount;
-            CLevel oLevel = new CLevel { Text = "Level " + (lLev + 1) };
-            if (bCancel || !Change(EEventMessage.Enum.ADD_LEVELS, () => AttributeManager.HandleInsertLev(oLevel, lAtt, lLev), lAtt, lLev, new[] { oLevel }))
+            if (!Change(EEventMessage.Enum.ADD_LEVELS, lAtt, lLev, new[] { new CLevel { Text = "Level " + (lLev + 1) } }))
             {
                 return;
             }
@@ -222,22 +201,7 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
-            bool bCancel = false;
-            string strError = "";
-            if (string.IsNullOrEmpty(ExerciseKey))
-            {
-                AttributeManager.QueryDeleteLevels(lAtt, new List<int> { lLev }, ref bCancel, ref strError);
-                if (bCancel)
-                {
-                    ShowRefusal(strError);
-                    return;
-                }
-                if (AttributeManager.ProhibitionManager.UsesLev(lAtt, lLev) && !AllowProhibitionChange())
-                {
-                    return;
-                }
-            }
-            if (!Change(EEventMessage.Enum.DELETE_LEVELS, () => AttributeManager.HandleRemoveLev(lAtt, lLev), lAtt, new List<int> { lLev }))
+            if (!Change(EEventMessage.Enum.DELETE_LEVELS, lAtt, new List<int> { lLev }))
             {
                 return;
             }
@@ -303,7 +267,7 @@ namespace BRASATEC.ZaldeVia
                 case 2: AttributeManager[lAtt].APrioriRanking = EAprioriRanking.Enum.BEST_TO_WORST; break;
                 default: AttributeManager[lAtt].APrioriRanking = EAprioriRanking.Enum.NONE; break;
             }
-            if (!Change(EEventMessage.Enum.APRIORI_ATTRIBUTES, () => { }, lAtt))
+            if (!Change(EEventMessage.Enum.APRIORI_ATTRIBUTES, lAtt))
             {
                 AttributeManager[lAtt].APrioriRanking = enumOld;
                 ShowLevels();
@@ -320,37 +284,27 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Makes a change of the attributes. With an ExerciseKey the change is the message
-        /// enumMessage {ExerciseKey, aArgs...} to the study's listeners: the exercise may refuse it
-        /// (its reason is shown), else it makes the change and keeps its design and everything tied
-        /// to its attributes in step. Without one, actDirect makes it. Returns whether it was made.
+        /// Sends a change of the attributes as the message enumMessage {ExerciseKey, aArgs...} to
+        /// the study's listeners: the exercise may refuse it (its reason is shown), else it makes
+        /// the change and keeps its design and everything tied to its attributes in step. Returns
+        /// whether it was made.
         /// </summary>
-        private bool Change(EEventMessage.Enum enumMessage, Action actDirect, params object[] aArgs)
+        private bool Change(EEventMessage.Enum enumMessage, params object[] aArgs)
         {
-            if (string.IsNullOrEmpty(ExerciseKey))
-            {
-                actDirect();
-                return true;
-            }
             object[] aMessage = new object[] { ExerciseKey }.Concat(aArgs).ToArray();
             bool bCancel = false;
             string strError = "";
             CGlobalVariables.Singleton.EventManager.InitiateQueryMessage(enumMessage, ref bCancel, ref strError, aMessage);
             if (bCancel)
             {
-                ShowRefusal(strError);
+                if (!string.IsNullOrEmpty(strError))
+                {
+                    MessageBox.Show(FindForm(), strError, "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                }
                 return false;
             }
             CGlobalVariables.Singleton.EventManager.InitiateActionMessage(enumMessage, aMessage);
             return true;
-        }
-
-        private void ShowRefusal(string strError)
-        {
-            if (!string.IsNullOrEmpty(strError))
-            {
-                MessageBox.Show(FindForm(), strError, "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-            }
         }
 
         private void MoveAttribute(int lStep)
@@ -360,10 +314,7 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
-            bool bMoved = lStep < 0
-                ? Change(EEventMessage.Enum.MOVE_ATTRIBUTES_UP, () => AttributeManager.HandleMoveAttUp(lAtt), new List<int> { lAtt })
-                : Change(EEventMessage.Enum.MOVE_ATTRIBUTES_DOWN, () => AttributeManager.HandleMoveAttDown(lAtt), new List<int> { lAtt });
-            if (!bMoved)
+            if (!Change(lStep < 0 ? EEventMessage.Enum.MOVE_ATTRIBUTES_UP : EEventMessage.Enum.MOVE_ATTRIBUTES_DOWN, new List<int> { lAtt }))
             {
                 return;
             }
@@ -378,10 +329,7 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
-            bool bMoved = lStep < 0
-                ? Change(EEventMessage.Enum.MOVE_LEVELS_UP, () => AttributeManager.HandleMoveLevUp(lAtt, lLev), lAtt, new List<int> { lLev })
-                : Change(EEventMessage.Enum.MOVE_LEVELS_DOWN, () => AttributeManager.HandleMoveLevDown(lAtt, lLev), lAtt, new List<int> { lLev });
-            if (!bMoved)
+            if (!Change(lStep < 0 ? EEventMessage.Enum.MOVE_LEVELS_UP : EEventMessage.Enum.MOVE_LEVELS_DOWN, lAtt, new List<int> { lLev }))
             {
                 return;
             }
