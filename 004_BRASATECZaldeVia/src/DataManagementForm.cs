@@ -13,9 +13,10 @@ namespace BRASATEC.ZaldeVia
     /// Field > Data Management: gets respondent data into the study's data file. The Get Data tab accumulates
     /// data from the web server's admin module, from CAPI data files, from CSV files or from paper-and-pencil
     /// CSV files (AccumulateMethod 0 to 3); the Summary tab shows how many respondents the study holds.
-    /// Respondents already there under the same respondent number are replaced.
+    /// Respondents already there under the same respondent number are replaced. The Filters tab
+    /// (DataManagementForm.Filters.cs) defines the study's respondent filters.
     /// </summary>
-    public class DataManagementForm : Form
+    public partial class DataManagementForm : Form
     {
         private readonly TabControl tabMain;
         private readonly RadioButton[] m_aoMethods;
@@ -30,7 +31,7 @@ namespace BRASATEC.ZaldeVia
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = false;
             ShowInTaskbar = false;
-            ClientSize = new Size(540, 420);
+            ClientSize = new Size(640, 480);
 
             tabMain = new TabControl { Dock = DockStyle.Fill };
             var tabGetData = new TabPage("Get Data");
@@ -60,6 +61,7 @@ namespace BRASATEC.ZaldeVia
             tabSummary.Controls.Add(lblSummary);
             tabMain.TabPages.Add(tabGetData);
             tabMain.TabPages.Add(tabSummary);
+            tabMain.TabPages.Add(CreateFiltersTab());
             tabMain.SelectedIndexChanged += (s, e) => ShowSummary();
 
             var oButtons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Padding = new Padding(6) };
@@ -86,7 +88,7 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// The tab shown first (0 Get Data, 1 Summary); -1 keeps the first.
+        /// The tab shown first (0 Get Data, 1 Summary, 2 Filters); -1 keeps the first.
         /// </summary>
         public int SelectedTab { get; set; }
 

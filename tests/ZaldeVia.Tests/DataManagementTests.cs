@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using BRASATEC.ZaldeVia;
+using Xunit;
+
+namespace ZaldeVia.Tests
+{
+    /// <summary>
+    /// Data Management's Filters, Segments and Weights, Export and Respondents tabs, used as a user does, on
+    /// AnalysisRunTests' study "shoes" with four respondents aged 25, 35, 45 and 28; the study is saved after
+    /// the dialog as File > Data Management saves it, and opened again.
+    /// </summary>
+    public class DataManagementTests : IDisposable
+    {
+        private readonly AnalysisRunTests m_oStudyTests = new AnalysisRunTests();
+
+        public DataManagementTests()
+        {
+            AnalysisRunTests.WriteData(new[] { "sys_CBCDesignID_shoes", "sys_CBCVersion_shoes", "shoes_Fixed1", "shoes_Fixed2", "Age" },
+                new[] { new object[] { 1L, 1L, 1L, 1L, 25L }, new object[] { 1L, 1L, 1L, 1L, 35L }, new object[] { 1L, 1L, 2L, 1L, 45L }, new object[] { 1L, 1L, 1L, 2L, 28L } });
+        }
+
+        public void Dispose()
+        {
+            m_oStudyTests.Dispose();
+        }
+
+        private static IEnumerable<Control> All(Control oParent)
+        {
+            return oParent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
+        /// <summary>
+        /// The control after the label strLabel on the dialog's shown tab.
+        /// </summary>
+        private static T Field<T>(DataManagementForm oForm, string strLabel) where T : Control
+        {
+            Label oLabel = All(oForm.Controls.OfType<TabControl>().Single().SelectedTab).OfType<Label>().First(l => l.Text == strLabel);
+            return (T)oLabel.Parent.Controls[oLabel.Parent.Controls.IndexOf(oLabel) + 1];
+        }
+
+        /// <summary>
+        /// Presses the button strText on the dialog's shown tab; returns the texts of the messages shown.
+        /// </summary>
+        private static string Press(DataManagementForm oForm, string strText)
+        {
+            Button cmdButton = All(oForm.Controls.OfType<TabControl>().Single().SelectedTab).OfType<Button>().First(b => b.Text == strText);
+            return AnalysisRunTests.CloseMessages(cmdButton.PerformClick, f => f == oForm);
+        }
+
+        /// <summary>
+        /// Data Management opened on tab iTab, fUser's work done in it, closed and the study saved as
+        /// frmStudy.OpenDataManagementDialog saves it.
+        /// </summary>
+        private void Dialog(int iTab, Action<DataManagementForm> fUser)
+        {
+            using (var oForm = new DataManagementForm { SelectedTab = iTab })
+            {
+                oForm.Show();
+                fUser(oForm);
+                oForm.Close();
+            }
+            Assert.True(new CStudyFile().Save(m_oStudyTests.Study.Filename, m_oStudyTests.Study));
+        }
+
+        private CStudy Reopen()
+        {
+            CStudy oStudy = m_oStudyTests.Study;
+            oStudy.TearDown();
+            var oReopened = new CStudy();
+            oReopened.Setup(EStudyMode.Enum.NORMAL);
+            CGlobalVariables.Singleton.Study = oReopened;
+            oReopened.OpenStudy(oStudy.Filename);
+            return oReopened;
+        }
+
+        /// <summary>
+        /// A filter defined on the Filters tab (Analysis > Filters' tab) is kept with the study, and a wrong
+        /// one gets the filter check's message; CBC counts with the filter count only the two respondents
+        /// over 30.
+        /// </summary>
+        [Fact]
+        public void FilterDefinedOnFiltersTabLimitsCbcCounts()
+        {
+            string strMessages = "";
+            Dialog(2, oForm =>
+            {
+                Field<TextBox>(oForm, "Name:").Text = "Older";
+                Field<TextBox>(oForm, "Logic:").Text = "Age > 30";
+                strMessages += Press(oForm, "Add");
+                Field<TextBox>(oForm, "Name:").Text = "Wrong";
+                Field<TextBox>(oForm, "Logic:").Text = "Age >";
+                strMessages += Press(oForm, "Add");
+            });
+
+            Assert.StartsWith("Error: Filter: 'Wrong' - ", strMessages);
+            CStudy oStudy = Reopen();
+            Assert.Equal("Age > 30", oStudy.FilterManager.FilterByName("Older").Logic);
+            CCbcExercise oExercise = (CCbcExercise)oStudy.CBCManager.GetExercise(0);
+            ((CCbcExerciseAna)oStudy.CBCManager.ExerciseAnaById(oExercise.ExerciseId)).Filters.Add("Older");
+            strMessages = AnalysisRunTests.Run(new CCBCCounts(), EAnalysisSettings.Enum.CBC_COUNTS, "Compute");
+            var oSheet = AnalysisRunTests.OpenSheet(Path.Combine(m_oStudyTests.Folder, "shoes_counts", "shoes_counts_report.xlsx"));
+            var oLabels = Enumerable.Range(0, oSheet.LastRowNum + 1).Select(r => AnalysisRunTests.Cell(oSheet, r, 0)).ToList();
+            Assert.Equal("2", AnalysisRunTests.Cell(oSheet, oLabels.IndexOf("A") - 1, 1));
+        }
+    }
+}
