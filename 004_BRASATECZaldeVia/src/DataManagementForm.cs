@@ -14,7 +14,8 @@ namespace BRASATEC.ZaldeVia
     /// data from the web server's admin module, from CAPI data files, from CSV files or from paper-and-pencil
     /// CSV files (AccumulateMethod 0 to 3); the Summary tab shows how many respondents the study holds.
     /// Respondents already there under the same respondent number are replaced. The Filters tab
-    /// (DataManagementForm.Filters.cs) defines the study's respondent filters.
+    /// (DataManagementForm.Filters.cs) defines the study's respondent filters, the Segments and Weights tab
+    /// (DataManagementForm.Segments.cs) segment and weight variables built from them.
     /// </summary>
     public partial class DataManagementForm : Form
     {
@@ -24,6 +25,7 @@ namespace BRASATEC.ZaldeVia
         private readonly ComboBox cboMaxDiffAnswers;
         private readonly ComboBox cboCvaAnswers;
         private readonly Label lblSummary;
+        private RespondentsDataTable m_oOpenedData;
 
         public DataManagementForm()
         {
@@ -62,6 +64,7 @@ namespace BRASATEC.ZaldeVia
             tabMain.TabPages.Add(tabGetData);
             tabMain.TabPages.Add(tabSummary);
             tabMain.TabPages.Add(CreateFiltersTab());
+            tabMain.TabPages.Add(CreateSegmentsTab());
             tabMain.SelectedIndexChanged += (s, e) => ShowSummary();
 
             var oButtons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Padding = new Padding(6) };
@@ -88,7 +91,7 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// The tab shown first (0 Get Data, 1 Summary, 2 Filters); -1 keeps the first.
+        /// The tab shown first (0 Get Data, 1 Summary, 2 Filters, 3 Segments and Weights); -1 keeps the first.
         /// </summary>
         public int SelectedTab { get; set; }
 
@@ -96,6 +99,28 @@ namespace BRASATEC.ZaldeVia
         /// The accumulation method chosen first (0 web server, 1 CAPI, 2 CSV, 3 paper-and-pencil); -1 keeps the first.
         /// </summary>
         public int AccumulateMethod { get; set; }
+
+        /// <summary>
+        /// The study's data, opened as RespondentsDataTable.ActiveRespondentsDataTable (as the analysis dialog
+        /// opens it) when no table is active; closed again when the dialog closes.
+        /// </summary>
+        private RespondentsDataTable Data
+        {
+            get
+            {
+                if (RespondentsDataTable.ActiveRespondentsDataTable == null)
+                {
+                    m_oOpenedData = RespondentsDataTable.GetRespondentsDataTable();
+                    RespondentsDataTable.ActiveRespondentsDataTable = m_oOpenedData;
+                    FormClosed += (s, e) =>
+                    {
+                        RespondentsDataTable.ActiveRespondentsDataTable = null;
+                        m_oOpenedData.Dispose();
+                    };
+                }
+                return RespondentsDataTable.ActiveRespondentsDataTable;
+            }
+        }
 
         private int ChosenMethod
         {

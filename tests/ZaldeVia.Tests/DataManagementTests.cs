@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using BRASATEC.ZaldeVia;
+using BRASATEC.ZaldeVia.Data;
 using Xunit;
 
 namespace ZaldeVia.Tests
@@ -105,6 +106,38 @@ namespace ZaldeVia.Tests
             var oSheet = AnalysisRunTests.OpenSheet(Path.Combine(m_oStudyTests.Folder, "shoes_counts", "shoes_counts_report.xlsx"));
             var oLabels = Enumerable.Range(0, oSheet.LastRowNum + 1).Select(r => AnalysisRunTests.Cell(oSheet, r, 0)).ToList();
             Assert.Equal("2", AnalysisRunTests.Cell(oSheet, oLabels.IndexOf("A") - 1, 1));
+        }
+
+        /// <summary>
+        /// A segment "AgeGroup" built on the Segments and Weights tab (Analysis > Segments and Weights' tab)
+        /// from the filters Older and Younger is in the reopened study's data with each respondent's group;
+        /// one whose filter does not exist gets VerifySegmentVariable's message and is not kept.
+        /// </summary>
+        [Fact]
+        public void SegmentBuiltFromFiltersIsKeptInTheData()
+        {
+            m_oStudyTests.Study.FilterManager.Filters.Add(new CFilter("Older", "Age > 30", ""));
+            m_oStudyTests.Study.FilterManager.Filters.Add(new CFilter("Younger", "Age <= 30", ""));
+            string strMessages = "";
+            Dialog(3, oForm =>
+            {
+                Field<TextBox>(oForm, "Name:").Text = "Wrong";
+                Field<DataGridView>(oForm, "Categories:").Rows.Add("Nobody", "1");
+                strMessages = Press(oForm, "Add");
+                Field<TextBox>(oForm, "Name:").Text = "AgeGroup";
+                Field<DataGridView>(oForm, "Categories:").Rows.Clear();
+                Field<DataGridView>(oForm, "Categories:").Rows.Add("Younger", "1");
+                Field<DataGridView>(oForm, "Categories:").Rows.Add("Older", "2");
+                strMessages += Press(oForm, "Add");
+            });
+
+            Assert.Equal("Error: Category 1 for segment 'Wrong' is using a filter named 'Nobody' which is no longer available.\n", strMessages);
+            Reopen();
+            using (RespondentsDataTable oData = RespondentsDataTable.GetRespondentsDataTable())
+            {
+                Assert.Equal(new[] { "AgeGroup" }, oData.SegmentVariableNames);
+                Assert.Equal(new[] { "1", "2", "2", "1" }, new long[] { 1, 2, 3, 4 }.Select(n => oData.SelectRespondent(n).GetString("AgeGroup")));
+            }
         }
     }
 }
