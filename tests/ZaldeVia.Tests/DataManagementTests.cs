@@ -108,6 +108,50 @@ namespace ZaldeVia.Tests
             Assert.Equal("2", AnalysisRunTests.Cell(oSheet, oLabels.IndexOf("A") - 1, 1));
         }
 
+        private static void Check(CheckedListBox oList, params string[] astrItems)
+        {
+            foreach (string strItem in astrItems)
+            {
+                oList.SetItemChecked(oList.Items.IndexOf(strItem), true);
+            }
+        }
+
+        /// <summary>
+        /// An export job "All" made on the Export tab, with a data export of the Age field to CSV, SPSS and
+        /// Excel and a .cho export of the shoes exercise, writes those files with the four respondents; the
+        /// reopened study holds the job.
+        /// </summary>
+        [Fact]
+        public void ExportJobWritesDataFilesAndCho()
+        {
+            string strLog = "";
+            Dialog(4, oForm =>
+            {
+                Field<TextBox>(oForm, "Job name:").Text = "All";
+                Press(oForm, "Add Job");
+                Field<TextBox>(oForm, "Export name:").Text = "ages";
+                Check(Field<CheckedListBox>(oForm, "File types:"), "CSV", "SPSS", "EXCEL2007");
+                Check(Field<CheckedListBox>(oForm, "Fields:"), "Age");
+                Press(oForm, "Add Export");
+                Field<ComboBox>(oForm, "Kind:").SelectedIndex = (int)EExportJobType.Enum.CBC;
+                Field<TextBox>(oForm, "Export name:").Text = "choices";
+                Check(Field<CheckedListBox>(oForm, "File types:"), "CHO_CHS");
+                Check(Field<CheckedListBox>(oForm, "Fields:"), "sys_CBCDesignID_shoes", "sys_CBCVersion_shoes", "shoes_Fixed1", "shoes_Fixed2");
+                Press(oForm, "Add Export");
+                Press(oForm, "Export");
+                strLog = All(oForm).OfType<TextBox>().Last(t => t.Multiline).Text;
+            });
+
+            string strFolder = Path.Combine(m_oStudyTests.Folder, "All");
+            Assert.Equal(new[] { "sys_RespNum,Age", "1,25", "2,35", "3,45", "4,28" }, File.ReadAllLines(Path.Combine(strFolder, "ages", "ages.csv")));
+            Assert.True(File.Exists(Path.Combine(strFolder, "ages", "ages.sav")), strLog);
+            var oSheet = AnalysisRunTests.OpenSheet(Path.Combine(strFolder, "ages", "ages_1-1.xlsx"));
+            Assert.Equal(new[] { "45", "28" }, new[] { 3, 4 }.Select(r => AnalysisRunTests.Cell(oSheet, r, 1)));
+            Assert.StartsWith("1 1 2 2 0", File.ReadAllText(Path.Combine(strFolder, "choices", "shoes.cho")));
+            CExportJob oJob = Assert.Single(Reopen().ExportManager.ExportJobs);
+            Assert.Equal(new[] { "Age" }, oJob.ExportTypes[0].ExportFields);
+        }
+
         /// <summary>
         /// A segment "AgeGroup" built on the Segments and Weights tab (Analysis > Segments and Weights' tab)
         /// from the filters Older and Younger is in the reopened study's data with each respondent's group;
