@@ -15,8 +15,9 @@ namespace BRASATEC.ZaldeVia
     /// CSV files (AccumulateMethod 0 to 3); the Summary tab shows how many respondents the study holds.
     /// Respondents already there under the same respondent number are replaced. The Filters tab
     /// (DataManagementForm.Filters.cs) defines the study's respondent filters, the Segments and Weights tab
-    /// (DataManagementForm.Segments.cs) segment and weight variables built from them, and the Export tab (DataManagementForm.Export.cs) runs the study's
-    /// export jobs.
+    /// (DataManagementForm.Segments.cs) segment and weight variables built from them; the Export tab
+    /// (DataManagementForm.Export.cs) runs the study's export jobs, and the Respondents tab
+    /// (DataManagementForm.Respondents.cs) shows, edits and deletes respondents.
     /// </summary>
     public partial class DataManagementForm : Form
     {
@@ -67,6 +68,7 @@ namespace BRASATEC.ZaldeVia
             tabMain.TabPages.Add(CreateFiltersTab());
             tabMain.TabPages.Add(CreateSegmentsTab());
             tabMain.TabPages.Add(CreateExportTab());
+            tabMain.TabPages.Add(CreateRespondentsTab());
             tabMain.SelectedIndexChanged += (s, e) => ShowSummary();
 
             var oButtons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Padding = new Padding(6) };
@@ -93,7 +95,7 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// The tab shown first (0 Get Data, 1 Summary, 2 Filters, 3 Segments and Weights, 4 Export); -1 keeps the first.
+        /// The tab shown first (0 Get Data, 1 Summary, 2 Filters, 3 Segments and Weights, 4 Export, 5 Respondents); -1 keeps the first.
         /// </summary>
         public int SelectedTab { get; set; }
 

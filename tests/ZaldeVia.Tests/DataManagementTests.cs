@@ -153,6 +153,33 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// On the Respondents tab respondent 2's age is changed to 50 and respondent 3 deleted; the Summary
+        /// counts three respondents, and the data holds the change.
+        /// </summary>
+        [Fact]
+        public void RespondentEditedAndDeletedOnRespondentsTab()
+        {
+            string strSummary = "";
+            Dialog(5, oForm =>
+            {
+                var grdRespondents = All(oForm).OfType<DataGridView>().Single(g => g.Visible);
+                grdRespondents[grdRespondents.Columns["Age"].Index, 1].Value = "50";
+                grdRespondents.ClearSelection();
+                grdRespondents.Rows[2].Selected = true;
+                Press(oForm, "Delete");
+                oForm.Controls.OfType<TabControl>().Single().SelectedIndex = 1;
+                strSummary = All(oForm).OfType<Label>().Single(l => l.Visible).Text;
+            });
+
+            Assert.Equal("Respondents in the study's data: 3", strSummary);
+            using (RespondentsDataTable oData = RespondentsDataTable.GetRespondentsDataTable())
+            {
+                Assert.Equal(new[] { 1L, 2L, 4L }, oData.RespondentNumbers.OrderBy(n => n));
+                Assert.Equal("50", oData.SelectRespondent(2).GetString("Age"));
+            }
+        }
+
+        /// <summary>
         /// A segment "AgeGroup" built on the Segments and Weights tab (Analysis > Segments and Weights' tab)
         /// from the filters Older and Younger is in the reopened study's data with each respondent's group;
         /// one whose filter does not exist gets VerifySegmentVariable's message and is not kept.
