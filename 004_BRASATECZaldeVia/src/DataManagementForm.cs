@@ -80,6 +80,8 @@ namespace BRASATEC.ZaldeVia
 
             SelectedTab = -1;
             AccumulateMethod = -1;
+            FormClosed += (s, e) => CloseData();
+            Disposed += (s, e) => CloseData();
             Load += (s, e) =>
             {
                 if (AccumulateMethod >= 0 && AccumulateMethod < m_aoMethods.Length)
@@ -116,13 +118,18 @@ namespace BRASATEC.ZaldeVia
                 {
                     m_oOpenedData = RespondentsDataTable.GetRespondentsDataTable();
                     RespondentsDataTable.ActiveRespondentsDataTable = m_oOpenedData;
-                    FormClosed += (s, e) =>
-                    {
-                        RespondentsDataTable.ActiveRespondentsDataTable = null;
-                        m_oOpenedData.Dispose();
-                    };
                 }
                 return RespondentsDataTable.ActiveRespondentsDataTable;
+            }
+        }
+
+        private void CloseData()
+        {
+            if (m_oOpenedData != null)
+            {
+                RespondentsDataTable.ActiveRespondentsDataTable = null;
+                m_oOpenedData.Dispose();
+                m_oOpenedData = null;
             }
         }
 
