@@ -70,7 +70,7 @@ namespace BRASATEC.ZaldeVia
             AddField(oFields, "Respondent filter:", lvJobFilters);
             AddField(oFields, "", NewButtons(
                 NewButton("Add Job", (s, e) => SaveJob(null)),
-                NewButton("Change Job", (s, e) => SaveJob(SelectedJob)),
+                NewButton("Change Job", (s, e) => { if (SelectedJob != null) SaveJob(SelectedJob); }),
                 NewButton("Delete Job", (s, e) => DeleteJob())));
             AddField(oFields, "Exports:", lstExports);
             AddField(oFields, "Kind:", cboExportKind);
@@ -80,7 +80,7 @@ namespace BRASATEC.ZaldeVia
             AddField(oFields, "Fields:", clbExportFields);
             AddField(oFields, "", NewButtons(
                 NewButton("Add Export", (s, e) => SaveExport(null)),
-                NewButton("Change Export", (s, e) => SaveExport(SelectedExport)),
+                NewButton("Change Export", (s, e) => { if (SelectedExport != null) SaveExport(SelectedExport); }),
                 NewButton("Remove Export", (s, e) => RemoveExport()),
                 NewButton("Export", (s, e) => ExportSelectedJobs())));
             txtExportLog = new TextBox { Dock = DockStyle.Bottom, Height = 72, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using BRASATEC.ZaldeVia.Data;
 
 namespace BRASATEC.ZaldeVia
 {
@@ -40,7 +41,7 @@ namespace BRASATEC.ZaldeVia
             AddField(oFields, "Comment:", txtFilterComment);
             AddField(oFields, "", NewButtons(
                 NewButton("Add", (s, e) => SaveFilter(null)),
-                NewButton("Change", (s, e) => SaveFilter(SelectedFilter)),
+                NewButton("Change", (s, e) => { if (SelectedFilter != null) SaveFilter(SelectedFilter); }),
                 NewButton("Delete", (s, e) => DeleteFilter()),
                 NewButton("Check", (s, e) => CheckFilters(Filters.Filters.Select(f => f.Name).ToList(), true))));
             tabFilters.Controls.Add(lvFilters);
@@ -57,6 +58,18 @@ namespace BRASATEC.ZaldeVia
         private CFilter SelectedFilter
         {
             get { return lvFilters.SelectedIndices.Count == 0 ? null : Filters.Filters[lvFilters.SelectedIndices[0]]; }
+        }
+
+        /// <summary>
+        /// Lists the filters; the segments of the data opened are compiled anew from them.
+        /// </summary>
+        private void ShowFilters()
+        {
+            lvFilters.LoadFilters(Filters.Filters);
+            if (RespondentsDataTable.ActiveRespondentsDataTable != null)
+            {
+                RespondentsDataTable.ActiveRespondentsDataTable.RefreshSegments();
+            }
         }
 
         /// <summary>
@@ -88,7 +101,7 @@ namespace BRASATEC.ZaldeVia
             oFilter.Name = strName;
             oFilter.Logic = txtFilterLogic.Text.Trim();
             oFilter.Comment = txtFilterComment.Text.Trim();
-            lvFilters.LoadFilters(Filters.Filters);
+            ShowFilters();
             CheckFilters(new List<string> { strName }, false);
         }
 
@@ -99,7 +112,7 @@ namespace BRASATEC.ZaldeVia
             {
                 Filters.Filters.Remove(oFilter);
                 CGlobalVariables.Singleton.Study.NameManager.RemoveName(oFilter.Name);
-                lvFilters.LoadFilters(Filters.Filters);
+                ShowFilters();
             }
         }
 

@@ -54,6 +54,10 @@ namespace BRASATEC.ZaldeVia
 
         private void DeleteRespondents()
         {
+            if (grdRespondents.SelectedRows.Count == 0)
+            {
+                return;
+            }
             int lRespNum = Data.Schema.Columns["sys_RespNum"].Ordinal;
             long[] alRespNums = grdRespondents.SelectedRows.Cast<DataGridViewRow>().Select(r => Convert.ToInt64(Data.GetValue(r.Index, lRespNum))).ToArray();
             Data.DeleteRespondents(alRespNums);

@@ -51,7 +51,7 @@ namespace BRASATEC.ZaldeVia
             AddField(oFields, "Categories:", grdSegmentCategories);
             AddField(oFields, "", NewButtons(
                 NewButton("Add", (s, e) => SaveSegment(null)),
-                NewButton("Change", (s, e) => SaveSegment(SelectedSegment)),
+                NewButton("Change", (s, e) => { if (SelectedSegment != null) SaveSegment(SelectedSegment); }),
                 NewButton("Delete", (s, e) => DeleteSegment())));
             tabSegments.Controls.Add(lstSegments);
             tabSegments.Controls.Add(oFields);
