@@ -161,7 +161,7 @@ namespace BRASATEC.ZaldeVia
 
         /// <summary>
         /// The task part of the questionnaire file for the exercise: its attributes, exercise and design ids,
-        /// the size of its design file (0 in preview or without random tasks), the texts and labels.
+        /// the size of its design file (0 in preview or without random tasks), the fixed tasks' designs by question name, the texts and labels.
         /// </summary>
         public IQstItem GetQstObject(CStudy oStudy, CSymbolTables oSymbolTables, CCbcExercise oExercise)
         {
@@ -182,13 +182,14 @@ namespace BRASATEC.ZaldeVia
                 }
             }
             oQstObject.AddItem("dsgn_bytes", oFactory.GetNewLong(lDesignLength));
+            oQstObject.AddItem("fixed_designs", oExercise.FixedTaskDesignManager.GetQstObject(oExercise.GetCbcQTypePrefix(EQuestionType.Enum.CBC_FIXED_TASK)));
 
             oQstObject.AddItem("header1", Header1.GetQstObjectTextFormat(oSymbolTables));
             oQstObject.AddItem("header2", Header2.GetQstObjectTextFormat(oSymbolTables));
             oQstObject.AddItem("footer", Footer.GetQstObjectTextFormat(oSymbolTables));
             oQstObject.AddItem("top_corner_label", TopCornerLabel.GetQstObjectTextFormat(oSymbolTables));
             oQstObject.AddItem("bottom_corner_label", BottomCornerLabel.GetQstObjectTextFormat(oSymbolTables));
-            oQstObject.AddItem("include_att_labels", oFactory.GetNewLong(IncludeAttLabels ? 1 : 0));
+            oQstObject.AddItem("show_att_labels", oFactory.GetNewLong(IncludeAttLabels ? 1 : 0));
 
             if (ShowConceptLabelsChecked && ConceptLabels.Count > 0)
             {

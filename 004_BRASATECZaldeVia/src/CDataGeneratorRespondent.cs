@@ -48,8 +48,9 @@ namespace BRASATEC.ZaldeVia
             {
                 if (m_oDataFields == null)
                 {
+                    // Each field is a tree of its own: the responder finds a field's parts by paths from its root ("/levs").
                     HtmlNode oFields = m_oDriver.WebPage.GetElementbyId("zv_fields");
-                    m_oDataFields = oFields == null ? new List<XElement>() : XElement.Parse(oFields.InnerText).Elements("field").ToList();
+                    m_oDataFields = oFields == null ? new List<XElement>() : XElement.Parse(oFields.InnerText).Elements("field").Select(f => new XElement(f)).ToList();
                 }
                 return m_oDataFields;
             }

@@ -62,6 +62,11 @@ namespace BRASATEC.ZaldeVia
             // The questionnaire's list section holds the lists in the study's order without their
             // names, which questions use; the survey runtime reads the names from this file.
             File.WriteAllLines(Path.Combine(strAdminPath, oStudy.Name + "_lists.txt"), Enumerable.Range(0, oStudy.ListManager.Count).Select(i => oStudy.ListManager[i].Name));
+            // The exercises' design files (STUDY_CBC1_7.cgi and the like) go beside it, where the survey reads its tasks.
+            foreach (string strDesign in Directory.GetFiles(oStudy.Path, oStudy.Name + "_*.cgi"))
+            {
+                File.Copy(strDesign, Path.Combine(strAdminPath, Path.GetFileName(strDesign)), true);
+            }
         }
 
         /// <summary>

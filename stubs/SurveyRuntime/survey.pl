@@ -9,7 +9,13 @@
 # starts a new respondent. zv_test carries the test-mode settings (CRunSurveyOptions.ToPerlTestModeSettings):
 # of those, the skip-to question, show question names and remove terminate are used; the stand-in has
 # no skip logic or randomization to remove. Handles start, select, numeric, open-end, text and
-# terminate questions.
+# terminate questions; a numeric question's range is Perl in tags ([%18;%], [%(VALUE("Color")*20);%]),
+# evaluated for the respondent, and an answer outside it shows the page again with the error message.
+# Exercise tasks are select questions of what the task shows, answered under the fields the program
+# reads: CBC tasks of the concepts of the design file (admin/STUDY_CBC<exercise>_<design>.cgi, random
+# tasks) or of the questionnaire's fixed designs, MaxDiff sets of the items of the design file
+# (STUDY_MXD<exercise>_<design>.cgi), a version drawn for each respondent; ACBC's BYO, screeners of
+# concepts near the BYO concept and a tournament of the concepts marked possible.
 use strict;
 use warnings;
 use DBI;
@@ -20,50 +26,65 @@ use File::Basename qw(dirname);
 my %CODE = (name => '_bgt', type => '_bgu', offset => '_w', questions => '_g', required => '_bdq',
     min => '_bgp', max => '_aop', na => '_aod', decimal => '_aoe', header1 => '_bfd', header2 => '_bfi',
     body => '_aym', footer => '_bfs', text => '_bft', list_name => '_bcs', items => '_fy', value => '_bcm',
-    parent => '_gt');
-my %TYPE = (1 => 'start', 2 => 'select', 3 => 'numeric', 4 => 'openend', 5 => 'text', 6 => 'terminate');
+    parent => '_gt', attributes => '_asc', levels => '_bca', fixed_designs => '_ti', exercise_id => '_ww',
+    design_id => '_wx', best_only => '_xo', attribute_settings => '_apa', level_list => '_apo',
+    concepts_per_screener => '_apy', concepts_per_choice_task => '_aqb', messages => '_es', num_range => '_ex', num_screeners => '_apx',
+    max_choice_task_concepts => '_aqe', best_header => '_xz', worst_header => '_ye', accept_text => '_avh',
+    reject_text => '_avi', attribute_list => '_aoz', none_above => '_axu', label_separator => '_aya');
+my %TYPE = (1 => 'start', 2 => 'select', 3 => 'numeric', 4 => 'openend', 5 => 'text', 6 => 'terminate',
+    19 => 'cbc', 20 => 'cbc', 22 => 'maxdiff', 23 => 'acbcbyo', 24 => 'acbcscreener', 25 => 'acbcunacceptables', 26 => 'acbcmusthave', 27 => 'acbcchoicetask');
 
 my $admin = dirname($ENV{SCRIPT_FILENAME} || $0) . '/admin';
 my ($qst) = glob("$admin/*_qst.cgi");
 die "No questionnaire (*_qst.cgi) in $admin\n" unless $qst;
 
-my %K;
+my (%K, %ACBC, %ROW, $ERRORS, $ALL, $LISTS, @ERR);
 my ($study, $pages) = read_questionnaire($qst);
 my %in = read_form();
 my $dbh = open_data("$admin/$study.sqlite", "${study}_data1", $pages);
 
 my @test = split /,/, $in{zv_test} // '', -1;
 my ($resp, $page) = ($in{zv_resp}, $in{zv_page} || 0);
+my @errors;
 if (!$resp) {
     $dbh->do("INSERT INTO `${study}_data1` (sys_StartTime, sys_RespStatus) VALUES (?, 2)", undef, time);
     $resp = $dbh->last_insert_id(undef, undef, "${study}_data1", 'sys_RespNum');
     ($page) = grep { grep { $_->{name} eq $test[0] } @{ $pages->[$_] } } 0 .. $#$pages if length($test[0] // '');
     $page //= 0;
 }
-else {
-    store_answers($pages->[$page - 1], $resp) if $page >= 1 && $page <= @$pages;
+elsif ($page >= 1 && $page <= @$pages) {
+    %ROW = %{ $dbh->selectrow_hashref("SELECT * FROM `${study}_data1` WHERE sys_RespNum=?", undef, $resp) || {} };
+    @errors = check_answers($pages->[$page - 1]);
+    @errors ? $page-- : store_answers($pages->[$page - 1], $resp);
 }
+%ROW = %{ $dbh->selectrow_hashref("SELECT * FROM `${study}_data1` WHERE sys_RespNum=?", undef, $resp) || {} };
 $page++;
 my $last = $page > @$pages || (!$test[8] && grep { $_->{kind} eq 'terminate' } @{ $pages->[$page - 1] || [] });
 if ($last) {
     $dbh->do("UPDATE `${study}_data1` SET sys_EndTime=?, sys_RespStatus=5 WHERE sys_RespNum=?", undef, time, $resp);
 }
-$dbh->disconnect;
 print_page($page > @$pages ? [] : $pages->[$page - 1], $resp, $page, $last);
+$dbh->disconnect;
 exit 0;
 
 # Returns the study name and the pages, each a list of questions {name, kind, detail, vars}.
 sub read_questionnaire {
     my ($file) = @_;
     open my $fh, '<:raw', $file or die "$file: $!\n";
-    my $all = do { local $/; <$fh> };
+    my $all = $ALL = do { local $/; <$fh> };
     close $fh;
     my ($header, $offsets) = split /\n/, $all, 3;
     my @head = split /,/, $header;
     %K = $head[6] ? %CODE : map { $_ => $_ } keys %CODE;
     my @off = map { $_ + 0 } split /,/, $offsets;
     my $lists = $off[0] ? section($all, $off[0]) : {};
-    $lists = list_names($lists, dirname($file) . "/$head[0]_lists.txt") if ref $lists eq 'ARRAY';
+    $lists = $LISTS = list_names($lists, dirname($file) . "/$head[0]_lists.txt") if ref $lists eq 'ARRAY';
+    my $messages = section($all, after(after(length($header) + length($offsets) + 2)));
+    $ERRORS = $messages->{ $K{messages} } || {};
+    if ($off[4]) {
+        my $lookup = section($all, $off[4]);
+        %ACBC = map { $_ => section($all, $lookup->{$_}) } keys %$lookup;
+    }
     my @pages;
     for my $pg (@{ section($all, length($header) + length($offsets) + 2) }) {
         my @quests;
@@ -77,6 +98,12 @@ sub read_questionnaire {
     return ($head[0], \@pages);
 }
 
+# The offset of the section that follows the one at $pos: after its delimiter line.
+sub after {
+    my ($pos) = @_;
+    return index($ALL, "\n", index($ALL, "\n<\0", $pos) + 2) + 1;
+}
+
 # One section: the Perl data the writer put at byte offset $pos, up to its delimiter line.
 sub section {
     my ($all, $pos) = @_;
@@ -88,7 +115,8 @@ sub section {
     return $value;
 }
 
-# A question with its data variables: [column, kind of answer].
+# A question with its data variables: [column, kind of answer, column type], and the fields the survey
+# sets itself for it (sys).
 sub question {
     my ($name, $kind, $d, $lists) = @_;
     my $q = { name => $name, kind => $kind, detail => $d, vars => [] };
@@ -101,6 +129,26 @@ sub question {
     }
     elsif ($kind eq 'numeric' || $kind eq 'openend') {
         $q->{vars} = [ [ $name, 'one' ] ];
+    }
+    elsif ($kind eq 'cbc') {
+        my ($ex, $random) = $name =~ /^(.*)_(Random)?(?:Fixed)?\d+$/;
+        $q->{vars} = [ [ $name, 'one', 'INTEGER' ] ];
+        $q->{sys} = [ [ "sys_CBCVersion_$ex", 'sys', 'INTEGER' ], [ "sys_CBCDesignID_$ex", 'sys' ] ] if $random;
+    }
+    elsif ($kind eq 'maxdiff') {
+        my ($ex) = $name =~ /^(.*)_\d+$/;
+        $q->{vars} = [ map { [ "${name}_$_", 'one', 'INTEGER' ] } $d->{ $K{best_only} } ? 'b' : qw(b w) ];
+        $q->{sys} = [ [ "sys_MXDVersion_$ex", 'sys', 'INTEGER' ], [ "sys_MXDDesignID_$ex", 'sys' ] ];
+    }
+    elsif ($kind =~ /^acbc/) {
+        my ($ex, $task) = $name =~ /^(.*)_(?:BYO|Screener|ChoiceTask|MustHave|Unacceptable)(\d*)$/;
+        my $x = $q->{acbc} = $ACBC{$ex};
+        $q->{vars} = $kind eq 'acbcbyo' ? [ map { [ "${name}_$_", 'one', 'INTEGER' ] } acbc_atts($x) ]
+            : $kind eq 'acbcscreener' ? [ map { [ "${name}_$_", 'one', 'INTEGER' ] } 1 .. $x->{ $K{concepts_per_screener} } ]
+            : [ [ $name, 'one', 'INTEGER' ] ];
+        $q->{sys} = $kind eq 'acbcbyo' ? [ map { [ "sys_ACBC_${ex}_$_", 'sys' ] } qw(atts byo design1) ]
+            : $kind eq 'acbcscreener' ? [] : [ [ "${name}_shown", 'sys' ] ];
+        @$q{qw(ex task)} = ($ex, $task);
     }
     return $q;
 }
@@ -150,8 +198,8 @@ sub open_data {
     # The respondents' constructed lists (none in the stand-in), which CAPI accumulation reads.
     $dbh->do("CREATE TABLE IF NOT EXISTS `${study}_clists` (`sys_RespNum` INTEGER, `list_name` TEXT, `value` TEXT)");
     my %have = map { $_->[1] => 1 } @{ $dbh->selectall_arrayref("PRAGMA table_info(`$table`)") };
-    for my $var (map { @{ $_->{vars} } } map { @$_ } @$pages) {
-        $dbh->do("ALTER TABLE `$table` ADD COLUMN `$var->[0]` TEXT") unless $have{ $var->[0] }++;
+    for my $var (map { @{ $_->{vars} }, @{ $_->{sys} || [] } } map { @$_ } @$pages) {
+        $dbh->do("ALTER TABLE `$table` ADD COLUMN `$var->[0]` " . ($var->[2] || 'TEXT')) unless $have{ $var->[0] }++;
     }
     return $dbh;
 }
@@ -167,6 +215,121 @@ sub store_answers {
         push @vals, $how eq 'check' ? ($in{$col} ? 1 : 0) : $in{$col};
     }
     $dbh->do("UPDATE `${study}_data1` SET " . join(',', @cols) . " WHERE sys_RespNum=?", undef, @vals, $resp) if @cols;
+}
+
+# The page's answers that break their question's rules: a numeric answer outside its range, with the
+# questionnaire's error message.
+sub check_answers {
+    my ($quests) = @_;
+    my @errors;
+    for my $q (grep { $_->{kind} eq 'numeric' && length($in{ $_->{name} } // '') } @$quests) {
+        my ($v, $d) = ($in{ $q->{name} }, $q->{detail});
+        next if defined $d->{ $K{na} } && $v eq tags($d->{ $K{na} });
+        @ERR = (number($d, 'min', 0), number($d, 'max', 100));
+        push @errors, tags($ERRORS->{ $K{num_range} }) unless $v =~ /^\s*-?\d*\.?\d+\s*$/ && $v >= $ERR[0] && $v <= $ERR[1];
+    }
+    return @errors;
+}
+
+# A text with the runtime's tags evaluated: each [%...%] is Perl, run for the respondent (VALUE("Q") is
+# an answer given before); the text stands as it is around them.
+sub tags {
+    my ($text) = @_;
+    no warnings;
+    $text =~ s/\[%(.*?)%\]/my $v = eval $1; defined $v ? $v : ''/gse if defined $text;
+    return $text;
+}
+
+sub VALUE { return $ROW{ $_[0] } }
+sub ERRMIN { return $ERR[0] }
+sub ERRMAX { return $ERR[1] }
+sub ERRTEXT { return '' }
+
+# A setting of the question: its tags evaluated, a number, or $default.
+sub number {
+    my ($d, $key, $default) = @_;
+    my $v = tags($d->{ $K{$key} });
+    return defined $v && $v =~ /^\s*-?\d*\.?\d+\s*$/ ? $v + 0 : $default;
+}
+
+# Stores fields the survey sets itself for the respondent (versions, designs, what a task showed).
+sub set_sys {
+    my %v = @_;
+    $dbh->do("UPDATE `${study}_data1` SET " . join(',', map { "`$_`=?" } keys %v) . " WHERE sys_RespNum=?", undef, values %v, $resp);
+    @ROW{ keys %v } = values %v;
+}
+
+# An exercise's design file beside the questionnaire: after its version, exercise, design and origin
+# (ints) and designer version (a byte), $counts shorts (versions, tasks ...) and their product of
+# cells ($cell: 'C' levels, 's<' items). Returns the designer version, the counts and the cells.
+sub design_file {
+    my ($suffix, $counts, $cell) = @_;
+    open my $fh, '<:raw', "$admin/$study$suffix" or return;
+    my $data = do { local $/; <$fh> };
+    my (@head) = unpack "l<4 C s<$counts", $data;
+    my $n = 1;
+    $n *= $_ for @head[5 .. $#head];
+    return ($head[4], [ @head[5 .. $#head] ], [ unpack 'x' . (17 + 2 * $counts) . " $cell$n", $data ]);
+}
+
+# The respondent's version of an exercise's design, drawn at its first task.
+sub version {
+    my ($type, $ex, $d, $designer, $versions) = @_;
+    set_sys("sys_${type}Version_$ex" => 1 + int rand $versions, "sys_${type}DesignID_$ex" => "$type$d->{ $K{exercise_id} }_$d->{ $K{design_id} }_$designer")
+        unless $ROW{"sys_${type}Version_$ex"};
+    return $ROW{"sys_${type}Version_$ex"};
+}
+
+# The ACBC exercise's attributes: the numbers of its attribute list.
+sub acbc_atts { return sort { $a <=> $b } keys %{ $_[0]{ $K{attribute_settings} } }; }
+
+# An ACBC attribute's text and its levels' texts.
+sub acbc_att { my ($x, $a) = @_; return (list_items($LISTS, $x->{ $K{attribute_list} })->[ $a - 1 ][1], map { $_->[1] } @{ list_items($LISTS, $x->{ $K{attribute_settings} }{$a}{ $K{level_list} }) }); }
+
+# The ACBC exercise's concepts for the respondent, [design number, level of each attribute], made once
+# the BYO question is answered: the BYO concept with one or two attributes at other levels, drawn, for
+# every screener concept.
+sub acbc_concepts {
+    my ($q) = @_;
+    my ($ex, $x) = @$q{qw(ex acbc)};
+    my @atts = acbc_atts($x);
+    unless ($ROW{"sys_ACBC_${ex}_design1"}) {
+        my @byo = map { $ROW{"${ex}_BYO_$_"} || 1 } @atts;
+        my @levels = map { my (undef, @l) = acbc_att($x, $_); scalar @l } @atts;
+        my @concepts;
+        for my $n (1 .. ($x->{ $K{num_screeners} } * $x->{ $K{concepts_per_screener} } || $x->{ $K{max_choice_task_concepts} })) {
+            my @c = @byo;
+            $c[$_] = 1 + int rand $levels[$_] for map { int rand @atts } 0 .. int rand 2;
+            push @concepts, '[' . join(',', $n, @c) . ']';
+        }
+        set_sys("sys_ACBC_${ex}_atts" => join(',', @atts), "sys_ACBC_${ex}_byo" => join(',', @byo), "sys_ACBC_${ex}_design1" => '[' . join(',', @concepts) . ']');
+    }
+    return map { [ split /,/ ] } $ROW{"sys_ACBC_${ex}_design1"} =~ /\[([\d,]+)\]/g;
+}
+
+# The concepts an ACBC choice task shows: the first task those marked a possibility in the screeners
+# (all, when fewer than two are), each later one the winner of the one before and the next ones.
+sub acbc_tournament {
+    my ($q, $concepts) = @_;
+    my ($ex, $x, $t) = @$q{qw(ex acbc task)};
+    my ($per, $cps) = ($x->{ $K{concepts_per_choice_task} }, $x->{ $K{concepts_per_screener} } || 1);
+    my @pool = grep { ($ROW{ "${ex}_Screener" . (int(($_ - 1) / $cps) + 1) . '_' . (($_ - 1) % $cps + 1) } // '') eq '1' } 1 .. @$concepts;
+    @pool = 1 .. @$concepts if @pool < 2;
+    splice @pool, $x->{ $K{max_choice_task_concepts} } if @pool > $x->{ $K{max_choice_task_concepts} };
+    return @pool[0 .. ($per > @pool ? @pool : $per) - 1] if $t == 1;
+    my @before = split /,/, $ROW{ "${ex}_ChoiceTask" . ($t - 1) . '_shown' } // '';
+    my $next = $per + ($per - 1) * ($t - 2);
+    return () if !@before || $next >= @pool;
+    return ($before[ ($ROW{ "${ex}_ChoiceTask" . ($t - 1) } || 1) - 1 ], grep { defined } @pool[$next .. $next + $per - 2]);
+}
+
+# A concept's text: the level texts of its attributes, one a line.
+sub concept { return join '<br>', grep { length } @_; }
+
+# Radio buttons named $n, one for each [value, label].
+sub radios {
+    my ($n, @opt) = @_;
+    return join('', map { qq{<label><input type="radio" name="$n" value="} . esc($_->[0]) . qq{"> $_->[1]</label><br>\n} } @opt);
 }
 
 sub esc {
@@ -200,7 +363,8 @@ sub print_page {
     }
     else {
         print qq{<form method="post" action="$script">\n<input type="hidden" name="zv_resp" value="$resp">\n},
-            qq{<input type="hidden" name="zv_page" value="$page">\n<input type="hidden" name="zv_test" value="} . esc($in{zv_test} // '') . qq{">\n}, $html, qq{<input type="submit" value="Next">\n</form>\n};
+            qq{<input type="hidden" name="zv_page" value="$page">\n<input type="hidden" name="zv_test" value="} . esc($in{zv_test} // '') . qq{">\n},
+            map({ qq{<div class="error">$_</div>\n} } @errors), $html, qq{<input type="submit" value="Next">\n</form>\n};
     }
     print qq{<script type="text/xml" id="zv_fields"><fields>$xml</fields></script>\n</body></html>\n};
 }
@@ -210,7 +374,7 @@ sub render {
     my ($q) = @_;
     my ($n, $d) = (esc($q->{name}), $q->{detail});
     my $req = $d->{ $K{required} } ? 'true' : 'false';
-    my $num = sub { my $v = $d->{ $K{$_[0]} }; defined $v && $v =~ /^\s*-?[\d.]+\s*$/ ? $v + 0 : $_[1] };
+    my $num = sub { number($d, @_) };
     if ($q->{kind} eq 'select') {
         my @opt = @{ $q->{options} };
         my $sub = $q->{subtype};
@@ -229,7 +393,7 @@ sub render {
         my $dec = $d->{ $K{decimal} } ? 'true' : 'false';
         my $x = "<type>numeric</type><required>$req</required><decimal>$dec</decimal><min>" . $num->('min', 0)
             . '</min><max>' . $num->('max', 100) . '</max>';
-        $x .= '<na>' . esc($d->{ $K{na} }) . '</na>' if defined $d->{ $K{na} };
+        $x .= '<na>' . esc(tags($d->{ $K{na} })) . '</na>' if defined $d->{ $K{na} };
         return (qq{<input type="text" name="$n">\n}, $x);
     }
     if ($q->{kind} eq 'openend') {
@@ -238,6 +402,68 @@ sub render {
         return ($d->{ $K{type} } && $d->{ $K{type} } eq 'free'
             ? qq{<textarea name="$n" maxlength="$max"></textarea>\n}
             : qq{<input type="text" name="$n" maxlength="$max">\n}, $x);
+    }
+    if ($q->{kind} eq 'cbc') {
+        my ($ex, $task) = $q->{name} =~ /^(.*)_Random(\d+)$/;
+        my @atts = @{ $d->{ $K{attributes} } || [] };
+        my @cells = @{ $d->{ $K{fixed_designs} }{ $q->{name} } || [] };
+        my ($designer, $counts, $design) = $task ? design_file("_CBC$d->{ $K{exercise_id} }_$d->{ $K{design_id} }.cgi", 4, 'C') : ();
+        if ($design && $task <= $counts->[1]) {
+            my $size = $counts->[2] * $counts->[3];
+            my $first = ((version('CBC', $ex, $d, $designer, $counts->[0]) - 1) * $counts->[1] + $task - 1) * $size;
+            @cells = @$design[ $first .. $first + $size - 1 ];
+        }
+        my @concepts = map { my $c = $_; [ $c + 1, concept(map { $cells[ $c * @atts + $_ ] == 255 ? '' : $atts[$_]{ $K{levels} }[ $cells[ $c * @atts + $_ ] ] } 0 .. $#atts) ] } 0 .. (@atts ? @cells / @atts : 0) - 1;
+        return (radios($n, @concepts), '<type>cbc</type><subtype>discretechoice</subtype><min>1</min><max>' . @concepts . '</max><dualresponsenone>false</dualresponsenone>') if @concepts;
+    }
+    if ($q->{kind} eq 'maxdiff') {
+        my ($ex, $set) = $q->{name} =~ /^(.*)_(\d+)$/;
+        my ($designer, $counts, $design) = design_file("_MXD$d->{ $K{exercise_id} }_$d->{ $K{design_id} }.cgi", 3, 's<');
+        if ($design && $set <= $counts->[1]) {
+            my $first = ((version('MXD', $ex, $d, $designer, $counts->[0]) - 1) * $counts->[1] + $set - 1) * $counts->[2];
+            my $items = list_items($LISTS, $d->{ $K{list_name} });
+            my @items = map { [ $_ + 1, $items->[$_][1] ] } @$design[ $first .. $first + $counts->[2] - 1 ];
+            return ('<div class="best">' . text_of($d->{ $K{best_header} }) . "</div>\n" . radios("${n}_b", @items)
+                . ($d->{ $K{best_only} } ? '' : '<div class="worst">' . text_of($d->{ $K{worst_header} }) . "</div>\n" . radios("${n}_w", @items)),
+                '<type>maxdiff</type><indices>' . join(',', map { $_->[0] } @items) . '</indices><bestonly>' . ($d->{ $K{best_only} } ? 'true' : 'false')
+                . '</bestonly><dualresponseanchor>false</dualresponseanchor>');
+        }
+    }
+    if ($q->{kind} eq 'acbcbyo') {
+        my ($h, $x) = ('', '<type>acbcbyo</type><subtype>radio</subtype><atts>' . join(',', acbc_atts($q->{acbc})) . '</atts>');
+        for my $a (acbc_atts($q->{acbc})) {
+            my ($att, @levels) = acbc_att($q->{acbc}, $a);
+            $h .= '<div class="attribute">' . esc($att) . "</div>\n" . radios("${n}_$a", map { [ $_ + 1, esc($levels[$_]) ] } 0 .. $#levels);
+            $x .= qq{<levs attindex="$a">} . join(',', 1 .. @levels) . '</levs>';
+        }
+        return ($h, $x);
+    }
+    if ($q->{kind} =~ /^acbc(musthave|unacceptables)$/) {
+        my $must = $1 eq 'musthave';
+        # Must-haves offer the BYO concept's levels [attribute, level, rule 0: that level only];
+        # unacceptables the other levels [attribute, level].
+        my @rules = map { my $a = $_; my $byo = $ROW{"$q->{ex}_BYO_$a"} || 1; my (undef, @l) = acbc_att($q->{acbc}, $a);
+            $must ? [ $a, $byo, 0 ] : map { [ $a, $_ ] } grep { $_ != $byo } 1 .. @l } acbc_atts($q->{acbc});
+        set_sys("$q->{name}_shown" => '[' . join(',', map { '[' . join(',', @$_) . ']' } @rules) . ']');
+        my $label = sub { my ($att, @l) = acbc_att($q->{acbc}, $_[0][0]); esc($att . ($d->{ $K{label_separator} } // ' - ') . $l[ $_[0][1] - 1 ]) };
+        return (radios($n, [ 0, esc($d->{ $K{none_above} }) ], map { [ $_ + 1, $label->($rules[$_]) ] } 0 .. $#rules),
+            "<type>$q->{kind}</type><values>" . join('', map { "<value>$_</value>" } 0 .. @rules) . '</values>');
+    }
+    if ($q->{kind} =~ /^acbc(screener|choicetask)$/) {
+        my @concepts = acbc_concepts($q);
+        my @atts = acbc_atts($q->{acbc});
+        my @levels = map { [ acbc_att($q->{acbc}, $_) ] } @atts;
+        my $text = sub { my $c = $concepts[ $_[0] - 1 ]; concept(map { esc($levels[$_][ $c->[ $_ + 1 ] ]) } 0 .. $#atts) };
+        if ($1 eq 'screener') {
+            my $cps = $q->{acbc}{ $K{concepts_per_screener} };
+            my @shown = grep { $_ <= @concepts } ($q->{task} - 1) * $cps + 1 .. $q->{task} * $cps;
+            return (join('', map { '<div class="concept">' . $text->($shown[$_]) . "</div>\n" . radios("${n}_" . ($_ + 1), [ 1, esc($d->{ $K{accept_text} }) ], [ 0, esc($d->{ $K{reject_text} }) ]) } 0 .. $#shown),
+                '<type>acbcscreener</type><concepts>' . @shown . '</concepts>') if @shown;
+        }
+        elsif (my @shown = acbc_tournament($q, \@concepts)) {
+            set_sys("$q->{name}_shown" => join(',', @shown));
+            return (radios($n, map { [ $_ + 1, $text->($shown[$_]) ] } 0 .. $#shown), '<type>acbcchoicetask</type><min>1</min><max>' . @shown . '</max>') if @shown > 1;
+        }
     }
     return ('', $q->{kind} eq 'terminate' ? '<type>terminate</type>' : '<type>text/filler</type>');
 }

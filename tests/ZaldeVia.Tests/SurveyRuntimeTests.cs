@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using BRASATEC.ZaldeVia;
+using Xunit;
+
+namespace ZaldeVia.Tests
+{
+    /// <summary>
+    /// The survey runtime stand-in (SurveyRuntime/survey.pl) answered by Test > Generate Data on a new
+    /// study "sr" of the study window.
+    /// </summary>
+    public class SurveyRuntimeTests : IDisposable
+    {
+        private readonly string m_strFolder = Path.Combine(Path.GetTempPath(), "zvsr" + Guid.NewGuid().ToString("N").Substring(0, 8));
+        private readonly frmZaldeVia m_oMain;
+        private readonly CStudy m_oStudy;
+
+        public SurveyRuntimeTests()
+        {
+            Directory.CreateDirectory(m_strFolder);
+            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
+            CGlobalVariables.Singleton.EventManager = new CEventManager();
+            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
+            m_oMain = CGlobalVariables.Singleton.FrmApp = new frmZaldeVia();
+            m_oMain.Show();
+            m_oMain.NewStudy(Path.Combine(m_strFolder, "sr.brasatec"));
+            m_oStudy = CGlobalVariables.Singleton.Study;
+            m_oStudy.DataGeneratorSettings.TotalRespondents = 5;
+        }
+
+        public void Dispose()
+        {
+            m_oMain.Close();
+            m_oMain.Dispose();
+            CGlobalVariables.Singleton.FrmApp = null;
+            CGlobalVariables.Singleton.Study = null;
+            Directory.Delete(m_strFolder, true);
+            if (Directory.Exists(Path.Combine(Path.GetTempPath(), "sr")))
+            {
+                Directory.Delete(Path.Combine(Path.GetTempPath(), "sr"), true);
+            }
+        }
+
+        /// <summary>
+        /// Test > Generate Data, then Test > Download Data into the study's data; the messages shown are closed.
+        /// </summary>
+        private string GenerateAndDownload()
+        {
+            return AnalysisRunTests.CloseMessages(() =>
+            {
+                GlobalMethods.MenuTestGenerateData(m_oStudy.StudyForm);
+                GlobalMethods.MenuTestDownloadData(m_oStudy.StudyForm);
+            }, f => false);
+        }
+
+        /// <summary>
+        /// The generated ages stay within the question's range; a posted 150 is refused with the
+        /// questionnaire's message, and the page is shown again.
+        /// </summary>
+        [Fact]
+        public void NumericAnswersStayWithinTheTaggedRange()
+        {
+            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age", MinValue = "18", MaxValue = "65" });
+            m_oStudy.DataGeneratorSettings.TotalRespondents = 20;
+            var oTest = new CTestManager();
+            oTest.TestStudy(null, null, m_oStudy, 20, new Dictionary<string, List<string>>());
+            Assert.All(oTest.GetTestData("sr").Rows.Cast<DataRow>(), r => Assert.InRange(int.Parse((string)r["Age"]), 18, 65));
+
+            var oSurvey = new ProcessStartInfo("perl", "survey.pl") { WorkingDirectory = oTest.StudyPath, UseShellExecute = false, RedirectStandardOutput = true };
+            oSurvey.EnvironmentVariables["QUERY_STRING"] = "zv_resp=1&zv_page=2&Age=150";
+            string strPage = Process.Start(oSurvey).StandardOutput.ReadToEnd();
+            Assert.Contains("The response must be between 18 and 65.", strPage);
+            Assert.Contains("name=\"zv_page\" value=\"2\"", strPage);
+        }
+
+        /// <summary>
+        /// Exercises made as Write Questionnaire makes them, with what their designers give: a CBC
+        /// exercise "shoes" (Brand A/B, Color Red/Blue, two concepts a task) with its design imported,
+        /// a MaxDiff exercise "fruit" of four items three a set with its design file (the layout
+        /// CMaxDiffDesignFile reads), an ACBC exercise "cars" on the attribute list Brand, Color. The
+        /// generated answers feed CBC counts, ACBC counts and MaxDiff logit.
+        /// </summary>
+        [Fact]
+        public void GeneratedExerciseAnswersFeedTheAnalyses()
+        {
+            string strError = "";
+            var oCbc = new CCbcExercise { Name = "shoes", ExerciseId = m_oStudy.CBCManager.GetNextExerciseId(), NumDesigns = 2, ConceptsPerTask = 2 };
+            string[][] aLevels = { new[] { "Brand", "A", "B" }, new[] { "Color", "Red", "Blue" } };
+            for (int a = 0; a < 2; a++)
+            {
+                oCbc.AttManager.Add(new CAttribute { Text = aLevels[a][0] });
+                foreach (string strLevel in aLevels[a].Skip(1))
+                {
+                    oCbc.AttManager.AddLevel(new CLevel { Text = strLevel }, a);
+                }
+            }
+            m_oStudy.NameManager.AddNameNoVerify(oCbc.Name, ENameType.Enum.EXERCISE, ref strError);
+            m_oStudy.CBCManager.Add(oCbc);
+            oCbc.SetChoiceTasks(EQuestionType.Enum.CBC_RANDOM_TASK, 2, -1);
+            string strCsv = Path.Combine(m_strFolder, "shoes.csv");
+            File.WriteAllLines(strCsv, new[] { "1,1,1,1,1", "1,1,2,2,2", "1,2,1,1,2", "1,2,2,2,1", "2,1,1,2,1", "2,1,2,1,2", "2,2,1,2,2", "2,2,2,1,1" });
+            int lRandom, lFixed;
+            new CCBCDesignFile().ImportDesignFile(strCsv, false, true, false, Path.Combine(m_oStudy.Path, m_oStudy.Name + oCbc.DesignFileNameSuffix), oCbc, out lRandom, out lFixed);
+
+            var oFruit = new CPredefinedList("fruitlist");
+            foreach (string strItem in new[] { "Apple", "Banana", "Cherry", "Date" })
+            {
+                oFruit.Add(new CListItem { Text = strItem });
+            }
+            m_oStudy.ListManager.Add(oFruit);
+            var oMaxDiff = new CMaxDiffExercise { Name = "fruit", ListName = "fruitlist", ExerciseId = m_oStudy.MaxDiffManager.GetNextExerciseId() };
+            oMaxDiff.DesignParams.NumItems = 4;
+            oMaxDiff.DesignParams.NumItemsPerSet = 3;
+            m_oStudy.NameManager.AddNameNoVerify(oMaxDiff.Name, ENameType.Enum.EXERCISE, ref strError);
+            m_oStudy.MaxDiffManager.Add(oMaxDiff);
+            m_oStudy.MaxDiffManager.SetQuestions("fruit", 4, m_oStudy.QuestionManager.Count);
+            var oFile = new UTF8File.CoBinaryFile();
+            oFile.Create(Path.Combine(m_oStudy.Path, m_oStudy.Name + oMaxDiff.DesignFileNameSuffix));
+            foreach (int i in new[] { 1, oMaxDiff.ExerciseId, (int)oMaxDiff.DesignParams.DesignId, 1 })
+            {
+                oFile.WriteInt(i);
+            }
+            oFile.WriteByte(1);
+            foreach (int i in new[] { 1, 4, 3, 0, 1, 2, 1, 2, 3, 0, 2, 3, 0, 1, 3 })
+            {
+                oFile.WriteShort((short)i);
+            }
+            oFile.Close();
+
+            foreach (string[] astrList in new[] { new[] { "carattributes", "Brand", "Color" }, new[] { "brands", "A", "B" }, new[] { "colors", "Red", "Blue" } })
+            {
+                var oList = new CPredefinedList(astrList[0]);
+                foreach (string strItem in astrList.Skip(1))
+                {
+                    oList.Add(new CListItem { Text = strItem });
+                }
+                m_oStudy.ListManager.Add(oList);
+            }
+            var oAcbc = new CAcbcExercise { Name = "cars", ExerciseId = m_oStudy.AcbcManager.GetNextExerciseId() };
+            oAcbc.AttributeListManager.AttributeListName = "carattributes";
+            oAcbc.AttributeListManager.Attributes.Add(new CAcbcAttribute { LevelListName = "brands", IncludeInByo = true });
+            oAcbc.AttributeListManager.Attributes.Add(new CAcbcAttribute { LevelListName = "colors", IncludeInByo = true });
+            m_oStudy.NameManager.AddNameNoVerify(oAcbc.Name, ENameType.Enum.EXERCISE, ref strError);
+            m_oStudy.AcbcManager.Add(oAcbc);
+            m_oStudy.AcbcManager.UpdateQuestionList(oAcbc, m_oStudy.QuestionManager.Count);
+
+            string strMessages = GenerateAndDownload();
+
+            Assert.Contains("5 test respondent(s) downloaded", strMessages);
+            strMessages = AnalysisRunTests.Run(new CCBCCounts(), EAnalysisSettings.Enum.CBC_COUNTS, "Compute");
+            strMessages += AnalysisRunTests.Run(new CAcbcCountsReport(), EAnalysisSettings.Enum.ACBC_COUNTS_REPORT, "Compute", m_oStudy.AcbcManager, m_oStudy.AcbcManager);
+            strMessages += AnalysisRunTests.Run(new CMaxDiffScoresLogit(), EAnalysisSettings.Enum.MAXDIFF_LOGIT, "Calculate", m_oStudy.MaxDiffManager, m_oStudy.MaxDiffAnaManager);
+            foreach (string strReport in new[] { "shoes_counts/shoes_counts_report.xlsx", "cars_counts/cars_counts_report.xlsx", "fruit_scores_logit/fruit_scores_logit_report.xlsx" })
+            {
+                Assert.True(File.Exists(Path.Combine(m_strFolder, strReport)), strReport + strMessages);
+            }
+        }
+    }
+}
