@@ -14,8 +14,9 @@
 # Exercise tasks are select questions of what the task shows, answered under the fields the program
 # reads: CBC tasks of the concepts of the design file (admin/STUDY_CBC<exercise>_<design>.cgi, random
 # tasks) or of the questionnaire's fixed designs, MaxDiff sets of the items of the design file
-# (STUDY_MXD<exercise>_<design>.cgi), a version drawn for each respondent; ACBC's BYO, screeners of
-# concepts near the BYO concept and a tournament of the concepts marked possible.
+# (STUDY_MXD<exercise>_<design>.cgi), CVA tasks of the concepts of theirs (STUDY_CVA...) on the rating
+# scale, a version drawn for each respondent; ACBC's BYO, screeners of concepts near the BYO concept,
+# must-haves and unacceptables of its levels and a tournament of the concepts marked possible.
 use strict;
 use warnings;
 use DBI;
@@ -30,9 +31,10 @@ my %CODE = (name => '_bgt', type => '_bgu', offset => '_w', questions => '_g', r
     design_id => '_wx', best_only => '_xo', attribute_settings => '_apa', level_list => '_apo',
     concepts_per_screener => '_apy', concepts_per_choice_task => '_aqb', messages => '_es', num_range => '_ex', num_screeners => '_apx',
     max_choice_task_concepts => '_aqe', best_header => '_xz', worst_header => '_ye', accept_text => '_avh',
-    reject_text => '_avi', attribute_list => '_aoz', none_above => '_axu', label_separator => '_aya');
+    reject_text => '_avi', attribute_list => '_aoz', none_above => '_axu', label_separator => '_aya',
+    single_concept => '_uu', anchor_header => '_vq', anchors => '_vr');
 my %TYPE = (1 => 'start', 2 => 'select', 3 => 'numeric', 4 => 'openend', 5 => 'text', 6 => 'terminate',
-    19 => 'cbc', 20 => 'cbc', 22 => 'maxdiff', 23 => 'acbcbyo', 24 => 'acbcscreener', 25 => 'acbcunacceptables', 26 => 'acbcmusthave', 27 => 'acbcchoicetask');
+    19 => 'cbc', 20 => 'cbc', 21 => 'cva', 22 => 'maxdiff', 23 => 'acbcbyo', 24 => 'acbcscreener', 25 => 'acbcunacceptables', 26 => 'acbcmusthave', 27 => 'acbcchoicetask');
 
 my $admin = dirname($ENV{SCRIPT_FILENAME} || $0) . '/admin';
 my ($qst) = glob("$admin/*_qst.cgi");
@@ -134,6 +136,11 @@ sub question {
         my ($ex, $random) = $name =~ /^(.*)_(Random)?(?:Fixed)?\d+$/;
         $q->{vars} = [ [ $name, 'one', 'INTEGER' ] ];
         $q->{sys} = [ [ "sys_CBCVersion_$ex", 'sys', 'INTEGER' ], [ "sys_CBCDesignID_$ex", 'sys' ] ] if $random;
+    }
+    elsif ($kind eq 'cva') {
+        my ($ex) = $name =~ /^(.*)_\d+$/;
+        $q->{vars} = [ [ $name, 'one', 'INTEGER' ] ];
+        $q->{sys} = [ [ "sys_CVAVersion_$ex", 'sys', 'INTEGER' ], [ "sys_CVADesignID_$ex", 'sys' ] ];
     }
     elsif ($kind eq 'maxdiff') {
         my ($ex) = $name =~ /^(.*)_\d+$/;
@@ -402,6 +409,21 @@ sub render {
         return ($d->{ $K{type} } && $d->{ $K{type} } eq 'free'
             ? qq{<textarea name="$n" maxlength="$max"></textarea>\n}
             : qq{<input type="text" name="$n" maxlength="$max">\n}, $x);
+    }
+    if ($q->{kind} eq 'cva') {
+        my ($ex, $task) = $q->{name} =~ /^(.*)_(\d+)$/;
+        my @atts = @{ $d->{ $K{attributes} } || [] };
+        my ($designer, $counts, $design) = design_file("_CVA$d->{ $K{exercise_id} }_$d->{ $K{design_id} }.cgi", 4, 'C');
+        if ($design && $task <= $counts->[1] && @atts) {
+            my $first = ((version('CVA', $ex, $d, $designer, $counts->[0]) - 1) * $counts->[1] + $task - 1) * $counts->[2] * @atts;
+            my $h = join("<div class=\"or\"></div>\n", map { my $c = $first + $_ * @atts; '<div class="concept">' . concept(map { $design->[ $c + $_ ] == 255 ? '' : $atts[$_]{ $K{levels} }[ $design->[ $c + $_ ] ] } 0 .. $#atts) . "</div>\n" } 0 .. $counts->[2] - 1);
+            my $single = $d->{ $K{single_concept} } || {};
+            my @scale = @{ ($d->{ $K{anchor_header} } || {})->{ $K{anchors} } || [] };
+            return ($h . qq{<input type="text" name="$n">\n}, "<type>cva</type><subtype>single</subtype><inputtype>numeric</inputtype><min>$single->{ $K{min} }</min><max>$single->{ $K{max} }</max>")
+                if ($single->{ $K{type} } // '') eq 'numeric';
+            return ($h . radios($n, map { [ $_ + 1, $scale[$_] ] } 0 .. $#scale), '<type>cva</type><subtype>' . (%$single ? 'single' : 'pairwise')
+                . '</subtype><inputtype>radio</inputtype><min>1</min><max>' . @scale . '</max>') if @scale;
+        }
     }
     if ($q->{kind} eq 'cbc') {
         my ($ex, $task) = $q->{name} =~ /^(.*)_Random(\d+)$/;
