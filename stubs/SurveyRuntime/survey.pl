@@ -21,6 +21,7 @@ use strict;
 use warnings;
 use DBI;
 use File::Basename qw(dirname);
+use POSIX qw(ceil floor);
 
 # Keys of the questionnaire writer's key table (InitHash) that this script reads; the header's
 # seventh field is 0 when the file was written with the plain key names.
@@ -239,7 +240,7 @@ sub check_answers {
 }
 
 # A text with the runtime's tags evaluated: each [%...%] is Perl, run for the respondent (VALUE("Q") is
-# an answer given before); the text stands as it is around them.
+# an answer stored, or posted with the page); the text stands as it is around them.
 sub tags {
     my ($text) = @_;
     no warnings;
@@ -247,7 +248,7 @@ sub tags {
     return $text;
 }
 
-sub VALUE { return $ROW{ $_[0] } }
+sub VALUE { return $ROW{ $_[0] } // $in{ $_[0] } }
 sub ERRMIN { return $ERR[0] }
 sub ERRMAX { return $ERR[1] }
 sub ERRTEXT { return '' }
@@ -398,8 +399,10 @@ sub render {
     }
     if ($q->{kind} eq 'numeric') {
         my $dec = $d->{ $K{decimal} } ? 'true' : 'false';
-        my $x = "<type>numeric</type><required>$req</required><decimal>$dec</decimal><min>" . $num->('min', 0)
-            . '</min><max>' . $num->('max', 100) . '</max>';
+        # Whole numbers within the range, unless the question takes decimals.
+        my ($min, $max) = ($num->('min', 0), $num->('max', 100));
+        ($min, $max) = (ceil($min), floor($max)) unless $d->{ $K{decimal} };
+        my $x = "<type>numeric</type><required>$req</required><decimal>$dec</decimal><min>$min</min><max>$max</max>";
         $x .= '<na>' . esc(tags($d->{ $K{na} })) . '</na>' if defined $d->{ $K{na} };
         return (qq{<input type="text" name="$n">\n}, $x);
     }
