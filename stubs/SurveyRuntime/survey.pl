@@ -16,12 +16,14 @@
 # tasks) or of the questionnaire's fixed designs, MaxDiff sets of the items of the design file
 # (STUDY_MXD<exercise>_<design>.cgi), CVA tasks of the concepts of theirs (STUDY_CVA...) on the rating
 # scale, a version drawn for each respondent; ACBC's BYO, screeners of concepts near the BYO concept,
-# must-haves and unacceptables of its levels and a tournament of the concepts marked possible.
+# must-haves and unacceptables of its levels and a tournament of the concepts marked possible; ACA's
+# level ratings, importances of the levels rated lowest and highest, pairs and calibration concepts.
 use strict;
 use warnings;
 use DBI;
 use File::Basename qw(dirname);
 use POSIX qw(ceil floor);
+use List::Util qw(min shuffle);
 
 # Keys of the questionnaire writer's key table (InitHash) that this script reads; the header's
 # seventh field is 0 when the file was written with the plain key names.
@@ -33,15 +35,16 @@ my %CODE = (name => '_bgt', type => '_bgu', offset => '_w', questions => '_g', r
     concepts_per_screener => '_apy', concepts_per_choice_task => '_aqb', messages => '_es', num_range => '_ex', num_screeners => '_apx',
     max_choice_task_concepts => '_aqe', best_header => '_xz', worst_header => '_ye', accept_text => '_avh',
     reject_text => '_avi', attribute_list => '_aoz', none_above => '_axu', label_separator => '_aya',
-    single_concept => '_uu', anchor_header => '_vq', anchors => '_vr');
+    single_concept => '_uu', anchor_header => '_vq', anchors => '_vr', atts_first_stage => '_ks', max_atts => '_ml');
 my %TYPE = (1 => 'start', 2 => 'select', 3 => 'numeric', 4 => 'openend', 5 => 'text', 6 => 'terminate',
+    14 => 'acarat', 15 => 'acaimp', 16 => 'acapar', 17 => 'acacal',
     19 => 'cbc', 20 => 'cbc', 21 => 'cva', 22 => 'maxdiff', 23 => 'acbcbyo', 24 => 'acbcscreener', 25 => 'acbcunacceptables', 26 => 'acbcmusthave', 27 => 'acbcchoicetask');
 
 my $admin = dirname($ENV{SCRIPT_FILENAME} || $0) . '/admin';
 my ($qst) = glob("$admin/*_qst.cgi");
 die "No questionnaire (*_qst.cgi) in $admin\n" unless $qst;
 
-my (%K, %ACBC, %ROW, $ERRORS, $ALL, $LISTS, @ERR);
+my (%K, %ACBC, %ACA, %ROW, $ERRORS, $ALL, $LISTS, @ERR);
 my ($study, $pages) = read_questionnaire($qst);
 my %in = read_form();
 my $dbh = open_data("$admin/$study.sqlite", "${study}_data1", $pages);
@@ -84,9 +87,10 @@ sub read_questionnaire {
     $lists = $LISTS = list_names($lists, dirname($file) . "/$head[0]_lists.txt") if ref $lists eq 'ARRAY';
     my $messages = section($all, after(after(length($header) + length($offsets) + 2)));
     $ERRORS = $messages->{ $K{messages} } || {};
-    if ($off[4]) {
-        my $lookup = section($all, $off[4]);
-        %ACBC = map { $_ => section($all, $lookup->{$_}) } keys %$lookup;
+    for ([ 4, \%ACBC ], [ 1, \%ACA ]) {
+        my ($o, $ex) = @$_;
+        my $lookup = $off[$o] ? section($all, $off[$o]) : {};
+        %$ex = map { $_ => section($all, $lookup->{$_}) } keys %$lookup;
     }
     my @pages;
     for my $pg (@{ section($all, length($header) + length($offsets) + 2) }) {
@@ -147,6 +151,12 @@ sub question {
         my ($ex) = $name =~ /^(.*)_\d+$/;
         $q->{vars} = [ map { [ "${name}_$_", 'one', 'INTEGER' ] } $d->{ $K{best_only} } ? 'b' : qw(b w) ];
         $q->{sys} = [ [ "sys_MXDVersion_$ex", 'sys', 'INTEGER' ], [ "sys_MXDDesignID_$ex", 'sys' ] ];
+    }
+    elsif ($kind =~ /^aca/) {
+        my ($ex, $task) = $name =~ /^(.*)_(?:Rating|Importance|Pair|Calibration)(\d+)$/;
+        @$q{qw(ex task aca)} = ($ex, $task, $ACA{$ex});
+        $q->{vars} = $kind eq 'acarat' ? [ map { [ "${name}_$_", 'one', 'INTEGER' ] } 1 .. @{ aca_atts($q)->[ $task - 1 ]{ $K{levels} } || [] } ]
+            : [ [ $name, 'one', 'TEXT', sub { join ',', $_[0], aca_design($q) } ] ];
     }
     elsif ($kind =~ /^acbc/) {
         my ($ex, $task) = $name =~ /^(.*)_(?:BYO|Screener|ChoiceTask|MustHave|Unacceptable)(\d*)$/;
@@ -220,7 +230,7 @@ sub store_answers {
         my ($col, $how) = @$var;
         next unless exists $in{$col} || $how eq 'check';
         push @cols, "`$col`=?";
-        push @vals, $how eq 'check' ? ($in{$col} ? 1 : 0) : $in{$col};
+        push @vals, $how eq 'check' ? ($in{$col} ? 1 : 0) : $var->[3] ? $var->[3]->($in{$col}) : $in{$col};
     }
     $dbh->do("UPDATE `${study}_data1` SET " . join(',', @cols) . " WHERE sys_RespNum=?", undef, @vals, $resp) if @cols;
 }
@@ -286,6 +296,32 @@ sub version {
     set_sys("sys_${type}Version_$ex" => 1 + int rand $versions, "sys_${type}DesignID_$ex" => "$type$d->{ $K{exercise_id} }_$d->{ $K{design_id} }_$designer")
         unless $ROW{"sys_${type}Version_$ex"};
     return $ROW{"sys_${type}Version_$ex"};
+}
+
+# The ACA exercise's attributes, {name, levels}.
+sub aca_atts { return $_[0]{aca}{ $K{attributes} } || []; }
+
+# What an ACA question shows, as its answer stores it after the rating: an importance question the
+# attribute's levels rated lowest and highest; a pair the levels of the left concept (negative) and the
+# right one, on the pair template's first-stage number of attributes; a calibration concept's levels on
+# its template's number of attributes. Levels are numbered across all attributes from 1; pairs and
+# concepts are drawn, the same each time for the respondent's question.
+sub aca_design {
+    my ($q) = @_;
+    my @atts = @{ aca_atts($q) };
+    if ($q->{kind} eq 'acaimp') {
+        my @r = map { $ROW{"$q->{ex}_Rating$q->{task}_$_"} || 0 } 1 .. @{ $atts[ $q->{task} - 1 ]{ $K{levels} } };
+        my @order = sort { $r[$a] <=> $r[$b] } 0 .. $#r;
+        return ($order[0] + 1, $order[-1] + 1);
+    }
+    my @first = (0);
+    push @first, $first[-1] + @{ $_->{ $K{levels} } } for @atts;
+    srand($resp * 1000 + $q->{task});
+    my @shown = (shuffle(0 .. $#atts))[ 0 .. min(($q->{kind} eq 'acapar' ? $q->{detail}{ $K{atts_first_stage} } : $q->{detail}{ $K{max_atts} }) || 2, scalar @atts) - 1 ];
+    my @design = map { my $a = $_; my $n = @{ $atts[$a]{ $K{levels} } }; my $l = int rand $n;
+        $q->{kind} eq 'acapar' ? (-($first[$a] + $l + 1), $first[$a] + ($l + 1 + int rand($n - 1)) % $n + 1) : $first[$a] + $l + 1 } sort { $a <=> $b } @shown;
+    srand();
+    return $q->{kind} eq 'acapar' ? ((grep { $_ < 0 } @design), grep { $_ > 0 } @design) : @design;
 }
 
 # The ACBC exercise's attributes: the numbers of its attribute list.
@@ -358,7 +394,7 @@ sub print_page {
             . join('', map { my $t = text_of($q->{detail}{ $K{$_} }); $t ne '' ? qq{<div class="$_">$t</div>\n} : '' } qw(header1 header2 body))
             . $h . (text_of($q->{detail}{ $K{footer} }) ne '' ? qq{<div class="footer">} . text_of($q->{detail}{ $K{footer} }) . "</div>\n" : '')
             . "</div>\n";
-        $xml .= "<field><name>" . esc($q->{name}) . "</name>$x</field>";
+        $xml .= $x =~ /^<field>/ ? $x : "<field><name>" . esc($q->{name}) . "</name>$x</field>";
     }
     my $script = esc($ENV{SCRIPT_NAME} || 'survey.pl');
     print "Content-Type: text/html; charset=utf-8\r\n\r\n";
@@ -412,6 +448,25 @@ sub render {
         return ($d->{ $K{type} } && $d->{ $K{type} } eq 'free'
             ? qq{<textarea name="$n" maxlength="$max"></textarea>\n}
             : qq{<input type="text" name="$n" maxlength="$max">\n}, $x);
+    }
+    if ($q->{kind} =~ /^aca/) {
+        my @atts = @{ aca_atts($q) };
+        my @levels = map { my $a = $_; map { [ $a->{ $K{name} }, $_ ] } @{ $a->{ $K{levels} } } } @atts;
+        my @scale = @{ ($d->{ $K{anchor_header} } || {})->{ $K{anchors} } || [] };
+        my ($min, $max) = $q->{kind} eq 'acacal' ? ($d->{ $K{min} }, $d->{ $K{max} }) : (1, scalar @scale);
+        my $text = sub { concept(map { esc("$levels[abs($_) - 1][0]: $levels[abs($_) - 1][1]") } @_) };
+        if ($q->{kind} eq 'acarat') {
+            my $a = $atts[ $q->{task} - 1 ];
+            return (join('', map { '<div class="level">' . esc($a->{ $K{levels} }[ $_ - 1 ]) . "</div>\n" . radios("${n}_$_", map { [ $_, $scale[ $_ - 1 ] ] } 1 .. @scale) } 1 .. @{ $a->{ $K{levels} } }),
+                join('', map { "<field><name>${n}_$_</name><type>acarat</type><min>1</min><max>$max</max></field>" } 1 .. @{ $a->{ $K{levels} } }));
+        }
+        my @design = aca_design($q);
+        my $h = $q->{kind} eq 'acaimp' ? '<div class="concept">' . esc($atts[ $q->{task} - 1 ]{ $K{name} }) . ': ' . esc($atts[ $q->{task} - 1 ]{ $K{levels} }[ $design[1] - 1 ])
+                . ' / ' . esc($atts[ $q->{task} - 1 ]{ $K{levels} }[ $design[0] - 1 ]) . "</div>\n"
+            : $q->{kind} eq 'acapar' ? '<div class="concept">' . $text->(grep { $_ < 0 } @design) . "</div>\n" . '<div class="concept">' . $text->(grep { $_ > 0 } @design) . "</div>\n"
+            : '<div class="concept">' . $text->(@design) . "</div>\n";
+        return ($h . ($q->{kind} eq 'acacal' ? qq{<input type="text" name="$n">\n} : radios($n, map { [ $_, $scale[ $_ - 1 ] ] } 1 .. @scale)),
+            "<type>$q->{kind}</type><min>$min</min><max>$max</max>");
     }
     if ($q->{kind} eq 'cva') {
         my ($ex, $task) = $q->{name} =~ /^(.*)_(\d+)$/;
