@@ -359,7 +359,7 @@ sub acbc_tournament {
     my ($per, $cps) = ($x->{ $K{concepts_per_choice_task} }, $x->{ $K{concepts_per_screener} } || 1);
     my @pool = grep { ($ROW{ "${ex}_Screener" . (int(($_ - 1) / $cps) + 1) . '_' . (($_ - 1) % $cps + 1) } // '') eq '1' } 1 .. @$concepts;
     @pool = 1 .. @$concepts if @pool < 2;
-    splice @pool, $x->{ $K{max_choice_task_concepts} } if @pool > $x->{ $K{max_choice_task_concepts} };
+    splice @pool, $x->{ $K{max_choice_task_concepts} } if @pool > ($x->{ $K{max_choice_task_concepts} } || @pool);
     return @pool[0 .. ($per > @pool ? @pool : $per) - 1] if $t == 1;
     my @before = split /,/, $ROW{ "${ex}_ChoiceTask" . ($t - 1) . '_shown' } // '';
     my $next = $per + ($per - 1) * ($t - 2);
