@@ -4,6 +4,7 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using BRASATEC.MaxDiffDesign;
 using BRASATEC.ZaldeVia;
 using Xunit;
 
@@ -80,8 +81,8 @@ namespace ZaldeVia.Tests
         /// <summary>
         /// Exercises made as Write Questionnaire makes them, with what their designers give: a CBC
         /// exercise "shoes" (Brand A/B, Color Red/Blue, two concepts a task) with its design imported,
-        /// a MaxDiff exercise "fruit" of four items three a set with its design file (the layout
-        /// CMaxDiffDesignFile reads), an ACBC exercise "cars" on the attribute list Brand, Color. The
+        /// a MaxDiff exercise "fruit" of four items three a set with its design generated, an ACBC
+        /// exercise "cars" on the attribute list Brand, Color. The
         /// generated answers feed CBC counts, ACBC counts and MaxDiff logit.
         /// </summary>
         [Fact]
@@ -118,18 +119,7 @@ namespace ZaldeVia.Tests
             m_oStudy.NameManager.AddNameNoVerify(oMaxDiff.Name, ENameType.Enum.EXERCISE, ref strError);
             m_oStudy.MaxDiffManager.Add(oMaxDiff);
             m_oStudy.MaxDiffManager.SetQuestions("fruit", 4, m_oStudy.QuestionManager.Count);
-            var oFile = new UTF8File.CoBinaryFile();
-            oFile.Create(Path.Combine(m_oStudy.Path, m_oStudy.Name + oMaxDiff.DesignFileNameSuffix));
-            foreach (int i in new[] { 1, oMaxDiff.ExerciseId, (int)oMaxDiff.DesignParams.DesignId, 1 })
-            {
-                oFile.WriteInt(i);
-            }
-            oFile.WriteByte(1);
-            foreach (int i in new[] { 1, 4, 3, 0, 1, 2, 1, 2, 3, 0, 2, 3, 0, 1, 3 })
-            {
-                oFile.WriteShort((short)i);
-            }
-            oFile.Close();
+            new CMaxDiffDesigner().WriteDesignFile(Path.Combine(m_oStudy.Path, m_oStudy.Name + oMaxDiff.DesignFileNameSuffix), oMaxDiff, 4);
 
             foreach (string[] astrList in new[] { new[] { "carattributes", "Brand", "Color" }, new[] { "brands", "A", "B" }, new[] { "colors", "Red", "Blue" } })
             {
