@@ -7,7 +7,8 @@
 # row a respondent), where CTestManager.GetTestData reads them. Needs DBI and DBD::SQLite.
 # Form fields: zv_resp (respondent number) and zv_page (the page answered) are hidden; no zv_resp
 # starts a new respondent. zv_test carries the test-mode settings (CRunSurveyOptions.ToPerlTestModeSettings):
-# of those, the skip-to question, show question names and remove terminate are used; the stand-in has
+# of those, the skip-to question, show question names, the internal respondent number (the new respondent's
+# number where set) and remove terminate are used; the stand-in has
 # no skip logic or randomization to remove. Handles start, select, numeric, open-end, text and
 # terminate questions; a numeric question's range is Perl in tags ([%18;%], [%(VALUE("Color")*20);%]),
 # evaluated for the respondent, and an answer outside it shows the page again with the error message.
@@ -53,7 +54,7 @@ my @test = split /,/, $in{zv_test} // '', -1;
 my ($resp, $page) = ($in{zv_resp}, $in{zv_page} || 0);
 my @errors;
 if (!$resp) {
-    $dbh->do("INSERT INTO `${study}_data1` (sys_StartTime, sys_RespStatus) VALUES (?, 2)", undef, time);
+    $dbh->do("INSERT INTO `${study}_data1` (sys_RespNum, sys_StartTime, sys_RespStatus) VALUES (?, ?, 2)", undef, $test[5] || undef, time);
     $resp = $dbh->last_insert_id(undef, undef, "${study}_data1", 'sys_RespNum');
     ($page) = grep { grep { $_->{name} eq $test[0] } @{ $pages->[$_] } } 0 .. $#$pages if length($test[0] // '');
     $page //= 0;
@@ -131,11 +132,11 @@ sub question {
         $q->{subtype} = $d->{ $K{type} };
         $q->{options} = list_items($lists, $d->{ $K{list_name} });
         $q->{vars} = $q->{subtype} eq 'check'
-            ? [ map { [ "${name}_$_->[0]", 'check' ] } @{ $q->{options} } ]
-            : [ [ $name, 'one' ] ];
+            ? [ map { [ "${name}_$_->[0]", 'check', 'INTEGER' ] } @{ $q->{options} } ]
+            : [ [ $name, 'one', 'INTEGER' ] ];
     }
     elsif ($kind eq 'numeric' || $kind eq 'openend') {
-        $q->{vars} = [ [ $name, 'one' ] ];
+        $q->{vars} = [ [ $name, 'one', $kind eq 'numeric' ? 'REAL' : 'TEXT' ] ];
     }
     elsif ($kind eq 'cbc') {
         my ($ex, $random) = $name =~ /^(.*)_(Random)?(?:Fixed)?\d+$/;

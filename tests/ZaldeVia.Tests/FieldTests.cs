@@ -184,7 +184,7 @@ namespace ZaldeVia.Tests
             {
                 oSettings.SetSetting("BRASATEC_Web_Settings.LocalWebPort", lPort);
                 Assert.True(GlobalMethods.StartApache(Path.Combine(m_strDir, "web")));
-                var oGenerator = new CDataGeneratorSettings { Url = "http://127.0.0.1:" + lPort + "/fieldgen/survey.pl", TotalRespondents = 3, SimultaneousRespondents = 2 };
+                var oGenerator = new CDataGeneratorSettings { Url = "http://127.0.0.1:" + lPort + "/fieldgen/survey.pl", TotalRespondents = 3, SimultaneousRespondents = 2, StartingRespondentNumber = "1001", UseStartingRespondentNumber = true };
                 using (var oForm = new DataGeneratorForm { Remote = true, Settings = oGenerator })
                 {
                     oForm.Show();
@@ -195,9 +195,10 @@ namespace ZaldeVia.Tests
                 var oData = new DataTable();
                 using (var oDatabase = new SQLiteConnection("Data Source=" + Path.Combine(m_strDir, "web", "fieldgen", "admin", "fieldgen.sqlite")))
                 {
-                    new SQLiteDataAdapter("SELECT sys_RespStatus FROM fieldgen_data1", oDatabase).Fill(oData);
+                    new SQLiteDataAdapter("SELECT sys_RespStatus, sys_RespNum FROM fieldgen_data1 ORDER BY sys_RespNum", oDatabase).Fill(oData);
                 }
                 Assert.Equal(new long[] { 5, 5, 5 }, oData.Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r[0])));
+                Assert.Equal(new long[] { 1001, 1002, 1003 }, oData.Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r[1])));
                 Assert.True(File.Exists(Path.Combine(strTestCopy, "kept.txt")));
             }
             finally

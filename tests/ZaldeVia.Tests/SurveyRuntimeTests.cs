@@ -69,7 +69,7 @@ namespace ZaldeVia.Tests
             m_oStudy.DataGeneratorSettings.TotalRespondents = 20;
             var oTest = new CTestManager();
             oTest.TestStudy(null, null, m_oStudy, 20, new Dictionary<string, List<string>>());
-            Assert.All(oTest.GetTestData("sr").Rows.Cast<DataRow>(), r => Assert.InRange(int.Parse((string)r["Age"]), 18, 65));
+            Assert.All(oTest.GetTestData("sr").Rows.Cast<DataRow>(), r => Assert.InRange(Convert.ToDouble(r["Age"]), 18, 65));
 
             var oSurvey = new ProcessStartInfo("perl", "survey.pl") { WorkingDirectory = oTest.StudyPath, UseShellExecute = false, RedirectStandardOutput = true };
             oSurvey.EnvironmentVariables["QUERY_STRING"] = "zv_resp=1&zv_page=2&Age=150";
