@@ -8,7 +8,7 @@
 # Form fields: zv_resp (respondent number) and zv_page (the page answered) are hidden; no zv_resp
 # starts a new respondent. zv_test carries the test-mode settings (CRunSurveyOptions.ToPerlTestModeSettings):
 # of those, the skip-to question, show question names, the internal respondent number (the new respondent's
-# number where set) and remove terminate are used; the stand-in has
+# number where set) and remove terminate are used, and a respondent's sys_DataSource is 4 (local test) with them, 1 (web) without; the stand-in has
 # no skip logic or randomization to remove. Handles start, select, numeric, open-end, text and
 # terminate questions; a numeric question's range is Perl in tags ([%18;%], [%(VALUE("Color")*20);%]),
 # evaluated for the respondent, and an answer outside it shows the page again with the error message.
@@ -54,7 +54,7 @@ my @test = split /,/, $in{zv_test} // '', -1;
 my ($resp, $page) = ($in{zv_resp}, $in{zv_page} || 0);
 my @errors;
 if (!$resp) {
-    $dbh->do("INSERT INTO `${study}_data1` (sys_RespNum, sys_StartTime, sys_RespStatus) VALUES (?, ?, 2)", undef, $test[5] || undef, time);
+    $dbh->do("INSERT INTO `${study}_data1` (sys_RespNum, sys_StartTime, sys_RespStatus, sys_DataSource) VALUES (?, ?, 2, ?)", undef, $test[5] || undef, time, defined $in{zv_test} ? 4 : 1);
     $resp = $dbh->last_insert_id(undef, undef, "${study}_data1", 'sys_RespNum');
     ($page) = grep { grep { $_->{name} eq $test[0] } @{ $pages->[$_] } } 0 .. $#$pages if length($test[0] // '');
     $page //= 0;
@@ -213,7 +213,7 @@ sub open_data {
     my ($file, $table, $pages) = @_;
     my $dbh = DBI->connect("dbi:SQLite:dbname=$file", '', '', { RaiseError => 1, AutoCommit => 1 });
     $dbh->do("CREATE TABLE IF NOT EXISTS `$table` (`sys_RespNum` INTEGER PRIMARY KEY AUTOINCREMENT, "
-        . "`sys_StartTime` INTEGER, `sys_EndTime` INTEGER, `sys_RespStatus` INTEGER)");
+        . "`sys_StartTime` INTEGER, `sys_EndTime` INTEGER, `sys_RespStatus` INTEGER, `sys_DataSource` INTEGER)");
     # The respondents' constructed lists (none in the stand-in), which CAPI accumulation reads.
     $dbh->do("CREATE TABLE IF NOT EXISTS `${study}_clists` (`sys_RespNum` INTEGER, `list_name` TEXT, `value` TEXT)");
     my %have = map { $_->[1] => 1 } @{ $dbh->selectall_arrayref("PRAGMA table_info(`$table`)") };
