@@ -13,9 +13,13 @@ namespace BRASATEC.ZaldeVia
     /// Field > Data Management: gets respondent data into the study's data file. The Get Data tab accumulates
     /// data from the web server's admin module, from CAPI data files, from CSV files or from paper-and-pencil
     /// CSV files (AccumulateMethod 0 to 3); the Summary tab shows how many respondents the study holds.
-    /// Respondents already there under the same respondent number are replaced.
+    /// Respondents already there under the same respondent number are replaced. The Filters tab
+    /// (DataManagementForm.Filters.cs) defines the study's respondent filters, the Segments and Weights tab
+    /// (DataManagementForm.Segments.cs) segment and weight variables built from them; the Export tab
+    /// (DataManagementForm.Export.cs) runs the study's export jobs, and the Respondents tab
+    /// (DataManagementForm.Respondents.cs) shows, edits and deletes respondents.
     /// </summary>
-    public class DataManagementForm : Form
+    public partial class DataManagementForm : Form
     {
         private readonly TabControl tabMain;
         private readonly RadioButton[] m_aoMethods;
@@ -23,6 +27,7 @@ namespace BRASATEC.ZaldeVia
         private readonly ComboBox cboMaxDiffAnswers;
         private readonly ComboBox cboCvaAnswers;
         private readonly Label lblSummary;
+        private RespondentsDataTable m_oOpenedData;
 
         public DataManagementForm()
         {
@@ -30,7 +35,7 @@ namespace BRASATEC.ZaldeVia
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = false;
             ShowInTaskbar = false;
-            ClientSize = new Size(540, 420);
+            ClientSize = new Size(640, 480);
 
             tabMain = new TabControl { Dock = DockStyle.Fill };
             var tabGetData = new TabPage("Get Data");
@@ -60,6 +65,10 @@ namespace BRASATEC.ZaldeVia
             tabSummary.Controls.Add(lblSummary);
             tabMain.TabPages.Add(tabGetData);
             tabMain.TabPages.Add(tabSummary);
+            tabMain.TabPages.Add(CreateFiltersTab());
+            tabMain.TabPages.Add(CreateSegmentsTab());
+            tabMain.TabPages.Add(CreateExportTab());
+            tabMain.TabPages.Add(CreateRespondentsTab());
             tabMain.SelectedIndexChanged += (s, e) => ShowSummary();
 
             var oButtons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Padding = new Padding(6) };
@@ -71,6 +80,8 @@ namespace BRASATEC.ZaldeVia
 
             SelectedTab = -1;
             AccumulateMethod = -1;
+            FormClosed += (s, e) => CloseData();
+            Disposed += (s, e) => CloseData();
             Load += (s, e) =>
             {
                 if (AccumulateMethod >= 0 && AccumulateMethod < m_aoMethods.Length)
@@ -86,7 +97,7 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// The tab shown first (0 Get Data, 1 Summary); -1 keeps the first.
+        /// The tab shown first (0 Get Data, 1 Summary, 2 Filters, 3 Segments and Weights, 4 Export, 5 Respondents); -1 keeps the first.
         /// </summary>
         public int SelectedTab { get; set; }
 
@@ -94,6 +105,33 @@ namespace BRASATEC.ZaldeVia
         /// The accumulation method chosen first (0 web server, 1 CAPI, 2 CSV, 3 paper-and-pencil); -1 keeps the first.
         /// </summary>
         public int AccumulateMethod { get; set; }
+
+        /// <summary>
+        /// The study's data, opened as RespondentsDataTable.ActiveRespondentsDataTable (as the analysis dialog
+        /// opens it) when no table is active; closed again when the dialog closes.
+        /// </summary>
+        private RespondentsDataTable Data
+        {
+            get
+            {
+                if (RespondentsDataTable.ActiveRespondentsDataTable == null)
+                {
+                    m_oOpenedData = RespondentsDataTable.GetRespondentsDataTable();
+                    RespondentsDataTable.ActiveRespondentsDataTable = m_oOpenedData;
+                }
+                return RespondentsDataTable.ActiveRespondentsDataTable;
+            }
+        }
+
+        private void CloseData()
+        {
+            if (m_oOpenedData != null)
+            {
+                RespondentsDataTable.ActiveRespondentsDataTable = null;
+                m_oOpenedData.Dispose();
+                m_oOpenedData = null;
+            }
+        }
 
         private int ChosenMethod
         {
