@@ -278,14 +278,6 @@ namespace BRASATEC.ZaldeVia
             }
         }
 
-        /// <summary>
-        /// For the analyses whose estimator is not part of this program.
-        /// </summary>
-        private void ShowAnalysisNotAvailable(EAnalysisSettings.Enum enumSettingsUI)
-        {
-            ShowCommandNotAvailable(GetAnalysisCaption(enumSettingsUI));
-        }
-
         private void ShowCommandNotAvailable(string strCommand)
         {
             MessageBox.Show(this, strCommand.Replace("&", "").TrimEnd('.') + " is not available in this version.",
