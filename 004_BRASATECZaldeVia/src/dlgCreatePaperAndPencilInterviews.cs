@@ -90,7 +90,8 @@ namespace BRASATEC.ZaldeVia
                     var oFile = new CPrintToText();
                     oFile.StartPrint(Path.Combine(strFolder, StudyName + "_" + ExerciseName + "_Version" + lVersion + ".txt"), StudyName);
                     oFile.Header1("Exercise " + ExerciseName + ", version " + lVersion + " (design seed " + DesignSeed + ")");
-                    PrintVersionTasks(oFile, lVersion - 1);
+                    // No more versions than the design file holds (a demo design holds one).
+                    numVersions.Value = Math.Min(numVersions.Value, PrintVersionTasks(oFile, lVersion - 1));
                     Study.PrintToFile(oFile, new Hashtable(), false);
                     oFile.EndPrint();
                 }
@@ -113,9 +114,9 @@ namespace BRASATEC.ZaldeVia
         /// <summary>
         /// Prints the tasks of one version (from 0) as the exercise's design file sets them: the items of each
         /// MaxDiff set, or the attribute levels of each concept of the CBC and CVA tasks. An exercise without
-        /// a design file (a CBC exercise of fixed tasks only) prints none.
+        /// a design file (a CBC exercise of fixed tasks only) prints none. Returns the number of versions of the design.
         /// </summary>
-        private void PrintVersionTasks(CPrintToText oFile, int lVersion)
+        private int PrintVersionTasks(CPrintToText oFile, int lVersion)
         {
             string strDesignPath = CGlobalVariables.Singleton.Study.Path + "\\" + StudyName;
             if (Study.MaxDiffManager.Count > 0)
@@ -123,7 +124,7 @@ namespace BRASATEC.ZaldeVia
                 CMaxDiffExercise oExercise = Study.MaxDiffManager.GetExercise(0);
                 if (!File.Exists(strDesignPath + oExercise.DesignFileNameSuffix))
                 {
-                    return;
+                    return int.MaxValue;
                 }
                 var oDesign = new CMaxDiffDesignFile();
                 oDesign.ReadDesignFile(strDesignPath + oExercise.DesignFileNameSuffix);
@@ -134,36 +135,38 @@ namespace BRASATEC.ZaldeVia
                     oFile.Header2(oExercise.Name + "_" + (lSet + 1));
                     oFile.NumberedList(Enumerable.Range(0, oDesign.NumItemsPerSet).Select(p => alSets[lSet, p]).Select(i => (oList != null && i < oList.Count ? oList[i].Text : "") + " (item " + (i + 1) + ")").ToList());
                 }
-                return;
+                return oDesign.NumVersions;
             }
             CAttributeManager oAttributes;
-            int lNumTasks;
+            int lNumTasks, lNumVersions;
             int[] alVersion = null;
             if (Study.CBCManager.Count > 0)
             {
                 CCbcExercise oExercise = Study.CBCManager.GetExercise(0);
                 if (!File.Exists(strDesignPath + oExercise.DesignFileNameSuffix))
                 {
-                    return;
+                    return int.MaxValue;
                 }
                 var oDesign = new CCBCDesignFile();
                 oDesign.ReadDesignFile(strDesignPath + oExercise.DesignFileNameSuffix);
                 oDesign.GetVersion(lVersion, out alVersion);
                 oAttributes = oExercise.AttManager;
                 lNumTasks = oDesign.NumTasks;
+                lNumVersions = oDesign.NumVersions;
             }
             else
             {
                 CCvaExercise oExercise = Study.CVAManager.GetExercise(0);
                 if (!File.Exists(strDesignPath + oExercise.DesignFileNameSuffix))
                 {
-                    return;
+                    return int.MaxValue;
                 }
                 var oDesign = new CCVADesignFile();
                 oDesign.ReadDesignFile(strDesignPath + oExercise.DesignFileNameSuffix);
                 oDesign.GetVersion(lVersion, ref alVersion);
                 oAttributes = oExercise.AttManager;
                 lNumTasks = oDesign.NumTasks;
+                lNumVersions = oDesign.NumVersions;
             }
             // The design holds task by task, concept by concept, one zero-based level a attribute (-1: not shown).
             int lNumConcepts = alVersion.Length / Math.Max(1, lNumTasks * oAttributes.Count);
@@ -183,6 +186,7 @@ namespace BRASATEC.ZaldeVia
                     }
                 }
             }
+            return lNumVersions;
         }
     }
 }
