@@ -811,13 +811,13 @@ namespace BRASATEC.ZaldeVia
                 // If the study lives in a folder named after itself, the suggested save location
                 // is that folder's parent. For example, "C:\Studies\Alpha" with name "Alpha"
                 // becomes "C:\Studies\".
-                int index = (studyPath.LastIndexOf(@"\") + 1);
+                int index = (studyPath.LastIndexOfAny(new[] { '\\', Path.DirectorySeparatorChar }) + 1);
 
                 // With a trailing backslash, the first search lands at the end of the string, so
                 // the search is repeated before that last separator.
                 if(index == studyPath.Length)
                 {
-                    index = (studyPath.LastIndexOf(@"\", index - 1) + 1);
+                    index = (studyPath.LastIndexOfAny(new[] { '\\', Path.DirectorySeparatorChar }, index - 1) + 1);
                 }
             
                 // The name comparison ignores case. index 0 means no separator was found, and the

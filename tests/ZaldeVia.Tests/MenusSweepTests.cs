@@ -17,13 +17,13 @@ namespace ZaldeVia.Tests
 
         public MenusSweepTests()
         {
-            Directory.CreateDirectory(m_strFolder);
+            Directory.CreateDirectory(Path.Combine(m_strFolder, "ms"));
             CGlobalVariables.Singleton.EventManager = new CEventManager();
             CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
             CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
             m_oStudy.Setup(EStudyMode.Enum.NORMAL);
             CGlobalVariables.Singleton.Study = m_oStudy;
-            m_oStudy.NewStudy(Path.Combine(m_strFolder, "ms.brasatec"));
+            m_oStudy.NewStudy(Path.Combine(m_strFolder, "ms", "ms.brasatec"));
         }
 
         public void Dispose()
@@ -52,6 +52,32 @@ namespace ZaldeVia.Tests
                 Assert.StartsWith("1 interview version(s) written", strMessages);
             }
             Assert.Contains("Brand: ", File.ReadAllText(Path.Combine(strFolder, "ms_bikes_Version1.txt")));
+        }
+
+        /// <summary>
+        /// File > Save Study As offers the folder holding the study's folder, so that the copy does not land
+        /// inside the study's own folder.
+        /// </summary>
+        [Fact]
+        public void SaveStudyAsOffersTheStudiesFolder()
+        {
+            string strLocation = null;
+            using (var frm = new frmStudy())
+            using (var oTimer = new Timer { Interval = 200 })
+            {
+                oTimer.Tick += (s, e) =>
+                {
+                    dlgNewStudy dlg = Application.OpenForms.OfType<dlgNewStudy>().FirstOrDefault();
+                    if (dlg != null)
+                    {
+                        strLocation = dlg.Controls.OfType<TextBox>().Last().Text;
+                        dlg.Close();
+                    }
+                };
+                oTimer.Start();
+                frm.mnuFileSaveAs_Click(null, EventArgs.Empty);
+            }
+            Assert.Equal(m_strFolder + Path.DirectorySeparatorChar, strLocation);
         }
     }
 }
