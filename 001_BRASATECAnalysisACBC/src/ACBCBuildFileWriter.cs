@@ -103,7 +103,8 @@ namespace BRASATEC.Analysis.ACBC
                 throw new InvalidOperationException("The build has already ended.");
 
             string strWarnings = "";
-            BuildRespondent br = resp.ToBuildResp(attinfo, lstOmissions, VariableCodingMethod.Effects, iSummedAttribute,
+            // Monotone regression estimates one value a level of a categorical attribute.
+            BuildRespondent br = resp.ToBuildResp(attinfo, lstOmissions, eEstimationMethod == EstimationMethod.MonotoneRegression ? VariableCodingMethod.DummyFull : VariableCodingMethod.Effects, iSummedAttribute,
                 lstByoExcludedAttributes, dByoExcludedLevelTaskWeight, bIncludeScreener, eEstimationMethod, ref strWarnings);
             strMessage = strWarnings ?? "";
 

@@ -3,7 +3,7 @@ using System;
 namespace BRASATEC.Data.Conjoint
 {
     /// <summary>
-    /// Codes a categorical level into design columns, one per level but the last. Effects coding
+    /// Codes a categorical level into design columns, one per level but the last (full dummy coding: one per level). Effects coding
     /// gives the last level -1 in every column, dummy coding gives it all zeros; level 0 (absent)
     /// is all zeros in both.
     /// </summary>
@@ -11,7 +11,7 @@ namespace BRASATEC.Data.Conjoint
     {
         public static int GetCodedVariableLength(VariableCodingMethod coding, int levelCount)
         {
-            return Math.Max(levelCount - 1, 0);
+            return coding == VariableCodingMethod.DummyFull ? levelCount : Math.Max(levelCount - 1, 0);
         }
 
         /// <summary>

@@ -2,7 +2,8 @@ namespace BRASATEC.Data.Conjoint
 {
     /// <summary>
     /// How a categorical (part-worth) attribute is turned into design columns: effects coding
-    /// (the last level is -1 in every column) or dummy coding (the last level is all zeros).
+    /// (the last level is -1 in every column), dummy coding (the last level is all zeros) or, for
+    /// monotone regression, full dummy coding (one column a level).
     /// </summary>
     public enum VariableCodingMethod
     {
@@ -13,6 +14,7 @@ namespace BRASATEC.Data.Conjoint
         Generic = 0,
         STATISTICAL = 0,
 
-        Dummy = 1
+        Dummy = 1,
+        DummyFull = 2
     }
 }
