@@ -166,7 +166,7 @@ sub question {
             : $kind eq 'acbcscreener' ? [ map { [ "${name}_$_", 'one', 'INTEGER' ] } 1 .. $x->{ $K{concepts_per_screener} } ]
             : [ [ $name, 'one', 'INTEGER' ] ];
         $q->{sys} = $kind eq 'acbcbyo' ? [ map { [ "sys_ACBC_${ex}_$_", 'sys' ] } qw(atts byo design1) ]
-            : $kind eq 'acbcscreener' ? [] : [ [ "${name}_shown", 'sys' ] ];
+            : [ [ "${name}_shown", 'sys' ] ];
         @$q{qw(ex task)} = ($ex, $task);
     }
     return $q;
@@ -538,6 +538,7 @@ sub render {
         if ($1 eq 'screener') {
             my $cps = $q->{acbc}{ $K{concepts_per_screener} };
             my @shown = grep { $_ <= @concepts } ($q->{task} - 1) * $cps + 1 .. $q->{task} * $cps;
+            set_sys("$q->{name}_shown" => join(',', @shown));
             return (join('', map { '<div class="concept">' . $text->($shown[$_]) . "</div>\n" . radios("${n}_" . ($_ + 1), [ 1, esc($d->{ $K{accept_text} }) ], [ 0, esc($d->{ $K{reject_text} }) ]) } 0 .. $#shown),
                 '<type>acbcscreener</type><concepts>' . @shown . '</concepts>') if @shown;
         }
