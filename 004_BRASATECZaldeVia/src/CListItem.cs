@@ -10,7 +10,7 @@ namespace BRASATEC.ZaldeVia
 	/// Item within a list
 	/// </summary>
 	[Serializable]
-	public class CListItem : DataClipboardModel<CListItem>
+	public class CListItem : DataClipboardModel<CListItem>, IExtenderItem
 	{
 		// When we added the label and enumerated the xml file we
 		// knew that we needed to convert the old study

@@ -210,9 +210,18 @@ namespace BRASATEC.ZaldeVia
 
         #region Compose Menu Commands
 
+        /// <summary>
+        /// The lists screen edits the study's lists in place, so the study is saved when it closes.
+        /// </summary>
         private void mnuComposeLists_Click(object sender, EventArgs e)
         {
-            ShowCommandNotAvailable(mnuComposeLists.Text);
+            using (var frm = new ListsForm { Study = CGlobalVariables.Singleton.Study })
+            {
+                frm.ShowDialog(CGlobalVariables.Singleton.FrmApp);
+            }
+            new CStudyFile().Save(CGlobalVariables.Singleton.Study.Filename, CGlobalVariables.Singleton.Study);
+            CGlobalVariables.Singleton.Study.UpdateTreeView();
+            CGlobalVariables.Singleton.LanguageAuthoringVariables.RefreshVariables();
         }
 
         /// <summary>

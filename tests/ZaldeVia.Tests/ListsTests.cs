@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using BRASATEC.ZaldeVia;
+using Xunit;
+
+namespace ZaldeVia.Tests
+{
+    public class ListsTests
+    {
+        private static IEnumerable<Control> All(Control oParent)
+        {
+            return oParent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
+        /// <summary>
+        /// Compose | Lists on a new study: a predefined list added with a member, and a constructed list
+        /// built from it, are in the study when it is opened again.
+        /// </summary>
+        [Fact]
+        public void ListsAddedOnTheListsScreenAreSavedWithTheStudy()
+        {
+            string strFolder = Path.Combine(Path.GetTempPath(), "zvlists" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            string strFile = Path.Combine(strFolder, "lists", "lists.brasatec");
+            Directory.CreateDirectory(Path.GetDirectoryName(strFile));
+            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
+            CGlobalVariables.Singleton.EventManager = new CEventManager();
+            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
+            CGlobalVariables.Singleton.FrmApp = new frmZaldeVia();
+            frmZaldeVia oMain = CGlobalVariables.Singleton.FrmApp;
+            EventHandler oUser = (s, e) =>
+            {
+                ListsForm oForm = Application.OpenForms.OfType<ListsForm>().FirstOrDefault(f => f.Visible);
+                if (oForm != null)
+                {
+                    Func<string, Control> Find = strName => All(oForm).First(c => c.Name == strName);
+                    Find("txtListName").Text = "Colors";
+                    ((Button)Find("cmdAddPredefined")).PerformClick();
+                    Find("txtItem").Text = "Red";
+                    ((Button)Find("cmdAdd")).PerformClick();
+                    Find("txtListName").Text = "Liked";
+                    ((Button)Find("cmdAddConstructed")).PerformClick();
+                    ((ComboBox)Find("cboParent")).SelectedItem = "Colors";
+                    Find("txtInstructions").Text = "ADD(Colors)";
+                    ((Button)Find("cmdOK")).PerformClick();
+                }
+            };
+            try
+            {
+                oMain.Show();
+                Assert.True(oMain.NewStudy(strFile));
+                Application.Idle += oUser;
+                CGlobalVariables.Singleton.Study.StudyForm.mnuComposeLists.PerformClick();
+                Application.Idle -= oUser;
+                CGlobalVariables.Singleton.Study.TearDown();
+
+                var oReopened = new CStudy();
+                oReopened.Setup(EStudyMode.Enum.NORMAL);
+                oReopened.OpenStudy(strFile);
+                Assert.Equal(new[] { "Red" }, ((CPredefinedList)oReopened.ListManager.GetListByName("Colors")).Select(i => i.Text));
+                var oLiked = (CConstructedList)oReopened.ListManager.GetListByName("Liked");
+                Assert.Equal("Colors", oLiked.Parent);
+                Assert.Equal("ADD(Colors)", oLiked.Script);
+            }
+            finally
+            {
+                Application.Idle -= oUser;
+                oMain.Close();
+                oMain.Dispose();
+                CGlobalVariables.Singleton.FrmApp = null;
+                CGlobalVariables.Singleton.Study = null;
+                Directory.Delete(strFolder, true);
+            }
+        }
+    }
+}
