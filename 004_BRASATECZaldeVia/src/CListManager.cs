@@ -307,6 +307,18 @@ namespace BRASATEC.ZaldeVia
             }
 
             ListsPS.Load(oStudyFile);
+
+            // The list names are registered as the other managers register theirs, so a new name must
+            // differ from them.
+            var oNameManager = (CNameManager)CGlobalVariables.Singleton.EventManager.GetListener("CNameManager");
+            string strError = "";
+            foreach (IList oList in m_aoLists)
+            {
+                if (!oNameManager.AddNameNoVerify(oList.Name, ENameType.Enum.LIST, ref strError))
+                {
+                    throw new Exception("The list name '" + oList.Name + "' is invalid for the following reason: \n\n" + strError);
+                }
+            }
         }
 
         public void Save(CStudyFile oStudyFile)

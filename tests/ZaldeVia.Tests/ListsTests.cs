@@ -17,7 +17,7 @@ namespace ZaldeVia.Tests
 
         /// <summary>
         /// Compose | Lists on a new study: a predefined list added with a member, and a constructed list
-        /// built from it, are in the study when it is opened again.
+        /// built from it, are in the study when it is opened again, their names still taken.
         /// </summary>
         [Fact]
         public void ListsAddedOnTheListsScreenAreSavedWithTheStudy()
@@ -63,6 +63,9 @@ namespace ZaldeVia.Tests
                 var oLiked = (CConstructedList)oReopened.ListManager.GetListByName("Liked");
                 Assert.Equal("Colors", oLiked.Parent);
                 Assert.Equal("ADD(Colors)", oLiked.Script);
+                // The reopened lists' names are taken, as they were before.
+                string strError = "";
+                Assert.False(oReopened.NameManager.Verify("Colors", ENameType.Enum.LIST, ref strError));
             }
             finally
             {
