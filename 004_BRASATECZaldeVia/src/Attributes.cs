@@ -9,8 +9,9 @@ namespace BRASATEC.ZaldeVia
     /// <summary>
     /// Edits the attributes and levels of a conjoint exercise in place in its attribute manager:
     /// attributes on the left, the levels of the selected attribute on the right, each with add,
-    /// delete and move buttons (names are edited in the lists). The manager's Handle* methods keep
-    /// prohibitions and conditional relationships in step with every change. "Prohibitions..."
+    /// delete and move buttons (names are edited in the lists). Each change is asked of and made by
+    /// the exercise of ExerciseKey through the study's messages; its attribute manager's Handle*
+    /// methods keep prohibitions and conditional relationships in step. "Prohibitions..."
     /// edits the prohibitions; a change that would invalidate a design file is asked of the
     /// ProhibitionsUIUser first.
     /// </summary>
@@ -153,7 +154,10 @@ namespace BRASATEC.ZaldeVia
             }
             int lAtt = AttributeManager.Count;
             CAttribute oAttribute = new CAttribute { Text = "Attribute " + (lAtt + 1) };
-            AttributeManager.HandleInsertAtt(oAttribute, lAtt);
+            if (!Change(EEventMessage.Enum.ADD_ATTRIBUTES, lAtt, new[] { oAttribute }))
+            {
+                return;
+            }
             ShowAttributes(lAtt);
             lvAttributes.Items[lAtt].BeginEdit();
         }
@@ -165,22 +169,10 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
-            bool bCancel = false;
-            string strError = "";
-            AttributeManager.QueryDeleteAttributes(new List<int> { lAtt }, ref bCancel, ref strError);
-            if (bCancel)
-            {
-                if (!string.IsNullOrEmpty(strError))
-                {
-                    MessageBox.Show(FindForm(), strError, "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                }
-                return;
-            }
-            if (AttributeManager.ProhibitionManager.UsesAtt(lAtt) && !AllowProhibitionChange())
+            if (!Change(EEventMessage.Enum.DELETE_ATTRIBUTES, new List<int> { lAtt }))
             {
                 return;
             }
-            AttributeManager.HandleRemoveAtt(lAtt);
             ShowAttributes(Math.Min(lAtt, AttributeManager.Count - 1));
         }
 
@@ -191,14 +183,11 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
-            bool bCancel = false;
-            AttributeManager.QueryAddLevels(lAtt, ref bCancel);
-            if (bCancel)
+            int lLev = AttributeManager[lAtt].LevelCount;
+            if (!Change(EEventMessage.Enum.ADD_LEVELS, lAtt, lLev, new[] { new CLevel { Text = "Level " + (lLev + 1) } }))
             {
                 return;
             }
-            int lLev = AttributeManager[lAtt].LevelCount;
-            AttributeManager.HandleInsertLev(new CLevel { Text = "Level " + (lLev + 1) }, lAtt, lLev);
             ShowLevels();
             lvLevels.Items[lLev].Selected = true;
             lvLevels.Items[lLev].BeginEdit();
@@ -212,22 +201,10 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
-            bool bCancel = false;
-            string strError = "";
-            AttributeManager.QueryDeleteLevels(lAtt, new List<int> { lLev }, ref bCancel, ref strError);
-            if (bCancel)
-            {
-                if (!string.IsNullOrEmpty(strError))
-                {
-                    MessageBox.Show(FindForm(), strError, "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                }
-                return;
-            }
-            if (AttributeManager.ProhibitionManager.UsesLev(lAtt, lLev) && !AllowProhibitionChange())
+            if (!Change(EEventMessage.Enum.DELETE_LEVELS, lAtt, new List<int> { lLev }))
             {
                 return;
             }
-            AttributeManager.HandleRemoveLev(lAtt, lLev);
             ShowLevels();
         }
 
@@ -257,6 +234,7 @@ namespace BRASATEC.ZaldeVia
                 ctlProhibitions.HelpContextId = ProhibitionsUIUser?.PairsTabHelpId;
                 ctlProhibitions.Initialize();
                 ctlProhibitions.AttributeManager = oCopy;
+                ctlProhibitions.Load_Renamed();
                 cmdOK.Click += (o, args) =>
                 {
                     if (ctlProhibitions.Verify(false))
@@ -282,11 +260,17 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
+            EAprioriRanking.Enum enumOld = AttributeManager[lAtt].APrioriRanking;
             switch (cboRanking.SelectedIndex)
             {
                 case 1: AttributeManager[lAtt].APrioriRanking = EAprioriRanking.Enum.WORST_TO_BEST; break;
                 case 2: AttributeManager[lAtt].APrioriRanking = EAprioriRanking.Enum.BEST_TO_WORST; break;
                 default: AttributeManager[lAtt].APrioriRanking = EAprioriRanking.Enum.NONE; break;
+            }
+            if (!Change(EEventMessage.Enum.APRIORI_ATTRIBUTES, lAtt))
+            {
+                AttributeManager[lAtt].APrioriRanking = enumOld;
+                ShowLevels();
             }
         }
 
@@ -299,6 +283,30 @@ namespace BRASATEC.ZaldeVia
             return ProhibitionsUIUser == null || ProhibitionsUIUser.AllowProhibitionsInvalidateDesignFile();
         }
 
+        /// <summary>
+        /// Sends a change of the attributes as the message enumMessage {ExerciseKey, aArgs...} to
+        /// the study's listeners: the exercise may refuse it (its reason is shown), else it makes
+        /// the change and keeps its design and everything tied to its attributes in step. Returns
+        /// whether it was made.
+        /// </summary>
+        private bool Change(EEventMessage.Enum enumMessage, params object[] aArgs)
+        {
+            object[] aMessage = new object[] { ExerciseKey }.Concat(aArgs).ToArray();
+            bool bCancel = false;
+            string strError = "";
+            CGlobalVariables.Singleton.EventManager.InitiateQueryMessage(enumMessage, ref bCancel, ref strError, aMessage);
+            if (bCancel)
+            {
+                if (!string.IsNullOrEmpty(strError))
+                {
+                    MessageBox.Show(FindForm(), strError, "BRASATEC Web", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                }
+                return false;
+            }
+            CGlobalVariables.Singleton.EventManager.InitiateActionMessage(enumMessage, aMessage);
+            return true;
+        }
+
         private void MoveAttribute(int lStep)
         {
             int lAtt = SelectedAttribute();
@@ -306,13 +314,9 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
-            if (lStep < 0)
+            if (!Change(lStep < 0 ? EEventMessage.Enum.MOVE_ATTRIBUTES_UP : EEventMessage.Enum.MOVE_ATTRIBUTES_DOWN, new List<int> { lAtt }))
             {
-                AttributeManager.HandleMoveAttUp(lAtt);
-            }
-            else
-            {
-                AttributeManager.HandleMoveAttDown(lAtt);
+                return;
             }
             ShowAttributes(lAtt + lStep);
         }
@@ -325,13 +329,9 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
-            if (lStep < 0)
+            if (!Change(lStep < 0 ? EEventMessage.Enum.MOVE_LEVELS_UP : EEventMessage.Enum.MOVE_LEVELS_DOWN, lAtt, new List<int> { lLev }))
             {
-                AttributeManager.HandleMoveLevUp(lAtt, lLev);
-            }
-            else
-            {
-                AttributeManager.HandleMoveLevDown(lAtt, lLev);
+                return;
             }
             ShowLevels();
             lvLevels.Items[lLev + lStep].Selected = true;

@@ -27,6 +27,12 @@ namespace BRASATEC.ZaldeVia
 
         public int RespondentNumber { get; private set; }
 
+        /// <summary>
+        /// The survey's test-mode settings (CRunSurveyOptions.ToPerlTestModeSettings, zv_test), sent
+        /// when the survey starts the respondent; null sends none.
+        /// </summary>
+        public string TestModeSettings { get; set; }
+
         public int PageNumber { get; private set; }
 
         /// <summary>
@@ -48,8 +54,9 @@ namespace BRASATEC.ZaldeVia
             {
                 if (m_oDataFields == null)
                 {
+                    // Each field is a tree of its own: the responder finds a field's parts by paths from its root ("/levs").
                     HtmlNode oFields = m_oDriver.WebPage.GetElementbyId("zv_fields");
-                    m_oDataFields = oFields == null ? new List<XElement>() : XElement.Parse(oFields.InnerText).Elements("field").ToList();
+                    m_oDataFields = oFields == null ? new List<XElement>() : XElement.Parse(oFields.InnerText).Elements("field").Select(f => new XElement(f)).ToList();
                 }
                 return m_oDataFields;
             }
@@ -61,6 +68,10 @@ namespace BRASATEC.ZaldeVia
         public void GetFirstPage()
         {
             m_oDriver.UrlArguments.Clear();
+            if (TestModeSettings != null)
+            {
+                m_oDriver.UrlArguments["zv_test"] = TestModeSettings;
+            }
             m_oDriver.Get();
             ReadPage();
         }
