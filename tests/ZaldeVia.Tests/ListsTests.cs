@@ -54,11 +54,10 @@ namespace ZaldeVia.Tests
                 Application.Idle += oUser;
                 CGlobalVariables.Singleton.Study.StudyForm.mnuComposeLists.PerformClick();
                 Application.Idle -= oUser;
-                CGlobalVariables.Singleton.Study.TearDown();
+                CGlobalVariables.Singleton.Study.StudyForm.MenuClick_FileCloseStudy();
 
-                var oReopened = new CStudy();
-                oReopened.Setup(EStudyMode.Enum.NORMAL);
-                oReopened.OpenStudy(strFile);
+                Assert.True(oMain.OpenStudy(strFile, false));
+                CStudy oReopened = CGlobalVariables.Singleton.Study;
                 Assert.Equal(new[] { "Red" }, ((CPredefinedList)oReopened.ListManager.GetListByName("Colors")).Select(i => i.Text));
                 var oLiked = (CConstructedList)oReopened.ListManager.GetListByName("Liked");
                 Assert.Equal("Colors", oLiked.Parent);
