@@ -665,7 +665,7 @@ namespace BRASATEC.ZaldeVia
 		/// Upload passwords.
 		/// </summary>
 		/// <param name="strFolder">Folder to upload passwords to.</param>
-		/// <returns>Error message if error, otherwise empty string.</returns>
+		/// <returns>The password file's hash ("0" without passwords), the questionnaire's password version; empty without password fields.</returns>
 		public string UploadPasswords(string strFolder)
 		{
 			string strError = "";
@@ -897,7 +897,7 @@ namespace BRASATEC.ZaldeVia
 		/// Only printable ASCII from code 32 (space) to 126 (~) is allowed. A tab (9) or an
 		/// accented letter makes the value invalid. An empty string is reported as valid.
 		/// </summary>
-		private static bool HasInvalidChars(string strField)
+		internal static bool HasInvalidChars(string strField)
 		{
 			bool bInvalid = false;
 			for(int i = 1; i <= strField.Length; ++i)

@@ -23,8 +23,8 @@ namespace BRASATEC.ZaldeVia
         private const string SurveyRuntimeFolder = "SurveyRuntime";
 
         /// <summary>
-        /// A test copy's questionnaire is written anew each time, so its layout and password
-        /// versions are the first.
+        /// A test copy's questionnaire is written anew each time, so its layout version is the first,
+        /// and so is its password version when the study has no password fields.
         /// </summary>
         private const string TestLayoutVersion = "1";
         private const string TestPasswordVersion = "1";
@@ -55,9 +55,11 @@ namespace BRASATEC.ZaldeVia
             {
                 File.Copy(strScript, Path.Combine(strStudyPath, Path.GetFileName(strScript)), true);
             }
+            // The password file (admin\STUDY_pwds.cgi) is written first; its hash is the questionnaire's password version.
+            string strPasswordVersion = oStudy.PasswordManager.UploadPasswords(strAdminPath);
             using (CQstWriter oWriter = new CQstWriter())
             {
-                oWriter.WriteQst(oStudy, Path.Combine(strAdminPath, oStudy.Name + "_qst.cgi"), bForCapi, TestLayoutVersion, TestPasswordVersion);
+                oWriter.WriteQst(oStudy, Path.Combine(strAdminPath, oStudy.Name + "_qst.cgi"), bForCapi, TestLayoutVersion, strPasswordVersion != "" ? strPasswordVersion : TestPasswordVersion);
             }
             // The questionnaire's list section holds the lists in the study's order without their
             // names, which questions use; the survey runtime reads the names from this file.

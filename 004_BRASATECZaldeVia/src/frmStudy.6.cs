@@ -251,9 +251,18 @@ namespace BRASATEC.ZaldeVia
             }
         }
 
+        /// <summary>
+        /// Questionnaire Access and Passwords; OK saves the study.
+        /// </summary>
         private void mnuComposeQASettings_Click(object sender, EventArgs e)
         {
-            ShowCommandNotAvailable(mnuComposeQASettings.Text);
+            using (var dlg = new QASettingsForm(CGlobalVariables.Singleton.Study))
+            {
+                if (dlg.ShowDialog(CGlobalVariables.Singleton.FrmApp) == DialogResult.OK)
+                {
+                    new CStudyFile().Save(CGlobalVariables.Singleton.Study.Filename, CGlobalVariables.Singleton.Study);
+                }
+            }
         }
 
         #endregion
