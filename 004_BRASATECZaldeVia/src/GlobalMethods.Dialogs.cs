@@ -88,14 +88,26 @@ namespace BRASATEC.ZaldeVia
             return ShowSettingsNotAvailable("CVA", CGlobalVariables.Singleton.Study.CVAManager.ExerciseById(lExerciseId).Name);
         }
 
+        /// <summary>
+        /// The MaxDiff exercise screen applies its settings to the exercise before it closes with OK.
+        /// </summary>
         public static DialogResult ShowMaxDiffSettingsDlg(int lExerciseId)
         {
-            return ShowSettingsNotAvailable("MaxDiff", CGlobalVariables.Singleton.Study.MaxDiffManager.ExerciseById(lExerciseId).Name);
+            using (frmMaxDiff frm = new frmMaxDiff { Exercise = CGlobalVariables.Singleton.Study.MaxDiffManager.ExerciseById(lExerciseId) })
+            {
+                return frm.ShowDialog(CGlobalVariables.Singleton.FrmApp);
+            }
         }
 
+        /// <summary>
+        /// The ACA exercise screen writes its settings into the exercise when closed with OK.
+        /// </summary>
         public static DialogResult ShowACASettingsDlg(int lExerciseId)
         {
-            return ShowSettingsNotAvailable("ACA", CGlobalVariables.Singleton.Study.ACAManager.ExerciseById(lExerciseId).Name);
+            using (frmACA frm = new frmACA { Exercise = CGlobalVariables.Singleton.Study.ACAManager.ExerciseById(lExerciseId) })
+            {
+                return frm.ShowDialog(CGlobalVariables.Singleton.FrmApp);
+            }
         }
 
         private static DialogResult ShowSettingsNotAvailable(string strExerciseType, string strExerciseName)
