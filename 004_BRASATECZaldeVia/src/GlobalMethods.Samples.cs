@@ -44,15 +44,23 @@ namespace BRASATEC.ZaldeVia
                 return false;
             }
 
+            // The sample is read with its own managers registered to an event manager of its own, so that
+            // its names go to its own name manager, not to the open study's.
+            IEventManager oEventManager = CGlobalVariables.Singleton.EventManager;
+            CGlobalVariables.Singleton.EventManager = new CEventManager();
             CStudy oSample = new CStudy();
-            oSample.Setup(EStudyMode.Enum.PREVIEW);
             try
             {
+                oSample.Setup(EStudyMode.Enum.NORMAL);
                 new CStudyFile().Load(strSample, oSample);
             }
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                CGlobalVariables.Singleton.EventManager = oEventManager;
             }
             return ExerciseText(fnExercises(oStudy)).SequenceEqual(ExerciseText(fnExercises(oSample)));
         }
