@@ -26,8 +26,8 @@ namespace ZaldeVia.Tests
             {
                 oMain.Show();
                 var aItems = new Action<object, EventArgs>[] { oMain.mnuHelpSamplesCIW_Click, oMain.mnuHelpSamplesACA_Click, oMain.mnuHelpSamplesACBC_Click,
-                    oMain.mnuHelpSamplesMaxDiff_Click, oMain.mnuHelpSamplesCBC_Click };
-                string[] astrNames = { "ciw", "aca", "acbc", "mxd", "cbc" };
+                    oMain.mnuHelpSamplesCVA_Click, oMain.mnuHelpSamplesMaxDiff_Click, oMain.mnuHelpSamplesCBC_Click };
+                string[] astrNames = { "ciw", "aca", "acbc", "cva", "mxd", "cbc" };
                 for (int i = 0; i < aItems.Length; i++)
                 {
                     aItems[i](null, EventArgs.Empty);
