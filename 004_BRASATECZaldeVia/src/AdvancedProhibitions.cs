@@ -268,6 +268,9 @@ namespace BRASATEC.ZaldeVia
                         dgvPairs[l2, lRow].Value = abProhibited[l1, l2];
                     }
                 }
+                // The first cell went into editing before its value was set: leaving that edit
+                // keeps the value, which ending it would overwrite.
+                dgvPairs.CancelEdit();
                 m_lShownAtt1 = a1;
                 m_lShownAtt2 = a2;
             }
@@ -286,7 +289,17 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
-            dgvPairs.EndEdit();
+            // Ending the edit changes the cell's value again; the value-changed handler must not
+            // store the pair once more while it is stored here.
+            m_bLoading = true;
+            try
+            {
+                dgvPairs.EndEdit();
+            }
+            finally
+            {
+                m_bLoading = false;
+            }
             m_oProhibitions.RemovePairs(m_lShownAtt1, m_lShownAtt2);
             for (int lRow = 0; lRow < dgvPairs.RowCount; lRow++)
             {
