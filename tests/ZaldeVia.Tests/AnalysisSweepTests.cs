@@ -22,6 +22,25 @@ namespace ZaldeVia.Tests
         [Fact]
         public void AcbcMonotoneRegressionWritesUtilitiesOfCategoricalAttributes()
         {
+            string strMessages = RunAcbcMonoReg();
+
+            Assert.True(File.Exists(Path.Combine(m_oStudyTests.Folder, "cars_monoreg", "cars_monoreg.hbu")), strMessages);
+        }
+
+        /// <summary>
+        /// The data file holds the respondent's utilities (raw utilities sheet), not blanks.
+        /// </summary>
+        [Fact]
+        public void AcbcMonotoneRegressionDataFileHoldsTheUtilities()
+        {
+            RunAcbcMonoReg();
+
+            string[] astrLine = File.ReadAllLines(Path.Combine(m_oStudyTests.Folder, "cars_monoreg", "cars_monoreg_data.csv"))[1].Split(',');
+            Assert.All(astrLine.Skip(1).Take(4), s => double.Parse(s));
+        }
+
+        private string RunAcbcMonoReg()
+        {
             CStudy oStudy = m_oStudyTests.Study;
             foreach (string[] astrList in new[] { new[] { "carattributes", "Brand", "Color" }, new[] { "brands", "A", "B" }, new[] { "colors", "Red", "Blue" } })
             {
@@ -43,9 +62,7 @@ namespace ZaldeVia.Tests
             AnalysisRunTests.WriteData(new[] { "sys_ACBC_cars_atts", "sys_ACBC_cars_byo", "sys_ACBC_cars_design1", "cars_ChoiceTask1_shown", "cars_ChoiceTask1", "cars_ChoiceTask2_shown", "cars_ChoiceTask2" },
                 new[] { new object[] { "1,2", "1,1", "[[1,1,1],[2,2,2],[3,1,2],[4,2,1]]", "1,2", 1L, "3,4", 2L } });
 
-            string strMessages = AnalysisRunTests.Run(new CAcbcMonoReg(), EAnalysisSettings.Enum.ACBC_MONOREG, "Calculate", oStudy.AcbcManager, oStudy.AcbcManager);
-
-            Assert.True(File.Exists(Path.Combine(m_oStudyTests.Folder, "cars_monoreg", "cars_monoreg.hbu")), strMessages);
+            return AnalysisRunTests.Run(new CAcbcMonoReg(), EAnalysisSettings.Enum.ACBC_MONOREG, "Calculate", oStudy.AcbcManager, oStudy.AcbcManager);
         }
 
         public void Dispose()

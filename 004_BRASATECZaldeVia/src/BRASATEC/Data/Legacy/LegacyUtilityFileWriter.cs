@@ -14,8 +14,8 @@ namespace BRASATEC.Data.Legacy
     /// version, None flag; the level count of each attribute; the legacy coding of each attribute
     /// (0 part-worth, 1 linear, 2 piecewise, 3 excluded, 4 quadratic); the interactions as pairs
     /// of 1-based attribute numbers; the label count and one label a line. Then a record per
-    /// respondent: "R", number, None flag, fit, status 0, 0 raw values, utility count; an empty
-    /// line of raw values; the utilities.
+    /// respondent: "R", number, None flag, fit, status 0, raw value count, utility count; the
+    /// utilities as the raw values (the report's raw utilities sheet and data file); the utilities.
     /// </summary>
     public sealed class LegacyUtilityFileWriter : IDisposable
     {
@@ -58,8 +58,8 @@ namespace BRASATEC.Data.Legacy
         public void WriteRespondent(int respondentNumber, double fit, bool noneIncluded, IEnumerable<double> utilities)
         {
             double[] values = (utilities ?? new double[0]).ToArray();
-            WriteFields("R", respondentNumber, noneIncluded, fit, 0, 0, values.Length);
-            WriteFields();
+            WriteFields("R", respondentNumber, noneIncluded, fit, 0, values.Length, values.Length);
+            WriteFields(values.Cast<object>().ToArray());
             WriteFields(values.Cast<object>().ToArray());
         }
 
