@@ -232,6 +232,34 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// The ACBC exercise "cars" on the attribute list Brand (A/B), Color (Red/Blue) and one
+        /// respondent's BYO concept and two choice tasks.
+        /// </summary>
+        internal static void AddCarsExercise(CStudy oStudy)
+        {
+            string[][] aLists = { new[] { "carattributes", "Brand", "Color" }, new[] { "brands", "A", "B" }, new[] { "colors", "Red", "Blue" } };
+            foreach (string[] astrList in aLists)
+            {
+                var oList = new CPredefinedList(astrList[0]);
+                foreach (string strItem in astrList.Skip(1))
+                {
+                    oList.Add(new CListItem { Text = strItem });
+                }
+                oStudy.ListManager.Add(oList);
+            }
+            var oExercise = new CAcbcExercise { Name = "cars", ExerciseId = oStudy.AcbcManager.GetNextExerciseId() };
+            oExercise.AttributeListManager.AttributeListName = "carattributes";
+            oExercise.AttributeListManager.Attributes.Add(new CAcbcAttribute { LevelListName = "brands", IncludeInByo = true });
+            oExercise.AttributeListManager.Attributes.Add(new CAcbcAttribute { LevelListName = "colors", IncludeInByo = true });
+            string strError = "";
+            oStudy.NameManager.AddNameNoVerify(oExercise.Name, ENameType.Enum.EXERCISE, ref strError);
+            oStudy.AcbcManager.Add(oExercise);
+            oStudy.AcbcManager.SetExerciseAnaById(oExercise.ExerciseId, oExercise.CreateExerciseAna());
+            WriteData(new[] { "sys_ACBC_cars_atts", "sys_ACBC_cars_byo", "sys_ACBC_cars_design1", "cars_ChoiceTask1_shown", "cars_ChoiceTask1", "cars_ChoiceTask2_shown", "cars_ChoiceTask2" },
+                new[] { new object[] { "1,2", "1,1", "[[1,1,1],[2,2,2],[3,1,2],[4,2,1]]", "1,2", 1L, "3,4", 2L } });
+        }
+
+        /// <summary>
         /// Adds a MaxDiff exercise "fruit" on the list Apple, Banana, Cherry, Date: one version of four
         /// sets of three items. Three respondents pick the first-listed item of a set as best and the
         /// last as worst, one the other way round.

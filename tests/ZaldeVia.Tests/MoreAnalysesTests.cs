@@ -66,26 +66,7 @@ namespace ZaldeVia.Tests
         public void AcbcHbEndsAtEngineUnlockRefusal()
         {
             CStudy oStudy = m_oStudyTests.Study;
-            string[][] aLists = { new[] { "carattributes", "Brand", "Color" }, new[] { "brands", "A", "B" }, new[] { "colors", "Red", "Blue" } };
-            foreach (string[] astrList in aLists)
-            {
-                var oList = new CPredefinedList(astrList[0]);
-                foreach (string strItem in astrList.Skip(1))
-                {
-                    oList.Add(new CListItem { Text = strItem });
-                }
-                oStudy.ListManager.Add(oList);
-            }
-            var oExercise = new CAcbcExercise { Name = "cars", ExerciseId = oStudy.AcbcManager.GetNextExerciseId() };
-            oExercise.AttributeListManager.AttributeListName = "carattributes";
-            oExercise.AttributeListManager.Attributes.Add(new CAcbcAttribute { LevelListName = "brands", IncludeInByo = true });
-            oExercise.AttributeListManager.Attributes.Add(new CAcbcAttribute { LevelListName = "colors", IncludeInByo = true });
-            string strError = "";
-            oStudy.NameManager.AddNameNoVerify(oExercise.Name, ENameType.Enum.EXERCISE, ref strError);
-            oStudy.AcbcManager.Add(oExercise);
-            oStudy.AcbcManager.SetExerciseAnaById(oExercise.ExerciseId, oExercise.CreateExerciseAna());
-            AnalysisRunTests.WriteData(new[] { "sys_ACBC_cars_atts", "sys_ACBC_cars_byo", "sys_ACBC_cars_design1", "cars_ChoiceTask1_shown", "cars_ChoiceTask1", "cars_ChoiceTask2_shown", "cars_ChoiceTask2" },
-                new[] { new object[] { "1,2", "1,1", "[[1,1,1],[2,2,2],[3,1,2],[4,2,1]]", "1,2", 1L, "3,4", 2L } });
+            AnalysisRunTests.AddCarsExercise(oStudy);
 
             string strMessages = AnalysisRunTests.Run(new CAcbcHb(), EAnalysisSettings.Enum.ACBC_HB, "Calculate", oStudy.AcbcManager, oStudy.AcbcManager);
 
