@@ -240,7 +240,7 @@ namespace BRASATEC.ZaldeVia
 
         /// <summary>
         /// Puts the records (fields named by astrHeaders, among them sys_RespNum) into the study's data: new
-        /// variables become columns and a respondent already there is replaced. Returns the number of records.
+        /// variables become columns typed as the study's upload symbols and a respondent already there is replaced. Returns the number of records.
         /// </summary>
         private static int Merge(string[] astrHeaders, IEnumerable<string[]> oRecords)
         {
@@ -256,9 +256,18 @@ namespace BRASATEC.ZaldeVia
             try
             {
                 var oColumns = new HashSet<string>(oData.ColumnNames, StringComparer.OrdinalIgnoreCase);
+                // A new column takes the type of the study's upload symbol of that name (int, double, bool or text).
+                var dictTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                foreach (CUploadSymbol oSymbol in new CExportSymbolManager().LoadUploadSymbols(new CoReportProgress(), ESymbolUse.Enum.ACCUMULATE))
+                {
+                    dictTypes[oSymbol.Name] = oSymbol.UploadType;
+                }
                 foreach (string strHeader in astrHeaders.Where(s => !oColumns.Contains(s)))
                 {
-                    oData.AddColumn(new DataColumn(strHeader, typeof(string)), strHeader.StartsWith("sys_") ? RespondentsDataTable.VariableType.AutoField : RespondentsDataTable.VariableType.Collected);
+                    string strType;
+                    dictTypes.TryGetValue(strHeader, out strType);
+                    Type oType = strType == "double" ? typeof(double) : strType == "int" || strType == "bool" ? typeof(long) : typeof(string);
+                    oData.AddColumn(new DataColumn(strHeader, oType), strHeader.StartsWith("sys_") ? RespondentsDataTable.VariableType.AutoField : RespondentsDataTable.VariableType.Collected);
                 }
                 var dictIndex = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
                 for (int i = 0; i < astrHeaders.Length; i++)

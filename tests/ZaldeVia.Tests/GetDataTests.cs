@@ -105,6 +105,7 @@ namespace ZaldeVia.Tests
 
         /// <summary>
         /// Test Survey answered twice in the local web server, then Get Data from the test copy's admin module.
+        /// The numeric question's column is typed as its upload symbol (int), so filters compare numbers.
         /// </summary>
         [Fact]
         public void GetDataFromTheWebServerBringsTheSurveysRespondents()
@@ -138,6 +139,10 @@ namespace ZaldeVia.Tests
                 Assert.Equal("gd_data.csv: 2 respondent(s)", strLog);
                 Assert.Equal(new[] { 1L, 2L }, RespondentsDataTable.GetRespondentsDataTable().RespondentNumbers.OrderBy(n => n));
                 Assert.Equal("47", Value(2, "Age"));
+                using (RespondentsDataTable oData = RespondentsDataTable.GetRespondentsDataTable())
+                {
+                    Assert.Equal(typeof(long), oData.Schema.Columns["Age"].DataType);
+                }
             }
             finally
             {
