@@ -8,29 +8,14 @@ using Xunit;
 
 namespace ZaldeVia.Tests
 {
-    public class CvaCbcSettingsTests : IDisposable
+    public class CvaCbcSettingsTests : StudyFolderTests
     {
-        private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "zv-cvacbc-" + Guid.NewGuid().ToString("N"));
         private readonly string m_strFile;
 
         public CvaCbcSettingsTests()
         {
-            Directory.CreateDirectory(m_strDir);
             m_strFile = Path.Combine(m_strDir, "bikes.brasatec");
-            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
-            CGlobalVariables.Singleton.EventManager = new CEventManager();
-            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
-            var oStudy = new CStudy();
-            oStudy.Setup(EStudyMode.Enum.NORMAL);
-            oStudy.Register();
-            CGlobalVariables.Singleton.Study = oStudy;
-            oStudy.NewStudy(m_strFile);
-        }
-
-        public void Dispose()
-        {
-            CGlobalVariables.Singleton.Study = null;
-            Directory.Delete(m_strDir, true);
+            NewStudy(m_strFile);
         }
 
         private static CStudy Study => CGlobalVariables.Singleton.Study;

@@ -13,24 +13,8 @@ using Xunit;
 
 namespace ZaldeVia.Tests
 {
-    public class FieldTests : IDisposable
+    public class FieldTests : StudyFolderTests
     {
-        private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "zvfield" + Guid.NewGuid().ToString("N").Substring(0, 8));
-
-        public FieldTests()
-        {
-            Directory.CreateDirectory(m_strDir);
-            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
-            CGlobalVariables.Singleton.EventManager = new CEventManager();
-            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
-        }
-
-        public void Dispose()
-        {
-            CGlobalVariables.Singleton.Study = null;
-            Directory.Delete(m_strDir, true);
-        }
-
         /// <summary>
         /// A tiny FTP server of one user: it records the folders made (with the permissions SITE CHMOD
         /// gave them) and the files stored, by path from its root.
@@ -127,7 +111,7 @@ namespace ZaldeVia.Tests
             Assert.Equal("gif", oServer.Entries["/s/graphics/logo.gif"]);
         }
 
-        private CStudy NewStudy(string strName)
+        private new CStudy NewStudy(string strName)
         {
             var oStudy = new CStudy();
             oStudy.Setup(EStudyMode.Enum.NORMAL);

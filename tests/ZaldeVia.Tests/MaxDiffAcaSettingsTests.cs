@@ -11,22 +11,13 @@ namespace ZaldeVia.Tests
     /// <summary>
     /// The MaxDiff and ACA exercise settings screens, as the study tree opens them, and the MaxDiff designer.
     /// </summary>
-    public class MaxDiffAcaSettingsTests : IDisposable
+    public class MaxDiffAcaSettingsTests : StudyFolderTests
     {
-        private readonly string m_strFile = Path.Combine(Path.GetTempPath(), "zv-mdaca-" + Guid.NewGuid().ToString("N"), "mdaca.brasatec");
+        private readonly string m_strFile;
 
         public MaxDiffAcaSettingsTests()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(m_strFile));
-            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
-            CGlobalVariables.Singleton.EventManager = new CEventManager();
-            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
-        }
-
-        public void Dispose()
-        {
-            CGlobalVariables.Singleton.Study = null;
-            Directory.Delete(Path.GetDirectoryName(m_strFile), true);
+            m_strFile = Path.Combine(m_strDir, "mdaca.brasatec");
         }
 
         private CStudy OpenStudy(bool bNew)

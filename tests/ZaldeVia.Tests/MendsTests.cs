@@ -8,24 +8,8 @@ using Xunit;
 
 namespace ZaldeVia.Tests
 {
-    public class MendsTests : IDisposable
+    public class MendsTests : StudyFolderTests
     {
-        private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "zv-mends-" + Guid.NewGuid().ToString("N"));
-
-        public MendsTests()
-        {
-            Directory.CreateDirectory(m_strDir);
-            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
-            CGlobalVariables.Singleton.EventManager = new CEventManager();
-            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
-        }
-
-        public void Dispose()
-        {
-            CGlobalVariables.Singleton.Study = null;
-            Directory.Delete(m_strDir, true);
-        }
-
         /// <summary>
         /// A new study saved and opened again passes Check for Errors without a reserved-name error
         /// for its Start question.
@@ -34,11 +18,7 @@ namespace ZaldeVia.Tests
         public void ReopenedStudyHasNoStartNameError()
         {
             string strFile = Path.Combine(m_strDir, "reopen.brasatec");
-            var oStudy = new CStudy();
-            oStudy.Setup(EStudyMode.Enum.NORMAL);
-            oStudy.Register();
-            CGlobalVariables.Singleton.Study = oStudy;
-            oStudy.NewStudy(strFile);
+            var oStudy = NewStudy(strFile);
             Assert.True(new CStudyFile().Save(strFile, oStudy));
             oStudy.TearDown();
             var oReopened = new CStudy();

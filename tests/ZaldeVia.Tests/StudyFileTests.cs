@@ -6,37 +6,8 @@ using Xunit;
 
 namespace ZaldeVia.Tests
 {
-    public class StudyFileTests : IDisposable
+    public class StudyFileTests : StudyFolderTests
     {
-        private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "zv-study-" + Guid.NewGuid().ToString("N"));
-
-        public StudyFileTests()
-        {
-            Directory.CreateDirectory(m_strDir);
-            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
-            CGlobalVariables.Singleton.EventManager = new CEventManager();
-            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
-        }
-
-        public void Dispose()
-        {
-            CGlobalVariables.Singleton.Study = null;
-            Directory.Delete(m_strDir, true);
-        }
-
-        /// <summary>
-        /// As frmZaldeVia.NewStudy: a study set up, registered and created in its file.
-        /// </summary>
-        private static CStudy NewStudy(string strFile)
-        {
-            var oStudy = new CStudy();
-            oStudy.Setup(EStudyMode.Enum.NORMAL);
-            oStudy.Register();
-            CGlobalVariables.Singleton.Study = oStudy;
-            oStudy.NewStudy(strFile);
-            return oStudy;
-        }
-
         private static void AddQuestion(CStudy oStudy, string strName, string strList)
         {
             string strError = "";

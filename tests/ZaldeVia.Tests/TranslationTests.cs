@@ -9,24 +9,9 @@ using Xunit;
 
 namespace ZaldeVia.Tests
 {
-    public class TranslationTests : IDisposable
+    public class TranslationTests : StudyFolderTests
     {
         private static readonly XNamespace Xlf = "urn:oasis:names:tc:xliff:document:1.2";
-        private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "zv-xlf-" + Guid.NewGuid().ToString("N"));
-
-        public TranslationTests()
-        {
-            Directory.CreateDirectory(m_strDir);
-            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
-            CGlobalVariables.Singleton.EventManager = new CEventManager();
-            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
-        }
-
-        public void Dispose()
-        {
-            CGlobalVariables.Singleton.Study = null;
-            Directory.Delete(m_strDir, true);
-        }
 
         /// <summary>
         /// File > Translation as the export form and the import report form run it: the export of a
@@ -38,11 +23,7 @@ namespace ZaldeVia.Tests
         public void ExportThenImportPutsChangedTextsIntoTheStudy()
         {
             string strStudyFile = Path.Combine(m_strDir, "tr.brasatec");
-            var oStudy = new CStudy();
-            oStudy.Setup(EStudyMode.Enum.NORMAL);
-            oStudy.Register();
-            CGlobalVariables.Singleton.Study = oStudy;
-            oStudy.NewStudy(strStudyFile);
+            var oStudy = NewStudy(strStudyFile);
             var oColors = new CPredefinedList("Colors");
             oColors.Add(new CListItem { Text = "Red" });
             oColors.Add(new CListItem { Text = "Blue" });

@@ -7,24 +7,8 @@ using Xunit;
 
 namespace ZaldeVia.Tests
 {
-    public class WriteQuestionnaireTests : IDisposable
+    public class WriteQuestionnaireTests : StudyFolderTests
     {
-        private readonly string m_strDir = Path.Combine(Path.GetTempPath(), "zv-write-" + Guid.NewGuid().ToString("N"));
-
-        public WriteQuestionnaireTests()
-        {
-            Directory.CreateDirectory(m_strDir);
-            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
-            CGlobalVariables.Singleton.EventManager = new CEventManager();
-            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
-        }
-
-        public void Dispose()
-        {
-            CGlobalVariables.Singleton.Study = null;
-            Directory.Delete(m_strDir, true);
-        }
-
         private static Control Find(Control oParent, string strText)
         {
             foreach (Control oControl in oParent.Controls)
@@ -47,11 +31,7 @@ namespace ZaldeVia.Tests
         public void AddedQuestionsPageBreaksAndExerciseAreSavedAndReopen()
         {
             string strFile = Path.Combine(m_strDir, "write.brasatec");
-            var oStudy = new CStudy();
-            oStudy.Setup(EStudyMode.Enum.NORMAL);
-            oStudy.Register();
-            CGlobalVariables.Singleton.Study = oStudy;
-            oStudy.NewStudy(strFile);
+            var oStudy = NewStudy(strFile);
 
             using (var frm = new frmWriteQuest { Study = oStudy })
             {

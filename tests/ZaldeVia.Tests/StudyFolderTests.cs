@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using BRASATEC.ZaldeVia;
+
+namespace ZaldeVia.Tests
+{
+    /// <summary>
+    /// A test class with its own folder for study files and the program's managers as the main window
+    /// sets them up; the folder goes when the tests are done.
+    /// </summary>
+    public abstract class StudyFolderTests : IDisposable
+    {
+        protected readonly string m_strDir = Path.Combine(Path.GetTempPath(), "zv-" + Guid.NewGuid().ToString("N"));
+
+        protected StudyFolderTests()
+        {
+            Directory.CreateDirectory(m_strDir);
+            CGlobalVariables.Singleton.LicenseManager = new CLicenseManager();
+            CGlobalVariables.Singleton.EventManager = new CEventManager();
+            CGlobalVariables.Singleton.RecentlyUsedMenuManager = new CRecentlyUsedMenuManager();
+        }
+
+        public void Dispose()
+        {
+            CGlobalVariables.Singleton.Study = null;
+            Directory.Delete(m_strDir, true);
+        }
+
+        /// <summary>
+        /// As frmZaldeVia.NewStudy: a study set up, registered and created in its file.
+        /// </summary>
+        protected static CStudy NewStudy(string strFile)
+        {
+            var oStudy = new CStudy();
+            oStudy.Setup(EStudyMode.Enum.NORMAL);
+            oStudy.Register();
+            CGlobalVariables.Singleton.Study = oStudy;
+            oStudy.NewStudy(strFile);
+            return oStudy;
+        }
+    }
+}
