@@ -43,8 +43,8 @@ namespace BRASATEC.ZaldeVia
             txtItem = new TextBox { Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, Location = new Point(4, 420), Size = new Size(224, 20) };
             cmdAddItem = new Button { Text = "Add", Anchor = AnchorStyles.Bottom | AnchorStyles.Right, Location = new Point(234, 418), Size = new Size(80, 25) };
             cmdRemoveItem = new Button { Text = "Remove", Anchor = AnchorStyles.Bottom | AnchorStyles.Right, Location = new Point(320, 418), Size = new Size(80, 25) };
-            Controls.AddRange(new Control[] { lblList, cboList, lstItems, txtItem, cmdAddItem, cmdRemoveItem });
             Size = new Size(404, 450);
+            Controls.AddRange(new Control[] { lblList, cboList, lstItems, txtItem, cmdAddItem, cmdRemoveItem });
             ListSuffix = "";
             QuestionName = "";
 
