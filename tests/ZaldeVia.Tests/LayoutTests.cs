@@ -58,5 +58,23 @@ namespace ZaldeVia.Tests
             }
             Assert.Equal("", strOutside);
         }
+
+        /// <summary>
+        /// Compose > Lists, a predefined list added: its members box, item box and Add / Edit / Delete /
+        /// Move Up / Move Down.
+        /// </summary>
+        [Fact]
+        public void ListsScreenPredefinedList()
+        {
+            using (var frm = new ListsForm { Study = NewStudy(Path.Combine(m_strDir, "lists.brasatec")) })
+            {
+                frm.Show();
+                Func<string, Control> Find = strName => All(frm).First(c => c.Name == strName);
+                Find("txtListName").Text = "Colors";
+                ((Button)Find("cmdAddPredefined")).PerformClick();
+                Assert.True(Find("ctrlPredefinedList").Visible);
+                Assert.Equal("", Outside(Find("ctrlPredefinedList")));
+            }
+        }
     }
 }
