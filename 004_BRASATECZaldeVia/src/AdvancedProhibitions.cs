@@ -48,8 +48,8 @@ namespace BRASATEC.ZaldeVia
                 EditMode = DataGridViewEditMode.EditOnEnter
             };
 
-            Controls.AddRange(new Control[] { lblAtt1, cboAtt1, lblAtt2, cboAtt2, cmdClearPair, lblNote, dgvPairs });
             Size = new Size(592, 340);
+            Controls.AddRange(new Control[] { lblAtt1, cboAtt1, lblAtt2, cboAtt2, cmdClearPair, lblNote, dgvPairs });
 
             MaxConcepts = 1;
             cboAtt1.SelectedIndexChanged += (sender, e) => ShowPair();

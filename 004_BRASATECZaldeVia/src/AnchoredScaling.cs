@@ -90,8 +90,8 @@ namespace BRASATEC.ZaldeVia
             };
             this.grdLogic.Columns.AddRange(new DataGridViewColumn[] { this.colItem, this.colLogic });
 
-            this.Controls.AddRange(new Control[] { this.chkUseIndirectInAnalysis, this.chkUseDirectInAnalysis, this.lblLogic, this.grdLogic });
             this.Size = new Size(460, 400);
+            this.Controls.AddRange(new Control[] { this.chkUseIndirectInAnalysis, this.chkUseDirectInAnalysis, this.lblLogic, this.grdLogic });
         }
     }
 }

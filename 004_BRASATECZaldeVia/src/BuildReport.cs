@@ -23,7 +23,7 @@ namespace BRASATEC.ZaldeVia
         public BuildReport()
         {
             ReportFPGrid = new FarPoint.Win.Spread.FpSpread { Dock = DockStyle.Fill, Name = "ReportFPGrid" };
-            pnlButtons = new Panel { Dock = DockStyle.Bottom, Height = 40 };
+            pnlButtons = new Panel { Dock = DockStyle.Bottom, Size = new Size(696, 40) };
             lblPrompt = new Label { AutoSize = false, Location = new Point(8, 10), Size = new Size(500, 20), Text = "Please review the coding of the design and data, then continue to the estimation." };
             cmdContinue = new Button { Text = "Continue", DialogResult = DialogResult.OK, Location = new Point(522, 8), Size = new Size(80, 25), Anchor = AnchorStyles.Right | AnchorStyles.Top };
             cmdCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(608, 8), Size = new Size(80, 25), Anchor = AnchorStyles.Right | AnchorStyles.Top };

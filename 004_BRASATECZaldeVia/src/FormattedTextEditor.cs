@@ -23,8 +23,8 @@ namespace BRASATEC.ZaldeVia
             cmdEdit = new Button { Text = "...", Location = new Point(384, 19), Size = new Size(28, 22), Anchor = AnchorStyles.Top | AnchorStyles.Right };
             ctlFormat = new TextFormatEditor { ShowLabel = false, Location = new Point(0, 44), Width = 412, Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right };
 
-            Controls.AddRange(new Control[] { lblCaption, txtText, cmdEdit, ctlFormat });
             Size = new Size(412, 92);
+            Controls.AddRange(new Control[] { lblCaption, txtText, cmdEdit, ctlFormat });
 
             cmdEdit.Click += cmdEdit_Click;
         }

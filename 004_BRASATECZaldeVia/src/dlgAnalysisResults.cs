@@ -32,7 +32,7 @@ namespace BRASATEC.ZaldeVia
         public dlgAnalysisResults()
         {
             fpGrid = new FarPoint.Win.Spread.FpSpread { Dock = DockStyle.Fill, Name = "fpGrid" };
-            pnlButtons = new Panel { Dock = DockStyle.Bottom, Height = 64 };
+            pnlButtons = new Panel { Dock = DockStyle.Bottom, Size = new Size(696, 64) };
             lblOutputFolder = new Label { AutoSize = false, Location = new Point(8, 6), Size = new Size(680, 20), Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top };
             cmdHelp = new Button { Text = "Help", Location = new Point(8, 32), Size = new Size(80, 25) };
             cmdOpenFolder = new Button { Text = "Open Folder", Location = new Point(94, 32), Size = new Size(100, 25), Enabled = false };

@@ -76,5 +76,19 @@ namespace ZaldeVia.Tests
                 Assert.Equal("", Outside(Find("ctrlPredefinedList")));
             }
         }
+
+        /// <summary>
+        /// The results window as the analyses open it (here as CBC counts does): Help, Open Folder, Close
+        /// and the output folder's label in its button panel.
+        /// </summary>
+        [Fact]
+        public void AnalysisResultsButtons()
+        {
+            using (var dlg = new dlgAnalysisResults { Text = "CBC Counts Report", HelpContextId = "HID_counting_analysis", OutputFolder = m_strDir })
+            {
+                dlg.Show();
+                Assert.Equal("", Outside(((Control)dlg.CancelButton).Parent));
+            }
+        }
     }
 }
