@@ -1,11 +1,13 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using BRASATEC.ZaldeVia;
 using Xunit;
 
 namespace ZaldeVia.Tests
 {
-    public class SampleStudiesTests
+    public class SampleStudiesTests : StudyFolderTests
     {
         /// <summary>
         /// The samples that ship beside the program are installed into the user's Samples folder as the
@@ -42,6 +44,30 @@ namespace ZaldeVia.Tests
                 oMain.Dispose();
                 CGlobalVariables.Singleton.FrmApp = null;
                 CGlobalVariables.Singleton.Study = null;
+            }
+        }
+
+        /// <summary>
+        /// Each of the six samples that ship beside the program, opened as the program opens a study,
+        /// passes Check for Errors: nothing worse than a warning.
+        /// </summary>
+        [Fact]
+        public void EachSamplePassesCheckForErrors()
+        {
+            string strShipped = Directory.GetDirectories(Path.Combine(CGlobalVariables.Singleton.ApplicationPath, "Samples")).Single();
+            GlobalMethods.CopyFolder(new DirectoryInfo(strShipped), new DirectoryInfo(m_strDir), true);
+            string[] astrFiles = Directory.GetFiles(m_strDir, "*.brasatec", SearchOption.AllDirectories);
+            Assert.Equal(6, astrFiles.Length);
+            foreach (string strFile in astrFiles)
+            {
+                var oStudy = new CStudy();
+                oStudy.Setup(EStudyMode.Enum.NORMAL);
+                oStudy.Register();
+                CGlobalVariables.Singleton.Study = oStudy;
+                oStudy.OpenStudy(strFile);
+                Assert.True(oStudy.StudyVerify(out CVerifyResultCollection oResults));
+                Assert.Empty(oResults.Where(r => r.ErrorLevel == 2).Select(r => r.ErrorMessage));
+                oStudy.TearDown();
             }
         }
     }
