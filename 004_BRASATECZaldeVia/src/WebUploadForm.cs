@@ -247,7 +247,7 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Makes oFolder on the server (one already there is kept) and sets its permissions with SITE CHMOD,
+        /// Makes oFolder on the server, each folder of its path in turn (one already there is kept), and sets its permissions with SITE CHMOD,
         /// which a server without it may refuse: the upload goes on.
         /// </summary>
         private static void MakeFolder(CFTPConfiguration oFtp, Uri oFolder, string strPermissions)
@@ -267,7 +267,12 @@ namespace BRASATEC.ZaldeVia
                 {
                     throw new WebException("The FTP server refused the login (" + lReply + ").");
                 }
-                FtpCommand(oReader, oWriter, "MKD " + strPath);
+                string strMade = "";
+                foreach (string strFolder in strPath.Split('/'))
+                {
+                    strMade += (strMade == "" ? "" : "/") + strFolder;
+                    FtpCommand(oReader, oWriter, "MKD " + strMade);
+                }
                 FtpCommand(oReader, oWriter, "SITE CHMOD " + strPermissions + " " + strPath);
                 FtpCommand(oReader, oWriter, "QUIT");
             }

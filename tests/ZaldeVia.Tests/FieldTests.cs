@@ -17,7 +17,8 @@ namespace ZaldeVia.Tests
     {
         /// <summary>
         /// A tiny FTP server of one user: it records the folders made (with the permissions SITE CHMOD
-        /// gave them) and the files stored, by path from its root.
+        /// gave them) and the files stored, by path from its root. Like a real server, it makes no folder
+        /// that is there already or whose parent is not, and changes no missing folder's permissions.
         /// </summary>
         private class FtpServer
         {
@@ -50,11 +51,16 @@ namespace ZaldeVia.Tests
                         case "PASS": oWriter.WriteLine(strArg == "secret" ? "230 in" : "530 no"); break;
                         case "PWD": oWriter.WriteLine("257 \"" + strCwd + "\""); break;
                         case "CWD": strCwd = Full(strArg) + "/"; oWriter.WriteLine("250 ok"); break;
-                        case "MKD": Entries[Full(strArg)] = "dir"; oWriter.WriteLine("257 made"); break;
+                        case "MKD":
+                            string strParent = Path.GetDirectoryName(Full(strArg));
+                            bool bMade = (strParent == "/" || Entries.ContainsKey(strParent)) && Entries.TryAdd(Full(strArg), "dir");
+                            oWriter.WriteLine(bMade ? "257 made" : "550 No such file or directory");
+                            break;
                         case "SITE":
                             string[] astrChmod = strArg.Split(new[] { ' ' }, 3);
-                            Entries[Full(astrChmod[2])] = astrChmod[1];
-                            oWriter.WriteLine("200 chmod");
+                            bool bThere = Entries.ContainsKey(Full(astrChmod[2]));
+                            if (bThere) Entries[Full(astrChmod[2])] = astrChmod[1];
+                            oWriter.WriteLine(bThere ? "200 chmod" : "550 No such file or directory");
                             break;
                         case "PASV":
                             oData = new TcpListener(IPAddress.Loopback, 0);
@@ -79,8 +85,9 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
-        /// Web Server Management's upload of a new account's survey sends the scripts, the admin files and
-        /// the graphics into the account's folders, with the folders' permissions set.
+        /// Web Server Management's upload of a new account's survey to a nested study folder makes each
+        /// folder of its path and sends the scripts, the admin files and the graphics into the account's
+        /// folders, with the folders' permissions set.
         /// </summary>
         [Fact]
         public void UploadPutsTheFilesInTheAccountsFoldersWithTheirPermissions()
@@ -100,15 +107,15 @@ namespace ZaldeVia.Tests
                 GraphicsPath = ZaldeViaConstants.g_strDefaultPerlGraphicsPath
             };
 
-            Assert.Equal(3, WebUploadForm.Upload(oAccount, strLocal, Path.Combine(m_strDir, "graphics"), "/s"));
+            Assert.Equal(3, WebUploadForm.Upload(oAccount, strLocal, Path.Combine(m_strDir, "graphics"), "surveys/s"));
 
-            Assert.Equal("707", oServer.Entries["/s"]);
-            Assert.Equal("701", oServer.Entries["/s/cgi-bin"]);
-            Assert.Equal("703", oServer.Entries["/s/admin"]);
-            Assert.Equal("707", oServer.Entries["/s/graphics"]);
-            Assert.Equal("script", oServer.Entries["/s/cgi-bin/survey.pl"]);
-            Assert.Equal("qst", oServer.Entries["/s/admin/s_qst.cgi"]);
-            Assert.Equal("gif", oServer.Entries["/s/graphics/logo.gif"]);
+            Assert.Equal("707", oServer.Entries["/surveys/s"]);
+            Assert.Equal("701", oServer.Entries["/surveys/s/cgi-bin"]);
+            Assert.Equal("703", oServer.Entries["/surveys/s/admin"]);
+            Assert.Equal("707", oServer.Entries["/surveys/s/graphics"]);
+            Assert.Equal("script", oServer.Entries["/surveys/s/cgi-bin/survey.pl"]);
+            Assert.Equal("qst", oServer.Entries["/surveys/s/admin/s_qst.cgi"]);
+            Assert.Equal("gif", oServer.Entries["/surveys/s/graphics/logo.gif"]);
         }
 
         private new CStudy NewStudy(string strName)
