@@ -33,12 +33,13 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Writes the files of the open study's survey for uploading by hand (the survey scripts and the
-        /// questionnaire, as on the web server) into strFolder. An existing folder is replaced only when the user
-        /// agrees (strOverwritePrompt, {0} the folder); strCreated ({0} the folder), strCanceled and strErrorFormat
-        /// ({0} the error) are the messages of the three outcomes. Returns true when the folder was written.
+        /// Writes the files of the open study's survey for uploading by hand into strFolder: what the FTP upload
+        /// to oAccount sends (the survey scripts, the questionnaire and the graphics), in the same layout. An
+        /// existing folder is replaced only when the user agrees (strOverwritePrompt, {0} the folder); strCreated
+        /// ({0} the folder), strCanceled and strErrorFormat ({0} the error) are the messages of the three outcomes.
+        /// Returns true when the folder was written.
         /// </summary>
-        public static bool CreateWebUploadFolder(string strFolder, string strOverwritePrompt, string strCreated, string strCanceled, string strErrorFormat, string strTitle)
+        public static bool CreateWebUploadFolder(string strFolder, CRemoteAccount oAccount, string strOverwritePrompt, string strCreated, string strCanceled, string strErrorFormat, string strTitle)
         {
             try
             {
@@ -51,8 +52,13 @@ namespace BRASATEC.ZaldeVia
                     }
                     Directory.Delete(strFolder, true);
                 }
-                Directory.CreateDirectory(strFolder);
-                PrepareTestStudyFolder(null, CGlobalVariables.Singleton.Study, strFolder);
+                string strLocal = Path.Combine(Path.GetTempPath(), "ZaldeViaUpload", CGlobalVariables.Singleton.Study.Name);
+                if (Directory.Exists(strLocal))
+                {
+                    Directory.Delete(strLocal, true);
+                }
+                PrepareTestStudyFolder(null, CGlobalVariables.Singleton.Study, strLocal);
+                WebUploadForm.WriteFolder(oAccount, strLocal, Path.Combine(CGlobalVariables.Singleton.Study.Path, "graphics"), strFolder);
                 MessageBox.Show(String.Format(strCreated, strFolder), strTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return true;
             }

@@ -208,6 +208,19 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
+        /// Writes into the local folder strFolder (the study's folder) what Upload sends, in the same layout: the
+        /// scripts into the account's cgi-bin folder, the admin folder into the admin folder and the files of
+        /// strGraphics into the graphics folder.
+        /// </summary>
+        public static void WriteFolder(CRemoteAccount oAccount, string strLocal, string strGraphics, string strFolder)
+        {
+            Uri oCgiBin = RemoteFolder(new Uri(strFolder.TrimEnd('/', '\\') + "/"), oAccount.CgiBinPath);
+            GlobalMethods.CopyFolder(new DirectoryInfo(strLocal), new DirectoryInfo(oCgiBin.LocalPath), false);
+            GlobalMethods.CopyFolder(new DirectoryInfo(Path.Combine(strLocal, "admin")), new DirectoryInfo(RemoteFolder(oCgiBin, oAccount.AdminPath).LocalPath), true);
+            GlobalMethods.CopyFolder(new DirectoryInfo(strGraphics), new DirectoryInfo(RemoteFolder(oCgiBin, oAccount.GraphicsPath).LocalPath), true);
+        }
+
+        /// <summary>
         /// The folder strPath (relative, as "../admin/", or blank for oBase itself) names from oBase.
         /// </summary>
         private static Uri RemoteFolder(Uri oBase, string strPath)
@@ -247,8 +260,8 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Makes oFolder on the server, each folder of its path in turn (one already there is kept), and sets its permissions with SITE CHMOD,
-        /// which a server without it may refuse: the upload goes on.
+        /// Makes oFolder on the server, each folder of its path in turn (one already there is kept), and sets its
+        /// permissions with SITE CHMOD, which a server without it may refuse: the upload goes on.
         /// </summary>
         private static void MakeFolder(CFTPConfiguration oFtp, Uri oFolder, string strPermissions)
         {

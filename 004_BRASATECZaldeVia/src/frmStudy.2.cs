@@ -427,6 +427,7 @@ namespace BRASATEC.ZaldeVia
                     string webUploadFolder = CGlobalVariables.Singleton.Study.Path + @"\Web Upload";
                     string error = "Prepare for Manual Upload failed." + Environment.NewLine + "{0}";
                     GlobalMethods.CreateWebUploadFolder(webUploadFolder,
+                                                        CGlobalVariables.Singleton.DataSettings.RemoteAccounts.Find(a => a.Name == CGlobalVariables.Singleton.Study.ServerSettings.SelfHostSelectedAccount),
                                                         "The web upload folder\n\n{0}\n\nalready exists. Would you like to overwrite it?\r\n(All files in this folder and its subfolders will be deleted.)",
                                                         "The web upload folder\n\n{0}\n\nhas been created.\n\nNOTE: It is essential that after manually uploading your files you log into the Admin Module and click on \"Apply Changes\".",
                                                         "Prepare for Manual Upload has been canceled.",

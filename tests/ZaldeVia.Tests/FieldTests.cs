@@ -118,6 +118,34 @@ namespace ZaldeVia.Tests
             Assert.Equal("gif", oServer.Entries["/surveys/s/graphics/logo.gif"]);
         }
 
+        /// <summary>
+        /// Prepare for Manual Upload writes into the web upload folder what the upload sends, in the same layout:
+        /// the scripts in cgi-bin, the questionnaire in admin and the study's graphics in graphics.
+        /// </summary>
+        [Fact]
+        public void ManualUploadFolderHoldsWhatTheUploadSends()
+        {
+            CStudy oStudy = NewStudy("manual");
+            Directory.CreateDirectory(Path.Combine(oStudy.Path, "graphics"));
+            File.WriteAllText(Path.Combine(oStudy.Path, "graphics", "logo.gif"), "gif");
+            var oAccount = new CRemoteAccount { AdminPath = ZaldeViaConstants.g_strDefaultAdminPath, CgiBinPath = ZaldeViaConstants.g_strDefaultCgiBinPath, GraphicsPath = ZaldeViaConstants.g_strDefaultPerlGraphicsPath };
+            string strFolder = Path.Combine(oStudy.Path, "Web Upload");
+            EventHandler oCloseBoxes = (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().Name == "MessageBoxForm").ToList().ForEach(f => f.Close());
+            Application.Idle += oCloseBoxes;
+            try
+            {
+                Assert.True(GlobalMethods.CreateWebUploadFolder(strFolder, oAccount, "{0}", "{0}", "", "{0}", ""));
+            }
+            finally
+            {
+                Application.Idle -= oCloseBoxes;
+            }
+
+            Assert.True(File.Exists(Path.Combine(strFolder, "cgi-bin", "survey.pl")));
+            Assert.True(File.Exists(Path.Combine(strFolder, "admin", "manual_qst.cgi")));
+            Assert.Equal("gif", File.ReadAllText(Path.Combine(strFolder, "graphics", "logo.gif")));
+        }
+
         private new CStudy NewStudy(string strName)
         {
             var oStudy = new CStudy();
