@@ -1,0 +1,66 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using BRASATEC.ZaldeVia;
+using Xunit;
+
+namespace ZaldeVia.Tests
+{
+    public class AcbcSettingsTests : StudyFolderTests
+    {
+        private static CStudy OpenStudy(string strFile)
+        {
+            var oStudy = new CStudy();
+            oStudy.Setup(EStudyMode.Enum.NORMAL);
+            oStudy.Register();
+            CGlobalVariables.Singleton.Study = oStudy;
+            oStudy.OpenStudy(strFile);
+            return oStudy;
+        }
+
+        private static T[] Find<T>(Control oParent)
+        {
+            return oParent.Controls.OfType<T>().Concat(oParent.Controls.Cast<Control>().SelectMany(Find<T>)).ToArray();
+        }
+
+        /// <summary>
+        /// On the ACBC sample's settings screen, as Write Questionnaire opens it, the attribute grid's combo
+        /// cells show their texts; Include In BYO set to No in one row and then in the next is taken
+        /// cell after cell, and OK keeps both in the study opened again.
+        /// </summary>
+        [Fact]
+        public void AttributeGridTakesIncludeInByoCellAfterCell()
+        {
+            string strShipped = Directory.GetDirectories(Path.Combine(CGlobalVariables.Singleton.ApplicationPath, "Samples")).Single();
+            GlobalMethods.CopyFolder(new DirectoryInfo(strShipped), new DirectoryInfo(m_strDir), true);
+            string strFile = Directory.GetFiles(m_strDir, "acbc.brasatec", SearchOption.AllDirectories).Single();
+            CStudy oStudy = OpenStudy(strFile);
+            string strShown = null;
+            DialogResult eResult = DialogResult.None;
+            AnalysisRunTests.CloseMessages(() => eResult = GlobalMethods.ShowAcbcSettingsDlg(oStudy.AcbcManager.GetExercise(0).ExerciseId), f =>
+            {
+                var dgvAttributes = Find<DataGridView>(f).SingleOrDefault(d => d.Name == "dgvAttributes");
+                if (dgvAttributes == null || strShown != null)
+                {
+                    return dgvAttributes != null;
+                }
+                strShown = dgvAttributes[1, 0].FormattedValue + " " + dgvAttributes[4, 0].FormattedValue;
+                foreach (int lRow in new[] { 0, 1 })
+                {
+                    dgvAttributes.CurrentCell = dgvAttributes[4, lRow];
+                    ((ComboBox)dgvAttributes.EditingControl).SelectedIndex = 1;
+                }
+                dgvAttributes.CurrentCell = dgvAttributes[0, 0];
+                Find<Button>(f).First(b => b.Text == "OK").PerformClick();
+                return true;
+            });
+            Assert.Equal(DialogResult.OK, eResult);
+            Assert.Equal("brandlevels Yes", strShown);
+            new CStudyFile().Save(strFile, oStudy);
+            oStudy.TearDown();
+
+            var oAttributes = OpenStudy(strFile).AcbcManager.GetExercise(0).AttributeListManager.Attributes;
+            Assert.Equal(new[] { false, false, true }, oAttributes.Cast<CAcbcAttribute>().Select(a => a.IncludeInByo));
+        }
+    }
+}
