@@ -93,8 +93,8 @@ namespace BRASATEC.Analysis.ACBC
 			return result;
 		}
 		/// <summary>
-		/// Same order and rules as GetParameterLabels, except dummy-coded attributes list every
-		/// level rather than dropping the last one, and Custom coding throws here as well.
+		/// Same order and rules as GetParameterLabels, except dummy- and effects-coded (part-worth)
+		/// attributes list every level rather than dropping the last one, and Custom coding throws here as well.
 		/// </summary>
 		public static IEnumerable<string> GetPartiallyExpandedParameterLabels(IAttributeInfo attinfo, IEnumerable<OmittedLevelOption> omissions, bool includescreener)
 		{
@@ -106,6 +106,7 @@ namespace BRASATEC.Analysis.ACBC
 					case AttributeCodingMethod.None:
 						break;
 					case AttributeCodingMethod.Dummy:
+					case AttributeCodingMethod.Effects:
 						for (int a = 0; a < attinfo.GetAttributeLevelCount(i); a++)
 							result.Add(attinfo.GetAttributeLevelLabel(i, a));
 						break;
@@ -113,7 +114,6 @@ namespace BRASATEC.Analysis.ACBC
 					case AttributeCodingMethod.Linear:
 						result.Add(attinfo.GetAttributeLabel(i));
 						break;
-					case AttributeCodingMethod.Effects:
 					case AttributeCodingMethod.Custom:
 						throw new NotImplementedException();
 				}

@@ -459,7 +459,7 @@ namespace BRASATEC.ZaldeVia
             }
 
             // Choice tournament tasks.
-            string sTournamentSeenKey = oHelper.GetTournamentSeenKey(1);
+            string sTournamentSeenKey = oHelper.GetTournamentSeenKey(0);
             string sChoiceKey = oHelper.GetChoiceTaskKey(1);
             int lTournamentTask = 1;
             while (oRespRec.Table.Columns.Contains(sTournamentSeenKey) && DataRowExtensions.NotEmpty(oRespRec, sTournamentSeenKey))
@@ -486,7 +486,7 @@ namespace BRASATEC.ZaldeVia
 
                 oRespondent.AddTask(oTask);
                 lTournamentTask++;
-                sTournamentSeenKey = oHelper.GetTournamentSeenKey(lTournamentTask);
+                sTournamentSeenKey = oHelper.GetTournamentSeenKey(lTournamentTask - 1);
                 sChoiceKey = oHelper.GetChoiceTaskKey(lTournamentTask);
             }
 

@@ -64,8 +64,9 @@ namespace BRASATEC.ZaldeVia
             // The questionnaire's list section holds the lists in the study's order without their
             // names, which questions use; the survey runtime reads the names from this file.
             File.WriteAllLines(Path.Combine(strAdminPath, oStudy.Name + "_lists.txt"), Enumerable.Range(0, oStudy.ListManager.Count).Select(i => oStudy.ListManager[i].Name));
-            // The exercises' design files (STUDY_CBC1_7.cgi and the like) go beside it, where the survey reads its tasks.
-            foreach (string strDesign in Directory.GetFiles(oStudy.Path, oStudy.Name + "_*.cgi"))
+            // The exercises' design files (STUDY_CBC1_7.cgi and the like) go beside it, where the survey reads its tasks;
+            // a test clone's folder (ACBC Test Design) is never made, and its ACBC exercise has no design file.
+            foreach (string strDesign in Directory.Exists(oStudy.Path) ? Directory.GetFiles(oStudy.Path, oStudy.Name + "_*.cgi") : new string[0])
             {
                 File.Copy(strDesign, Path.Combine(strAdminPath, Path.GetFileName(strDesign)), true);
             }
@@ -182,7 +183,9 @@ namespace BRASATEC.ZaldeVia
                         string[] astrValues = new string[oData.ColumnCount];
                         foreach (DataColumn oColumn in oData.Schema.Columns)
                         {
-                            astrValues[Convert.ToInt32(oColumn.ExtendedProperties["data_index"])] = oTestData.Columns.Contains(oColumn.ColumnName) ? Convert.ToString(oRow[oColumn.ColumnName]) : "";
+                            // The study's data keeps a yes/no answer (an ACBC screener) as 1 or 0.
+                            object oValue = oTestData.Columns.Contains(oColumn.ColumnName) ? oRow[oColumn.ColumnName] : "";
+                            astrValues[Convert.ToInt32(oColumn.ExtendedProperties["data_index"])] = Convert.ToString(oValue is bool ? Convert.ToInt32(oValue) : oValue);
                         }
                         oData.AddRespondent(Convert.ToInt64(oRow["sys_RespNum"]), astrValues);
                     }

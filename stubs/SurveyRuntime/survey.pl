@@ -163,9 +163,9 @@ sub question {
         my ($ex, $task) = $name =~ /^(.*)_(?:BYO|Screener|ChoiceTask|MustHave|Unacceptable)(\d*)$/;
         my $x = $q->{acbc} = $ACBC{$ex};
         $q->{vars} = $kind eq 'acbcbyo' ? [ map { [ "${name}_$_", 'one', 'INTEGER' ] } acbc_atts($x) ]
-            : $kind eq 'acbcscreener' ? [ map { [ "${name}_$_", 'one', 'INTEGER' ] } 1 .. $x->{ $K{concepts_per_screener} } ]
+            : $kind eq 'acbcscreener' ? [ map { [ "${name}_$_", 'one', 'TINYINT' ] } 1 .. $x->{ $K{concepts_per_screener} } ]
             : [ [ $name, 'one', 'INTEGER' ] ];
-        $q->{sys} = $kind eq 'acbcbyo' ? [ map { [ "sys_ACBC_${ex}_$_", 'sys' ] } qw(atts byo design1) ]
+        $q->{sys} = $kind eq 'acbcbyo' ? [ map { [ "sys_ACBC_${ex}_$_", 'sys' ] } qw(atts byo design1 levelCnt1) ]
             : [ [ "${name}_shown", 'sys' ] ];
         @$q{qw(ex task)} = ($ex, $task);
     }
@@ -216,6 +216,8 @@ sub open_data {
         . "`sys_StartTime` INTEGER, `sys_EndTime` INTEGER, `sys_RespStatus` INTEGER, `sys_DataSource` INTEGER)");
     # The respondents' constructed lists (none in the stand-in), which CAPI accumulation reads.
     $dbh->do("CREATE TABLE IF NOT EXISTS `${study}_clists` (`sys_RespNum` INTEGER, `list_name` TEXT, `value` TEXT)");
+    # The design warnings of ACBC exercises (none in the stand-in), which ACBC Test Design reads.
+    $dbh->do("CREATE TABLE IF NOT EXISTS `${study}_design_log` (`sys_RespNum` INTEGER, `exercise` TEXT, `question` TEXT, `task` INTEGER, `type` TEXT, `attribute` TEXT, `level` TEXT, `message` TEXT)");
     my %have = map { $_->[1] => 1 } @{ $dbh->selectall_arrayref("PRAGMA table_info(`$table`)") };
     for my $var (map { @{ $_->{vars} }, @{ $_->{sys} || [] } } map { @$_ } @$pages) {
         $dbh->do("ALTER TABLE `$table` ADD COLUMN `$var->[0]` " . ($var->[2] || 'TEXT')) unless $have{ $var->[0] }++;
@@ -342,12 +344,15 @@ sub acbc_concepts {
         my @byo = map { $ROW{"${ex}_BYO_$_"} || 1 } @atts;
         my @levels = map { my (undef, @l) = acbc_att($x, $_); scalar @l } @atts;
         my @concepts;
+        my @cnt = map { [ (0) x $_ ] } @levels;
         for my $n (1 .. ($x->{ $K{num_screeners} } * $x->{ $K{concepts_per_screener} } || $x->{ $K{max_choice_task_concepts} })) {
             my @c = @byo;
             $c[$_] = 1 + int rand $levels[$_] for map { int rand @atts } 0 .. int rand 2;
+            $cnt[$_][ $c[$_] - 1 ]++ for 0 .. $#c;
             push @concepts, '[' . join(',', $n, @c) . ']';
         }
-        set_sys("sys_ACBC_${ex}_atts" => join(',', @atts), "sys_ACBC_${ex}_byo" => join(',', @byo), "sys_ACBC_${ex}_design1" => '[' . join(',', @concepts) . ']');
+        set_sys("sys_ACBC_${ex}_atts" => join(',', @atts), "sys_ACBC_${ex}_byo" => join(',', @byo), "sys_ACBC_${ex}_design1" => '[' . join(',', @concepts) . ']',
+            "sys_ACBC_${ex}_levelCnt1" => '[' . join(',', map { '[' . join(',', @$_) . ']' } @cnt) . ']');
     }
     return map { [ split /,/ ] } $ROW{"sys_ACBC_${ex}_design1"} =~ /\[([\d,]+)\]/g;
 }

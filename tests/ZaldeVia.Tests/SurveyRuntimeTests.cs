@@ -4,6 +4,7 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using BRASATEC.MaxDiffDesign;
 using BRASATEC.ZaldeVia;
 using Xunit;
@@ -148,6 +149,55 @@ namespace ZaldeVia.Tests
             {
                 Assert.True(File.Exists(Path.Combine(m_strFolder, strReport)), strReport + strMessages);
             }
+        }
+
+        /// <summary>
+        /// ACBC screen > Test Design on an ACBC exercise "cars" (Brand A/B/C, Color Red/Blue/Green) made as
+        /// Write Questionnaire makes it: its five test respondents answer the survey stand-in and the design
+        /// report is written from their answers, with no message shown.
+        /// </summary>
+        [Fact]
+        public void AcbcTestDesignReportsOnItsTestRespondents()
+        {
+            foreach (string[] astrList in new[] { new[] { "carattributes", "Brand", "Color" }, new[] { "brands", "A", "B", "C" }, new[] { "colors", "Red", "Blue", "Green" } })
+            {
+                var oList = new CPredefinedList(astrList[0]);
+                foreach (string strItem in astrList.Skip(1))
+                {
+                    oList.Add(new CListItem { Text = strItem });
+                }
+                m_oStudy.ListManager.Add(oList);
+            }
+            var oAcbc = new CAcbcExercise { Name = "cars", ExerciseId = m_oStudy.AcbcManager.GetNextExerciseId() };
+            oAcbc.AttributeListManager.AttributeListName = "carattributes";
+            foreach (string strLevels in new[] { "brands", "colors" })
+            {
+                oAcbc.AttributeListManager.Attributes.Add(new CAcbcAttribute { LevelListName = strLevels, IncludeInByo = true, LevelPrices = new List<string> { "0", "0", "0" } });
+            }
+            oAcbc.DesignParams.MaxAttsToVary = 2;
+            oAcbc.DesignParams.IncludeBYOInTournament = false;
+            oAcbc.TestDesignSettings.Respondents = 5;
+            m_oStudy.AcbcManager.Add(oAcbc);
+            m_oStudy.AcbcManager.UpdateQuestionList(oAcbc, m_oStudy.QuestionManager.Count);
+
+            EventHandler oUser = null;
+            oUser = (s, e) =>
+            {
+                Form oDlg = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text.StartsWith("ACBC Exercise Settings"));
+                if (oDlg != null)
+                {
+                    Application.Idle -= oUser;
+                    ((TabControl)oDlg.Controls.Find("tabSettings", true)[0]).SelectedTab = (TabPage)oDlg.Controls.Find("_tabSettings_Tab4", true)[0];
+                    ((Button)oDlg.Controls.Find("cmdTestDesign", true)[0]).PerformClick();
+                    oDlg.Close();
+                }
+            };
+            Application.Idle += oUser;
+            string strMessages = AnalysisRunTests.CloseMessages(() => GlobalMethods.ShowAcbcSettingsDlg(oAcbc.ExerciseId), f => f is TextProgressForm || f.Text.StartsWith("ACBC Exercise Settings"));
+            Application.Idle -= oUser;
+
+            Assert.Equal("", strMessages);
+            Assert.True(File.Exists(Path.Combine(m_strFolder, "cars_testdesign", "cars_testdesign.xlsx")));
         }
     }
 }
