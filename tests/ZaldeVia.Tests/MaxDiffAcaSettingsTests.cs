@@ -159,5 +159,33 @@ namespace ZaldeVia.Tests
             Assert.Equal(3, oLoaded.GetNumACAQuestions(EQuestionType.Enum.ACA_CALIBRATION, oStudy.QuestionManager));
             Assert.Equal("600", oLoaded.ACAParTemplate.QuestWidth);
         }
+
+        /// <summary>
+        /// An attribute added on the ACA screen of an exercise with questions, then Cancel: the exercise
+        /// keeps no attribute and the study its questions as before (no rating or importance question).
+        /// </summary>
+        [Fact]
+        public void AcaScreenCancelTakesBackAnAddedAttributesQuestions()
+        {
+            CStudy oStudy = OpenStudy(true);
+            var oExercise = new CAcaExercise { Name = "ACA", ExerciseId = oStudy.ACAManager.GetNextExerciseId() };
+            oStudy.ACAManager.Add(oExercise);
+            oExercise.SetNumACAQuestions(EQuestionType.Enum.ACA_PAIR, 3, oStudy.QuestionManager.Count);
+            Func<string[]> fNames = () => Enumerable.Range(0, oStudy.QuestionManager.Count).Select(i => oStudy.QuestionManager[i].Name).ToArray();
+            string[] astrBefore = fNames();
+
+            using (var frm = new frmACA { Exercise = oExercise })
+            {
+                frm.Shown += (s, e) =>
+                {
+                    Find<Button>(Find<Attributes>(frm).Single()).First(b => b.Text == "Add").PerformClick();
+                    Button(frm, "Cancel").PerformClick();
+                };
+                AnalysisRunTests.CloseMessages(() => frm.ShowDialog(), f => f == frm);
+            }
+
+            Assert.Equal(0, oExercise.AttManager.Count);
+            Assert.Equal(astrBefore, fNames());
+        }
     }
 }
