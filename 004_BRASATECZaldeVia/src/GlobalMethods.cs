@@ -351,8 +351,9 @@ namespace BRASATEC.ZaldeVia
 
         /// <summary>
         /// Reads the translation strTransId from a language file. A translated text replaces strCurrent and the
-        /// id is taken out of dictUnusedTransIds (the ids of the file not used yet); an id the file does not
-        /// hold keeps strCurrent and is reported through oCallback under its readable name strHrName.
+        /// id is taken out of dictUnusedTransIds (the ids of the file not used yet); an untranslated unit (its
+        /// target empty) keeps strCurrent, and an id the file does not hold keeps strCurrent and is reported
+        /// through oCallback under its readable name strHrName.
         /// </summary>
         public static string ImportLanguage(string strTransId, string strCurrent, string strHrName, ILanguageFile oLangFile,
             Dictionary<string, string> dictUnusedTransIds, IReportProgress oCallback)
@@ -377,7 +378,7 @@ namespace BRASATEC.ZaldeVia
             {
                 oCallback.SendMessage(strHrName + "imported");
             }
-            return strTranslation;
+            return string.IsNullOrEmpty(strTranslation) ? strCurrent : strTranslation;
         }
 
         /// <summary>

@@ -16,8 +16,9 @@ namespace ZaldeVia.Tests
         /// <summary>
         /// File > Translation as the export form and the import report form run it: the export of a
         /// study with a list and select, numeric and open-end questions holds the open-end's texts;
-        /// three changed targets come into the study and stay after reopening; a file with a broken
-        /// element is refused with the validation message.
+        /// two changed targets come into the study and stay after reopening, while a unit left
+        /// untranslated (its target empty) keeps the study's text; a file with a broken element is
+        /// refused with the validation message.
         /// </summary>
         [Fact]
         public void ExportThenImportPutsChangedTextsIntoTheStudy()
@@ -43,7 +44,6 @@ namespace ZaldeVia.Tests
             Assert.Equal("Why this color?", (string)fUnit("Why_BodyText").Element(Xlf + "source"));
             fUnit("Why_BodyText").Element(Xlf + "target").Value = "Warum diese Farbe?";
             fUnit("Colors_1").Element(Xlf + "target").Value = "Rot";
-            fUnit("Colors_2").Element(Xlf + "target").Value = "Blau";
             oFile.Save(strXlf);
             string strMessages = AnalysisRunTests.CloseMessages(() =>
             {
@@ -68,7 +68,7 @@ namespace ZaldeVia.Tests
             });
 
             Assert.Equal("", strMessages.Trim());
-            Assert.Equal(new[] { "Rot", "Blau" }, ((CPredefinedList)oReopened.ListManager.GetListByName("Colors")).Select(i => i.Text));
+            Assert.Equal(new[] { "Rot", "Blue" }, ((CPredefinedList)oReopened.ListManager.GetListByName("Colors")).Select(i => i.Text));
             Assert.Equal("Warum diese Farbe?", ((COpenEndQuestion)oReopened.QuestionManager[oReopened.QuestionManager.GetQuestionIndex("Why")]).QuestionText.Text);
             Assert.Contains("tagret", strBroken);
         }
