@@ -71,6 +71,7 @@ namespace BRASATEC.ZaldeVia
 		public ACBCCountsReportSettingsForm()
 		{
 			InitializeComponent();
+			ClientSize = ClientSize; // Mono framed the form without the caption that Text adds after ControlBox = false
 		}
 
 

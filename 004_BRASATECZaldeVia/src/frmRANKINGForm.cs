@@ -564,6 +564,7 @@ namespace BRASATEC.ZaldeVia
 		public frmRANKINGForm()
 		{
 			this.InitializeComponent();
+			this.ClientSize = this.ClientSize; // Mono framed the form without the caption that Text adds after ControlBox = false
 		}
 
 		protected override void Dispose(bool Disposing)

@@ -28,21 +28,19 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
-        /// Write Questionnaire > a Ranking question > Edit...: the response options' list, item box and
-        /// Add / Remove, so new options can be typed.
+        /// Write Questionnaire > a Ranking question > Edit...: what look finds in the editor as it shows.
         /// </summary>
-        [Fact]
-        public void RankingEditorResponseOptions()
+        private string LookAtRankingEditor(Func<Form, string> look)
         {
             var oStudy = NewStudy(Path.Combine(m_strDir, "rank.brasatec"));
-            string strOutside = null;
+            string strFound = null;
             EventHandler oLook = (s, e) =>
             {
-                Control ctl = Application.OpenForms.Cast<Form>().Where(f => f.Visible).SelectMany(All).FirstOrDefault(c => c is QuestionListManager);
-                if (ctl != null)
+                Form frmEditor = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text.StartsWith("Ranking Question"));
+                if (frmEditor != null)
                 {
-                    strOutside = Outside(ctl);
-                    ctl.FindForm().Close();
+                    strFound = look(frmEditor);
+                    frmEditor.Close();
                 }
             };
             using (var frm = new frmWriteQuest { Study = oStudy })
@@ -56,7 +54,26 @@ namespace ZaldeVia.Tests
                 Application.Idle -= oLook;
                 frm.Close();
             }
-            Assert.Equal("", strOutside);
+            return strFound;
+        }
+
+        /// <summary>
+        /// The Ranking editor's response options' list, item box and Add / Remove, so new options can be typed.
+        /// </summary>
+        [Fact]
+        public void RankingEditorResponseOptions()
+        {
+            Assert.Equal("", LookAtRankingEditor(frm => Outside(All(frm).First(c => c is QuestionListManager))));
+        }
+
+        /// <summary>
+        /// The Ranking editor's Rename / Advanced / Preview / OK / Cancel below its tabs: under Mono the caption that
+        /// its Text (set after ControlBox = false) brings must not take its height from the client area.
+        /// </summary>
+        [Fact]
+        public void RankingEditorButtons()
+        {
+            Assert.Equal("", LookAtRankingEditor(Outside));
         }
 
         /// <summary>
