@@ -1721,7 +1721,7 @@ namespace BRASATEC.ZaldeVia
                }
             }
 
-            if (m_enumType == EAnalysisSettings.Enum.ACBC_HB || m_enumType == EAnalysisSettings.Enum.ACBC_MONOREG)
+            if (m_enumType == EAnalysisSettings.Enum.ACBC_HB || m_enumType == EAnalysisSettings.Enum.ACBC_MONOREG || m_enumType == EAnalysisSettings.Enum.ACBC_INTERACTION_SEARCH)
             {
                if (!m_oExerciseAna.AttListAnaManager.UseConstraints)
                {
@@ -1867,6 +1867,7 @@ namespace BRASATEC.ZaldeVia
             case EAnalysisSettings.Enum.ACBC_CHO:
             case EAnalysisSettings.Enum.ACBC_HB:
             case EAnalysisSettings.Enum.ACBC_MONOREG:
+            case EAnalysisSettings.Enum.ACBC_INTERACTION_SEARCH:
                if (!oRespRec.Schema.Columns.Contains(key) || oRespRec.IsEmpty(key))
                {
                   if (bAddToBuildReport)

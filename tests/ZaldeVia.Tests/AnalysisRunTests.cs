@@ -147,9 +147,10 @@ namespace ZaldeVia.Tests
         /// <summary>
         /// Opens the analysis dialog as HandleAnalysisClick does, presses Compute and closes the
         /// results window and any message the analysis shows; returns the texts of the messages.
+        /// fKeep may take over a modal window the analysis opens (returning true).
         /// </summary>
         internal static string Run(IAnalyzer oAnalyzer, EAnalysisSettings.Enum enumSettingsUI, string strComputeCaption,
-            IExerciseManager oExMgr = null, IAnaManager oAnaMgr = null)
+            IExerciseManager oExMgr = null, IAnaManager oAnaMgr = null, Func<Form, bool> fKeep = null)
         {
             using (var dlgSettings = new dlgAnalysis
             {
@@ -167,7 +168,7 @@ namespace ZaldeVia.Tests
                 };
                 try
                 {
-                    return CloseMessages(() => dlgSettings.ShowDialog(), f => f == dlgSettings);
+                    return CloseMessages(() => dlgSettings.ShowDialog(), f => f == dlgSettings || (fKeep?.Invoke(f) ?? false));
                 }
                 finally
                 {

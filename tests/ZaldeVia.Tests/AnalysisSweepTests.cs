@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using BRASATEC.ZaldeVia;
 using Xunit;
 
@@ -37,6 +38,37 @@ namespace ZaldeVia.Tests
 
             string[] astrLine = File.ReadAllLines(Path.Combine(m_oStudyTests.Folder, "cars_monoreg", "cars_monoreg_data.csv"))[1].Split(',');
             Assert.All(astrLine.Skip(1).Take(4), s => double.Parse(s));
+        }
+
+        /// <summary>
+        /// The ACBC interaction search takes the cars respondent as monotone regression does: the
+        /// search lists the main effects and the Brand x Color model instead of "No respondents".
+        /// </summary>
+        [Fact]
+        public void AcbcInteractionSearchIncludesTheRespondent()
+        {
+            CStudy oStudy = m_oStudyTests.Study;
+            AnalysisRunTests.AddCarsExercise(oStudy);
+            string strModels = null;
+
+            string strMessages = AnalysisRunTests.Run(new CInteractionSearchTool(), EAnalysisSettings.Enum.ACBC_INTERACTION_SEARCH, "Search",
+                oStudy.AcbcManager, oStudy.AcbcManager, f =>
+                {
+                    // Posted, so that the timer goes on closing the messages the search shows.
+                    if (f is dlgInteractionSearchTool && strModels == null)
+                    {
+                        strModels = "";
+                        f.BeginInvoke((Action)(() =>
+                        {
+                            f.Controls.OfType<Button>().Single(b => b.Text == "Search").PerformClick();
+                            strModels = string.Join("|", f.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.Text));
+                            f.Close();
+                        }));
+                    }
+                    return f is dlgInteractionSearchTool;
+                });
+
+            Assert.Equal("Main Effects|+ Brand x Color", strModels + strMessages);
         }
 
         private string RunAcbcMonoReg()
