@@ -215,9 +215,8 @@ namespace BRASATEC.ZaldeVia
 
         public override void Dispose()
         {
-            // This disposes the dialog passed into ComputeClicked. It assumes ComputeClicked ran
-            // first, since otherwise the field is null.
-            m_oAnalysisDlg.Dispose();
+            // This disposes the dialog passed into ComputeClicked, if it ran.
+            m_oAnalysisDlg?.Dispose();
 
         } // public override void Dispose
 

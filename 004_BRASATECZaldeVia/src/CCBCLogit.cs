@@ -203,8 +203,8 @@ namespace BRASATEC.ZaldeVia
 
         public override void Dispose()
         {            
-            m_oAnalysisDlg.Dispose();
-            m_oResults.Dispose();
+            m_oAnalysisDlg?.Dispose();
+            m_oResults?.Dispose();
         }
 
         #region ILogitDataProvider Members

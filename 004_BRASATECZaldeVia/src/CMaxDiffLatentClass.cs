@@ -170,9 +170,8 @@ namespace BRASATEC.ZaldeVia
 
     public override void Dispose()
     {
-      // Assumes ComputeClicked has already run, as the progress form is only created there.
-      m_oProgressForm.Dispose();
-      m_oAnalysisDlg.Dispose();
+      m_oProgressForm?.Dispose();
+      m_oAnalysisDlg?.Dispose();
     }
 
     #endregion

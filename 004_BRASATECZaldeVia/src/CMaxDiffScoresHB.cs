@@ -249,7 +249,7 @@ namespace BRASATEC.ZaldeVia
         /// </summary>
         public override void Dispose()
         {
-            m_oAnalysisDlg.Dispose();
+            m_oAnalysisDlg?.Dispose();
             if (m_oBuildReport != null)
             {
                 m_oBuildReport.Dispose();

@@ -172,7 +172,7 @@ namespace BRASATEC.ZaldeVia
 
         public override void Dispose()
         {
-            m_oAnalysisDlg.Dispose();
+            m_oAnalysisDlg?.Dispose();
         }
 
         /// <summary>

@@ -73,6 +73,29 @@ namespace ZaldeVia.Tests
             Assert.Contains("The ACBC HB Engine could not be unlocked.", strMessages);
         }
 
+        /// <summary>
+        /// Closing the analysis dialog without computing returns to the study window for the
+        /// analyzers whose Dispose ran after a compute only.
+        /// </summary>
+        [Fact]
+        public void ClosingAnalysisWithoutComputeReturnsToStudyWindow()
+        {
+            CStudy oStudy = m_oStudyTests.Study;
+            AnalysisRunTests.AddFruitExercise(oStudy);
+            oStudy.AcbcManager.Add(new CAcbcExercise { Name = "cars", ExerciseId = oStudy.AcbcManager.GetNextExerciseId() });
+            int iOpened = 0;
+            using (var frm = new frmStudy())
+            {
+                foreach (Action fClick in new Action[] { frm.MenuClick_AnalysisCbcLogit, frm.MenuClick_AnalysisMaxDiffScoresHB, frm.MenuClick_AnalysisMaxDiffScoresLogit,
+                    frm.MenuClick_AnalysisMaxDiffScoresLatentClass, frm.MenuClick_AnalysisAcbcCountsReport })
+                {
+                    string strMessages = AnalysisRunTests.CloseMessages(fClick, f => (iOpened += f is dlgAnalysis ? 1 : 0) < 0);
+                    Assert.Equal("", strMessages.Trim());
+                }
+            }
+            Assert.Equal(5, iOpened);
+        }
+
         public void Dispose()
         {
             m_oStudyTests.Dispose();
