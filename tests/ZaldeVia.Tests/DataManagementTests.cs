@@ -98,7 +98,7 @@ namespace ZaldeVia.Tests
             });
 
             Assert.StartsWith("Error: Filter: 'Wrong' - ", strMessages);
-            CStudy oStudy = Reopen();
+            CStudy oStudy = m_oStudyTests.Study;
             Assert.Equal("Age > 30", oStudy.FilterManager.FilterByName("Older").Logic);
             CCbcExercise oExercise = (CCbcExercise)oStudy.CBCManager.GetExercise(0);
             ((CCbcExerciseAna)oStudy.CBCManager.ExerciseAnaById(oExercise.ExerciseId)).Filters.Add("Older");
@@ -209,6 +209,47 @@ namespace ZaldeVia.Tests
                 Assert.Equal(new[] { "AgeGroup" }, oData.SegmentVariableNames);
                 Assert.Equal(new[] { "1", "2", "2", "1" }, new long[] { 1, 2, 3, 4 }.Select(n => oData.SelectRespondent(n).GetString("AgeGroup")));
             }
+        }
+
+        /// <summary>
+        /// A weight "W" of the values 2 and 0.5 (Younger, Older) built on the Segments and Weights tab: the
+        /// CBC Logit settings open without a message and offer it as a weight field.
+        /// </summary>
+        [Fact]
+        public void WeightOfWholeAndDecimalValuesIsOfferedInTheSettings()
+        {
+            m_oStudyTests.Study.FilterManager.Filters.Add(new CFilter("Older", "Age > 30", ""));
+            m_oStudyTests.Study.FilterManager.Filters.Add(new CFilter("Younger", "Age <= 30", ""));
+            Dialog(3, oForm =>
+            {
+                Field<TextBox>(oForm, "Name:").Text = "W";
+                All(oForm).OfType<CheckBox>().Single(c => c.Text.StartsWith("Weight")).Checked = true;
+                Field<DataGridView>(oForm, "Categories:").Rows.Add("Younger", "2");
+                Field<DataGridView>(oForm, "Categories:").Rows.Add("Older", "0.5");
+                Press(oForm, "Add");
+            });
+            CStudy oStudy = m_oStudyTests.Study;
+
+            string strFields = null;
+            using (var dlgSettings = new dlgAnalysis { Analyzer = new CCBCLogit(), SettingsUI = EAnalysisSettings.Enum.CBC_LOGIT, ExerciseMgr = oStudy.CBCManager, ExerciseAnaMgr = oStudy.CBCManager })
+            {
+                dlgSettings.Shown += (s, e) =>
+                {
+                    dlgSettings.Controls.OfType<Button>().Single(b => b.Text == "Settings...").PerformClick();
+                    dlgSettings.Close();
+                };
+                string strMessages = AnalysisRunTests.CloseMessages(() => dlgSettings.ShowDialog(), f =>
+                {
+                    if (f is CbcAnalysisSettingsForm)
+                    {
+                        strFields = string.Join(",", All(f).OfType<BRASATEC.Forms.Controls.RespondentWeighting>().SelectMany(w => All(w).OfType<ComboBox>().First().Items.Cast<object>()));
+                        f.Close();
+                    }
+                    return f == dlgSettings || f is CbcAnalysisSettingsForm;
+                });
+                Assert.Equal("", strMessages);
+            }
+            Assert.Contains("W", strFields.Split(','));
         }
     }
 }

@@ -1637,7 +1637,7 @@ namespace BRASATEC.ZaldeVia.Data
 						var key = reader2.GetString(0);
 						double label = reader2.GetString(1).StringToDouble(false);
 
-						segment.Categories.Add(new KeyValuePair<string, ValueType>(key, label.TryToLong()));
+						segment.Categories.Add(new KeyValuePair<string, ValueType>(key, segment.IsWeight ? (ValueType)label : label.TryToLong()));
 					}
 				}
 			}
