@@ -28,7 +28,7 @@ namespace BRASATEC.ZaldeVia {
 		/// </summary>
 		public NavigationTreeNode AddNode(
 			string key = "",
-			string text = "",
+			string text = null,
 			string status = "",
 			int imageIndex = -1,
 			string imageKey = null,
@@ -36,7 +36,7 @@ namespace BRASATEC.ZaldeVia {
 			string selectedImageKey = null
 		) {
 			NavigationTreeNode node = new NavigationTreeNode {
-				Text = text,
+				Text = text ?? key,
 				Name = key,
 				Status = status
 			};

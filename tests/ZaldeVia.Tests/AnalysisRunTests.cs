@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -229,6 +230,74 @@ namespace ZaldeVia.Tests
             var oLabels = Enumerable.Range(0, oSheet.LastRowNum + 1).Select(r => Cell(oSheet, r, 0)).ToList();
             Assert.Equal(Math.Log(3) / 2, double.Parse(Cell(oSheet, oLabels.IndexOf("A"), 1)), 4);
             Assert.Equal(0, double.Parse(Cell(oSheet, oLabels.IndexOf("Red"), 1)), 4);
+        }
+
+        internal static IEnumerable<Control> All(Control oParent)
+        {
+            return oParent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
+        /// <summary>
+        /// Opens the analysis dialog as HandleAnalysisClick does and presses Settings...; fUser works in
+        /// the CBC settings screen once its pages are loaded and names the button that closes it.
+        /// </summary>
+        internal static void Settings(EAnalysisSettings.Enum enumSettingsUI, Func<CbcAnalysisSettingsForm, string> fUser)
+        {
+            using (var dlgSettings = new dlgAnalysis { SettingsUI = enumSettingsUI, ExerciseMgr = CGlobalVariables.Singleton.Study.CBCManager, ExerciseAnaMgr = CGlobalVariables.Singleton.Study.CBCManager })
+            {
+                dlgSettings.Shown += (s, e) =>
+                {
+                    dlgSettings.Controls.OfType<Button>().Single(b => b.Text == "Settings...").PerformClick();
+                    dlgSettings.Close();
+                };
+                EventHandler oUser = (s, e) =>
+                {
+                    var oForm = Application.OpenForms.OfType<CbcAnalysisSettingsForm>().FirstOrDefault(f => f.Visible);
+                    NavigationTreeView nvSettings = oForm == null ? null : All(oForm).OfType<NavigationTreeView>().Single();
+                    if (nvSettings != null && nvSettings.Enabled && nvSettings.Nodes.Count > 0)
+                    {
+                        string strButton = fUser(oForm);
+                        All(oForm).OfType<Button>().Single(b => b.Text.Replace("&", "") == strButton).PerformClick();
+                    }
+                };
+                Application.Idle += oUser;
+                try
+                {
+                    dlgSettings.ShowDialog();
+                }
+                finally
+                {
+                    Application.Idle -= oUser;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Each page of each CBC analysis's settings screen has a title in the tree and shows its
+        /// controls, every one inside its parent.
+        /// </summary>
+        [Fact]
+        public void CbcSettingsPagesShowTheirControlsInside()
+        {
+            AddRespondents(new[] { new[] { 1, 1 } });
+            var oProblems = new List<string>();
+            foreach (var enumSettings in new[] { EAnalysisSettings.Enum.CBC_COUNTS, EAnalysisSettings.Enum.CBC_LOGIT, EAnalysisSettings.Enum.CBC_LATENTCLASS, EAnalysisSettings.Enum.CBC_HB })
+            {
+                Settings(enumSettings, oForm =>
+                {
+                    NavigationTreeView nvSettings = All(oForm).OfType<NavigationTreeView>().Single();
+                    foreach (NavigationTreeNode oNode in nvSettings.Nodes)
+                    {
+                        nvSettings.SelectedNode = oNode;
+                        if (oNode.Text == "" || oNode.Panel.Controls.Count == 0)
+                            oProblems.Add(enumSettings + " " + oNode.Name + ": no title or no controls");
+                        oProblems.AddRange(All(oNode.Panel).Where(c => c.Visible && !c.Parent.ClientRectangle.Contains(c.Bounds))
+                            .Select(c => enumSettings + " " + oNode.Name + ": " + c.GetType().Name + " " + c.Text + " " + c.Bounds + " outside " + c.Parent.ClientRectangle));
+                    }
+                    return "Cancel";
+                });
+            }
+            Assert.Empty(oProblems);
         }
 
         /// <summary>

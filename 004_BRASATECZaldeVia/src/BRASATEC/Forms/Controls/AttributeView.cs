@@ -371,6 +371,7 @@ namespace BRASATEC.Forms.Controls
 
             this.fraInteractions.Text = "Interactions";
             this.fraInteractions.Dock = DockStyle.Fill;
+            this.fraInteractions.Size = new Size(382, 116);
 
             this.lstInteractions.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.lstInteractions.IntegralHeight = false;
