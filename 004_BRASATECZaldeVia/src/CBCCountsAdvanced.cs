@@ -8,8 +8,8 @@ namespace BRASATEC.ZaldeVia
 {
     /// <summary>
     /// The banners page of CBC counts: the data variables the counts are broken out by. The left
-    /// list offers the study's variables (from the data info the manager hands over), the right
-    /// list is the settings' Banners, kept in the order added.
+    /// list offers the study's segment variables (from the data info the manager hands over), the
+    /// right list is the settings' Banners, kept in the order added.
     /// </summary>
     public class CBCCountsAdvanced : UserControl
     {
@@ -54,7 +54,7 @@ namespace BRASATEC.ZaldeVia
                 foreach (string strBanner in m_oSettings.Banners)
                     lstBanners.Items.Add(strBanner);
                 if (m_oDataInfo != null)
-                    foreach (string strName in m_oDataInfo.Keys.Where(k => !m_oSettings.Banners.Contains(k)))
+                    foreach (string strName in m_oDataInfo.Where(d => (d.Value.Owner as CSegmentVariable)?.IsWeight == false).Select(d => d.Key).Where(k => !m_oSettings.Banners.Contains(k)))
                         lstAvailable.Items.Add(strName);
             }
             lstAvailable.EndUpdate();

@@ -210,5 +210,42 @@ namespace ZaldeVia.Tests
                 Assert.Equal(new[] { "1", "2", "2", "1" }, new long[] { 1, 2, 3, 4 }.Select(n => oData.SelectRespondent(n).GetString("AgeGroup")));
             }
         }
+
+        /// <summary>
+        /// CBC Counts' Settings... > Banners offers the segment AgeGroup and no other data field; chosen
+        /// there, it is a banner of the counts report with a column for each of its groups.
+        /// </summary>
+        [Fact]
+        public void SegmentChosenOnBannersPageIsBannerOfCbcCounts()
+        {
+            m_oStudyTests.Study.FilterManager.Filters.Add(new CFilter("Older", "Age > 30", ""));
+            m_oStudyTests.Study.FilterManager.Filters.Add(new CFilter("Younger", "Age <= 30", ""));
+            Dialog(3, oForm =>
+            {
+                Field<TextBox>(oForm, "Name:").Text = "AgeGroup";
+                Field<DataGridView>(oForm, "Categories:").Rows.Add("Younger", "1");
+                Field<DataGridView>(oForm, "Categories:").Rows.Add("Older", "2");
+                Press(oForm, "Add");
+            });
+
+            string[] astrOffered = null;
+            AnalysisRunTests.Settings(EAnalysisSettings.Enum.CBC_COUNTS, oForm =>
+            {
+                NavigationTreeView nvSettings = All(oForm).OfType<NavigationTreeView>().Single();
+                nvSettings.SelectedNode = nvSettings.Nodes["Banners"];
+                ListBox lstAvailable = All(((NavigationTreeNode)nvSettings.SelectedNode).Panel).OfType<ListBox>().First();
+                astrOffered = lstAvailable.Items.Cast<string>().ToArray();
+                lstAvailable.SelectedItem = "AgeGroup";
+                All(oForm).OfType<Button>().Single(b => b.Text == "&Add >").PerformClick();
+                return "OK";
+            });
+            AnalysisRunTests.Run(new CCBCCounts(), EAnalysisSettings.Enum.CBC_COUNTS, "Compute");
+
+            Assert.Equal(new[] { "AgeGroup" }, astrOffered);
+            var oSheet = AnalysisRunTests.OpenSheet(Path.Combine(m_oStudyTests.Folder, "shoes_counts", "shoes_counts_report.xlsx"));
+            int iRow = Enumerable.Range(0, oSheet.LastRowNum + 1).First(r => AnalysisRunTests.Cell(oSheet, r, 2) == "AgeGroup");
+            Assert.Equal(new[] { "Total", "Younger", "Older" }, new[] { 1, 2, 3 }.Select(c => AnalysisRunTests.Cell(oSheet, iRow + 1, c)));
+            Assert.Equal(new[] { "4", "2", "2" }, new[] { 1, 2, 3 }.Select(c => AnalysisRunTests.Cell(oSheet, iRow + 2, c)));
+        }
     }
 }
