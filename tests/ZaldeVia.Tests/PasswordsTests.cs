@@ -9,7 +9,7 @@ using Xunit;
 
 namespace ZaldeVia.Tests
 {
-    public class PasswordsTests
+    public class PasswordsTests : StudyFolderTests
     {
         private static IEnumerable<Control> All(Control oParent)
         {
@@ -108,6 +108,52 @@ namespace ZaldeVia.Tests
                 CGlobalVariables.Singleton.FrmApp = null;
                 CGlobalVariables.Singleton.Study = null;
                 Directory.Delete(strFolder, true);
+            }
+        }
+
+        /// <summary>
+        /// Password Data with a row loaded from STUDY_pwds.csv: a row typed into the grid's new row, as a
+        /// user clicks into it, types and clicks OK, is written to STUDY_pwds.csv by the dialog's OK.
+        /// </summary>
+        [Fact]
+        public void RowTypedIntoPasswordDataIsSaved()
+        {
+            CStudy oStudy = NewStudy(Path.Combine(m_strDir, "pwd.brasatec"));
+            string strCsv = Path.Combine(m_strDir, "pwd_pwds.csv");
+            File.WriteAllText(strCsv, "pw,Max Respondents\na1,1\n");
+            bool bTyped = false;
+            EventHandler oUser = (s, e) =>
+            {
+                Form oForm = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !m_oBusy.Contains(f));
+                if (oForm is PasswordDataForm)
+                {
+                    DataGridView grdPasswords = All(oForm).OfType<DataGridView>().Single();
+                    grdPasswords.Focus();
+                    grdPasswords.CurrentCell = grdPasswords[0, grdPasswords.NewRowIndex];
+                    grdPasswords.BeginEdit(true);
+                    grdPasswords.EditingControl.Text = "b2";
+                    grdPasswords.NotifyCurrentCellDirty(true);
+                    bTyped = true;
+                    All(oForm).OfType<Button>().First(b => b.Text == "OK").Focus();
+                    Press(oForm, "OK");
+                }
+                else if (oForm is QASettingsForm)
+                {
+                    Press(oForm, bTyped ? "OK" : "Password Data...");
+                }
+            };
+            Application.Idle += oUser;
+            try
+            {
+                using (var dlg = new QASettingsForm(oStudy))
+                {
+                    dlg.ShowDialog();
+                }
+                Assert.Equal("pw,Max Respondents\na1,1\nb2,\n", File.ReadAllText(strCsv).Replace("\r", ""));
+            }
+            finally
+            {
+                Application.Idle -= oUser;
             }
         }
     }
