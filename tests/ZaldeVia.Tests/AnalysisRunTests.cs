@@ -215,13 +215,14 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
-        /// Concept 1 is chosen in 3 of 4 answers to both tasks; Brand and Color each differ in
-        /// both tasks, so the logit effects are A = ln(3)/2 and Red = 0.
+        /// Concept 1 (A Red, then A Blue) is chosen in 3 of 4 answers to task 1 and 1 of 4 to task 2,
+        /// so 2A + 2Red = ln 3 and 2A - 2Red = -ln 3: the logit effects are A = 0 and Red = ln(3)/2,
+        /// each task of each respondent counted.
         /// </summary>
         [Fact]
         public void CbcLogitReportGivesUtilities()
         {
-            AddRespondents(new[] { new[] { 1, 1 }, new[] { 1, 1 }, new[] { 2, 1 }, new[] { 1, 2 } });
+            AddRespondents(new[] { new[] { 1, 2 }, new[] { 1, 2 }, new[] { 2, 1 }, new[] { 1, 2 } });
 
             string strMessages = Run(new CCBCLogit(), EAnalysisSettings.Enum.CBC_LOGIT, "Calculate");
 
@@ -229,8 +230,8 @@ namespace ZaldeVia.Tests
             Assert.True(File.Exists(strFile), strMessages);
             ISheet oSheet = OpenSheet(strFile);
             var oLabels = Enumerable.Range(0, oSheet.LastRowNum + 1).Select(r => Cell(oSheet, r, 0)).ToList();
-            Assert.Equal(Math.Log(3) / 2, double.Parse(Cell(oSheet, oLabels.IndexOf("A"), 1)), 4);
-            Assert.Equal(0, double.Parse(Cell(oSheet, oLabels.IndexOf("Red"), 1)), 4);
+            Assert.Equal(0, double.Parse(Cell(oSheet, oLabels.IndexOf("A"), 1)), 4);
+            Assert.Equal(Math.Log(3) / 2, double.Parse(Cell(oSheet, oLabels.IndexOf("Red"), 1)), 4);
         }
 
         internal static IEnumerable<Control> All(Control oParent)
