@@ -104,8 +104,8 @@ namespace BRASATEC.ZaldeVia {
 			// each. Nodes without one get default drawing.
 			if (node != null && !string.IsNullOrEmpty(node.Status)) {
 				Size half = new Size(e.Bounds.Width, e.Bounds.Height/2);
-				Size size1 = TextRenderer.MeasureText(e.Graphics, node.Text, Font, half);
-				Size size2 = TextRenderer.MeasureText(e.Graphics, "    " + node.Status, Font, half);
+				Size size1 = TextRenderer.MeasureText(e.Graphics, node.Text, Font, half, TextFormatFlags.SingleLine);
+				Size size2 = TextRenderer.MeasureText(e.Graphics, "    " + node.Status, Font, half, TextFormatFlags.SingleLine);
                 // ItemHeight applies to every row and only ever grows. For example, a 15 px title
                 // and a 15 px status give 30.
                 ItemHeight = Math.Max(size1.Height + size2.Height, ItemHeight);
@@ -113,13 +113,15 @@ namespace BRASATEC.ZaldeVia {
 				Rectangle r2 = new Rectangle(e.Node.Bounds.X, e.Node.Bounds.Y + size1.Height, size2.Width, size2.Height);
 				var color1 = nodeFocused && nodeSelected ? SystemColors.HighlightText : e.Node.ForeColor;
 				var color2 = nodeFocused && nodeSelected ? Color.Gainsboro : Color.Gray;
+				// Mono paints no selection behind owner-drawn text, so the selected entry gets its highlight here.
+				if (nodeFocused && nodeSelected) e.Graphics.FillRectangle(SystemBrushes.Highlight, Rectangle.Union(r1, r2));
 				TextRenderer.DrawText(
 					e.Graphics, node.Text, Font, r1,
-					color1, e.Node.BackColor
+					color1, e.Node.BackColor, TextFormatFlags.SingleLine
 				);
 				TextRenderer.DrawText(
 					e.Graphics, "    " + node.Status, Font, r2,
-					color2, e.Node.BackColor
+					color2, e.Node.BackColor, TextFormatFlags.SingleLine
 				);
 			} else {
 				e.DrawDefault = true;
