@@ -278,11 +278,11 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Joins lRowCount rows and lColCount columns from the given cell into one cell.
+        /// Joins lRowCount rows and lColCount columns from the given cell into one cell; the sheet keeps
+        /// its row and column counts, which the callers set.
         /// </summary>
         public void AddCellSpan(int lRow, int lCol, int lRowCount, int lColCount)
         {
-            GetCell(lRow + lRowCount - 1, lCol + lColCount - 1);
             CurSheet.AddSpanCell(lRow - 1, lCol - 1, lRowCount, lColCount);
         }
 

@@ -154,7 +154,8 @@ namespace ZaldeVia.Tests
         /// <summary>
         /// ACBC screen > Test Design on an ACBC exercise "cars" (Brand A/B/C, Color Red/Blue/Green) made as
         /// Write Questionnaire makes it: its five test respondents answer the survey stand-in and the design
-        /// report is written from their answers, with no message shown.
+        /// report is written from their answers, with no message shown; its Level Counts sheet has each level's
+        /// label over its counts and each respondent's minimum count beside them.
         /// </summary>
         [Fact]
         public void AcbcTestDesignReportsOnItsTestRespondents()
@@ -197,7 +198,13 @@ namespace ZaldeVia.Tests
             Application.Idle -= oUser;
 
             Assert.Equal("", strMessages);
-            Assert.True(File.Exists(Path.Combine(m_strFolder, "cars_testdesign", "cars_testdesign.xlsx")));
+            // Level Counts: each level's column under its label, right of the minimum, which is the least of the row's counts.
+            NPOI.SS.UserModel.ISheet oCounts = AnalysisRunTests.OpenSheet(Path.Combine(m_strFolder, "cars_testdesign", "cars_testdesign.xlsx"));
+            Assert.Equal(new[] { "Respondent Number", "Minimum Times Any Level Shown", "A", "B", "C", "Red", "Blue", "Green", "" }, Enumerable.Range(0, 9).Select(c => AnalysisRunTests.Cell(oCounts, 4, c)));
+            for (int r = 5; r < 10; r++)
+            {
+                Assert.Equal(Enumerable.Range(2, 6).Min(c => double.Parse(AnalysisRunTests.Cell(oCounts, r, c))).ToString(), AnalysisRunTests.Cell(oCounts, r, 1));
+            }
         }
     }
 }
