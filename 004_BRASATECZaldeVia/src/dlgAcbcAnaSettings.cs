@@ -58,6 +58,7 @@ namespace BRASATEC.ZaldeVia
 		{
 			m_bIgnoreEvents = true;
 			InitializeComponent();
+			ClientSize = ClientSize; // Mono framed the form without the caption that Text adds after ControlBox = false
 			m_bIgnoreEvents = false;
 		}
 

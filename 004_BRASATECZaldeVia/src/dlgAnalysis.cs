@@ -360,7 +360,7 @@ namespace BRASATEC.ZaldeVia
                 case EAnalysisSettings.Enum.ACBC_MONOREG:
                 case EAnalysisSettings.Enum.ACBC_NONE_THRESHOLD:
                 case EAnalysisSettings.Enum.ACBC_INTERACTION_SEARCH:
-                    return new dlgAcbcAnaSettings { SettingsType = SettingsUI };
+                    return new dlgAcbcAnaSettings { SettingsType = SettingsUI, DialogCaption = DialogCaption + " Settings" };
                 case EAnalysisSettings.Enum.ACBC_COUNTS_REPORT:
                     return new ACBCCountsReportSettingsForm();
                 case EAnalysisSettings.Enum.MAXDIFF_HB:
