@@ -160,9 +160,10 @@ namespace BRASATEC.ZaldeVia
         private bool Estimate()
         {
             bool bSuccess = false;
+            // A failed unlock throws on to the analysis dialog, which shows its message.
+            ILClassEngine oEngine = GetEstimationEngine();
             try
             {
-                ILClassEngine oEngine = GetEstimationEngine();
                 m_oAnalysisDlg.Status = "Estimating...";
 
                 // The action runs inside the progress dialog, set to an STA apartment. bSuccess is
@@ -183,8 +184,8 @@ namespace BRASATEC.ZaldeVia
             }
             catch
             {
-                // Any exception, including a failed unlock, ends as false, and ComputeClicked then
-                // returns without showing a report.
+                // Any other exception ends as false, and ComputeClicked then returns without
+                // showing a report.
                 return false;
             }
 
@@ -257,8 +258,8 @@ namespace BRASATEC.ZaldeVia
 
             // The key passes through the handshake in a fixed order: the client A key is given to
             // UnlockA, which may change it through ref. The module then verifies the result, and
-            // the same array is reused for the B key. Any failed step throws, and Estimate turns
-            // the throw into false.
+            // the same array is reused for the B key. Any failed step throws, and Estimate lets the
+            // throw reach the analysis dialog, which shows its message.
             int[] aoKey = null;
             oUnlock.GenerateClientUnlockAKey(ref aoKey);
             if (!oEngineUnlock.UnlockA(ref aoKey))

@@ -58,6 +58,21 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// CBC latent class on the shoes exercise with two respondents: the build succeeds, and the
+        /// licensed latent class engine's refusal to unlock is shown (Calculate did nothing before).
+        /// </summary>
+        [Fact]
+        public void CbcLatentClassEndsAtEngineUnlockRefusal()
+        {
+            AnalysisRunTests.WriteData(new[] { "sys_CBCDesignID_shoes", "sys_CBCVersion_shoes", "shoes_Fixed1", "shoes_Fixed2" },
+                new[] { new object[] { 1L, 1L, 1L, 2L }, new object[] { 1L, 1L, 2L, 1L } });
+
+            string strMessages = AnalysisRunTests.Run(new CCBCLatentClass(), EAnalysisSettings.Enum.CBC_LATENTCLASS, "Calculate");
+
+            Assert.Contains("The engine module could not be unlocked.", strMessages);
+        }
+
+        /// <summary>
         /// An ACBC exercise "cars" on the attribute list Brand (A/B), Color (Red/Blue) and one
         /// respondent's BYO concept and two choice tasks: the build succeeds, and the licensed ACBC
         /// HB engine refuses to unlock.
