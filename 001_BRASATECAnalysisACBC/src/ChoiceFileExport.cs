@@ -467,16 +467,16 @@ namespace BRASATEC.Analysis.ACBC
             {
                 switch (AttributeInfo.GetAttributeCodingMethod(i))
                 {
+                    case AttributeCodingMethod.PartWorth:
                     case AttributeCodingMethod.Dummy:
                     case AttributeCodingMethod.Linear:
+                    case AttributeCodingMethod.LogLinear:
+                    case AttributeCodingMethod.Piecewise:
                     case AttributeCodingMethod.Quadratic:
                     case AttributeCodingMethod.User:
                     case AttributeCodingMethod.ManualDummy:
                         iFirstLvl += AttributeInfo.GetAttributeLevelCount(i);
                         break;
-                    case AttributeCodingMethod.Effects:
-                        // Effects coding aborts the export.
-                        throw new Exception("This feature is not available.");
                 }
             }
 

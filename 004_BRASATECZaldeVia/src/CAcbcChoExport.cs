@@ -137,7 +137,7 @@ namespace BRASATEC.ZaldeVia
 				// is added to the export set, even columns that were not selected individually.
 				if (categories.Count > 0)
 				{
-					foreach (var column in DataColumnInfo.Where(i => i.Key.StartsWith(ExerciseName) &&
+					foreach (var column in (DataColumnInfo ?? RespondentsDataTable.ActiveRespondentsDataTable.GetDataInfo()).Where(i => i.Key.StartsWith(ExerciseName) &&
 					                                                 i.Value.Owner != null &&
 					                                                 categories.Contains(i.Value.Owner.Category)))
 					{

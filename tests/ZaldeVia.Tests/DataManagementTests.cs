@@ -29,7 +29,7 @@ namespace ZaldeVia.Tests
             m_oStudyTests.Dispose();
         }
 
-        private static IEnumerable<Control> All(Control oParent)
+        internal static IEnumerable<Control> All(Control oParent)
         {
             return oParent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
         }
@@ -37,7 +37,7 @@ namespace ZaldeVia.Tests
         /// <summary>
         /// The control after the label strLabel on the dialog's shown tab.
         /// </summary>
-        private static T Field<T>(DataManagementForm oForm, string strLabel) where T : Control
+        internal static T Field<T>(DataManagementForm oForm, string strLabel) where T : Control
         {
             Label oLabel = All(oForm.Controls.OfType<TabControl>().Single().SelectedTab).OfType<Label>().First(l => l.Text == strLabel);
             return (T)oLabel.Parent.Controls[oLabel.Parent.Controls.IndexOf(oLabel) + 1];
@@ -46,7 +46,7 @@ namespace ZaldeVia.Tests
         /// <summary>
         /// Presses the button strText on the dialog's shown tab; returns the texts of the messages shown.
         /// </summary>
-        private static string Press(DataManagementForm oForm, string strText)
+        internal static string Press(DataManagementForm oForm, string strText)
         {
             Button cmdButton = All(oForm.Controls.OfType<TabControl>().Single().SelectedTab).OfType<Button>().First(b => b.Text == strText);
             return AnalysisRunTests.CloseMessages(cmdButton.PerformClick, f => f == oForm);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using BRASATEC.ZaldeVia;
 using Xunit;
 
@@ -69,6 +70,43 @@ namespace ZaldeVia.Tests
                 Assert.Empty(oResults.Where(r => r.ErrorLevel == 2).Select(r => r.ErrorMessage));
                 oStudy.TearDown();
             }
+        }
+
+        /// <summary>
+        /// On the ACBC sample, Data Management's Export tab writes an ACBC .cho export of all fields with
+        /// the sample's twelve respondents (a respondent's header line: number, extra, attributes, tasks, none).
+        /// </summary>
+        [Fact]
+        public void AcbcSampleChoExportHoldsItsRespondents()
+        {
+            string strShipped = Directory.GetDirectories(Path.Combine(CGlobalVariables.Singleton.ApplicationPath, "Samples")).Single();
+            GlobalMethods.CopyFolder(new DirectoryInfo(strShipped), new DirectoryInfo(m_strDir), true);
+            var oStudy = new CStudy();
+            oStudy.Setup(EStudyMode.Enum.NORMAL);
+            oStudy.Register();
+            CGlobalVariables.Singleton.Study = oStudy;
+            oStudy.OpenStudy(Directory.GetFiles(m_strDir, "acbc.brasatec", SearchOption.AllDirectories).Single());
+            string strLog;
+            using (var oForm = new DataManagementForm { SelectedTab = 4 })
+            {
+                oForm.Show();
+                DataManagementTests.Field<TextBox>(oForm, "Job name:").Text = "All";
+                DataManagementTests.Press(oForm, "Add Job");
+                DataManagementTests.Field<ComboBox>(oForm, "Kind:").SelectedIndex = (int)EExportJobType.Enum.ACBC;
+                DataManagementTests.Field<TextBox>(oForm, "Export name:").Text = "acbc";
+                CheckedListBox clbFields = DataManagementTests.Field<CheckedListBox>(oForm, "Fields:");
+                for (int i = 0; i < clbFields.Items.Count; i++)
+                {
+                    clbFields.SetItemChecked(i, true);
+                }
+                DataManagementTests.Press(oForm, "Add Export");
+                DataManagementTests.Press(oForm, "Export");
+                strLog = DataManagementTests.All(oForm).OfType<TextBox>().Last(t => t.Multiline).Text;
+                oForm.Close();
+            }
+            oStudy.TearDown();
+            Assert.Contains("Success", strLog);
+            Assert.Equal(12, File.ReadAllLines(Path.Combine(oStudy.Path, "All", "acbc", "acbc.cho")).Count(l => !l.StartsWith(" ") && l.Split(' ').Length == 5));
         }
     }
 }
