@@ -21,7 +21,8 @@ namespace BRASATEC.ZaldeVia
         {
             var tabRespondents = new TabPage("Respondents");
             grdRespondents = new DataGridView { Dock = DockStyle.Fill, VirtualMode = true, AllowUserToAddRows = false, AllowUserToDeleteRows = false, SelectionMode = DataGridViewSelectionMode.FullRowSelect };
-            grdRespondents.CellValueNeeded += (s, e) => e.Value = Data.GetValue(e.RowIndex, e.ColumnIndex);
+            // Mono parses an edit with the converter of the cell's value: a number shown as text takes any entry, a blank too.
+            grdRespondents.CellValueNeeded += (s, e) => { object oValue = Data.GetValue(e.RowIndex, e.ColumnIndex); e.Value = oValue is bool ? oValue : Convert.ToString(oValue); };
             grdRespondents.CellValuePushed += (s, e) => Data.SetValue(e.RowIndex, e.ColumnIndex, e.Value);
             var oButtons = NewButtons(NewButton("Delete", (s, e) => DeleteRespondents()));
             oButtons.Dock = DockStyle.Bottom;

@@ -180,6 +180,31 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// On the Respondents tab respondent 1's age is typed away (the cell edited to nothing) and then
+        /// respondent 2's typed as 60: the data holds both.
+        /// </summary>
+        [Fact]
+        public void AgesTypedOnRespondentsTabAreKept()
+        {
+            Dialog(5, oForm =>
+            {
+                var grdRespondents = All(oForm).OfType<DataGridView>().Single(g => g.Visible);
+                foreach (var oEdit in new[] { Tuple.Create(0, ""), Tuple.Create(1, "60") })
+                {
+                    grdRespondents.CurrentCell = grdRespondents[grdRespondents.Columns["Age"].Index, oEdit.Item1];
+                    grdRespondents.BeginEdit(true);
+                    grdRespondents.EditingControl.Text = oEdit.Item2;
+                    grdRespondents.EndEdit();
+                }
+            });
+
+            using (RespondentsDataTable oData = RespondentsDataTable.GetRespondentsDataTable())
+            {
+                Assert.Equal(new[] { "", "60" }, new[] { 1L, 2L }.Select(n => oData.SelectRespondent(n).GetString("Age")));
+            }
+        }
+
+        /// <summary>
         /// A segment "AgeGroup" built on the Segments and Weights tab (Analysis > Segments and Weights' tab)
         /// from the filters Older and Younger is in the reopened study's data with each respondent's group;
         /// one whose filter does not exist gets VerifySegmentVariable's message and is not kept.
