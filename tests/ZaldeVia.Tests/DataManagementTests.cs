@@ -29,7 +29,7 @@ namespace ZaldeVia.Tests
             m_oStudyTests.Dispose();
         }
 
-        private static IEnumerable<Control> All(Control oParent)
+        internal static IEnumerable<Control> All(Control oParent)
         {
             return oParent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
         }
@@ -37,7 +37,7 @@ namespace ZaldeVia.Tests
         /// <summary>
         /// The control after the label strLabel on the dialog's shown tab.
         /// </summary>
-        private static T Field<T>(DataManagementForm oForm, string strLabel) where T : Control
+        internal static T Field<T>(DataManagementForm oForm, string strLabel) where T : Control
         {
             Label oLabel = All(oForm.Controls.OfType<TabControl>().Single().SelectedTab).OfType<Label>().First(l => l.Text == strLabel);
             return (T)oLabel.Parent.Controls[oLabel.Parent.Controls.IndexOf(oLabel) + 1];
@@ -46,7 +46,7 @@ namespace ZaldeVia.Tests
         /// <summary>
         /// Presses the button strText on the dialog's shown tab; returns the texts of the messages shown.
         /// </summary>
-        private static string Press(DataManagementForm oForm, string strText)
+        internal static string Press(DataManagementForm oForm, string strText)
         {
             Button cmdButton = All(oForm.Controls.OfType<TabControl>().Single().SelectedTab).OfType<Button>().First(b => b.Text == strText);
             return AnalysisRunTests.CloseMessages(cmdButton.PerformClick, f => f == oForm);
@@ -176,6 +176,31 @@ namespace ZaldeVia.Tests
             {
                 Assert.Equal(new[] { 1L, 2L, 4L }, oData.RespondentNumbers.OrderBy(n => n));
                 Assert.Equal("50", oData.SelectRespondent(2).GetString("Age"));
+            }
+        }
+
+        /// <summary>
+        /// On the Respondents tab respondent 1's age is typed away (the cell edited to nothing) and then
+        /// respondent 2's typed as 60: the data holds both.
+        /// </summary>
+        [Fact]
+        public void AgesTypedOnRespondentsTabAreKept()
+        {
+            Dialog(5, oForm =>
+            {
+                var grdRespondents = All(oForm).OfType<DataGridView>().Single(g => g.Visible);
+                foreach (var oEdit in new[] { Tuple.Create(0, ""), Tuple.Create(1, "60") })
+                {
+                    grdRespondents.CurrentCell = grdRespondents[grdRespondents.Columns["Age"].Index, oEdit.Item1];
+                    grdRespondents.BeginEdit(true);
+                    grdRespondents.EditingControl.Text = oEdit.Item2;
+                    grdRespondents.EndEdit();
+                }
+            });
+
+            using (RespondentsDataTable oData = RespondentsDataTable.GetRespondentsDataTable())
+            {
+                Assert.Equal(new[] { "", "60" }, new[] { 1L, 2L }.Select(n => oData.SelectRespondent(n).GetString("Age")));
             }
         }
 
