@@ -288,6 +288,13 @@ namespace BRASATEC.ZaldeVia
             {
                 return;
             }
+            // A grid has a variable for each member of its list along VariableDir, which the list's messages keep in step.
+            var oGrid = oCopy as CGridQuestion;
+            CPredefinedList oVarList = oGrid == null ? null : Study.ListManager.GetParentListByName(oGrid.VariableDir == EGridDirection.Enum.ROWS ? oGrid.RowListName : oGrid.ColListName);
+            if (oVarList != null)
+            {
+                oGrid.Variables.ChangeList(oVarList.Count);
+            }
             Study.QuestionManager[lIdx] = oCopy;
             FillList(lIdx);
         }

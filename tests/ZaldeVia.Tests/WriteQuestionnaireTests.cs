@@ -62,5 +62,43 @@ namespace ZaldeVia.Tests
             Assert.True(oLoaded.StudyVerify(out CVerifyResultCollection oResults));
             Assert.DoesNotContain(oResults, r => r.ErrorMessage.Contains("name") || r.ErrorMessage.Contains("age break"));
         }
+
+        /// <summary>
+        /// A Grid question given its row list in the editor gets a variable for each of the list's members, so
+        /// that moving a member on the Lists screen (its MOVE_LIST_ITEMS_UP message) moves the grid's variables.
+        /// </summary>
+        [Fact]
+        public void GridEditedWithARowListHasAVariableForEachMember()
+        {
+            var oStudy = NewStudy(Path.Combine(m_strDir, "grid.brasatec"));
+            var oColors = new CPredefinedList("Colors");
+            foreach (string strColor in new[] { "Red", "Green", "Blue" })
+            {
+                oColors.Add(new CListItem { Text = strColor });
+            }
+            oStudy.ListManager.Add(oColors);
+            EventHandler oEdit = (s, e) =>
+            {
+                Form dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "Grid Question - Grid1");
+                if (dlg != null)
+                {
+                    ((CGridQuestion)dlg.Controls.OfType<PropertyGrid>().First().SelectedObject).RowListName = "Colors";
+                    ((Button)Find(dlg, "OK")).PerformClick();
+                }
+            };
+            using (var frm = new frmWriteQuest { Study = oStudy })
+            {
+                frm.Show();
+                ((ComboBox)Find(frm, "cboAdd")).SelectedItem = "Grid";
+                ((Button)Find(frm, "Add")).PerformClick();
+                Application.Idle += oEdit;
+                ((Button)Find(frm, "Edit...")).PerformClick();
+                Application.Idle -= oEdit;
+                frm.Close();
+            }
+            var oGrid = (CGridQuestion)oStudy.QuestionManager.Single(q => q.Name == "Grid1");
+            Assert.Equal(3, oGrid.Variables.Count);
+            CGlobalVariables.Singleton.EventManager.InitiateActionMessage(EEventMessage.Enum.MOVE_LIST_ITEMS_UP, "", "Colors", new System.Collections.Generic.List<int> { 1 });
+        }
     }
 }
