@@ -108,5 +108,26 @@ namespace ZaldeVia.Tests
             Assert.Contains("Success", strLog);
             Assert.Equal(12, File.ReadAllLines(Path.Combine(oStudy.Path, "All", "acbc", "acbc.cho")).Count(l => !l.StartsWith(" ") && l.Split(' ').Length == 5));
         }
+
+        /// <summary>
+        /// ACBC Counts on the ACBC sample: its Level Frequencies sheet lists each of the twelve respondents' level counts.
+        /// </summary>
+        [Fact]
+        public void AcbcSampleCountsReportHasLevelFrequencies()
+        {
+            GlobalMethods.CopyFolder(new DirectoryInfo(Directory.GetDirectories(Path.Combine(CGlobalVariables.Singleton.ApplicationPath, "Samples")).Single()), new DirectoryInfo(m_strDir), true);
+            CStudy oStudy = new CStudy();
+            oStudy.Setup(EStudyMode.Enum.NORMAL);
+            oStudy.Register();
+            CGlobalVariables.Singleton.Study = oStudy;
+            oStudy.OpenStudy(Directory.GetFiles(m_strDir, "acbc.brasatec", SearchOption.AllDirectories).Single());
+            AnalysisRunTests.Run(new CAcbcCountsReport(), EAnalysisSettings.Enum.ACBC_COUNTS_REPORT, "Compute", oStudy.AcbcManager, oStudy.AcbcManager);
+            oStudy.TearDown();
+            using (var oStream = File.OpenRead(Path.Combine(oStudy.Path, "ACBC_counts", "ACBC_counts_report.xlsx")))
+            {
+                var oSheet = new NPOI.XSSF.UserModel.XSSFWorkbook(oStream).GetSheet("Level Frequencies");
+                Assert.Equal(Enumerable.Range(1, 12).Select(i => i.ToString()), Enumerable.Range(3, 12).Select(r => AnalysisRunTests.Cell(oSheet, r, 0)).OrderBy(int.Parse));
+            }
+        }
     }
 }
