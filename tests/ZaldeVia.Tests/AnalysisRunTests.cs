@@ -125,7 +125,10 @@ namespace ZaldeVia.Tests
                     {
                         if (oForm is dlgAnalysisResults)
                         {
-                            oForm.Close();
+                            if (!fKeep(oForm))
+                            {
+                                oForm.Close();
+                            }
                         }
                         else if (oForm is Report2Form)
                         {
@@ -148,7 +151,7 @@ namespace ZaldeVia.Tests
         /// <summary>
         /// Opens the analysis dialog as HandleAnalysisClick does, presses Compute and closes the
         /// results window and any message the analysis shows; returns the texts of the messages.
-        /// fKeep may take over a modal window the analysis opens (returning true).
+        /// fKeep may take over a modal window or the results window the analysis opens (returning true).
         /// </summary>
         internal static string Run(IAnalyzer oAnalyzer, EAnalysisSettings.Enum enumSettingsUI, string strComputeCaption,
             IExerciseManager oExMgr = null, IAnaManager oAnaMgr = null, Func<Form, bool> fKeep = null)

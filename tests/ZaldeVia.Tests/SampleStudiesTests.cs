@@ -115,12 +115,7 @@ namespace ZaldeVia.Tests
         [Fact]
         public void AcbcSampleCountsReportHasLevelFrequencies()
         {
-            GlobalMethods.CopyFolder(new DirectoryInfo(Directory.GetDirectories(Path.Combine(CGlobalVariables.Singleton.ApplicationPath, "Samples")).Single()), new DirectoryInfo(m_strDir), true);
-            CStudy oStudy = new CStudy();
-            oStudy.Setup(EStudyMode.Enum.NORMAL);
-            oStudy.Register();
-            CGlobalVariables.Singleton.Study = oStudy;
-            oStudy.OpenStudy(Directory.GetFiles(m_strDir, "acbc.brasatec", SearchOption.AllDirectories).Single());
+            CStudy oStudy = OpenAcbcSample();
             AnalysisRunTests.Run(new CAcbcCountsReport(), EAnalysisSettings.Enum.ACBC_COUNTS_REPORT, "Compute", oStudy.AcbcManager, oStudy.AcbcManager);
             oStudy.TearDown();
             using (var oStream = File.OpenRead(Path.Combine(oStudy.Path, "ACBC_counts", "ACBC_counts_report.xlsx")))
@@ -128,6 +123,43 @@ namespace ZaldeVia.Tests
                 var oSheet = new NPOI.XSSF.UserModel.XSSFWorkbook(oStream).GetSheet("Level Frequencies");
                 Assert.Equal(Enumerable.Range(1, 12).Select(i => i.ToString()), Enumerable.Range(3, 12).Select(r => AnalysisRunTests.Cell(oSheet, r, 0)).OrderBy(int.Parse));
             }
+        }
+
+        /// <summary>
+        /// ACBC Counts' results window shows a tab for each sheet of its report: a click on the second tab makes that sheet active.
+        /// </summary>
+        [Fact]
+        public void AcbcCountsResultsSecondTabShowsSecondSheet()
+        {
+            CStudy oStudy = OpenAcbcSample();
+            int iActive = -1;
+            AnalysisRunTests.Run(new CAcbcCountsReport(), EAnalysisSettings.Enum.ACBC_COUNTS_REPORT, "Compute", oStudy.AcbcManager, oStudy.AcbcManager, f =>
+            {
+                FarPoint.Win.Spread.FpSpread oGrid = (f as dlgAnalysisResults)?.fpGrid;
+                if (oGrid == null)
+                {
+                    return false;
+                }
+                // Just past the first tab (its name and margins) along the bottom edge.
+                var oClick = new MouseEventArgs(MouseButtons.Left, 1, TextRenderer.MeasureText(oGrid.Sheets[0].SheetName, oGrid.Font).Width + 24, oGrid.ClientSize.Height - 4, 0);
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(oGrid, new object[] { oClick });
+                iActive = oGrid.ActiveSheetIndex;
+                f.Close();
+                return true;
+            });
+            oStudy.TearDown();
+            Assert.Equal(1, iActive);
+        }
+
+        private CStudy OpenAcbcSample()
+        {
+            GlobalMethods.CopyFolder(new DirectoryInfo(Directory.GetDirectories(Path.Combine(CGlobalVariables.Singleton.ApplicationPath, "Samples")).Single()), new DirectoryInfo(m_strDir), true);
+            CStudy oStudy = new CStudy();
+            oStudy.Setup(EStudyMode.Enum.NORMAL);
+            oStudy.Register();
+            CGlobalVariables.Singleton.Study = oStudy;
+            oStudy.OpenStudy(Directory.GetFiles(m_strDir, "acbc.brasatec", SearchOption.AllDirectories).Single());
+            return oStudy;
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for FarPoint.Win.Spread.FpSpread (FarPoint Spread for WinForms): the grid control. It holds the
 // sheets, paints the active one (headers, cells with their styles, spans, borders and the selection),
+// shows a tab for each sheet along its bottom when it holds more than one (a click makes that sheet active),
 // lets the user move about, select and edit cells with each cell type's editor, and saves its sheets to an
 // Excel workbook.
 using System;
@@ -117,6 +118,7 @@ namespace FarPoint.Win.Spread
 
     private void OnSheetsChanged()
     {
+      PerformLayout();
       foreach (SheetView oSheet in EnumerateSheets())
       {
         oSheet.Changed -= OnSheetChanged;
@@ -142,6 +144,23 @@ namespace FarPoint.Win.Spread
     }
 
     // ---- layout ----
+
+    private int TabsHeight => Sheets.Count > 1 ? Font.Height + 8 : 0;
+
+    // The sheet tabs take a strip along the bottom, under the scroll bars.
+    public override Rectangle DisplayRectangle => new Rectangle(0, 0, ClientSize.Width, ClientSize.Height - TabsHeight);
+
+    private Rectangle TabBounds(int i)
+    {
+      int x = 0;
+      for (int j = 0; j < i; j++)
+      {
+        x += TabWidth(j);
+      }
+      return new Rectangle(x, ClientSize.Height - TabsHeight, TabWidth(i), TabsHeight);
+    }
+
+    private int TabWidth(int i) => TextRenderer.MeasureText(Sheets[i].SheetName ?? "", Font).Width + 16;
 
     private int HeaderWidth(SheetView oSheet) => oSheet.RowHeaderVisible ? (int)oSheet.RowHeader.Width : 0;
 
@@ -253,6 +272,7 @@ namespace FarPoint.Win.Spread
       {
         return;
       }
+      int iHeight = ClientSize.Height - TabsHeight;
       m_oVScroll.Maximum = Math.Max(0, oSheet.RowCount - 1);
       m_oHScroll.Maximum = Math.Max(0, oSheet.ColumnCount - 1);
       // The scroll bars show only as needed: when the sheet does not fit.
@@ -262,14 +282,14 @@ namespace FarPoint.Win.Spread
         iAllWidth += ColumnWidth(oSheet, c);
       }
       int iAllHeight = HeaderHeight(oSheet);
-      for (int r = 0; r < oSheet.RowCount && iAllHeight <= ClientSize.Height; r++)
+      for (int r = 0; r < oSheet.RowCount && iAllHeight <= iHeight; r++)
       {
         iAllHeight += RowHeight(oSheet, r);
       }
       m_oHScroll.Visible = iAllWidth > ClientSize.Width || m_oHScroll.Value > 0;
-      m_oVScroll.Visible = iAllHeight > ClientSize.Height || m_oVScroll.Value > 0;
+      m_oVScroll.Visible = iAllHeight > iHeight || m_oVScroll.Value > 0;
       int iRight = ClientSize.Width - (m_oVScroll.Visible ? m_oVScroll.Width : 0);
-      int iBottom = ClientSize.Height - (m_oHScroll.Visible ? m_oHScroll.Height : 0);
+      int iBottom = iHeight - (m_oHScroll.Visible ? m_oHScroll.Height : 0);
       int iLastRow = m_oVScroll.Value;
       for (int y = RowTop(oSheet, iLastRow); iLastRow < oSheet.RowCount && y < iBottom; iLastRow++)
       {
@@ -298,6 +318,23 @@ namespace FarPoint.Win.Spread
         }
       }
       PaintHeaders(g, oSheet, iLastRow, iLastCol);
+      PaintTabs(g);
+    }
+
+    private void PaintTabs(Graphics g)
+    {
+      if (TabsHeight == 0)
+      {
+        return;
+      }
+      g.FillRectangle(SystemBrushes.Control, 0, ClientSize.Height - TabsHeight, ClientSize.Width, TabsHeight);
+      for (int i = 0; i < Sheets.Count; i++)
+      {
+        Rectangle rc = TabBounds(i);
+        g.FillRectangle(i == ActiveSheetIndex ? SystemBrushes.Window : SystemBrushes.Control, rc);
+        g.DrawRectangle(SystemPens.ControlDark, rc.X, rc.Y, rc.Width - 1, rc.Height - 1);
+        TextRenderer.DrawText(g, Sheets[i].SheetName, Font, rc, SystemColors.ControlText, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+      }
     }
 
     private void PaintOneCell(Graphics g, SheetView oSheet, int r, int c, Rectangle rc, Pen oGridPen)
@@ -439,6 +476,17 @@ namespace FarPoint.Win.Spread
     {
       base.OnMouseDown(e);
       Focus();
+      if (e.Y >= ClientSize.Height - TabsHeight)
+      {
+        for (int i = 0; i < Sheets.Count; i++)
+        {
+          if (TabBounds(i).Contains(e.Location))
+          {
+            ActiveSheetIndex = i;
+          }
+        }
+        return;
+      }
       int r, c;
       if (e.Button == MouseButtons.Left && HitTest(e.Location, out r, out c) && MoveActiveCell(r, c))
       {
