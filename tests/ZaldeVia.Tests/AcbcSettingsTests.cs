@@ -8,16 +8,6 @@ namespace ZaldeVia.Tests
 {
     public class AcbcSettingsTests : StudyFolderTests
     {
-        private static CStudy OpenStudy(string strFile)
-        {
-            var oStudy = new CStudy();
-            oStudy.Setup(EStudyMode.Enum.NORMAL);
-            oStudy.Register();
-            CGlobalVariables.Singleton.Study = oStudy;
-            oStudy.OpenStudy(strFile);
-            return oStudy;
-        }
-
         private static T[] Find<T>(Control oParent)
         {
             return oParent.Controls.OfType<T>().Concat(oParent.Controls.Cast<Control>().SelectMany(Find<T>)).ToArray();

@@ -61,11 +61,7 @@ namespace ZaldeVia.Tests
             Assert.Equal(6, astrFiles.Length);
             foreach (string strFile in astrFiles)
             {
-                var oStudy = new CStudy();
-                oStudy.Setup(EStudyMode.Enum.NORMAL);
-                oStudy.Register();
-                CGlobalVariables.Singleton.Study = oStudy;
-                oStudy.OpenStudy(strFile);
+                CStudy oStudy = OpenStudy(strFile);
                 Assert.True(oStudy.StudyVerify(out CVerifyResultCollection oResults));
                 Assert.Empty(oResults.Where(r => r.ErrorLevel == 2).Select(r => r.ErrorMessage));
                 oStudy.TearDown();
@@ -79,13 +75,7 @@ namespace ZaldeVia.Tests
         [Fact]
         public void AcbcSampleChoExportHoldsItsRespondents()
         {
-            string strShipped = Directory.GetDirectories(Path.Combine(CGlobalVariables.Singleton.ApplicationPath, "Samples")).Single();
-            GlobalMethods.CopyFolder(new DirectoryInfo(strShipped), new DirectoryInfo(m_strDir), true);
-            var oStudy = new CStudy();
-            oStudy.Setup(EStudyMode.Enum.NORMAL);
-            oStudy.Register();
-            CGlobalVariables.Singleton.Study = oStudy;
-            oStudy.OpenStudy(Directory.GetFiles(m_strDir, "acbc.brasatec", SearchOption.AllDirectories).Single());
+            CStudy oStudy = OpenAcbcSample();
             string strLog;
             using (var oForm = new DataManagementForm { SelectedTab = 4 })
             {
@@ -154,12 +144,7 @@ namespace ZaldeVia.Tests
         private CStudy OpenAcbcSample()
         {
             GlobalMethods.CopyFolder(new DirectoryInfo(Directory.GetDirectories(Path.Combine(CGlobalVariables.Singleton.ApplicationPath, "Samples")).Single()), new DirectoryInfo(m_strDir), true);
-            CStudy oStudy = new CStudy();
-            oStudy.Setup(EStudyMode.Enum.NORMAL);
-            oStudy.Register();
-            CGlobalVariables.Singleton.Study = oStudy;
-            oStudy.OpenStudy(Directory.GetFiles(m_strDir, "acbc.brasatec", SearchOption.AllDirectories).Single());
-            return oStudy;
+            return OpenStudy(Directory.GetFiles(m_strDir, "acbc.brasatec", SearchOption.AllDirectories).Single());
         }
     }
 }

@@ -38,5 +38,18 @@ namespace ZaldeVia.Tests
             oStudy.NewStudy(strFile);
             return oStudy;
         }
+
+        /// <summary>
+        /// As frmZaldeVia.OpenStudy: a study set up, registered and read from its file.
+        /// </summary>
+        protected static CStudy OpenStudy(string strFile)
+        {
+            var oStudy = new CStudy();
+            oStudy.Setup(EStudyMode.Enum.NORMAL);
+            oStudy.Register();
+            CGlobalVariables.Singleton.Study = oStudy;
+            oStudy.OpenStudy(strFile);
+            return oStudy;
+        }
     }
 }
