@@ -306,13 +306,12 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
-        /// The ACBC exercise "cars" on the attribute list Brand (A/B), Color (Red/Blue) and one
-        /// respondent's BYO concept and two choice tasks.
+        /// The predefined lists "carattributes" (Brand, Color) and aLevelLists (each its name, then its items) in the
+        /// study, and a new ACBC exercise "cars" with an attribute in BYO on each level list.
         /// </summary>
-        internal static void AddCarsExercise(CStudy oStudy)
+        internal static CAcbcExercise NewCarsExercise(CStudy oStudy, params string[][] aLevelLists)
         {
-            string[][] aLists = { new[] { "carattributes", "Brand", "Color" }, new[] { "brands", "A", "B" }, new[] { "colors", "Red", "Blue" } };
-            foreach (string[] astrList in aLists)
+            foreach (string[] astrList in new[] { new[] { "carattributes", "Brand", "Color" } }.Concat(aLevelLists))
             {
                 var oList = new CPredefinedList(astrList[0]);
                 foreach (string strItem in astrList.Skip(1))
@@ -323,8 +322,20 @@ namespace ZaldeVia.Tests
             }
             var oExercise = new CAcbcExercise { Name = "cars", ExerciseId = oStudy.AcbcManager.GetNextExerciseId() };
             oExercise.AttributeListManager.AttributeListName = "carattributes";
-            oExercise.AttributeListManager.Attributes.Add(new CAcbcAttribute { LevelListName = "brands", IncludeInByo = true });
-            oExercise.AttributeListManager.Attributes.Add(new CAcbcAttribute { LevelListName = "colors", IncludeInByo = true });
+            foreach (string[] astrList in aLevelLists)
+            {
+                oExercise.AttributeListManager.Attributes.Add(new CAcbcAttribute { LevelListName = astrList[0], IncludeInByo = true });
+            }
+            return oExercise;
+        }
+
+        /// <summary>
+        /// The ACBC exercise "cars" on the attribute list Brand (A/B), Color (Red/Blue) and one
+        /// respondent's BYO concept and two choice tasks.
+        /// </summary>
+        internal static void AddCarsExercise(CStudy oStudy)
+        {
+            CAcbcExercise oExercise = NewCarsExercise(oStudy, new[] { "brands", "A", "B" }, new[] { "colors", "Red", "Blue" });
             string strError = "";
             oStudy.NameManager.AddNameNoVerify(oExercise.Name, ENameType.Enum.EXERCISE, ref strError);
             oStudy.AcbcManager.Add(oExercise);

@@ -122,19 +122,7 @@ namespace ZaldeVia.Tests
             m_oStudy.MaxDiffManager.SetQuestions("fruit", 4, m_oStudy.QuestionManager.Count);
             new CMaxDiffDesigner().WriteDesignFile(Path.Combine(m_oStudy.Path, m_oStudy.Name + oMaxDiff.DesignFileNameSuffix), oMaxDiff, 4);
 
-            foreach (string[] astrList in new[] { new[] { "carattributes", "Brand", "Color" }, new[] { "brands", "A", "B" }, new[] { "colors", "Red", "Blue" } })
-            {
-                var oList = new CPredefinedList(astrList[0]);
-                foreach (string strItem in astrList.Skip(1))
-                {
-                    oList.Add(new CListItem { Text = strItem });
-                }
-                m_oStudy.ListManager.Add(oList);
-            }
-            var oAcbc = new CAcbcExercise { Name = "cars", ExerciseId = m_oStudy.AcbcManager.GetNextExerciseId() };
-            oAcbc.AttributeListManager.AttributeListName = "carattributes";
-            oAcbc.AttributeListManager.Attributes.Add(new CAcbcAttribute { LevelListName = "brands", IncludeInByo = true });
-            oAcbc.AttributeListManager.Attributes.Add(new CAcbcAttribute { LevelListName = "colors", IncludeInByo = true });
+            CAcbcExercise oAcbc = AnalysisRunTests.NewCarsExercise(m_oStudy, new[] { "brands", "A", "B" }, new[] { "colors", "Red", "Blue" });
             m_oStudy.NameManager.AddNameNoVerify(oAcbc.Name, ENameType.Enum.EXERCISE, ref strError);
             m_oStudy.AcbcManager.Add(oAcbc);
             m_oStudy.AcbcManager.UpdateQuestionList(oAcbc, m_oStudy.QuestionManager.Count);
@@ -160,20 +148,10 @@ namespace ZaldeVia.Tests
         [Fact]
         public void AcbcTestDesignReportsOnItsTestRespondents()
         {
-            foreach (string[] astrList in new[] { new[] { "carattributes", "Brand", "Color" }, new[] { "brands", "A", "B", "C" }, new[] { "colors", "Red", "Blue", "Green" } })
+            CAcbcExercise oAcbc = AnalysisRunTests.NewCarsExercise(m_oStudy, new[] { "brands", "A", "B", "C" }, new[] { "colors", "Red", "Blue", "Green" });
+            foreach (CAcbcAttribute oAttribute in oAcbc.AttributeListManager.Attributes)
             {
-                var oList = new CPredefinedList(astrList[0]);
-                foreach (string strItem in astrList.Skip(1))
-                {
-                    oList.Add(new CListItem { Text = strItem });
-                }
-                m_oStudy.ListManager.Add(oList);
-            }
-            var oAcbc = new CAcbcExercise { Name = "cars", ExerciseId = m_oStudy.AcbcManager.GetNextExerciseId() };
-            oAcbc.AttributeListManager.AttributeListName = "carattributes";
-            foreach (string strLevels in new[] { "brands", "colors" })
-            {
-                oAcbc.AttributeListManager.Attributes.Add(new CAcbcAttribute { LevelListName = strLevels, IncludeInByo = true, LevelPrices = new List<string> { "0", "0", "0" } });
+                oAttribute.LevelPrices = new List<string> { "0", "0", "0" };
             }
             oAcbc.DesignParams.MaxAttsToVary = 2;
             oAcbc.DesignParams.IncludeBYOInTournament = false;
