@@ -191,13 +191,14 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Sends the survey written into strLocal to the account's FTP server: its scripts into the account's
-        /// cgi-bin folder (below strRemotePath, the study's folder), its admin folder into the admin folder and
-        /// the files of strGraphics into the graphics folder (both below the cgi-bin folder), each folder made
-        /// with its permissions. Returns the number of files sent.
+        /// Sends the survey written into strLocal to the account's FTP server: its scripts, with STUDY_path.cgi
+        /// naming the account's admin folder for them, into the account's cgi-bin folder (below strRemotePath, the
+        /// study's folder), its admin folder into the admin folder and the files of strGraphics into the graphics
+        /// folder (both below the cgi-bin folder), each folder made with its permissions. Returns the number of files sent.
         /// </summary>
         public static int Upload(CRemoteAccount oAccount, string strLocal, string strGraphics, string strRemotePath)
         {
+            File.WriteAllText(Path.Combine(strLocal, CGlobalVariables.Singleton.Study.Name + ZaldeViaConstants.FS_PATH_FILE), oAccount.AdminPath);
             CFTPConfiguration oFtp = oAccount.FTP;
             var oStudy = new Uri("ftp://" + oFtp.HostName + (oFtp.Port != "" ? ":" + oFtp.Port : "") + "/" + strRemotePath.Trim('/') + "/");
             Uri oCgiBin = RemoteFolder(oStudy, oAccount.CgiBinPath);
@@ -209,11 +210,12 @@ namespace BRASATEC.ZaldeVia
 
         /// <summary>
         /// Writes into the local folder strFolder (the study's folder) what Upload sends, in the same layout: the
-        /// scripts into the account's cgi-bin folder, the admin folder into the admin folder and the files of
-        /// strGraphics into the graphics folder.
+        /// scripts and STUDY_path.cgi into the account's cgi-bin folder, the admin folder into the admin folder and
+        /// the files of strGraphics into the graphics folder.
         /// </summary>
         public static void WriteFolder(CRemoteAccount oAccount, string strLocal, string strGraphics, string strFolder)
         {
+            File.WriteAllText(Path.Combine(strLocal, CGlobalVariables.Singleton.Study.Name + ZaldeViaConstants.FS_PATH_FILE), oAccount.AdminPath);
             Uri oCgiBin = RemoteFolder(new Uri(strFolder.TrimEnd('/', '\\') + "/"), oAccount.CgiBinPath);
             GlobalMethods.CopyFolder(new DirectoryInfo(strLocal), new DirectoryInfo(oCgiBin.LocalPath), false);
             GlobalMethods.CopyFolder(new DirectoryInfo(Path.Combine(strLocal, "admin")), new DirectoryInfo(RemoteFolder(oCgiBin, oAccount.AdminPath).LocalPath), true);

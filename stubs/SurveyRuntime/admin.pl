@@ -13,7 +13,11 @@ use DBI;
 use DBD::SQLite;
 use File::Basename qw(dirname);
 
-my $admin = dirname($ENV{SCRIPT_FILENAME} || $0) . '/admin';
+# The admin folder is the one STUDY_path.cgi beside the script names from it (an upload's, as ../admin/),
+# else admin/ beside the script (the local test copy).
+my $dir = dirname($ENV{SCRIPT_FILENAME} || $0);
+my ($path) = map { open my $fh, '<', $_ or die "$_: $!\n"; scalar(<$fh>) // '' } glob("$dir/*_path.cgi");
+my $admin = "$dir/" . (defined $path ? $path =~ s{/?\s*$}{}r : 'admin');
 my ($qst) = glob("$admin/*_qst.cgi");
 die "No questionnaire (*_qst.cgi) in $admin\n" unless $qst;
 open my $fh, '<:raw', $qst or die "$qst: $!\n";

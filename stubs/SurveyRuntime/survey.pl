@@ -1,6 +1,6 @@
 #!/usr/bin/perl
 # Stands in for the survey runtime that a published survey runs on its web server (the survey's CGI
-# script). It reads the questionnaire the program writes (admin/STUDY_qst.cgi beside it, CQstWriter's
+# script). It reads the questionnaire the program writes (STUDY_qst.cgi in its admin folder, CQstWriter's
 # format, with the list names in admin/STUDY_lists.txt), serves each page's questions as an HTML
 # form whose fields carry the names the program's data generator answers (CDataGeneratorResponder),
 # describes the page's data fields for it in a <script id="zv_fields"> block, and stores the answers in admin/STUDY.sqlite, table STUDY_data1 (one
@@ -41,7 +41,11 @@ my %TYPE = (1 => 'start', 2 => 'select', 3 => 'numeric', 4 => 'openend', 5 => 't
     14 => 'acarat', 15 => 'acaimp', 16 => 'acapar', 17 => 'acacal',
     19 => 'cbc', 20 => 'cbc', 21 => 'cva', 22 => 'maxdiff', 23 => 'acbcbyo', 24 => 'acbcscreener', 25 => 'acbcunacceptables', 26 => 'acbcmusthave', 27 => 'acbcchoicetask');
 
-my $admin = dirname($ENV{SCRIPT_FILENAME} || $0) . '/admin';
+# The admin folder is the one STUDY_path.cgi beside the script names from it (an upload's, as ../admin/),
+# else admin/ beside the script (the local test copy).
+my $dir = dirname($ENV{SCRIPT_FILENAME} || $0);
+my ($path) = map { open my $fh, '<', $_ or die "$_: $!\n"; scalar(<$fh>) // '' } glob("$dir/*_path.cgi");
+my $admin = "$dir/" . (defined $path ? $path =~ s{/?\s*$}{}r : 'admin');
 my ($qst) = glob("$admin/*_qst.cgi");
 die "No questionnaire (*_qst.cgi) in $admin\n" unless $qst;
 

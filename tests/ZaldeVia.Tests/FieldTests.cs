@@ -86,13 +86,14 @@ namespace ZaldeVia.Tests
 
         /// <summary>
         /// Web Server Management's upload of a new account's survey to a nested study folder makes each
-        /// folder of its path and sends the scripts, the admin files and the graphics into the account's
-        /// folders, with the folders' permissions set.
+        /// folder of its path and sends the scripts (with STUDY_path.cgi naming the admin folder), the admin
+        /// files and the graphics into the account's folders, with the folders' permissions set.
         /// </summary>
         [Fact]
         public void UploadPutsTheFilesInTheAccountsFoldersWithTheirPermissions()
         {
             var oServer = new FtpServer();
+            NewStudy("s");
             string strLocal = Path.Combine(m_strDir, "upload");
             Directory.CreateDirectory(Path.Combine(strLocal, "admin"));
             File.WriteAllText(Path.Combine(strLocal, "survey.pl"), "script");
@@ -107,13 +108,14 @@ namespace ZaldeVia.Tests
                 GraphicsPath = ZaldeViaConstants.g_strDefaultPerlGraphicsPath
             };
 
-            Assert.Equal(3, WebUploadForm.Upload(oAccount, strLocal, Path.Combine(m_strDir, "graphics"), "surveys/s"));
+            Assert.Equal(4, WebUploadForm.Upload(oAccount, strLocal, Path.Combine(m_strDir, "graphics"), "surveys/s"));
 
             Assert.Equal("707", oServer.Entries["/surveys/s"]);
             Assert.Equal("701", oServer.Entries["/surveys/s/cgi-bin"]);
             Assert.Equal("703", oServer.Entries["/surveys/s/admin"]);
             Assert.Equal("707", oServer.Entries["/surveys/s/graphics"]);
             Assert.Equal("script", oServer.Entries["/surveys/s/cgi-bin/survey.pl"]);
+            Assert.Equal("../admin/", oServer.Entries["/surveys/s/cgi-bin/s_path.cgi"]);
             Assert.Equal("qst", oServer.Entries["/surveys/s/admin/s_qst.cgi"]);
             Assert.Equal("gif", oServer.Entries["/surveys/s/graphics/logo.gif"]);
         }
@@ -181,8 +183,9 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
-        /// Field > Generate Data answers the survey the local web server serves at the settings' Url with the
-        /// settings' respondents, and leaves Test > Generate Data's copy alone.
+        /// Field > Generate Data answers the survey as Prepare for Manual Upload wrote it for an account (its admin
+        /// folder not the default), served by the local web server at the settings' Url, with the settings'
+        /// respondents, and leaves Test > Generate Data's copy alone; the admin module there answers too.
         /// </summary>
         [Fact]
         public void FieldGenerateDataAnswersTheSurveyAtItsUrl()
@@ -191,7 +194,8 @@ namespace ZaldeVia.Tests
             string strTestCopy = Path.Combine(Path.GetTempPath(), oStudy.Name);
             Directory.CreateDirectory(strTestCopy);
             File.WriteAllText(Path.Combine(strTestCopy, "kept.txt"), "");
-            GlobalMethods.PrepareTestStudyFolder(null, oStudy, Path.Combine(m_strDir, "web", oStudy.Name));
+            GlobalMethods.PrepareTestStudyFolder(null, oStudy, Path.Combine(m_strDir, "upload"));
+            WebUploadForm.WriteFolder(new CRemoteAccount { AdminPath = "../data/admin/", CgiBinPath = "cgi-bin/", GraphicsPath = "../graphics/" }, Path.Combine(m_strDir, "upload"), Path.Combine(oStudy.Path, "graphics"), Path.Combine(m_strDir, "web", oStudy.Name));
             CFormsSettings oSettings = CGlobalVariables.Singleton.FormSettings;
             oSettings.Load();
             int lOldPort = oSettings.GetSetting("BRASATEC_Web_Settings.LocalWebPort", ZaldeViaConstants.g_lDefaultLocalWebPortNumber);
@@ -203,7 +207,7 @@ namespace ZaldeVia.Tests
             {
                 oSettings.SetSetting("BRASATEC_Web_Settings.LocalWebPort", lPort);
                 Assert.True(GlobalMethods.StartApache(Path.Combine(m_strDir, "web")));
-                var oGenerator = new CDataGeneratorSettings { Url = "http://127.0.0.1:" + lPort + "/fieldgen/survey.pl", TotalRespondents = 3, SimultaneousRespondents = 2, StartingRespondentNumber = "1001", UseStartingRespondentNumber = true };
+                var oGenerator = new CDataGeneratorSettings { Url = "http://127.0.0.1:" + lPort + "/fieldgen/cgi-bin/survey.pl", TotalRespondents = 3, SimultaneousRespondents = 2, StartingRespondentNumber = "1001", UseStartingRespondentNumber = true };
                 using (var oForm = new DataGeneratorForm { Remote = true, Settings = oGenerator })
                 {
                     oForm.Show();
@@ -212,13 +216,14 @@ namespace ZaldeVia.Tests
                 }
 
                 var oData = new DataTable();
-                using (var oDatabase = new SQLiteConnection("Data Source=" + Path.Combine(m_strDir, "web", "fieldgen", "admin", "fieldgen.sqlite")))
+                using (var oDatabase = new SQLiteConnection("Data Source=" + Path.Combine(m_strDir, "web", "fieldgen", "data", "admin", "fieldgen.sqlite")))
                 {
                     new SQLiteDataAdapter("SELECT sys_RespStatus, sys_RespNum FROM fieldgen_data1 ORDER BY sys_RespNum", oDatabase).Fill(oData);
                 }
                 Assert.Equal(new long[] { 5, 5, 5 }, oData.Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r[0])));
                 Assert.Equal(new long[] { 1001, 1002, 1003 }, oData.Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r[1])));
                 Assert.True(File.Exists(Path.Combine(strTestCopy, "kept.txt")));
+                Assert.Contains("Respondents: 3", new WebClient().DownloadString("http://127.0.0.1:" + lPort + "/fieldgen/cgi-bin/admin.pl"));
             }
             finally
             {
