@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -92,6 +93,37 @@ namespace ZaldeVia.Tests
                 Assert.True(Find("ctrlPredefinedList").Visible);
                 Assert.Equal("", Outside(Find("ctrlPredefinedList")));
             }
+        }
+
+        /// <summary>
+        /// File > Study Notes: the editor's text box fills the editor (under Mono a multiline TextBox took one
+        /// line's height as its handle was made), and lines typed into it become the study's notes.
+        /// </summary>
+        [Fact]
+        public void StudyNotesEditorTakesTypedLines()
+        {
+            var oStudy = NewStudy(Path.Combine(m_strDir, "notes.brasatec"));
+            Size oEditor = Size.Empty, oBox = Size.Empty;
+            EventHandler oUser = (s, e) =>
+            {
+                Form frmNotes = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "Study Notes");
+                if (frmNotes != null && oBox.IsEmpty)
+                {
+                    TextBox txtNotes = All(frmNotes).OfType<TextBox>().Single();
+                    oEditor = txtNotes.Parent.ClientSize;
+                    oBox = txtNotes.Size;
+                    Type(frmNotes, "ab\rcd");
+                    ((Button)All(frmNotes).First(c => c.Text == "OK")).PerformClick();
+                }
+            };
+            using (var frm = new frmStudy())
+            {
+                Application.Idle += oUser;
+                frm.mnuFileStudyNotes.PerformClick();
+                Application.Idle -= oUser;
+            }
+            Assert.Equal(oEditor, oBox);
+            Assert.Equal("ab\r\ncd", oStudy.StudyNotes);
         }
 
         /// <summary>

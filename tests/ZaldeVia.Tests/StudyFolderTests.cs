@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
 using BRASATEC.ZaldeVia;
 
 namespace ZaldeVia.Tests
@@ -50,6 +51,19 @@ namespace ZaldeVia.Tests
             CGlobalVariables.Singleton.Study = oStudy;
             oStudy.OpenStudy(strFile);
             return oStudy;
+        }
+
+        /// <summary>
+        /// Types strText into the control that has the focus in frm, a WM_CHAR message a character as the
+        /// keyboard sends them.
+        /// </summary>
+        protected static void Type(Form frm, string strText)
+        {
+            foreach (char c in strText)
+            {
+                Message m = Message.Create(frm.ActiveControl.Handle, 0x0102, (IntPtr)c, IntPtr.Zero);
+                frm.ActiveControl.WindowTarget.OnMessage(ref m);
+            }
         }
     }
 }

@@ -109,6 +109,13 @@ namespace ActiproSoftware.SyntaxEditor
         public bool IndicatorMarginVisible { get; set; }
         public SyntaxEditorSplitType SplitType { get; set; }
 
+        /// <summary>Mono's TextBox takes a one-line height as its handle is made; the box fills the editor again.</summary>
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            PerformLayout();
+        }
+
         protected override void OnGotFocus(EventArgs e)
         {
             base.OnGotFocus(e);
