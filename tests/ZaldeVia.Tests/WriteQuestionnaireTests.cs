@@ -23,6 +23,35 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// A question text edited in its larger editor ("..."): HTML typed there stays as typed. The tag list
+        /// that "<" shows requires an exact match, so the "/" of a closing tag does not choose its first entry
+        /// (the comment snippet) for "<".
+        /// </summary>
+        [Fact]
+        public void QuestionTextTypedInItsEditorKeepsItsClosingTag()
+        {
+            var ctlQuestion = new FormattedTextEditor { Label = "Question", FormattedText = new CFormattedText() };
+            EventHandler oUser = (s, e) =>
+            {
+                SyntaxEditorForm dlg = Application.OpenForms.OfType<SyntaxEditorForm>().FirstOrDefault(f => f.Visible);
+                if (dlg != null)
+                {
+                    Type(dlg, "Your <b>age</b>?");
+                    ((Button)Find(dlg, "OK")).PerformClick();
+                }
+            };
+            using (var frm = new Form())
+            {
+                frm.Controls.Add(ctlQuestion);
+                frm.Show();
+                Application.Idle += oUser;
+                ((Button)Find(ctlQuestion, "...")).PerformClick();
+                Application.Idle -= oUser;
+            }
+            Assert.Equal("Your <b>age</b>?", ctlQuestion.FormattedText.Text);
+        }
+
+        /// <summary>
         /// Compose > Write Questionnaire on a new study: questions, two page breaks and a CBC exercise added
         /// through the window's Add list and buttons after the selected row; closing saves, and the study
         /// opened again holds them in order, with page breaks named and nothing wrong with names.

@@ -69,17 +69,20 @@ namespace ActiproSoftware.SyntaxEditor
             m_oList.BringToFront();
         }
 
-        /// <summary>Puts the chosen entry in place of the range the list was shown for, and closes the list.</summary>
-        internal void Complete()
+        /// <summary>
+        /// Puts the chosen entry in place of the range the list was shown for, and closes the list. A typed
+        /// character chooses it only when the text typed is the entry's, if the list requires an exact match.
+        /// </summary>
+        internal void Complete(bool typed = false)
         {
             var item = m_oList.SelectedItem as IntelliPromptMemberListItem;
             Abort();
-            if (item == null)
+            Document document = m_oEditor.Document;
+            int length = Math.Max(m_iLength, m_oEditor.Caret.Offset - m_iStart);
+            if (item == null || typed && RequiresExactMatch && !string.Equals(item.Text, document.Text.Substring(m_iStart, Math.Min(length, document.Text.Length - m_iStart)), StringComparison.OrdinalIgnoreCase))
             {
                 return;
             }
-            Document document = m_oEditor.Document;
-            int length = Math.Max(m_iLength, m_oEditor.Caret.Offset - m_iStart);
             document.DeleteText(DocumentModificationType.AutoReplace, m_iStart, Math.Min(length, document.Text.Length - m_iStart), DocumentModificationOptions.None);
             document.InsertText(DocumentModificationType.AutoReplace, m_iStart, (item.AutoCompletePreText ?? "") + (item.AutoCompletePostText ?? ""));
             m_oEditor.Caret.Offset = m_iStart + (item.AutoCompletePreText ?? "").Length;

@@ -160,7 +160,7 @@ namespace ActiproSoftware.SyntaxEditor
             string typed = e.KeyChar == '\r' ? "\r\n" : e.KeyChar.ToString();
             if (IntelliPrompt.MemberList.Visible && !char.IsLetterOrDigit(e.KeyChar) && e.KeyChar != '_' && !IntelliPrompt.MemberList.AllowedCharacters.Contains(e.KeyChar))
             {
-                IntelliPrompt.MemberList.Complete();
+                IntelliPrompt.MemberList.Complete(e.KeyChar != '\r' && e.KeyChar != '\t');
             }
             SelectedView.ReplaceSelectedText(DocumentModificationType.Typing, typed);
             m_oDocument.Language.RaiseKeyTyped(this, new KeyTypedEventArgs(e.KeyChar, m_eLastKeyData));
