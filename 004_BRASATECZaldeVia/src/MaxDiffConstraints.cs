@@ -129,9 +129,9 @@ namespace BRASATEC.ZaldeVia
         private void InitializeComponent()
         {
             this.lblBetter = new Label { AutoSize = true, Location = new Point(8, 10), Text = "&Preferred item:" };
-            this.cboBetter = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(120, 7), Size = new Size(300, 21) };
+            this.cboBetter = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(130, 7), Size = new Size(290, 21) };
             this.lblWorse = new Label { AutoSize = true, Location = new Point(8, 38), Text = "&Less preferred item:" };
-            this.cboWorse = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(120, 35), Size = new Size(300, 21) };
+            this.cboWorse = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(130, 35), Size = new Size(290, 21) };
             this.cmdAdd = new Button { Location = new Point(345, 63), Size = new Size(75, 23), Text = "&Add" };
             this.cmdAdd.Click += new EventHandler(this.cmdAdd_Click);
             this.lstConstraints = new ListBox { Location = new Point(8, 94), Size = new Size(412, 200), SelectionMode = SelectionMode.MultiExtended };

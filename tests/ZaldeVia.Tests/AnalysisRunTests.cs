@@ -279,7 +279,7 @@ namespace ZaldeVia.Tests
 
         /// <summary>
         /// Each page of each CBC analysis's settings screen has a title in the tree and shows its
-        /// controls, every one inside its parent.
+        /// controls, every one inside its parent and no label over a box (e.g. HB's draws, Logit's convergence limit).
         /// </summary>
         [Fact]
         public void CbcSettingsPagesShowTheirControlsInside()
@@ -298,6 +298,8 @@ namespace ZaldeVia.Tests
                             oProblems.Add(enumSettings + " " + oNode.Name + ": no title or no controls");
                         oProblems.AddRange(All(oNode.Panel).Where(c => c.Visible && !c.Parent.ClientRectangle.Contains(c.Bounds))
                             .Select(c => enumSettings + " " + oNode.Name + ": " + c.GetType().Name + " " + c.Text + " " + c.Bounds + " outside " + c.Parent.ClientRectangle));
+                        oProblems.AddRange(All(oNode.Panel).OfType<Label>().Where(l => l.Visible).SelectMany(l => l.Parent.Controls.Cast<Control>()
+                            .Where(c => c.Visible && !(c is Label) && c.Bounds.IntersectsWith(l.Bounds)).Select(c => enumSettings + " " + oNode.Name + ": " + l.Text + " over " + c.GetType().Name)));
                     }
                     return "Cancel";
                 });
