@@ -33,7 +33,7 @@ namespace BRASATEC.ZaldeVia
             ctlColor = new ColorPicker { Caption = "Color" };
             lblSize = new Label { Text = "Size", AutoSize = true, Margin = new Padding(6, 8, 2, 0) };
             txtSize = new TextBox { Width = 40, Margin = new Padding(0, 4, 6, 0) };
-            cboAlign = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 80, Margin = new Padding(0, 4, 0, 0) };
+            cboAlign = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 64, Margin = new Padding(0, 4, 0, 0) };
             cboAlign.Items.AddRange(EAlign.GetLcrOptions());
 
             pnlFormat = new FlowLayoutPanel { AutoSize = true, WrapContents = false, Dock = DockStyle.Fill };

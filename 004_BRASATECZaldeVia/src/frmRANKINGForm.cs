@@ -802,7 +802,7 @@ namespace BRASATEC.ZaldeVia
             // ctlRespOptFormat
             // 
             this.ctlRespOptFormat.AutoSize = true;
-            this.ctlRespOptFormat.Location = new System.Drawing.Point(24, 24);
+            this.ctlRespOptFormat.Location = new System.Drawing.Point(8, 20);
             this.ctlRespOptFormat.Name = "ctlRespOptFormat";
             this.ctlRespOptFormat.ShowLabel = false;
             this.ctlRespOptFormat.Size = new System.Drawing.Size(33, 33);

@@ -67,6 +67,15 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// The Ranking editor's Response Option Format: the format editor (up to its alignment box) inside its frame.
+        /// </summary>
+        [Fact]
+        public void RankingEditorResponseOptionFormat()
+        {
+            Assert.Equal("", LookAtRankingEditor(frm => Outside(All(frm).First(c => c.Name == "fraRespOptFormat"))));
+        }
+
+        /// <summary>
         /// The Ranking editor's Rename / Advanced / Preview / OK / Cancel below its tabs: under Mono the caption that
         /// its Text (set after ControlBox = false) brings must not take its height from the client area.
         /// </summary>
