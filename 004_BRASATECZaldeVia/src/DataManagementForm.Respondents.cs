@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -23,7 +24,8 @@ namespace BRASATEC.ZaldeVia
             grdRespondents = new DataGridView { Dock = DockStyle.Fill, VirtualMode = true, AllowUserToAddRows = false, AllowUserToDeleteRows = false, SelectionMode = DataGridViewSelectionMode.FullRowSelect };
             // Mono parses an edit with the converter of the cell's value: a number shown as text takes any entry, a blank too.
             grdRespondents.CellValueNeeded += (s, e) => { object oValue = Data.GetValue(e.RowIndex, e.ColumnIndex); e.Value = oValue is bool ? oValue : Convert.ToString(oValue); };
-            grdRespondents.CellValuePushed += (s, e) => Data.SetValue(e.RowIndex, e.ColumnIndex, e.Value);
+            // Typed text is taken as the column's type: what is no such value is refused as the grid's DataError.
+            grdRespondents.CellValuePushed += (s, e) => Data.SetValue(e.RowIndex, e.ColumnIndex, e.Value is string strText && strText != "" ? TypeDescriptor.GetConverter(Data.Schema.Columns[e.ColumnIndex].DataType).ConvertFrom(strText) : e.Value);
             var oButtons = NewButtons(NewButton("Delete", (s, e) => DeleteRespondents()));
             oButtons.Dock = DockStyle.Bottom;
             tabRespondents.Controls.Add(grdRespondents);

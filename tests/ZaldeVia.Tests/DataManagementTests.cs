@@ -181,15 +181,18 @@ namespace ZaldeVia.Tests
 
         /// <summary>
         /// On the Respondents tab respondent 1's age is typed away (the cell edited to nothing) and then
-        /// respondent 2's typed as 60: the data holds both.
+        /// respondent 2's typed as 60: the data holds both; respondent 3's typed as "abc" is refused as the
+        /// grid's DataError and stays 45.
         /// </summary>
         [Fact]
         public void AgesTypedOnRespondentsTabAreKept()
         {
+            string strError = null;
             Dialog(5, oForm =>
             {
                 var grdRespondents = All(oForm).OfType<DataGridView>().Single(g => g.Visible);
-                foreach (var oEdit in new[] { Tuple.Create(0, ""), Tuple.Create(1, "60") })
+                grdRespondents.DataError += (s, e) => strError = e.Exception.Message;
+                foreach (var oEdit in new[] { Tuple.Create(0, ""), Tuple.Create(1, "60"), Tuple.Create(2, "abc") })
                 {
                     grdRespondents.CurrentCell = grdRespondents[grdRespondents.Columns["Age"].Index, oEdit.Item1];
                     grdRespondents.BeginEdit(true);
@@ -198,9 +201,10 @@ namespace ZaldeVia.Tests
                 }
             });
 
+            Assert.StartsWith("abc is not a valid value for Int64.", strError);
             using (RespondentsDataTable oData = RespondentsDataTable.GetRespondentsDataTable())
             {
-                Assert.Equal(new[] { "", "60" }, new[] { 1L, 2L }.Select(n => oData.SelectRespondent(n).GetString("Age")));
+                Assert.Equal(new[] { "", "60", "45" }, new[] { 1L, 2L, 3L }.Select(n => oData.SelectRespondent(n).GetString("Age")));
             }
         }
 
