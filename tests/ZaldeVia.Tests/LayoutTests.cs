@@ -9,8 +9,8 @@ using Xunit;
 namespace ZaldeVia.Tests
 {
     /// <summary>
-    /// Screens whose parts lay out their controls with Bottom/Right anchors, opened as the program opens
-    /// them: each part's controls lie inside the part.
+    /// Screens whose parts lay out their controls with Bottom/Right anchors or fixed sizes, opened as the program
+    /// opens them: each part's controls lie inside the part, a report's texts inside their cells.
     /// </summary>
     public class LayoutTests : StudyFolderTests
     {
@@ -101,6 +101,33 @@ namespace ZaldeVia.Tests
                 Assert.True(Find("ctrlPredefinedList").Visible);
                 Assert.Equal("", Outside(Find("ctrlPredefinedList")));
             }
+        }
+
+        /// <summary>
+        /// The Build Report that MaxDiff HB shows before it estimates (on AnalysisRunTests' fruit exercise): each
+        /// label and value fits its column.
+        /// </summary>
+        [Fact]
+        public void MaxDiffHbBuildReportCellsFitTheirColumns()
+        {
+            string strCut = null;
+            using (var oRun = new AnalysisRunTests())
+            {
+                AnalysisRunTests.AddFruitExercise(oRun.Study);
+                AnalysisRunTests.Run(new CMaxDiffScoresHB(), EAnalysisSettings.Enum.MAXDIFF_HB, "Calculate", oRun.Study.MaxDiffManager, oRun.Study.MaxDiffAnaManager, f =>
+                {
+                    var frmReport = f as BuildReport;
+                    if (frmReport != null && strCut == null)
+                    {
+                        var oSheet = frmReport.ReportFPGrid.ActiveSheet;
+                        strCut = string.Join(", ", Enumerable.Range(0, oSheet.RowCount).SelectMany(r => Enumerable.Range(0, oSheet.ColumnCount)
+                            .Where(c => oSheet.GetPreferredCellSize(r, c).Width > oSheet.Columns[c].Width).Select(c => oSheet.Cells[r, c].Text)));
+                        frmReport.CancelButton.PerformClick();
+                    }
+                    return frmReport != null;
+                });
+            }
+            Assert.Equal("", strCut);
         }
 
         /// <summary>

@@ -146,8 +146,8 @@ namespace BRASATEC.Analysis.MaxDiff
 
         private static void WriteRow(IReportGrid grid, string strLabel, object value)
         {
-            grid.Write(strLabel, StringAlignment.Near, FontStyle.Regular, ReportGridCellStyles.None);
-            grid.Write(value, StringAlignment.Far, FontStyle.Regular, ReportGridCellStyles.None);
+            grid.Write(strLabel, StringAlignment.Near, FontStyle.Regular, ReportGridCellStyles.AutoFitWidth);
+            grid.Write(value, StringAlignment.Far, FontStyle.Regular, ReportGridCellStyles.AutoFitWidth);
             grid.LineFeed(1);
         }
 

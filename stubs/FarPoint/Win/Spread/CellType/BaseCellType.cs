@@ -56,7 +56,7 @@ namespace FarPoint.Win.Spread.CellType
     public virtual Size GetPreferredSize(Graphics g, Size size, Appearance appearance, object value, float zoomFactor)
     {
       Font font = appearance != null && appearance.Font != null ? appearance.Font : Control.DefaultFont;
-      Size oText = TextRenderer.MeasureText(g, Format(value), font, new Size(int.MaxValue, int.MaxValue), TextFormatFlags.NoPadding);
+      Size oText = TextRenderer.MeasureText(g, Format(value), font, new Size(int.MaxValue, int.MaxValue), TextFormatFlags.NoPrefix);
       return new Size(oText.Width + 4, oText.Height + 4);
     }
 
