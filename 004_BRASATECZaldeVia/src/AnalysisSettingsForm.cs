@@ -32,20 +32,20 @@ namespace BRASATEC.ZaldeVia
             {
                 Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right,
                 Location = new Point(8, 8),
-                Size = new Size(744, 440),
+                Size = new Size(744, 500),
                 SplitterDistance = 200,
                 FixedPanel = FixedPanel.Panel1
             };
             splSettings.Panel1.Controls.Add(Tree);
             splSettings.Panel2.Controls.Add(Panel);
 
-            cmdHelp = new Button { Text = "Help", Anchor = AnchorStyles.Bottom | AnchorStyles.Left, Location = new Point(8, 456), Size = new Size(80, 25) };
-            cmdReset = new Button { Text = "Reset", Anchor = AnchorStyles.Bottom | AnchorStyles.Left, Location = new Point(94, 456), Size = new Size(80, 25) };
-            cmdOK = new Button { Text = "OK", Anchor = AnchorStyles.Bottom | AnchorStyles.Right, Location = new Point(586, 456), Size = new Size(80, 25) };
-            cmdCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Bottom | AnchorStyles.Right, Location = new Point(672, 456), Size = new Size(80, 25) };
+            cmdHelp = new Button { Text = "Help", Anchor = AnchorStyles.Bottom | AnchorStyles.Left, Location = new Point(8, 516), Size = new Size(80, 25) };
+            cmdReset = new Button { Text = "Reset", Anchor = AnchorStyles.Bottom | AnchorStyles.Left, Location = new Point(94, 516), Size = new Size(80, 25) };
+            cmdOK = new Button { Text = "OK", Anchor = AnchorStyles.Bottom | AnchorStyles.Right, Location = new Point(586, 516), Size = new Size(80, 25) };
+            cmdCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Bottom | AnchorStyles.Right, Location = new Point(672, 516), Size = new Size(80, 25) };
 
             Text = "Analysis Settings";
-            ClientSize = new Size(760, 490);
+            ClientSize = new Size(760, 550);
             MinimizeBox = false;
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;

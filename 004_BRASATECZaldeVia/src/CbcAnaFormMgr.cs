@@ -440,8 +440,10 @@ namespace BRASATEC.ZaldeVia
             {
                 NavigationTreeNode oNode = Form.Tree.AddNode("Weights", "Weights", "", -1, null, -1, null);
                 var oPage = new MultiPanelPage();
-                oPage.Controls.Add(m_oWeightingCtrl);
+                // The page takes the panel's size before the docked control is added, so the
+                // control's anchored grid keeps its place inside it.
                 Form.Panel.Controls.Add(oPage);
+                oPage.Controls.Add(m_oWeightingCtrl);
                 oNode.Panel = oPage;
 
                 oNode.Verify += VerifyWeights;

@@ -160,7 +160,6 @@ namespace BRASATEC.ZaldeVia
             //
             // panelCountsAdvancedSettings
             //
-            this.panelCountsAdvancedSettings.Controls.Add(this.ctlCountsAdvancedSettings);
             this.panelCountsAdvancedSettings.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panelCountsAdvancedSettings.Location = new System.Drawing.Point(0, 0);
             this.panelCountsAdvancedSettings.Name = "panelCountsAdvancedSettings";
@@ -303,7 +302,6 @@ namespace BRASATEC.ZaldeVia
             //
             // panelAttInfo
             //
-            this.panelAttInfo.Controls.Add(this.ctlAttributeView);
             this.panelAttInfo.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panelAttInfo.Location = new System.Drawing.Point(0, 0);
             this.panelAttInfo.Name = "panelAttInfo";
@@ -369,7 +367,6 @@ namespace BRASATEC.ZaldeVia
             //
             // groupLogitSettings
             //
-            this.groupLogitSettings.Controls.Add(this.ctlLogitSettingsView);
             this.groupLogitSettings.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
                         | System.Windows.Forms.AnchorStyles.Right)));
             this.groupLogitSettings.BackColor = System.Drawing.SystemColors.Control;
@@ -388,12 +385,11 @@ namespace BRASATEC.ZaldeVia
             this.ctlLogitSettingsView.Location = new System.Drawing.Point(0, 26);
             this.ctlLogitSettingsView.Margin = new System.Windows.Forms.Padding(0);
             this.ctlLogitSettingsView.Name = "ctlLogitSettingsView";
-            this.ctlLogitSettingsView.Size = new System.Drawing.Size(450, 180);
+            this.ctlLogitSettingsView.Size = new System.Drawing.Size(450, 166);
             this.ctlLogitSettingsView.TabIndex = 1;
             //
             // panelLCSettings
             //
-            this.panelLCSettings.Controls.Add(this.ctlLatentClassSettings);
             this.panelLCSettings.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panelLCSettings.Location = new System.Drawing.Point(0, 0);
             this.panelLCSettings.Name = "panelLCSettings";
@@ -411,7 +407,6 @@ namespace BRASATEC.ZaldeVia
             //
             // panelHBEstimationSettings
             //
-            this.panelHBEstimationSettings.Controls.Add(this.ctlHbEstimationSettings);
             this.panelHBEstimationSettings.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panelHBEstimationSettings.Location = new System.Drawing.Point(0, 0);
             this.panelHBEstimationSettings.Name = "panelHBEstimationSettings";
@@ -429,7 +424,6 @@ namespace BRASATEC.ZaldeVia
             //
             // panelHBAdvancedSettings
             //
-            this.panelHBAdvancedSettings.Controls.Add(this.ctlHBAdvancedSettings);
             this.panelHBAdvancedSettings.AutoScroll = true;
             this.panelHBAdvancedSettings.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panelHBAdvancedSettings.Location = new System.Drawing.Point(0, 0);
@@ -452,7 +446,6 @@ namespace BRASATEC.ZaldeVia
             //
             // panelLCAdvanced
             //
-            this.panelLCAdvanced.Controls.Add(this.ctlLClassAdvancedSettings);
             this.panelLCAdvanced.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panelLCAdvanced.Location = new System.Drawing.Point(0, 0);
             this.panelLCAdvanced.Name = "panelLCAdvanced";
@@ -479,7 +472,6 @@ namespace BRASATEC.ZaldeVia
             //
             // panelCountsBanners
             //
-            this.panelCountsBanners.Controls.Add(this.ctlCountsBanners);
             this.panelCountsBanners.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panelCountsBanners.Location = new System.Drawing.Point(0, 0);
             this.panelCountsBanners.Name = "panelCountsBanners";

@@ -439,7 +439,7 @@ namespace BRASATEC.ZaldeVia
                     node.NavigationUpdate = CountsSettingsNavUpdate;
                     node.PropertyBag.Add("helpid", "cbc_counts_settings");
 
-                    ctlCountsBanners.Initialize(m_oExerciseAna.CountsReportSettings, dctDataInfo);
+                    ctlCountsBanners.Initialize(m_oExerciseAna.CountsReportSettings);
                     node.FireNavigationUpdate();
 
                     // Setup navigation - Advanced

@@ -355,7 +355,7 @@ namespace BRASATEC.ZaldeVia
                 case EAnalysisSettings.Enum.CBC_LATENTCLASS:
                 case EAnalysisSettings.Enum.CBC_HB:
                 case EAnalysisSettings.Enum.CBC_INTERACTION_SEARCH:
-                    return new CbcAnalysisSettingsForm(SettingsUI);
+                    return new AnalysisSettingsForm(new CbcAnaFormMgr(), SettingsUI);
                 case EAnalysisSettings.Enum.ACBC_HB:
                 case EAnalysisSettings.Enum.ACBC_MONOREG:
                 case EAnalysisSettings.Enum.ACBC_NONE_THRESHOLD:

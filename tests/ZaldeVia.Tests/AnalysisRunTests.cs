@@ -246,7 +246,7 @@ namespace ZaldeVia.Tests
         /// Opens the analysis dialog as HandleAnalysisClick does and presses Settings...; fUser works in
         /// the CBC settings screen once its pages are loaded and names the button that closes it.
         /// </summary>
-        internal static void Settings(EAnalysisSettings.Enum enumSettingsUI, Func<CbcAnalysisSettingsForm, string> fUser)
+        internal static void Settings(EAnalysisSettings.Enum enumSettingsUI, Func<AnalysisSettingsForm, string> fUser)
         {
             using (var dlgSettings = new dlgAnalysis { SettingsUI = enumSettingsUI, ExerciseMgr = CGlobalVariables.Singleton.Study.CBCManager, ExerciseAnaMgr = CGlobalVariables.Singleton.Study.CBCManager })
             {
@@ -257,7 +257,7 @@ namespace ZaldeVia.Tests
                 };
                 EventHandler oUser = (s, e) =>
                 {
-                    var oForm = Application.OpenForms.OfType<CbcAnalysisSettingsForm>().FirstOrDefault(f => f.Visible);
+                    var oForm = Application.OpenForms.OfType<AnalysisSettingsForm>().FirstOrDefault(f => f.Visible);
                     NavigationTreeView nvSettings = oForm == null ? null : All(oForm).OfType<NavigationTreeView>().Single();
                     if (nvSettings != null && nvSettings.Enabled && nvSettings.Nodes.Count > 0)
                     {
@@ -286,7 +286,7 @@ namespace ZaldeVia.Tests
         {
             AddRespondents(new[] { new[] { 1, 1 } });
             var oProblems = new List<string>();
-            foreach (var enumSettings in new[] { EAnalysisSettings.Enum.CBC_COUNTS, EAnalysisSettings.Enum.CBC_LOGIT, EAnalysisSettings.Enum.CBC_LATENTCLASS, EAnalysisSettings.Enum.CBC_HB })
+            foreach (var enumSettings in new[] { EAnalysisSettings.Enum.CBC_COUNTS, EAnalysisSettings.Enum.CBC_LOGIT, EAnalysisSettings.Enum.CBC_LATENTCLASS, EAnalysisSettings.Enum.CBC_HB, EAnalysisSettings.Enum.CBC_INTERACTION_SEARCH })
             {
                 Settings(enumSettings, oForm =>
                 {
@@ -303,6 +303,34 @@ namespace ZaldeVia.Tests
                 });
             }
             Assert.Empty(oProblems);
+        }
+
+        /// <summary>
+        /// The significance level chosen on the interaction search's Search Settings page is the one
+        /// its search dialog starts at.
+        /// </summary>
+        [Fact]
+        public void InteractionSearchStartsAtSignificanceLevelOfItsSettings()
+        {
+            AddRespondents(new[] { new[] { 1, 1 } });
+            Settings(EAnalysisSettings.Enum.CBC_INTERACTION_SEARCH, oForm =>
+            {
+                NavigationTreeView nvSettings = All(oForm).OfType<NavigationTreeView>().Single();
+                nvSettings.SelectedNode = nvSettings.Nodes["Search Settings"];
+                foreach (ComboBox cboLevel in All(oForm).OfType<ISTSettings>().SelectMany(c => c.Controls.OfType<ComboBox>()))
+                    cboLevel.SelectedIndex = 2;
+                return "OK";
+            });
+            decimal dStart = 0;
+            Run(new CInteractionSearchTool(), EAnalysisSettings.Enum.CBC_INTERACTION_SEARCH, "Search", fKeep: f =>
+            {
+                if (!(f is dlgCBCInteractionSearchTool))
+                    return false;
+                dStart = All(f).OfType<NumericUpDown>().Single().Value;
+                f.Close();
+                return true;
+            });
+            Assert.Equal(0.1m, dStart);
         }
 
         /// <summary>

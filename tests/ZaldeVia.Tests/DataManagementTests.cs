@@ -258,7 +258,7 @@ namespace ZaldeVia.Tests
             {
                 strFields = string.Join(",", All(oForm).OfType<BRASATEC.Forms.Controls.RespondentWeighting>().SelectMany(w => All(w).OfType<ComboBox>().First().Items.Cast<object>()));
                 return "Cancel";
-            }), f => f is dlgAnalysis || f is CbcAnalysisSettingsForm);
+            }), f => f is dlgAnalysis || f is AnalysisSettingsForm);
             Assert.Equal("", strMessages);
             Assert.Contains("W", strFields.Split(','));
         }

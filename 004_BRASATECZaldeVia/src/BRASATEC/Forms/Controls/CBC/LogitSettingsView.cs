@@ -136,21 +136,21 @@ namespace BRASATEC.Forms.Controls.CBC
             this.lblMaxIterations.AutoSize = true;
             this.lblMaxIterations.Location = new Point(8, 10);
             this.lblMaxIterations.Text = "Maximum &iterations:";
-            this.numMaxIterations.Location = new Point(180, 8);
+            this.numMaxIterations.Location = new Point(210, 8);
             this.numMaxIterations.Size = new Size(100, 20);
             this.numMaxIterations.ValueChanged += new EventHandler(this.numMaxIterations_ValueChanged);
 
             this.lblConvergenceLimit.AutoSize = true;
             this.lblConvergenceLimit.Location = new Point(8, 38);
             this.lblConvergenceLimit.Text = "&Convergence limit (log-likelihood):";
-            this.txtConvergenceLimit.Location = new Point(180, 35);
+            this.txtConvergenceLimit.Location = new Point(210, 35);
             this.txtConvergenceLimit.Size = new Size(100, 20);
             this.txtConvergenceLimit.Validating += new System.ComponentModel.CancelEventHandler(this.txtConvergenceLimit_Validating);
 
             this.lblStepValue.AutoSize = true;
             this.lblStepValue.Location = new Point(8, 66);
             this.lblStepValue.Text = "&Step size:";
-            this.txtStepValue.Location = new Point(180, 63);
+            this.txtStepValue.Location = new Point(210, 63);
             this.txtStepValue.Size = new Size(100, 20);
             this.txtStepValue.Validating += new System.ComponentModel.CancelEventHandler(this.txtStepValue_Validating);
 
@@ -167,7 +167,7 @@ namespace BRASATEC.Forms.Controls.CBC
             this.lblReportDetail.Location = new Point(8, 122);
             this.lblReportDetail.Text = "&Report detail:";
             this.cboReportDetail.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.cboReportDetail.Location = new Point(180, 119);
+            this.cboReportDetail.Location = new Point(210, 119);
             this.cboReportDetail.Size = new Size(150, 21);
             this.cboReportDetail.Items.AddRange(new object[] { "Standard", "Detailed", "Full" });
             this.cboReportDetail.SelectedIndexChanged += (s, e) =>
@@ -180,7 +180,7 @@ namespace BRASATEC.Forms.Controls.CBC
             this.lblBestWorst.Location = new Point(8, 150);
             this.lblBestWorst.Text = "&Best/worst answers used:";
             this.cboBestWorst.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.cboBestWorst.Location = new Point(180, 147);
+            this.cboBestWorst.Location = new Point(210, 147);
             this.cboBestWorst.Size = new Size(150, 21);
             this.cboBestWorst.Items.AddRange(new object[] { "Best and worst", "Best only", "Worst only" });
             this.cboBestWorst.SelectedIndexChanged += (s, e) =>
@@ -200,7 +200,7 @@ namespace BRASATEC.Forms.Controls.CBC
             this.Controls.Add(this.cboReportDetail);
             this.Controls.Add(this.lblBestWorst);
             this.Controls.Add(this.cboBestWorst);
-            this.Size = new Size(350, 180);
+            this.Size = new Size(370, 180);
             ((System.ComponentModel.ISupportInitialize)(this.numMaxIterations)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
