@@ -200,7 +200,7 @@ namespace BRASATEC.Forms.Controls.CBC
             this.Controls.Add(this.cboReportDetail);
             this.Controls.Add(this.lblBestWorst);
             this.Controls.Add(this.cboBestWorst);
-            this.Size = new Size(350, 180);
+            this.Size = new Size(390, 180);
             ((System.ComponentModel.ISupportInitialize)(this.numMaxIterations)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
