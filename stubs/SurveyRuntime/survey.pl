@@ -17,14 +17,15 @@
 # tasks) or of the questionnaire's fixed designs, MaxDiff sets of the items of the design file
 # (STUDY_MXD<exercise>_<design>.cgi), CVA tasks of the concepts of theirs (STUDY_CVA...) on the rating
 # scale, a version drawn for each respondent; ACBC's BYO, screeners of concepts near the BYO concept,
-# must-haves and unacceptables of its levels and a tournament of the concepts marked possible; ACA's
+# must-haves and unacceptables of its levels and a tournament of the concepts marked possible, with a
+# summed price attribute each concept's summed price (level prices, varied and rounded as set); ACA's
 # level ratings, importances of the levels rated lowest and highest, pairs and calibration concepts.
 use strict;
 use warnings;
 use DBI;
 use File::Basename qw(dirname);
 use POSIX qw(ceil floor);
-use List::Util qw(min shuffle);
+use List::Util qw(min shuffle sum0);
 
 # Keys of the questionnaire writer's key table (InitHash) that this script reads; the header's
 # seventh field is 0 when the file was written with the plain key names.
@@ -36,7 +37,10 @@ my %CODE = (name => '_bgt', type => '_bgu', offset => '_w', questions => '_g', r
     concepts_per_screener => '_apy', concepts_per_choice_task => '_aqb', messages => '_es', num_range => '_ex', num_screeners => '_apx',
     max_choice_task_concepts => '_aqe', best_header => '_xz', worst_header => '_ye', accept_text => '_avh',
     reject_text => '_avi', attribute_list => '_aoz', none_above => '_axu', label_separator => '_aya',
-    single_concept => '_uu', anchor_header => '_vq', anchors => '_vr', atts_first_stage => '_ks', max_atts => '_ml');
+    single_concept => '_uu', anchor_header => '_vq', anchors => '_vr', atts_first_stage => '_ks', max_atts => '_ml',
+    price => '_aqk', price_attribute => '_aql', prices => '_aps', base_price => '_aqo', price_variation_above => '_aqs',
+    price_variation_below => '_aqt', round_to => '_aqu', add_after_round => '_aqv', currency_symbol => '_aqm',
+    currency_position => '_aqn', thousand_separator => '_aqp', decimal_separator => '_aqq', number_decimals => '_aqr');
 my %TYPE = (1 => 'start', 2 => 'select', 3 => 'numeric', 4 => 'openend', 5 => 'text', 6 => 'terminate',
     14 => 'acarat', 15 => 'acaimp', 16 => 'acapar', 17 => 'acacal',
     19 => 'cbc', 20 => 'cbc', 21 => 'cva', 22 => 'maxdiff', 23 => 'acbcbyo', 24 => 'acbcscreener', 25 => 'acbcunacceptables', 26 => 'acbcmusthave', 27 => 'acbcchoicetask');
@@ -165,7 +169,9 @@ sub question {
         $q->{vars} = $kind eq 'acbcbyo' ? [ map { [ "${name}_$_", 'one', 'INTEGER' ] } acbc_atts($x) ]
             : $kind eq 'acbcscreener' ? [ map { [ "${name}_$_", 'one', 'TINYINT' ] } 1 .. $x->{ $K{concepts_per_screener} } ]
             : [ [ $name, 'one', 'INTEGER' ] ];
-        $q->{sys} = $kind eq 'acbcbyo' ? [ map { [ "sys_ACBC_${ex}_$_", 'sys' ] } qw(atts byo design1 levelCnt1) ]
+        my ($p) = acbc_pricing($x);
+        $q->{sys} = $kind eq 'acbcbyo' ? [ (map { [ "sys_ACBC_${ex}_$_", 'sys' ] } qw(atts byo design1 levelCnt1), $p ? ('pricelevels1', map { "BYO_${_}_prices" } acbc_atts($x)) : ()),
+                $p ? [ "${ex}_BYO_$p", 'sys', 'REAL' ] : () ]
             : [ [ "${name}_shown", 'sys' ] ];
         @$q{qw(ex task)} = ($ex, $task);
     }
@@ -333,9 +339,40 @@ sub acbc_atts { return sort { $a <=> $b } keys %{ $_[0]{ $K{attribute_settings} 
 # An ACBC attribute's text and its levels' texts.
 sub acbc_att { my ($x, $a) = @_; return (list_items($LISTS, $x->{ $K{attribute_list} })->[ $a - 1 ][1], map { $_->[1] } @{ list_items($LISTS, $x->{ $K{attribute_settings} }{$a}{ $K{level_list} }) }); }
 
-# The ACBC exercise's concepts for the respondent, [design number, level of each attribute], made once
-# the BYO question is answered: the BYO concept with one or two attributes at other levels, drawn, for
-# every screener concept.
+# The ACBC exercise's summed price attribute and its price settings (numbers); none without one.
+sub acbc_pricing {
+    my $p = $_[0]{ $K{price} } or return;
+    return ($p->{ $K{price_attribute} }, map { $_ => tags($p->{ $K{$_} }) || 0 } qw(base_price price_variation_below price_variation_above round_to add_after_round));
+}
+
+# The price of level $l of ACBC attribute $a; 0 where none is set.
+sub acbc_level_price { my ($x, $a, $l) = @_; return tags($x->{ $K{attribute_settings} }{$a}{ $K{prices} }[ $l - 1 ]) || 0; }
+
+# A concept's summed price: the base price and the prices of its levels @$levels of attributes @$atts;
+# for a designed concept varied by a percentage drawn in band $band of the four equal bands from the %
+# below to the % above, rounded to the nearest round-to amount and the add-after-round amount added.
+sub acbc_price {
+    my ($x, $atts, $levels, $band, %P) = @_;
+    my $sum = $P{base_price} + sum0(map { acbc_level_price($x, $atts->[$_], $levels->[$_]) } 0 .. $#$atts);
+    return $sum unless $band;
+    $sum *= 1 + (($band - 1 + rand) * ($P{price_variation_below} + $P{price_variation_above}) / 4 - $P{price_variation_below}) / 100;
+    return 0 + sprintf('%.10g', ($P{round_to} > 0 ? $P{round_to} * floor($sum / $P{round_to} + 0.5) : $sum) + $P{add_after_round});
+}
+
+# A price as the price settings show it: its decimals, thousands separator and currency symbol.
+sub price_text {
+    my ($x, $v) = @_;
+    my $p = $x->{ $K{price} };
+    my ($int, $dec) = split /\./, sprintf('%.' . (tags($p->{ $K{number_decimals} }) || 0) . 'f', abs $v);
+    1 while length($p->{ $K{thousand_separator} } // '') && $int =~ s/^(\d+)(\d{3})/$1$p->{ $K{thousand_separator} }$2/;
+    $int = ($v < 0 ? '-' : '') . $int . (defined $dec ? ($p->{ $K{decimal_separator} } // '.') . $dec : '');
+    return ($p->{ $K{currency_position} } // '') eq 'right' ? $int . ($p->{ $K{currency_symbol} } // '') : ($p->{ $K{currency_symbol} } // '') . $int;
+}
+
+# The ACBC exercise's concepts for the respondent, [design number, value of each attribute: a level, the
+# summed price for the price attribute], made once the BYO question is answered: the BYO concept with one
+# or two attributes at other levels, drawn, for every screener concept. With a summed price, the BYO
+# concept's price, the level prices and each concept's band of variation are stored beside them.
 sub acbc_concepts {
     my ($q) = @_;
     my ($ex, $x) = @$q{qw(ex acbc)};
@@ -343,18 +380,33 @@ sub acbc_concepts {
     unless ($ROW{"sys_ACBC_${ex}_design1"}) {
         my @byo = map { $ROW{"${ex}_BYO_$_"} || 1 } @atts;
         my @levels = map { my (undef, @l) = acbc_att($x, $_); scalar @l } @atts;
-        my @concepts;
-        my @cnt = map { [ (0) x $_ ] } @levels;
+        my ($p, %P) = acbc_pricing($x);
+        my @all = sort { $a <=> $b } @atts, $p // ();
+        my (@concepts, @bands, %c, %cnt, %sys);
+        @cnt{@atts} = map { [ (0) x $_ ] } @levels;
+        $cnt{$p} = [ (0) x ($P{price_variation_below} || $P{price_variation_above} ? 4 : 1) ] if $p;
         for my $n (1 .. ($x->{ $K{num_screeners} } * $x->{ $K{concepts_per_screener} } || $x->{ $K{max_choice_task_concepts} })) {
             my @c = @byo;
             $c[$_] = 1 + int rand $levels[$_] for map { int rand @atts } 0 .. int rand 2;
-            $cnt[$_][ $c[$_] - 1 ]++ for 0 .. $#c;
-            push @concepts, '[' . join(',', $n, @c) . ']';
+            $cnt{ $atts[$_] }[ $c[$_] - 1 ]++ for 0 .. $#c;
+            @c{@atts} = @c;
+            if ($p) {
+                push @bands, 1 + int rand @{ $cnt{$p} };
+                $cnt{$p}[ $bands[-1] - 1 ]++;
+                $c{$p} = acbc_price($x, \@atts, \@c, $bands[-1], %P);
+            }
+            push @concepts, '[' . join(',', $n, @c{@all}) . ']';
         }
-        set_sys("sys_ACBC_${ex}_atts" => join(',', @atts), "sys_ACBC_${ex}_byo" => join(',', @byo), "sys_ACBC_${ex}_design1" => '[' . join(',', @concepts) . ']',
-            "sys_ACBC_${ex}_levelCnt1" => '[' . join(',', map { '[' . join(',', @$_) . ']' } @cnt) . ']');
+        @c{@atts} = @byo;
+        if ($p) {
+            $c{$p} = acbc_price($x, \@atts, \@byo, 0, %P);
+            %sys = ("${ex}_BYO_$p" => $c{$p}, "sys_ACBC_${ex}_pricelevels1" => '[' . join(',', @bands) . ']',
+                map { my $i = $_; ("sys_ACBC_${ex}_BYO_$atts[$i]_prices" => '[' . join(',', map { acbc_level_price($x, $atts[$i], $_) } 1 .. $levels[$i]) . ']') } 0 .. $#atts);
+        }
+        set_sys(%sys, "sys_ACBC_${ex}_atts" => join(',', @all), "sys_ACBC_${ex}_byo" => join(',', @c{@all}), "sys_ACBC_${ex}_design1" => '[' . join(',', @concepts) . ']',
+            "sys_ACBC_${ex}_levelCnt1" => '[' . join(',', map { '[' . join(',', @{ $cnt{$_} }) . ']' } @all) . ']');
     }
-    return map { [ split /,/ ] } $ROW{"sys_ACBC_${ex}_design1"} =~ /\[([\d,]+)\]/g;
+    return map { [ split /,/ ] } $ROW{"sys_ACBC_${ex}_design1"} =~ /\[([-\d,.]+)\]/g;
 }
 
 # The concepts an ACBC choice task shows: the first task those marked a possibility in the screeners
@@ -517,9 +569,10 @@ sub render {
     }
     if ($q->{kind} eq 'acbcbyo') {
         my ($h, $x) = ('', '<type>acbcbyo</type><subtype>radio</subtype><atts>' . join(',', acbc_atts($q->{acbc})) . '</atts>');
+        my ($p) = acbc_pricing($q->{acbc});
         for my $a (acbc_atts($q->{acbc})) {
             my ($att, @levels) = acbc_att($q->{acbc}, $a);
-            $h .= '<div class="attribute">' . esc($att) . "</div>\n" . radios("${n}_$a", map { [ $_ + 1, esc($levels[$_]) ] } 0 .. $#levels);
+            $h .= '<div class="attribute">' . esc($att) . "</div>\n" . radios("${n}_$a", map { [ $_ + 1, esc($levels[$_] . ($p ? ' (+' . price_text($q->{acbc}, acbc_level_price($q->{acbc}, $a, $_ + 1)) . ')' : '')) ] } 0 .. $#levels);
             $x .= qq{<levs attindex="$a">} . join(',', 1 .. @levels) . '</levs>';
         }
         return ($h, $x);
@@ -537,9 +590,9 @@ sub render {
     }
     if ($q->{kind} =~ /^acbc(screener|choicetask)$/) {
         my @concepts = acbc_concepts($q);
-        my @atts = acbc_atts($q->{acbc});
-        my @levels = map { [ acbc_att($q->{acbc}, $_) ] } @atts;
-        my $text = sub { my $c = $concepts[ $_[0] - 1 ]; concept(map { esc($levels[$_][ $c->[ $_ + 1 ] ]) } 0 .. $#atts) };
+        my %levels = map { $_ => [ acbc_att($q->{acbc}, $_) ] } acbc_atts($q->{acbc});
+        my @atts = split /,/, $ROW{"sys_ACBC_$q->{ex}_atts"};
+        my $text = sub { my $c = $concepts[ $_[0] - 1 ]; concept(map { esc($levels{ $atts[$_] } ? $levels{ $atts[$_] }[ $c->[ $_ + 1 ] ] : price_text($q->{acbc}, $c->[ $_ + 1 ])) } 0 .. $#atts) };
         if ($1 eq 'screener') {
             my $cps = $q->{acbc}{ $K{concepts_per_screener} };
             my @shown = grep { $_ <= @concepts } ($q->{task} - 1) * $cps + 1 .. $q->{task} * $cps;

@@ -140,6 +140,30 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// ACBC screen > Test Design of the exercise, as the user clicks it on the Design tab; the
+        /// messages shown are closed.
+        /// </summary>
+        private static string TestDesign(CAcbcExercise oAcbc)
+        {
+            EventHandler oUser = null;
+            oUser = (s, e) =>
+            {
+                Form oDlg = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text.StartsWith("ACBC Exercise Settings"));
+                if (oDlg != null)
+                {
+                    Application.Idle -= oUser;
+                    ((TabControl)oDlg.Controls.Find("tabSettings", true)[0]).SelectedTab = (TabPage)oDlg.Controls.Find("_tabSettings_Tab4", true)[0];
+                    ((Button)oDlg.Controls.Find("cmdTestDesign", true)[0]).PerformClick();
+                    oDlg.Close();
+                }
+            };
+            Application.Idle += oUser;
+            string strMessages = AnalysisRunTests.CloseMessages(() => GlobalMethods.ShowAcbcSettingsDlg(oAcbc.ExerciseId), f => f is TextProgressForm || f.Text.StartsWith("ACBC Exercise Settings"));
+            Application.Idle -= oUser;
+            return strMessages;
+        }
+
+        /// <summary>
         /// ACBC screen > Test Design on an ACBC exercise "cars" (Brand A/B/C, Color Red/Blue/Green) made as
         /// Write Questionnaire makes it: its five test respondents answer the survey stand-in and the design
         /// report is written from their answers, with no message shown; its Level Counts sheet has each level's
@@ -159,21 +183,7 @@ namespace ZaldeVia.Tests
             m_oStudy.AcbcManager.Add(oAcbc);
             m_oStudy.AcbcManager.UpdateQuestionList(oAcbc, m_oStudy.QuestionManager.Count);
 
-            EventHandler oUser = null;
-            oUser = (s, e) =>
-            {
-                Form oDlg = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text.StartsWith("ACBC Exercise Settings"));
-                if (oDlg != null)
-                {
-                    Application.Idle -= oUser;
-                    ((TabControl)oDlg.Controls.Find("tabSettings", true)[0]).SelectedTab = (TabPage)oDlg.Controls.Find("_tabSettings_Tab4", true)[0];
-                    ((Button)oDlg.Controls.Find("cmdTestDesign", true)[0]).PerformClick();
-                    oDlg.Close();
-                }
-            };
-            Application.Idle += oUser;
-            string strMessages = AnalysisRunTests.CloseMessages(() => GlobalMethods.ShowAcbcSettingsDlg(oAcbc.ExerciseId), f => f is TextProgressForm || f.Text.StartsWith("ACBC Exercise Settings"));
-            Application.Idle -= oUser;
+            string strMessages = TestDesign(oAcbc);
 
             Assert.Equal("", strMessages);
             // Level Counts: each level's column under its label, right of the minimum, which is the least of the row's counts.
@@ -183,6 +193,45 @@ namespace ZaldeVia.Tests
             {
                 Assert.Equal(Enumerable.Range(2, 6).Min(c => double.Parse(AnalysisRunTests.Cell(oCounts, r, c))).ToString(), AnalysisRunTests.Cell(oCounts, r, 1));
             }
+        }
+
+        /// <summary>
+        /// The exercise "cars" with a price row (Brand A/B/C priced 0/1000/2000, Color Red/Blue/Green
+        /// 0/100/200, base price 10000, varied 30% below to 30% above, rounded to 100): Test Design reports
+        /// on its test respondents with their prices counted in the four bands of the variation, and
+        /// generated answers feed ACBC Counts (Prices sheet) and monotone regression.
+        /// </summary>
+        [Fact]
+        public void AcbcSummedPriceIsShownStoredAndAnalysed()
+        {
+            CAcbcExercise oAcbc = AnalysisRunTests.NewCarsExercise(m_oStudy, new[] { "brands", "A", "B", "C" }, new[] { "colors", "Red", "Blue", "Green" });
+            m_oStudy.ListManager.GetParentListByName("carattributes").Add(new CListItem { Text = "Price" });
+            ((CAcbcAttribute)oAcbc.AttributeListManager.Attributes[0]).LevelPrices = new List<string> { "0", "1000", "2000" };
+            ((CAcbcAttribute)oAcbc.AttributeListManager.Attributes[1]).LevelPrices = new List<string> { "0", "100", "200" };
+            oAcbc.AttributeListManager.Attributes.Add(new CBaseAttribute { AttributeType = EAttributeType.Enum.SUMMED_PRICE });
+            CSummedPricing oPricing = oAcbc.AttributeListManager.SummedPricing;
+            oPricing.BasePrice = "10000";
+            oPricing.PriceRounding = "100";
+            oAcbc.DesignParams.MaxAttsToVary = 2;
+            oAcbc.TestDesignSettings.Respondents = 5;
+            string strError = "";
+            m_oStudy.NameManager.AddNameNoVerify(oAcbc.Name, ENameType.Enum.EXERCISE, ref strError);
+            m_oStudy.AcbcManager.Add(oAcbc);
+            m_oStudy.AcbcManager.UpdateQuestionList(oAcbc, m_oStudy.QuestionManager.Count);
+
+            Assert.Equal("", TestDesign(oAcbc));
+            NPOI.SS.UserModel.ISheet oCounts = AnalysisRunTests.OpenSheet(Path.Combine(m_strFolder, "cars_testdesign", "cars_testdesign.xlsx"));
+            // The price's counts: its four bands of variation, each of the 32 concepts (8 screeners of 4) in one.
+            Assert.Equal(new[] { "-30% to -15%", "-15% to 0%", "0% to 15%", "15% to 30%" }, Enumerable.Range(8, 4).Select(c => AnalysisRunTests.Cell(oCounts, 4, c)));
+            for (int r = 5; r < 10; r++)
+            {
+                Assert.Equal(32, Enumerable.Range(8, 4).Sum(c => int.Parse(AnalysisRunTests.Cell(oCounts, r, c))));
+            }
+
+            string strMessages = GenerateAndDownload();
+            strMessages += AnalysisRunTests.Run(new CAcbcCountsReport(), EAnalysisSettings.Enum.ACBC_COUNTS_REPORT, "Compute", m_oStudy.AcbcManager, m_oStudy.AcbcManager);
+            strMessages += AnalysisRunTests.Run(new CAcbcMonoReg(), EAnalysisSettings.Enum.ACBC_MONOREG, "Calculate", m_oStudy.AcbcManager, m_oStudy.AcbcManager);
+            Assert.True(File.Exists(Path.Combine(m_strFolder, "cars_monoreg", "cars_monoreg.hbu")), strMessages);
         }
     }
 }

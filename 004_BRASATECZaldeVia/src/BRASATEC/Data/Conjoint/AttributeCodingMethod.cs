@@ -26,7 +26,6 @@ namespace BRASATEC.Data.Conjoint
         EFFECTS = 1,
         Effect = 1,
         EffectsCode = 1,
-        LogitEffectsCoding = 1,
         Simple = 1,
         Full = 1,
 
@@ -34,8 +33,9 @@ namespace BRASATEC.Data.Conjoint
         Dummy = 2,
         LinearSimple = 2,
 
-        /// <summary>One parameter on the level values.</summary>
+        /// <summary>One parameter on the level values (a summed price's effect over its low to high value).</summary>
         Linear = 3,
+        LogitEffectsCoding = 3,
         LINEAR = 3,
         CONTINUOUS_LINEAR = 3,
         LinearKnown = 3,
