@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using BRASATEC.Forms.Controls;
 
@@ -91,6 +92,19 @@ namespace BRASATEC.ZaldeVia
         {
             base.OnLoad(e);
             m_oFormMgr.Init(this, m_enumSettings);
+            // Of the pages, only the filter list's column widths are kept between sessions.
+            RespondentFilter?.LoadControlProperties(MemoryFormName(), "ctlRespondentFilter");
+        }
+
+        protected override void SaveWinProperties()
+        {
+            base.SaveWinProperties();
+            RespondentFilter?.SaveControlProperties(MemoryFormName(), "ctlRespondentFilter");
+        }
+
+        private RespondentFilterControl RespondentFilter
+        {
+            get { return Panel.Controls.Cast<Control>().SelectMany(oPage => oPage.Controls.OfType<RespondentFilterControl>()).FirstOrDefault(); }
         }
 
         private void Tree_BeforeSelect(object sender, TreeViewCancelEventArgs e)

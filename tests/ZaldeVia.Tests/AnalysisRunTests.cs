@@ -279,7 +279,8 @@ namespace ZaldeVia.Tests
 
         /// <summary>
         /// Each page of each CBC analysis's settings screen has a title in the tree and shows its
-        /// controls, every one inside its parent and no label over a box (e.g. HB's draws, Logit's convergence limit).
+        /// controls, every one inside its parent, no label over a box (e.g. HB's draws, Logit's convergence limit) and the filters' column widths
+        /// kept from the last opening.
         /// </summary>
         [Fact]
         public void CbcSettingsPagesShowTheirControlsInside()
@@ -300,6 +301,12 @@ namespace ZaldeVia.Tests
                             .Select(c => enumSettings + " " + oNode.Name + ": " + c.GetType().Name + " " + c.Text + " " + c.Bounds + " outside " + c.Parent.ClientRectangle));
                         oProblems.AddRange(All(oNode.Panel).OfType<Label>().Where(l => l.Visible).SelectMany(l => l.Parent.Controls.Cast<Control>()
                             .Where(c => c.Visible && !(c is Label) && c.Bounds.IntersectsWith(l.Bounds)).Select(c => enumSettings + " " + oNode.Name + ": " + l.Text + " over " + c.GetType().Name)));
+                        foreach (FiltersListView lvFilters in All(oNode.Panel).OfType<FiltersListView>())
+                        {
+                            if (enumSettings != EAnalysisSettings.Enum.CBC_COUNTS && lvFilters.Columns[0].Width != 150)
+                                oProblems.Add(enumSettings + ": the filters' name column widened before is " + lvFilters.Columns[0].Width);
+                            lvFilters.Columns[0].Width = 150;
+                        }
                     }
                     return "Cancel";
                 });
