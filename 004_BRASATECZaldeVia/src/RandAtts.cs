@@ -10,25 +10,21 @@ namespace BRASATEC.ZaldeVia
     /// </summary>
     public class RandAtts : UserControl
     {
-        private readonly Label lblRandType;
         private readonly ComboBox cboRandType;
-        private readonly Label lblFirst;
         private readonly NumericTextBox txtFirst;
-        private readonly Label lblLast;
+        private readonly Label lblTo;
         private readonly NumericTextBox txtLast;
 
         public RandAtts()
         {
-            lblRandType = new Label { Text = "Randomize Attribute Order", AutoSize = true, Location = new Point(0, 4) };
-            cboRandType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(0, 20), Width = 150 };
+            cboRandType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(0, 4), Width = 128 };
             cboRandType.Items.AddRange(new object[] { "None", "All Attributes", "Range of Attributes" });
-            lblFirst = new Label { Text = "First Attribute", AutoSize = true, Location = new Point(158, 4) };
-            txtFirst = new NumericTextBox { Location = new Point(158, 20), Width = 60, MaxLength = 3 };
-            lblLast = new Label { Text = "Last Attribute", AutoSize = true, Location = new Point(226, 4) };
-            txtLast = new NumericTextBox { Location = new Point(226, 20), Width = 60, MaxLength = 3 };
+            txtFirst = new NumericTextBox { Location = new Point(132, 4), Width = 30, MaxLength = 3 };
+            lblTo = new Label { Text = "to", AutoSize = true, Location = new Point(164, 8) };
+            txtLast = new NumericTextBox { Location = new Point(184, 4), Width = 30, MaxLength = 3 };
 
-            Controls.AddRange(new Control[] { lblRandType, cboRandType, lblFirst, txtFirst, lblLast, txtLast });
-            Size = new Size(290, 44);
+            Controls.AddRange(new Control[] { cboRandType, txtFirst, lblTo, txtLast });
+            Size = new Size(214, 30);
 
             cboRandType.SelectedIndex = 0;
             cboRandType.SelectedIndexChanged += (sender, e) => RefreshRange();
@@ -73,24 +69,24 @@ namespace BRASATEC.ZaldeVia
             {
                 return true;
             }
-            if (!txtFirst.VerifyBetween(lblFirst.Text, 1, Math.Max(lNumAtts, 1)))
+            if (!txtFirst.VerifyBetween("First Attribute", 1, Math.Max(lNumAtts, 1)))
             {
                 return false;
             }
-            return txtLast.VerifyBetween(lblLast.Text, txtFirst.TextAsLong, Math.Max(lNumAtts, 1));
+            return txtLast.VerifyBetween("Last Attribute", txtFirst.TextAsLong, Math.Max(lNumAtts, 1));
         }
 
         protected override void OnEnabledChanged(EventArgs e)
         {
             base.OnEnabledChanged(e);
-            lblRandType.Enabled = cboRandType.Enabled = Enabled;
+            cboRandType.Enabled = Enabled;
             RefreshRange();
         }
 
         private void RefreshRange()
         {
             bool bRange = Enabled && RandType == ERandType.Enum.RANGE;
-            lblFirst.Enabled = txtFirst.Enabled = lblLast.Enabled = txtLast.Enabled = bRange;
+            txtFirst.Enabled = lblTo.Enabled = txtLast.Enabled = bRange;
         }
     }
 }

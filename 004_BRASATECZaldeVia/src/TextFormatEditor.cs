@@ -30,7 +30,7 @@ namespace BRASATEC.ZaldeVia
             chkBold = CreateStyleButton("B", FontStyle.Bold);
             chkItalic = CreateStyleButton("I", FontStyle.Italic);
             chkUnderline = CreateStyleButton("U", FontStyle.Underline);
-            ctlColor = new ColorPicker { Caption = "Color" };
+            ctlColor = new ColorPicker { Caption = "Color", Margin = new Padding(3, 0, 3, 0) };
             lblSize = new Label { Text = "Size", AutoSize = true, Margin = new Padding(6, 8, 2, 0) };
             txtSize = new TextBox { Width = 40, Margin = new Padding(0, 4, 6, 0) };
             cboAlign = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 64, Margin = new Padding(0, 4, 0, 0) };
@@ -39,7 +39,7 @@ namespace BRASATEC.ZaldeVia
             pnlFormat = new FlowLayoutPanel { AutoSize = true, WrapContents = false, Dock = DockStyle.Fill };
             ArrangeControls();
             Controls.Add(pnlFormat);
-            Size = new Size(420, 46);
+            Size = new Size(420, 44);
         }
 
         /// <summary>

@@ -799,7 +799,7 @@ namespace BRASATEC.ZaldeVia {
             this.ctlBestLabel.Label = "Best Label";
             this.ctlBestLabel.Location = new System.Drawing.Point(23, 25);
             this.ctlBestLabel.Name = "ctlBestLabel";
-            this.ctlBestLabel.Size = new System.Drawing.Size(337, 75);
+            this.ctlBestLabel.Size = new System.Drawing.Size(337, 88);
             this.ctlBestLabel.TabIndex = 0;
             // 
             // ctlWorstLabel
@@ -808,7 +808,7 @@ namespace BRASATEC.ZaldeVia {
             this.ctlWorstLabel.Label = "Worst Label";
             this.ctlWorstLabel.Location = new System.Drawing.Point(23, 129);
             this.ctlWorstLabel.Name = "ctlWorstLabel";
-            this.ctlWorstLabel.Size = new System.Drawing.Size(337, 75);
+            this.ctlWorstLabel.Size = new System.Drawing.Size(337, 88);
             this.ctlWorstLabel.TabIndex = 2;
             // 
             // bestRowBackgroundColor
@@ -1581,18 +1581,18 @@ namespace BRASATEC.ZaldeVia {
             // 
             // lblAttributeLabels
             // 
-            this.lblAttributeLabels.Location = new System.Drawing.Point(405, 89);
+            this.lblAttributeLabels.Location = new System.Drawing.Point(310, 89);
             this.lblAttributeLabels.Name = "lblAttributeLabels";
-            this.lblAttributeLabels.Size = new System.Drawing.Size(145, 33);
+            this.lblAttributeLabels.Size = new System.Drawing.Size(105, 33);
             this.lblAttributeLabels.TabIndex = 23;
             this.lblAttributeLabels.Text = "Attribute Labels";
             this.lblAttributeLabels.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             // 
             // lblLevelText
             // 
-            this.lblLevelText.Location = new System.Drawing.Point(408, 17);
+            this.lblLevelText.Location = new System.Drawing.Point(310, 14);
             this.lblLevelText.Name = "lblLevelText";
-            this.lblLevelText.Size = new System.Drawing.Size(145, 33);
+            this.lblLevelText.Size = new System.Drawing.Size(105, 33);
             this.lblLevelText.TabIndex = 18;
             this.lblLevelText.Text = "Level Text";
             this.lblLevelText.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
@@ -1752,7 +1752,7 @@ namespace BRASATEC.ZaldeVia {
             // 
             this.ctlAttLabels.AutoSize = true;
             this.ctlAttLabels.Label = "Attribute Labels";
-            this.ctlAttLabels.Location = new System.Drawing.Point(560, 89);
+            this.ctlAttLabels.Location = new System.Drawing.Point(420, 89);
             this.ctlAttLabels.Name = "ctlAttLabels";
             this.ctlAttLabels.ShowLabel = false;
             this.ctlAttLabels.Size = new System.Drawing.Size(33, 33);
@@ -1762,7 +1762,7 @@ namespace BRASATEC.ZaldeVia {
             // 
             this.ctlLevelText.AutoSize = true;
             this.ctlLevelText.Label = "Level Text";
-            this.ctlLevelText.Location = new System.Drawing.Point(560, 17);
+            this.ctlLevelText.Location = new System.Drawing.Point(420, 14);
             this.ctlLevelText.Name = "ctlLevelText";
             this.ctlLevelText.ShowLabel = false;
             this.ctlLevelText.Size = new System.Drawing.Size(33, 33);
@@ -2109,7 +2109,7 @@ namespace BRASATEC.ZaldeVia {
             // 
             this.ctlFormatConceptLabel.AutoSize = true;
             this.ctlFormatConceptLabel.Label = "Concept Label Formatting";
-            this.ctlFormatConceptLabel.Location = new System.Drawing.Point(629, 89);
+            this.ctlFormatConceptLabel.Location = new System.Drawing.Point(372, 143);
             this.ctlFormatConceptLabel.Name = "ctlFormatConceptLabel";
             this.ctlFormatConceptLabel.ShowLabel = false;
             this.ctlFormatConceptLabel.Size = new System.Drawing.Size(33, 33);
@@ -2123,7 +2123,7 @@ namespace BRASATEC.ZaldeVia {
             this.ctlBottomCornerLabel.Label = "Bottom Corner Label";
             this.ctlBottomCornerLabel.Location = new System.Drawing.Point(16, 334);
             this.ctlBottomCornerLabel.Name = "ctlBottomCornerLabel";
-            this.ctlBottomCornerLabel.Size = new System.Drawing.Size(653, 75);
+            this.ctlBottomCornerLabel.Size = new System.Drawing.Size(653, 88);
             this.ctlBottomCornerLabel.TabIndex = 7;
             // 
             // ctlTopCornerLabel
@@ -2132,7 +2132,7 @@ namespace BRASATEC.ZaldeVia {
             this.ctlTopCornerLabel.Label = "Top Corner Label";
             this.ctlTopCornerLabel.Location = new System.Drawing.Point(16, 206);
             this.ctlTopCornerLabel.Name = "ctlTopCornerLabel";
-            this.ctlTopCornerLabel.Size = new System.Drawing.Size(653, 75);
+            this.ctlTopCornerLabel.Size = new System.Drawing.Size(653, 88);
             this.ctlTopCornerLabel.TabIndex = 6;
             // 
             // frmCBC

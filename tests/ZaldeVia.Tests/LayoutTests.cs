@@ -87,6 +87,31 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// The CBC exercise screen's Design, Format and Task Labels tabs: the attribute randomization, the text
+        /// format editors and the corner labels' editors each lie inside their parents.
+        /// </summary>
+        [Fact]
+        public void CbcScreenDesignFormatAndTaskLabels()
+        {
+            var oStudy = NewStudy(Path.Combine(m_strDir, "cbc.brasatec"));
+            var oExercise = new CCbcExercise { Name = "cars", ExerciseId = oStudy.CBCManager.GetNextExerciseId() };
+            oStudy.CBCManager.Add(oExercise);
+            oExercise.SetChoiceTasks(EQuestionType.Enum.CBC_RANDOM_TASK, 4, -1);
+            string strOutside = "";
+            using (var frm = new frmCBC { Exercise = oExercise })
+            {
+                frm.Show();
+                TabControl tabs = All(frm).OfType<TabControl>().First();
+                foreach (TabPage oTab in tabs.TabPages.Cast<TabPage>().Where(t => t.Text == "Design" || t.Text == "Format" || t.Text == "Task Labels"))
+                {
+                    tabs.SelectedTab = oTab;
+                    strOutside += string.Concat(new[] { oTab }.Concat(All(oTab)).Select(Outside));
+                }
+            }
+            Assert.Equal("", strOutside);
+        }
+
+        /// <summary>
         /// Compose > Lists, a predefined list added: its members box, item box and Add / Edit / Delete /
         /// Move Up / Move Down.
         /// </summary>
