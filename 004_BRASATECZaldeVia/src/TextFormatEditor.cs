@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace BRASATEC.ZaldeVia
@@ -35,6 +36,8 @@ namespace BRASATEC.ZaldeVia
             txtSize = new TextBox { Width = 40, Margin = new Padding(0, 4, 6, 0) };
             cboAlign = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 64, Margin = new Padding(0, 4, 0, 0) };
             cboAlign.Items.AddRange(EAlign.GetLcrOptions());
+            // A font taken from the screen (e.g. the CBC headers' Courier New) widens the box to its longest option.
+            cboAlign.FontChanged += (sender, e) => cboAlign.Width = Math.Max(64, cboAlign.Items.Cast<string>().Max(o => TextRenderer.MeasureText(o, cboAlign.Font, Size.Empty, TextFormatFlags.NoPadding).Width) + 20);
 
             pnlFormat = new FlowLayoutPanel { AutoSize = true, WrapContents = false, Dock = DockStyle.Fill };
             ArrangeControls();

@@ -88,7 +88,8 @@ namespace ZaldeVia.Tests
 
         /// <summary>
         /// The CBC exercise screen's Design, Format and Task Labels tabs: the attribute randomization, the text
-        /// format editors and the corner labels' editors each lie inside their parents.
+        /// format editors and the corner labels' editors each lie inside their parents; the Question Text tab's
+        /// alignment boxes (in the headers' Courier New) show their options whole.
         /// </summary>
         [Fact]
         public void CbcScreenDesignFormatAndTaskLabels()
@@ -107,6 +108,8 @@ namespace ZaldeVia.Tests
                     tabs.SelectedTab = oTab;
                     strOutside += string.Concat(new[] { oTab }.Concat(All(oTab)).Select(Outside));
                 }
+                tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().First(t => t.Text == "Question Text");
+                strOutside += string.Concat(All(tabs.SelectedTab).OfType<ComboBox>().Where(c => c.Items.Contains("Default") && TextRenderer.MeasureText("Default", c.Font, Size.Empty, TextFormatFlags.NoPadding).Width + 20 > c.Width).Select(c => "alignment box cut " + c.Width));
             }
             Assert.Equal("", strOutside);
         }
