@@ -343,7 +343,7 @@ namespace BRASATEC.ZaldeVia
             this.fraCondDisplaySettings.Controls.Add(this.fraCondDisplayByo);
             this.fraCondDisplaySettings.Location = new System.Drawing.Point(5, 243);
             this.fraCondDisplaySettings.Name = "fraCondDisplaySettings";
-            this.fraCondDisplaySettings.Size = new System.Drawing.Size(829, 225);
+            this.fraCondDisplaySettings.Size = new System.Drawing.Size(829, 232);
             this.fraCondDisplaySettings.TabIndex = 1;
             this.fraCondDisplaySettings.TabStop = false;
             this.fraCondDisplaySettings.Text = "Settings";
@@ -359,7 +359,7 @@ namespace BRASATEC.ZaldeVia
             this.fraCondDisplayAfterByo.Controls.Add(this.lblCondDisplayReplaceAttribute);
             this.fraCondDisplayAfterByo.Location = new System.Drawing.Point(424, 66);
             this.fraCondDisplayAfterByo.Name = "fraCondDisplayAfterByo";
-            this.fraCondDisplayAfterByo.Size = new System.Drawing.Size(399, 153);
+            this.fraCondDisplayAfterByo.Size = new System.Drawing.Size(399, 160);
             this.fraCondDisplayAfterByo.TabIndex = 2;
             this.fraCondDisplayAfterByo.TabStop = false;
             this.fraCondDisplayAfterByo.Text = "Questions After BYO";
@@ -416,7 +416,7 @@ namespace BRASATEC.ZaldeVia
             this.ctlCondDisplayAttributeLabel.AllowNegative = true;
             this.ctlCondDisplayAttributeLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.ctlCondDisplayAttributeLabel.HtmlToolbar = false;
-            this.ctlCondDisplayAttributeLabel.Location = new System.Drawing.Point(208, 74);
+            this.ctlCondDisplayAttributeLabel.Location = new System.Drawing.Point(208, 130);
             this.ctlCondDisplayAttributeLabel.Name = "ctlCondDisplayAttributeLabel";
             this.ctlCondDisplayAttributeLabel.Numeric = false;
             this.ctlCondDisplayAttributeLabel.Size = new System.Drawing.Size(145, 25);
@@ -429,7 +429,7 @@ namespace BRASATEC.ZaldeVia
             this.lblCondDisplayAttributeLabel.Cursor = System.Windows.Forms.Cursors.Default;
             this.lblCondDisplayAttributeLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.lblCondDisplayAttributeLabel.ForeColor = System.Drawing.SystemColors.ControlText;
-            this.lblCondDisplayAttributeLabel.Location = new System.Drawing.Point(9, 78);
+            this.lblCondDisplayAttributeLabel.Location = new System.Drawing.Point(9, 134);
             this.lblCondDisplayAttributeLabel.Name = "lblCondDisplayAttributeLabel";
             this.lblCondDisplayAttributeLabel.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.lblCondDisplayAttributeLabel.Size = new System.Drawing.Size(193, 17);
@@ -479,7 +479,7 @@ namespace BRASATEC.ZaldeVia
             this.fraCondDisplayByo.Controls.Add(this.lblCondDisplayByoPosition);
             this.fraCondDisplayByo.Location = new System.Drawing.Point(16, 64);
             this.fraCondDisplayByo.Name = "fraCondDisplayByo";
-            this.fraCondDisplayByo.Size = new System.Drawing.Size(402, 153);
+            this.fraCondDisplayByo.Size = new System.Drawing.Size(402, 160);
             this.fraCondDisplayByo.TabIndex = 1;
             this.fraCondDisplayByo.TabStop = false;
             this.fraCondDisplayByo.Text = "BYO";

@@ -110,12 +110,11 @@ namespace BRASATEC.ZaldeVia
             this.grpTraditional.Controls.Add(this.cboTradPosition);
 
             this.grpDual = new GroupBox { Location = new Point(12, 126), Size = new Size(464, 190), Text = "Dual-Response None" };
-            this.grpDual.Controls.Add(new Label { AutoSize = true, Location = new Point(10, 23), Text = "&Question text:" });
-            this.ctlDualText = new FormattedTextEditor { Location = new Point(150, 18), Size = new Size(300, 60) };
+            this.ctlDualText = new FormattedTextEditor { Label = "&Question text:", Location = new Point(10, 16), Size = new Size(440, 88) };
             this.grpDual.Controls.Add(this.ctlDualText);
-            this.txtDualYesText = AddRow(this.grpDual, "&Yes text:", 90);
-            this.txtDualNoText = AddRow(this.grpDual, "&No text:", 118);
-            this.txtDualErrorString = AddRow(this.grpDual, "&Error text:", 146);
+            this.txtDualYesText = AddRow(this.grpDual, "&Yes text:", 108);
+            this.txtDualNoText = AddRow(this.grpDual, "&No text:", 136);
+            this.txtDualErrorString = AddRow(this.grpDual, "&Error text:", 164);
 
             this.cmdOK = new Button { Location = new Point(320, 326), Size = new Size(75, 23), Text = "OK", DialogResult = DialogResult.OK };
             this.cmdCancel = new Button { Location = new Point(401, 326), Size = new Size(75, 23), Text = "Cancel", DialogResult = DialogResult.Cancel };

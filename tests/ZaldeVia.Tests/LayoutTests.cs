@@ -112,6 +112,44 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// The ACBC screen's Conditional Display tab (its BYO default display and attribute label boxes, with their
+        /// HTML toolbars, inside them; the Questions After BYO frame's controls covering none of one another) and the
+        /// CBC screen's Design tab > None Option Settings... (the dual-response question text's editor with its format row).
+        /// </summary>
+        [Fact]
+        public void AcbcConditionalDisplayAndCbcNoneOptionSettings()
+        {
+            var oStudy = NewStudy(Path.Combine(m_strDir, "cars.brasatec"));
+            CAcbcExercise oAcbc = AnalysisRunTests.NewCarsExercise(oStudy, new[] { "brands", "A", "B" });
+            oStudy.AcbcManager.Add(oAcbc);
+            string strOutside = "", strCovered = "";
+            AnalysisRunTests.CloseMessages(() => GlobalMethods.ShowAcbcSettingsDlg(oAcbc.ExerciseId), f =>
+            {
+                TabControl tabs = All(f).OfType<TabControl>().First();
+                tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(t => t.Text == "Conditional Display");
+                strOutside += string.Concat(All(tabs.SelectedTab).Where(c => c.Name.StartsWith("fraCondDisplay") || c is ScriptTextBox).Select(Outside));
+                Control[] aAfterByo = All(tabs.SelectedTab).Single(c => c.Name == "fraCondDisplayAfterByo").Controls.Cast<Control>().ToArray();
+                strCovered += string.Join(", ", from c in aAfterByo from d in aAfterByo where c != d && c.Bounds.IntersectsWith(d.Bounds) select c.Name);
+                return false;
+            });
+            var oCbc = new CCbcExercise { Name = "bikes", ExerciseId = oStudy.CBCManager.GetNextExerciseId() };
+            oStudy.CBCManager.Add(oCbc);
+            using (var frm = new frmCBC { Exercise = oCbc })
+            {
+                frm.Show();
+                All(frm).OfType<TabControl>().First().SelectedIndex = 3;
+                ((ComboBox)All(frm).First(c => c.Name == "cboNoneOption")).SelectedIndex = 2;
+                AnalysisRunTests.CloseMessages(((Button)All(frm).First(c => c.Name == "cmdNoneOptionSettings")).PerformClick, f =>
+                {
+                    strOutside += string.Concat(new[] { f }.Concat(All(f)).Select(Outside));
+                    return false;
+                });
+            }
+            Assert.Equal("", strOutside);
+            Assert.Equal("", strCovered);
+        }
+
+        /// <summary>
         /// Compose > Lists, a predefined list added: its members box, item box and Add / Edit / Delete /
         /// Move Up / Move Down.
         /// </summary>
