@@ -2,7 +2,7 @@
 # Stands in for the survey runtime that a published survey runs on its web server (the survey's CGI
 # script). It reads the questionnaire the program writes (STUDY_qst.cgi in its admin folder, CQstWriter's
 # format, with the list names in admin/STUDY_lists.txt), serves each page's questions as an HTML
-# form whose fields carry the names the program's data generator answers (CDataGeneratorResponder),
+# form (titled with the survey settings' browser title, its button their submit button text) whose fields carry the names the program's data generator answers (CDataGeneratorResponder),
 # describes the page's data fields for it in a <script id="zv_fields"> block, and stores the answers in admin/STUDY.sqlite, table STUDY_data1 (one
 # row a respondent), where CTestManager.GetTestData reads them. Needs DBI and DBD::SQLite.
 # Form fields: zv_resp (respondent number) and zv_page (the page answered) are hidden; no zv_resp
@@ -40,7 +40,8 @@ my %CODE = (name => '_bgt', type => '_bgu', offset => '_w', questions => '_g', r
     single_concept => '_uu', anchor_header => '_vq', anchors => '_vr', atts_first_stage => '_ks', max_atts => '_ml',
     price => '_aqk', price_attribute => '_aql', prices => '_aps', base_price => '_aqo', price_variation_above => '_aqs',
     price_variation_below => '_aqt', round_to => '_aqu', add_after_round => '_aqv', currency_symbol => '_aqm',
-    currency_position => '_aqn', thousand_separator => '_aqp', decimal_separator => '_aqq', number_decimals => '_aqr');
+    currency_position => '_aqn', thousand_separator => '_aqp', decimal_separator => '_aqq', number_decimals => '_aqr',
+    title => '_ck', next_text => '_y');
 my %TYPE = (1 => 'start', 2 => 'select', 3 => 'numeric', 4 => 'openend', 5 => 'text', 6 => 'terminate',
     14 => 'acarat', 15 => 'acaimp', 16 => 'acapar', 17 => 'acacal',
     19 => 'cbc', 20 => 'cbc', 21 => 'cva', 22 => 'maxdiff', 23 => 'acbcbyo', 24 => 'acbcscreener', 25 => 'acbcunacceptables', 26 => 'acbcmusthave', 27 => 'acbcchoicetask');
@@ -53,7 +54,7 @@ my $admin = "$dir/" . (defined $path ? $path =~ s{/?\s*$}{}r : 'admin');
 my ($qst) = glob("$admin/*_qst.cgi");
 die "No questionnaire (*_qst.cgi) in $admin\n" unless $qst;
 
-my (%K, %ACBC, %ACA, %ROW, $ERRORS, $ALL, $LISTS, @ERR);
+my (%K, %ACBC, %ACA, %ROW, $FORMAT, $ERRORS, $ALL, $LISTS, @ERR);
 my ($study, $pages) = read_questionnaire($qst);
 my %in = read_form();
 my $dbh = open_data("$admin/$study.sqlite", "${study}_data1", $pages);
@@ -94,6 +95,7 @@ sub read_questionnaire {
     my @off = map { $_ + 0 } split /,/, $offsets;
     my $lists = $off[0] ? section($all, $off[0]) : {};
     $lists = $LISTS = list_names($lists, dirname($file) . "/$head[0]_lists.txt") if ref $lists eq 'ARRAY';
+    $FORMAT = section($all, after(length($header) + length($offsets) + 2));
     my $messages = section($all, after(after(length($header) + length($offsets) + 2)));
     $ERRORS = $messages->{ $K{messages} } || {};
     for ([ 4, \%ACBC ], [ 1, \%ACA ]) {
@@ -460,7 +462,7 @@ sub print_page {
     }
     my $script = esc($ENV{SCRIPT_NAME} || 'survey.pl');
     print "Content-Type: text/html; charset=utf-8\r\n\r\n";
-    print "<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>" . esc($study) . "</title></head><body>\n";
+    print "<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>" . esc($FORMAT->{ $K{title} } // $study) . "</title></head><body>\n";
     if ($last && !@$quests) {
         print qq{<div id="zv_finished">Thank you. Your answers have been recorded.</div>\n};
     }
@@ -470,7 +472,7 @@ sub print_page {
     else {
         print qq{<form method="post" action="$script">\n<input type="hidden" name="zv_resp" value="$resp">\n},
             qq{<input type="hidden" name="zv_page" value="$page">\n<input type="hidden" name="zv_test" value="} . esc($in{zv_test} // '') . qq{">\n},
-            map({ qq{<div class="error">$_</div>\n} } @errors), $html, qq{<input type="submit" value="Next">\n</form>\n};
+            map({ qq{<div class="error">$_</div>\n} } @errors), $html, '<input type="submit" value="' . esc($FORMAT->{ $K{next_text} } // 'Next') . qq{">\n</form>\n};
     }
     print qq{<script type="text/xml" id="zv_fields"><fields>$xml</fields></script>\n</body></html>\n};
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -301,6 +302,8 @@ namespace ZaldeVia.Tests
                             .Select(c => enumSettings + " " + oNode.Name + ": " + c.GetType().Name + " " + c.Text + " " + c.Bounds + " outside " + c.Parent.ClientRectangle));
                         oProblems.AddRange(All(oNode.Panel).OfType<Label>().Where(l => l.Visible).SelectMany(l => l.Parent.Controls.Cast<Control>()
                             .Where(c => c.Visible && !(c is Label) && c.Bounds.IntersectsWith(l.Bounds)).Select(c => enumSettings + " " + oNode.Name + ": " + l.Text + " over " + c.GetType().Name)));
+                        oProblems.AddRange(All(oNode.Panel).OfType<ComboBox>().Where(c => c.Visible).SelectMany(c => c.Items.Cast<object>().Select(c.GetItemText)
+                            .Where(t => TextRenderer.MeasureText(t, c.Font, Size.Empty, TextFormatFlags.NoPadding).Width > c.Width - 18).Select(t => enumSettings + " " + oNode.Name + ": " + t + " cut in its box")));
                         foreach (FiltersListView lvFilters in All(oNode.Panel).OfType<FiltersListView>())
                         {
                             if (enumSettings != EAnalysisSettings.Enum.CBC_COUNTS && lvFilters.Columns[0].Width != 150)

@@ -116,11 +116,12 @@ namespace ZaldeVia.Tests
 
         /// <summary>
         /// The ACBC screen's Conditional Display tab (its BYO default display and attribute label boxes, with their
-        /// HTML toolbars, inside them; the Questions After BYO frame's controls covering none of one another) and the
+        /// HTML toolbars, inside them; the Questions After BYO frame's controls covering none of one another), its Shared
+        /// Question Settings tab (the alternating color pickers inside their frame and apart) and the
         /// CBC screen's Design tab > None Option Settings... (the dual-response question text's editor with its format row).
         /// </summary>
         [Fact]
-        public void AcbcConditionalDisplayAndCbcNoneOptionSettings()
+        public void AcbcConditionalDisplayAlternatingColorsAndCbcNoneOptionSettings()
         {
             var oStudy = NewStudy(Path.Combine(m_strDir, "cars.brasatec"));
             CAcbcExercise oAcbc = AnalysisRunTests.NewCarsExercise(oStudy, new[] { "brands", "A", "B" });
@@ -133,6 +134,10 @@ namespace ZaldeVia.Tests
                 strOutside += string.Concat(All(tabs.SelectedTab).Where(c => c.Name.StartsWith("fraCondDisplay") || c is ScriptTextBox).Select(Outside));
                 Control[] aAfterByo = All(tabs.SelectedTab).Single(c => c.Name == "fraCondDisplayAfterByo").Controls.Cast<Control>().ToArray();
                 strCovered += string.Join(", ", from c in aAfterByo from d in aAfterByo where c != d && c.Bounds.IntersectsWith(d.Bounds) select c.Name);
+                tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(t => t.Text == "Shared Question Settings");
+                ColorPicker[] aPickers = All(tabs.SelectedTab).OfType<ColorPicker>().ToArray();
+                strOutside += string.Concat(aPickers.Select(c => Outside(c.Parent) + Outside(c)));
+                strCovered += string.Join(", ", from c in aPickers from d in aPickers where c != d && c.Bounds.IntersectsWith(d.Bounds) select c.Name);
                 return false;
             });
             var oCbc = new CCbcExercise { Name = "bikes", ExerciseId = oStudy.CBCManager.GetNextExerciseId() };

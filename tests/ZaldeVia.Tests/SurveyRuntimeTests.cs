@@ -80,6 +80,25 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// Survey Settings' browser title and submit button text are each page's title and button.
+        /// </summary>
+        [Fact]
+        public void PagesTakeTheBrowserTitleAndSubmitButtonText()
+        {
+            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age", MinValue = "18", MaxValue = "65" });
+            m_oStudy.FormatSettings.BrowserTitle = "Shoe survey";
+            m_oStudy.FormatSettings.NavButtonStyle = ESubmitStyle.Enum.TEXT;
+            m_oStudy.FormatSettings.SubmitButtonText = "Continue";
+            var oTest = new CTestManager();
+            oTest.TestStudy(null, null, m_oStudy, 1, new Dictionary<string, List<string>>());
+
+            var oSurvey = new ProcessStartInfo("perl", "survey.pl") { WorkingDirectory = oTest.StudyPath, UseShellExecute = false, RedirectStandardOutput = true };
+            string strPage = Process.Start(oSurvey).StandardOutput.ReadToEnd();
+            Assert.Contains("<title>Shoe survey</title>", strPage);
+            Assert.Contains("<input type=\"submit\" value=\"Continue\">", strPage);
+        }
+
+        /// <summary>
         /// Exercises made as Write Questionnaire makes them, with what their designers give: a CBC
         /// exercise "shoes" (Brand A/B, Color Red/Blue, two concepts a task) with its design imported,
         /// a MaxDiff exercise "fruit" of four items three a set with its design generated, an ACBC
