@@ -95,8 +95,9 @@ sub read_questionnaire {
     my @off = map { $_ + 0 } split /,/, $offsets;
     my $lists = $off[0] ? section($all, $off[0]) : {};
     $lists = $LISTS = list_names($lists, dirname($file) . "/$head[0]_lists.txt") if ref $lists eq 'ARRAY';
-    $FORMAT = section($all, after(length($header) + length($offsets) + 2));
-    my $messages = section($all, after(after(length($header) + length($offsets) + 2)));
+    my $format = after(length($header) + length($offsets) + 2);
+    $FORMAT = section($all, $format);
+    my $messages = section($all, after($format));
     $ERRORS = $messages->{ $K{messages} } || {};
     for ([ 4, \%ACBC ], [ 1, \%ACA ]) {
         my ($o, $ex) = @$_;

@@ -28,12 +28,7 @@ namespace ZaldeVia.Tests
             string strFile = Study.Filename;
             new CStudyFile().Save(strFile, Study);
             Study.TearDown();
-            var oLoaded = new CStudy();
-            oLoaded.Setup(EStudyMode.Enum.NORMAL);
-            oLoaded.Register();
-            CGlobalVariables.Singleton.Study = oLoaded;
-            oLoaded.OpenStudy(strFile);
-            return oLoaded;
+            return OpenStudy(strFile);
         }
 
         private static List<T> FindAll<T>(Control oParent, Func<T, bool> fMatch) where T : Control

@@ -23,15 +23,7 @@ namespace ZaldeVia.Tests
         private CStudy OpenStudy(bool bNew)
         {
             CGlobalVariables.Singleton.Study?.TearDown();
-            var oStudy = new CStudy();
-            oStudy.Setup(EStudyMode.Enum.NORMAL);
-            oStudy.Register();
-            CGlobalVariables.Singleton.Study = oStudy;
-            if (bNew)
-                oStudy.NewStudy(m_strFile);
-            else
-                oStudy.OpenStudy(m_strFile);
-            return oStudy;
+            return bNew ? NewStudy(m_strFile) : OpenStudy(m_strFile);
         }
 
         /// <summary>

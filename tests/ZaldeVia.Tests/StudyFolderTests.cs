@@ -32,12 +32,7 @@ namespace ZaldeVia.Tests
         /// </summary>
         protected static CStudy NewStudy(string strFile)
         {
-            var oStudy = new CStudy();
-            oStudy.Setup(EStudyMode.Enum.NORMAL);
-            oStudy.Register();
-            CGlobalVariables.Singleton.Study = oStudy;
-            oStudy.NewStudy(strFile);
-            return oStudy;
+            return CurrentStudy(oStudy => oStudy.NewStudy(strFile));
         }
 
         /// <summary>
@@ -45,11 +40,19 @@ namespace ZaldeVia.Tests
         /// </summary>
         protected static CStudy OpenStudy(string strFile)
         {
+            return CurrentStudy(oStudy => oStudy.OpenStudy(strFile));
+        }
+
+        /// <summary>
+        /// A study set up, registered and made the current one, then created or read by fLoad.
+        /// </summary>
+        private static CStudy CurrentStudy(Action<CStudy> fLoad)
+        {
             var oStudy = new CStudy();
             oStudy.Setup(EStudyMode.Enum.NORMAL);
             oStudy.Register();
             CGlobalVariables.Singleton.Study = oStudy;
-            oStudy.OpenStudy(strFile);
+            fLoad(oStudy);
             return oStudy;
         }
 
