@@ -208,8 +208,8 @@ namespace BRASATEC.ZaldeVia
                 var txtTop = new TextBox { Text = Exercise.DSFShelfTopSeparator ?? "", Location = new Point(276, 52), Size = new Size(240, 20) };
                 var lblBottom = new Label { Text = "Shelf Bottom Separator (HTML)", AutoSize = true, Location = new Point(276, 80) };
                 var txtBottom = new TextBox { Text = Exercise.DSFShelfBottomSeparator ?? "", Location = new Point(276, 96), Size = new Size(240, 20) };
-                var ctlTopColor = new ColorPicker { Location = new Point(276, 124), Caption = "Top Row Color", Color = Exercise.DSFTopRowColor ?? "" };
-                var ctlRemainingColor = new ColorPicker { Location = new Point(276, 124 + ctlTopColor.Height + 4), Caption = "Remaining Rows Color", Color = Exercise.DSFRemainingRowsColor ?? "" };
+                var ctlTopColor = new ColorPicker { Location = new Point(276, 124), Width = 240, Caption = "Top Row Color", Color = Exercise.DSFTopRowColor ?? "" };
+                var ctlRemainingColor = new ColorPicker { Location = new Point(276, 124 + ctlTopColor.Height + 4), Width = 240, Caption = "Remaining Rows Color", Color = Exercise.DSFRemainingRowsColor ?? "" };
                 chkSeparation.CheckedChanged += (o, args) => { txtTop.Enabled = txtBottom.Enabled = chkSeparation.Checked; };
                 txtTop.Enabled = txtBottom.Enabled = chkSeparation.Checked;
 

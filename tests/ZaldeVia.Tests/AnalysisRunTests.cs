@@ -280,7 +280,8 @@ namespace ZaldeVia.Tests
 
         /// <summary>
         /// Each page of each CBC analysis's settings screen has a title in the tree and shows its
-        /// controls, every one inside its parent, no label over a box (e.g. HB's draws, Logit's convergence limit) and the filters' column widths
+        /// controls, every one inside its parent, no label over a box (e.g. HB's draws, Logit's convergence limit), each choice box's
+        /// options whole beside its arrow and focused frame (Latent Class's best/worst answers) and the filters' column widths
         /// kept from the last opening.
         /// </summary>
         [Fact]
@@ -303,7 +304,7 @@ namespace ZaldeVia.Tests
                         oProblems.AddRange(All(oNode.Panel).OfType<Label>().Where(l => l.Visible).SelectMany(l => l.Parent.Controls.Cast<Control>()
                             .Where(c => c.Visible && !(c is Label) && c.Bounds.IntersectsWith(l.Bounds)).Select(c => enumSettings + " " + oNode.Name + ": " + l.Text + " over " + c.GetType().Name)));
                         oProblems.AddRange(All(oNode.Panel).OfType<ComboBox>().Where(c => c.Visible).SelectMany(c => c.Items.Cast<object>().Select(c.GetItemText)
-                            .Where(t => TextRenderer.MeasureText(t, c.Font, Size.Empty, TextFormatFlags.NoPadding).Width > c.Width - 18).Select(t => enumSettings + " " + oNode.Name + ": " + t + " cut in its box")));
+                            .Where(t => TextRenderer.MeasureText(t, c.Font, Size.Empty, TextFormatFlags.NoPadding).Width > c.Width - 22).Select(t => enumSettings + " " + oNode.Name + ": " + t + " cut in its box")));
                         foreach (FiltersListView lvFilters in All(oNode.Panel).OfType<FiltersListView>())
                         {
                             if (enumSettings != EAnalysisSettings.Enum.CBC_COUNTS && lvFilters.Columns[0].Width != 150)

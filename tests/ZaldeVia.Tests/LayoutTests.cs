@@ -29,6 +29,15 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// The controls of ctl that lie over another of them.
+        /// </summary>
+        private static string Covered(Control ctl)
+        {
+            Control[] aControls = ctl.Controls.Cast<Control>().ToArray();
+            return string.Join(", ", from c in aControls from d in aControls where c != d && c.Bounds.IntersectsWith(d.Bounds) select c.Text + c.Bounds);
+        }
+
+        /// <summary>
         /// Write Questionnaire > a Ranking question > Edit...: what look finds in the editor as it shows.
         /// </summary>
         private string LookAtRankingEditor(Func<Form, string> look)
@@ -68,12 +77,14 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
-        /// The Ranking editor's Response Option Format: the format editor (up to its alignment box) inside its frame.
+        /// The Ranking editor's Response Option Format: the format editor (up to its alignment box) inside its frame; each of
+        /// the editor's (scaled) color pickers with its button beside its box.
         /// </summary>
         [Fact]
         public void RankingEditorResponseOptionFormat()
         {
-            Assert.Equal("", LookAtRankingEditor(frm => Outside(All(frm).First(c => c.Name == "fraRespOptFormat"))));
+            Assert.Equal("", LookAtRankingEditor(frm => Outside(All(frm).First(c => c.Name == "fraRespOptFormat"))
+                + string.Concat(All(frm).OfType<ColorPicker>().Select(Covered))));
         }
 
         /// <summary>
@@ -88,7 +99,8 @@ namespace ZaldeVia.Tests
 
         /// <summary>
         /// The CBC exercise screen's Design, Format and Task Labels tabs: the attribute randomization, the text
-        /// format editors and the corner labels' editors each lie inside their parents; the Question Text tab's
+        /// format editors and the corner labels' editors each lie inside their parents, as do the Format tab's Shelf-Facing
+        /// Display Settings (its color pickers' captions); the Question Text tab's
         /// alignment boxes (in the headers' Courier New) show their options whole.
         /// </summary>
         [Fact]
@@ -108,6 +120,13 @@ namespace ZaldeVia.Tests
                     tabs.SelectedTab = oTab;
                     strOutside += string.Concat(new[] { oTab }.Concat(All(oTab)).Select(Outside));
                 }
+                tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().First(t => t.Text == "Format");
+                ((ComboBox)All(frm).First(c => c.Name == "cboDisplayType")).SelectedIndex = 1;
+                AnalysisRunTests.CloseMessages(((Button)All(frm).First(c => c.Name == "cmdDisplayTypeSettings")).PerformClick, f =>
+                {
+                    strOutside += string.Concat(new[] { f }.Concat(All(f)).Select(Outside));
+                    return false;
+                });
                 tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().First(t => t.Text == "Question Text");
                 strOutside += string.Concat(All(tabs.SelectedTab).OfType<ComboBox>().Where(c => c.Items.Contains("Default") && TextRenderer.MeasureText("Default", c.Font, Size.Empty, TextFormatFlags.NoPadding).Width + 20 > c.Width).Select(c => "alignment box cut " + c.Width));
             }
@@ -132,8 +151,7 @@ namespace ZaldeVia.Tests
                 TabControl tabs = All(f).OfType<TabControl>().First();
                 tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(t => t.Text == "Conditional Display");
                 strOutside += string.Concat(All(tabs.SelectedTab).Where(c => c.Name.StartsWith("fraCondDisplay") || c is ScriptTextBox).Select(Outside));
-                Control[] aAfterByo = All(tabs.SelectedTab).Single(c => c.Name == "fraCondDisplayAfterByo").Controls.Cast<Control>().ToArray();
-                strCovered += string.Join(", ", from c in aAfterByo from d in aAfterByo where c != d && c.Bounds.IntersectsWith(d.Bounds) select c.Name);
+                strCovered += Covered(All(tabs.SelectedTab).Single(c => c.Name == "fraCondDisplayAfterByo"));
                 tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(t => t.Text == "Shared Question Settings");
                 ColorPicker[] aPickers = All(tabs.SelectedTab).OfType<ColorPicker>().ToArray();
                 strOutside += string.Concat(aPickers.Select(c => Outside(c.Parent) + Outside(c)));
