@@ -153,9 +153,9 @@ namespace ZaldeVia.Tests
                 strOutside += string.Concat(All(tabs.SelectedTab).Where(c => c.Name.StartsWith("fraCondDisplay") || c is ScriptTextBox).Select(Outside));
                 strCovered += Covered(All(tabs.SelectedTab).Single(c => c.Name == "fraCondDisplayAfterByo"));
                 tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(t => t.Text == "Shared Question Settings");
-                ColorPicker[] aPickers = All(tabs.SelectedTab).OfType<ColorPicker>().ToArray();
-                strOutside += string.Concat(aPickers.Select(c => Outside(c.Parent) + Outside(c)));
-                strCovered += string.Join(", ", from c in aPickers from d in aPickers where c != d && c.Bounds.IntersectsWith(d.Bounds) select c.Name);
+                Control fraColors = All(tabs.SelectedTab).Single(c => c.Name == "fraAlternatingColors");
+                strOutside += string.Concat(new[] { fraColors }.Concat(fraColors.Controls.Cast<Control>()).Select(Outside));
+                strCovered += Covered(fraColors);
                 return false;
             });
             var oCbc = new CCbcExercise { Name = "bikes", ExerciseId = oStudy.CBCManager.GetNextExerciseId() };
