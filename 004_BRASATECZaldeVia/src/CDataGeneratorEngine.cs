@@ -117,7 +117,8 @@ namespace BRASATEC.ZaldeVia
                         AnswerRate = Settings.AnswerRate,
                         Drop = bDrop,
                         QuestionNames = oQuestionNames,
-                        DefinedValues = DefinedValues,
+                        // Each respondent's logic sees its own answers (respondents answer at the same time).
+                        DefinedValues = DefinedValues.Clone(),
                         Respondent = oRespondent,
                     };
                     RunRespondent(oResponder, oRespondent, iResp);

@@ -221,10 +221,12 @@ sub read_form {
     return %form;
 }
 
-# Opens the data file, creating the table, or adding the columns the questionnaire has gained.
+# Opens the data file, creating the table, or adding the columns the questionnaire has gained. Respondents
+# answering at the same time do this one after another (an immediate transaction holds the write lock).
 sub open_data {
     my ($file, $table, $pages) = @_;
-    my $dbh = DBI->connect("dbi:SQLite:dbname=$file", '', '', { RaiseError => 1, AutoCommit => 1 });
+    my $dbh = DBI->connect("dbi:SQLite:dbname=$file", '', '', { RaiseError => 1, AutoCommit => 1, sqlite_use_immediate_transaction => 1 });
+    $dbh->begin_work;
     $dbh->do("CREATE TABLE IF NOT EXISTS `$table` (`sys_RespNum` INTEGER PRIMARY KEY AUTOINCREMENT, "
         . "`sys_StartTime` INTEGER, `sys_EndTime` INTEGER, `sys_RespStatus` INTEGER, `sys_DataSource` INTEGER)");
     # The respondents' constructed lists (none in the stand-in), which CAPI accumulation reads.
@@ -235,6 +237,7 @@ sub open_data {
     for my $var (map { @{ $_->{vars} }, @{ $_->{sys} || [] } } map { @$_ } @$pages) {
         $dbh->do("ALTER TABLE `$table` ADD COLUMN `$var->[0]` " . ($var->[2] || 'TEXT')) unless $have{ $var->[0] }++;
     }
+    $dbh->commit;
     return $dbh;
 }
 

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using BRASATEC.MaxDiffDesign;
 using BRASATEC.ZaldeVia;
@@ -77,6 +79,33 @@ namespace ZaldeVia.Tests
             string strPage = Process.Start(oSurvey).StandardOutput.ReadToEnd();
             Assert.Contains("The response must be between 18 and 65.", strPage);
             Assert.Contains("name=\"zv_page\" value=\"2\"", strPage);
+        }
+
+        /// <summary>
+        /// Respondents starting at the same time (Field > Generate Data's simultaneous respondents) once the
+        /// questionnaire has gained a question each get the first page: one adds its column, the others find it.
+        /// </summary>
+        [Fact]
+        public void RespondentsStartingTogetherEachGetTheFirstPage()
+        {
+            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age", MinValue = "18", MaxValue = "65" });
+            string strPath = Path.Combine(Path.GetTempPath(), "sr");
+            GlobalMethods.PrepareTestStudyFolder(null, m_oStudy, strPath);
+            var oSurvey = new ProcessStartInfo("perl", "survey.pl") { WorkingDirectory = strPath, UseShellExecute = false, RedirectStandardOutput = true };
+            Process.Start(oSurvey).StandardOutput.ReadToEnd();
+            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Income", MinValue = "0", MaxValue = "9" });
+            GlobalMethods.PrepareTestStudyFolder(null, m_oStudy, strPath);
+            Process[] aoSurveys;
+            using (var oDatabase = new SQLiteConnection("Data Source=" + Path.Combine(strPath, "admin", "sr.sqlite")))
+            {
+                // Another writer holds the data file until they have all started.
+                oDatabase.Open();
+                new SQLiteCommand("BEGIN IMMEDIATE", oDatabase).ExecuteNonQuery();
+                aoSurveys = Enumerable.Range(0, 4).Select(i => Process.Start(oSurvey)).ToArray();
+                Thread.Sleep(1000);
+                new SQLiteCommand("COMMIT", oDatabase).ExecuteNonQuery();
+            }
+            Assert.All(aoSurveys, p => Assert.Contains("name=\"zv_resp\"", p.StandardOutput.ReadToEnd()));
         }
 
         /// <summary>
