@@ -12,6 +12,7 @@ use warnings;
 use DBI;
 use DBD::SQLite;
 use File::Basename qw(dirname);
+use File::Glob qw(:bsd_glob);
 
 # The admin folder is the one STUDY_path.cgi beside the script names from it (an upload's, as ../admin/),
 # else admin/ beside the script (the local test copy).

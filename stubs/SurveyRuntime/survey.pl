@@ -24,6 +24,7 @@ use strict;
 use warnings;
 use DBI;
 use File::Basename qw(dirname);
+use File::Glob qw(:bsd_glob);
 use POSIX qw(ceil floor);
 use List::Util qw(min shuffle sum0);
 

@@ -184,8 +184,9 @@ namespace ZaldeVia.Tests
 
         /// <summary>
         /// Field > Generate Data answers the survey as Prepare for Manual Upload wrote it for an account (its admin
-        /// folder not the default), served by the local web server at the settings' Url, with the settings'
-        /// respondents, and leaves Test > Generate Data's copy alone; the admin module there answers too.
+        /// folder not the default) into a folder whose path has a space, served by the local web server at the
+        /// settings' Url, with the settings' respondents, and leaves Test > Generate Data's copy alone; the admin
+        /// module there answers too.
         /// </summary>
         [Fact]
         public void FieldGenerateDataAnswersTheSurveyAtItsUrl()
@@ -195,7 +196,7 @@ namespace ZaldeVia.Tests
             Directory.CreateDirectory(strTestCopy);
             File.WriteAllText(Path.Combine(strTestCopy, "kept.txt"), "");
             GlobalMethods.PrepareTestStudyFolder(null, oStudy, Path.Combine(m_strDir, "upload"));
-            WebUploadForm.WriteFolder(new CRemoteAccount { AdminPath = "../data/admin/", CgiBinPath = "cgi-bin/", GraphicsPath = "../graphics/" }, Path.Combine(m_strDir, "upload"), Path.Combine(oStudy.Path, "graphics"), Path.Combine(m_strDir, "web", oStudy.Name));
+            WebUploadForm.WriteFolder(new CRemoteAccount { AdminPath = "../data/admin/", CgiBinPath = "cgi-bin/", GraphicsPath = "../graphics/" }, Path.Combine(m_strDir, "upload"), Path.Combine(oStudy.Path, "graphics"), Path.Combine(m_strDir, "Web Upload", oStudy.Name));
             CFormsSettings oSettings = CGlobalVariables.Singleton.FormSettings;
             oSettings.Load();
             int lOldPort = oSettings.GetSetting("BRASATEC_Web_Settings.LocalWebPort", ZaldeViaConstants.g_lDefaultLocalWebPortNumber);
@@ -206,7 +207,7 @@ namespace ZaldeVia.Tests
             try
             {
                 oSettings.SetSetting("BRASATEC_Web_Settings.LocalWebPort", lPort);
-                Assert.True(GlobalMethods.StartApache(Path.Combine(m_strDir, "web")));
+                Assert.True(GlobalMethods.StartApache(Path.Combine(m_strDir, "Web Upload")));
                 var oGenerator = new CDataGeneratorSettings { Url = "http://127.0.0.1:" + lPort + "/fieldgen/cgi-bin/survey.pl", TotalRespondents = 3, SimultaneousRespondents = 2, StartingRespondentNumber = "1001", UseStartingRespondentNumber = true };
                 using (var oForm = new DataGeneratorForm { Remote = true, Settings = oGenerator })
                 {
@@ -216,7 +217,7 @@ namespace ZaldeVia.Tests
                 }
 
                 var oData = new DataTable();
-                using (var oDatabase = new SQLiteConnection("Data Source=" + Path.Combine(m_strDir, "web", "fieldgen", "data", "admin", "fieldgen.sqlite")))
+                using (var oDatabase = new SQLiteConnection("Data Source=" + Path.Combine(m_strDir, "Web Upload", "fieldgen", "data", "admin", "fieldgen.sqlite")))
                 {
                     new SQLiteDataAdapter("SELECT sys_RespStatus, sys_RespNum FROM fieldgen_data1 ORDER BY sys_RespNum", oDatabase).Fill(oData);
                 }
