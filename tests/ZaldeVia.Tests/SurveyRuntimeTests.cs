@@ -62,6 +62,14 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// survey.pl of the test copy in strFolder, run as a CGI process that writes its page to its output.
+        /// </summary>
+        private static ProcessStartInfo Survey(string strFolder)
+        {
+            return new ProcessStartInfo("perl", "survey.pl") { WorkingDirectory = strFolder, UseShellExecute = false, RedirectStandardOutput = true };
+        }
+
+        /// <summary>
         /// The generated ages stay within the question's range; a posted 150 is refused with the
         /// questionnaire's message, and the page is shown again.
         /// </summary>
@@ -74,7 +82,7 @@ namespace ZaldeVia.Tests
             oTest.TestStudy(null, null, m_oStudy, 20, new Dictionary<string, List<string>>());
             Assert.All(oTest.GetTestData("sr").Rows.Cast<DataRow>(), r => Assert.InRange(Convert.ToDouble(r["Age"]), 18, 65));
 
-            var oSurvey = new ProcessStartInfo("perl", "survey.pl") { WorkingDirectory = oTest.StudyPath, UseShellExecute = false, RedirectStandardOutput = true };
+            var oSurvey = Survey(oTest.StudyPath);
             oSurvey.EnvironmentVariables["QUERY_STRING"] = "zv_resp=1&zv_page=2&Age=150";
             string strPage = Process.Start(oSurvey).StandardOutput.ReadToEnd();
             Assert.Contains("The response must be between 18 and 65.", strPage);
@@ -91,7 +99,7 @@ namespace ZaldeVia.Tests
             m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age", MinValue = "18", MaxValue = "65" });
             string strPath = Path.Combine(Path.GetTempPath(), "sr");
             GlobalMethods.PrepareTestStudyFolder(null, m_oStudy, strPath);
-            var oSurvey = new ProcessStartInfo("perl", "survey.pl") { WorkingDirectory = strPath, UseShellExecute = false, RedirectStandardOutput = true };
+            var oSurvey = Survey(strPath);
             Process.Start(oSurvey).StandardOutput.ReadToEnd();
             m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Income", MinValue = "0", MaxValue = "9" });
             GlobalMethods.PrepareTestStudyFolder(null, m_oStudy, strPath);
@@ -121,7 +129,7 @@ namespace ZaldeVia.Tests
             var oTest = new CTestManager();
             oTest.TestStudy(null, null, m_oStudy, 1, new Dictionary<string, List<string>>());
 
-            var oSurvey = new ProcessStartInfo("perl", "survey.pl") { WorkingDirectory = oTest.StudyPath, UseShellExecute = false, RedirectStandardOutput = true };
+            var oSurvey = Survey(oTest.StudyPath);
             string strPage = Process.Start(oSurvey).StandardOutput.ReadToEnd();
             Assert.Contains("<title>Shoe survey</title>", strPage);
             Assert.Contains("<input type=\"submit\" value=\"Continue\">", strPage);
