@@ -255,7 +255,7 @@ namespace BRASATEC.Analysis.ACBC
 			{
 				// A value below a segment's start leaves that segment and all later segments at 0.
 				if (dValue < adLevelValues[i]) break;
-				adValues[i] = Math.Min(dValue, adLevelValues[i + 1]);
+				adValues[i] = (i == iSegmentCount - 1) ? dValue : Math.Min(dValue, adLevelValues[i + 1]);
 				if (i > 0) adValues[i] -= adLevelValues[i];
 			}
 			return adValues;
@@ -429,7 +429,7 @@ namespace BRASATEC.Analysis.ACBC
 						break;
 					case AttributeCodingMethod.Linear:
 						if (c == att)
-							adConcept.Add(CodeLinearLevel(c, level));
+							adConcept.Add(CodeLinearLevel(c, level + 1.0));
 						else if (c == iSummedAttribute)
 						{
 							double dValue = totalvalue;
@@ -441,7 +441,7 @@ namespace BRASATEC.Analysis.ACBC
 						break;
 					case AttributeCodingMethod.LogLinear:
 						if (c == att)
-							adConcept.Add(CodeLogLinearLevel(c, level));
+							adConcept.Add(CodeLogLinearLevel(c, level + 1.0));
 						else if (c == iSummedAttribute)
 						{
 							double dValue = totalvalue;
@@ -503,7 +503,7 @@ namespace BRASATEC.Analysis.ACBC
 						break;
 					case AttributeCodingMethod.Linear:
 						if (iAttribute1 == att)
-							adCodedLevel1 = new double[] { CodeLinearLevel(iAttribute1, level) };
+							adCodedLevel1 = new double[] { CodeLinearLevel(iAttribute1, level + 1.0) };
 						else if (iAttribute1 == iSummedAttribute)
 						{
 							double dValue = totalvalue;
@@ -515,7 +515,7 @@ namespace BRASATEC.Analysis.ACBC
 						break;
 					case AttributeCodingMethod.LogLinear:
 						if (iAttribute1 == att)
-							adCodedLevel1 = new double[] { CodeLogLinearLevel(iAttribute1, level) };
+							adCodedLevel1 = new double[] { CodeLogLinearLevel(iAttribute1, level + 1.0) };
 						else if (iAttribute1 == iSummedAttribute)
 						{
 							double dValue = totalvalue;
@@ -549,7 +549,7 @@ namespace BRASATEC.Analysis.ACBC
 						break;
 					case AttributeCodingMethod.Linear:
 						if (iAttribute2 == att)
-							adCodedLevel2 = new double[] { CodeLinearLevel(iAttribute2, level) };
+							adCodedLevel2 = new double[] { CodeLinearLevel(iAttribute2, level + 1.0) };
 						else if (iAttribute2 == iSummedAttribute)
 						{
 							double dValue = totalvalue;
@@ -561,7 +561,7 @@ namespace BRASATEC.Analysis.ACBC
 						break;
 					case AttributeCodingMethod.LogLinear:
 						if (iAttribute2 == att)
-							adCodedLevel2 = new double[] { CodeLogLinearLevel(iAttribute2, level) };
+							adCodedLevel2 = new double[] { CodeLogLinearLevel(iAttribute2, level + 1.0) };
 						else if (iAttribute2 == iSummedAttribute)
 						{
 							double dValue = totalvalue;

@@ -150,6 +150,25 @@ namespace ZaldeVia.Tests
             File.Delete(file);
         }
 
+        /// <summary>
+        /// A BYO pick of Quality "Mid" at $250: the BYO task offers the three quality levels,
+        /// coded by their values 1, 2 and 3 as in the choice tasks.
+        /// </summary>
+        [Fact]
+        public void BuildCodesByoLevelsOfLinearAttributeByTheirValues()
+        {
+            var resp = new Respondent { ID = "1", Weight = 1.0, IncludedLevels = Enumerable.Repeat(true, 6).ToArray(),
+                IncrementalLevelValues = new[] { new[] { -50.0, 0, 50 }, null } };
+            resp.AddTask(new Task { Type = TaskType.BYO, Concepts = new double[,] { { 2, 250 } } });
+            var omissions = new[] { OmittedLevelOption.NoLevelsOmitted, OmittedLevelOption.NoLevelsOmitted };
+            string warnings = "";
+
+            BuildRespondent build = resp.ToBuildResp(QualityPriceTable(), omissions, VariableCodingMethod.Effects, 1, null, 1.0, false, EstimationMethod.HB, ref warnings);
+
+            Assert.Equal(new[] { 1.0, 2.0, 3.0 }, build.Tasks.Single().X.Select(x => x[0]));
+            Assert.Equal(new[] { 0.0, 1.0, 0.0 }, build.Tasks.Single().Y);
+        }
+
         [Fact]
         public void AggregateLogitRecoversSimulatedUtilities()
         {
