@@ -303,11 +303,11 @@ namespace BRASATEC.Analysis.ACBC
 				{
 					double dExcludedLevelValue = 0.0;
 					if (iSummedAttribute >= 0)
-						dExcludedLevelValue = task[0, iSummedAttribute] - 
-						aadIncrementalLevelValues[att][Convert.ToInt32(task[0, att] - 0.9)];
+						dExcludedLevelValue = task[0, iSummedAttribute] - (aadIncrementalLevelValues != null ?
+						aadIncrementalLevelValues[att][Convert.ToInt32(task[0, att] - 0.9)] : 0);
 					// Check whether the utility might go out of bounds, and if so,
 					// reset the value.
-					if (iSummedAttribute != -1)
+					if (iSummedAttribute != -1 && aadIncrementalLevelValues != null)
 					{
 						// For log-linear and piecewise summed attributes, the base is raised so
 						// that even the cheapest level's total stays at or above the lowest design

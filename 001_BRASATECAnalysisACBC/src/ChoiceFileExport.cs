@@ -31,7 +31,12 @@ namespace BRASATEC.Analysis.ACBC
         /// </summary>
         ~ChoiceFileExport()
         {
-            Close();
+            try
+            {
+                Close();
+            }
+            catch (Exception)
+            { }
         }
 
         /// <summary>
@@ -422,30 +427,28 @@ namespace BRASATEC.Analysis.ACBC
                         iNumTasks += resp.Tasks[iCurrTask].NumConcepts;
                         break;
                     case TaskType.Standard:
-                        // Only standard tasks with a chosen concept count. A task with no response
-                        // counts as 0, even though WriteStandardTask still writes it.
-                        iNumTasks += resp.Tasks[iCurrTask].Responses.Where(r => r == 1).Count();
+                        // Every standard task counts once, because WriteStandardTask writes a block
+                        // even when no concept was chosen.
+                        iNumTasks++;
                         break;
                     default:
                         throw new Exception("Unknown task type");
                 }
             }
 
-            // Count number of expanded levels regardless of tasks, if there was no BYO task.
+            // Count number of expanded levels regardless of tasks, if there was no BYO task or all attributes were excluded from BYO.
             // If there was no BYO exercise, all levels were estimated with missing-level tasks.
             // If there was BYO, missing-level tasks were only generated for levels that were excluded.
-            if (resp.Tasks.Count(t => t.Type == TaskType.BYO) == 0)
+            if (resp.Tasks.Count(t => t.Type == TaskType.BYO) == 0
+                || lstBYOExcludedAtts.Count == AttributeInfo.AttributeCount - (iSummedAttribute != -1 ? 1 : 0))
             {
                 for (int a = 0; a < AttributeInfo.AttributeCount; a++)
-                {   // Continue if the attribute was not manual dummy coded and if not the summed attribute and not excluded from BYO and ... 
+                {   // Continue if the attribute was not manual dummy coded and if not the summed attribute and ... 
                     if (AttributeInfo.GetAttributeCodingMethod(a) != AttributeCodingMethod.ManualDummy
                         && a != iSummedAttribute
-                        && lstBYOExcludedAtts.Contains(a) == false
                         && MissingAllLevels(resp.IncludedLevels, a) == false)
                         if (RequiresExtraBYOParameter(a))
                             iNumTasks += AttributeInfo.GetAttributeLevelCount(a);
-                        else
-                            iNumTasks++;
                 }
             }
 
@@ -561,7 +564,7 @@ namespace BRASATEC.Analysis.ACBC
                 {
                     double dFixedValue = 0;
                     if (iSummedAttribute >= 0)
-                        dFixedValue = task[0, iSummedAttribute] - dSummedAttPartWorths[a][Convert.ToInt32(task[0, a] - 0.9)];
+                        dFixedValue = task[0, iSummedAttribute] - (dSummedAttPartWorths != null ? dSummedAttPartWorths[a][Convert.ToInt32(task[0, a] - 0.9)] : 0);
 
                     if (RequiresExtraBYOParameter(a))
                     {

@@ -169,6 +169,27 @@ namespace ZaldeVia.Tests
             Assert.Equal(new[] { 0.0, 1.0, 0.0 }, build.Tasks.Single().Y);
         }
 
+        /// <summary>
+        /// A respondent without a BYO task: the choice file header counts the 12 task blocks
+        /// written, each ending in its answer line ("... 99").
+        /// </summary>
+        [Fact]
+        public void ChoiceFileHeaderCountsTheTasksWritten()
+        {
+            string file = Path.GetTempFileName();
+            var omissions = new[] { OmittedLevelOption.NoLevelsOmitted, OmittedLevelOption.NoLevelsOmitted };
+            using (var export = ChoiceFileExport.Create(file, QualityPriceTable(), omissions, 1, 1.0, new int[0], 1.0, false))
+            {
+                string msg = "";
+                Assert.True(export.AddRespondent(QualityPriceRespondent("1", new Random(7)), ref msg), msg);
+            }
+
+            string[] lines = File.ReadAllLines(file);
+            Assert.Equal("12", lines[0].Split(' ')[3]);
+            Assert.Equal(12, lines.Count(l => l.EndsWith(" 99")));
+            File.Delete(file);
+        }
+
         [Fact]
         public void AggregateLogitRecoversSimulatedUtilities()
         {
