@@ -488,7 +488,7 @@ namespace BRASATEC.Analysis.ACBC
 					for (int iAtt = 0; iAtt < AttributeModel.AttributeCount; iAtt++)
 					{
 						// The summed attribute takes no weight here. Its utilities are kept
-						// separately and added per row below from the recovered level value. Its
+						// separately and added per row below from its coded columns. Its
 						// coded columns still advance the destination index by the coding's column
 						// count.
 						if (SummedAttribute == iAtt) // some kind of summed price or other piecewise term
@@ -544,6 +544,13 @@ namespace BRASATEC.Analysis.ACBC
 						{
 							switch (AttributeModel.GetAttributeCodingMethod(SummedAttribute))
 							{
+                                case AttributeCodingMethod.Effect:
+									for (int iRow = 0; iRow < tsk.X.RowCount(); iRow++)
+									{
+										for (int iLevel = 0; iLevel < AttributeModel.GetAttributeLevelCount(SummedAttribute) - 1; iLevel++)
+											utils2[iRow] += tsk.X[iRow][iStartDest + iLevel] * scale_utilities[iLevel];
+									}
+									break;
                                 case AttributeCodingMethod.Piecewise:
 									double[] pwterms = AttributeModel.GetAttributeLevelValues(SummedAttribute, false).Select(v => RescalePiecewiseTerm(SummedAttribute, v)).ToArray();
 									for (int iRow = 0; iRow < tsk.X.RowCount(); iRow++)
