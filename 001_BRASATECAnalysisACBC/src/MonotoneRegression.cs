@@ -816,9 +816,8 @@ namespace BRASATEC.Analysis.ACBC
 						{
                             double dMn = AttributeInfo.GetAttributeLevelValues(i).Min();
                             double dMx = AttributeInfo.GetAttributeLevelValues(i).Max();
-							// Rescales the slope so that it spans the level range mapped onto
-							// 0..8, the same scale TransformLinear uses. Equal minimum and maximum
-							// level values would divide by zero.
+							// The beta is per unit of the 0..8 scale; the slope is stored per level
+							// unit. Equal minimum and maximum level values would divide by zero.
 							double dSlope = 8.0 / (dMx - dMn);
 							adExpanded[k++] = adBetas[j++] * dSlope;
 						}
@@ -975,10 +974,10 @@ namespace BRASATEC.Analysis.ACBC
 						else
 						{
 							// A non-summed linear attribute has no per-level values here, so its
-							// range is implied by the slope magnitude over the transformed
-							// level-value extremes.
-							oExtrapolateHelpers.adMin[i] = TransformLinear(i, oExtrapolateHelpers.adMinLevelValues[i]) * Math.Abs(adUtilities[j]);
-							oExtrapolateHelpers.adMax[i] = TransformLinear(i, oExtrapolateHelpers.adMaxLevelValues[i]) * Math.Abs(adUtilities[j]);
+							// range is the slope magnitude (per level unit) over the level-value
+							// extremes, starting at 0.
+							oExtrapolateHelpers.adMin[i] = 0.0;
+							oExtrapolateHelpers.adMax[i] = (oExtrapolateHelpers.adMaxLevelValues[i] - oExtrapolateHelpers.adMinLevelValues[i]) * Math.Abs(adUtilities[j]);
 							j++;
 						}
 						k += aiNumLevels[i];
@@ -1187,8 +1186,8 @@ namespace BRASATEC.Analysis.ACBC
 						}
 						else
 						{
-							double dMinVal = TransformLinear(i, AttributeInfo.GetAttributeLevelValues(i).Min()) * Math.Abs(adNewPartWorths[iAttributeEnd]);
-							double dMaxVal = TransformLinear(i, AttributeInfo.GetAttributeLevelValues(i).Max()) * Math.Abs(adNewPartWorths[iAttributeEnd]);
+							double dMinVal = AttributeInfo.GetAttributeLevelValues(i).Min() * Math.Abs(adNewPartWorths[iAttributeEnd]);
+							double dMaxVal = AttributeInfo.GetAttributeLevelValues(i).Max() * Math.Abs(adNewPartWorths[iAttributeEnd]);
 
 							dRangesSum += dMaxVal - dMinVal;
 							iRANGE += 1;
@@ -1285,8 +1284,8 @@ namespace BRASATEC.Analysis.ACBC
 						}
 						else
 						{
-							double dMinVal = TransformLinear(i, AttributeInfo.GetAttributeLevelValues(i).Min()) * Math.Abs(adNewPartWorths[iAttributeEnd]);
-							double dMaxVal = TransformLinear(i, AttributeInfo.GetAttributeLevelValues(i).Max()) * Math.Abs(adNewPartWorths[iAttributeEnd]);
+							double dMinVal = AttributeInfo.GetAttributeLevelValues(i).Min() * Math.Abs(adNewPartWorths[iAttributeEnd]);
+							double dMaxVal = AttributeInfo.GetAttributeLevelValues(i).Max() * Math.Abs(adNewPartWorths[iAttributeEnd]);
 
 							dRangesSum += dMaxVal - dMinVal;
 							iAttributeEnd++;

@@ -276,5 +276,33 @@ namespace ZaldeVia.Tests
                 Assert.True(u[1] > u[2] && u[2] > u[3], string.Join(", ", u));
             }
         }
+
+        /// <summary>
+        /// Quality's utility is its slope per level unit (values 1..3, a range of 2 units), and
+        /// the utilities are scaled so that the two attributes' ranges average 2.
+        /// </summary>
+        [Fact]
+        public void MonotoneRegressionScalesLinearRangeByItsLevelValues()
+        {
+            string file = Path.GetTempFileName();
+            var table = QualityPriceTable();
+            var omissions = new[] { OmittedLevelOption.NoLevelsOmitted, OmittedLevelOption.NoLevelsOmitted };
+            using (var writer = ACBCBuildFileWriter.Create(file, table, omissions, 1, null, 1.0, false, EstimationMethod.MonotoneRegression, null))
+            {
+                string msg = "";
+                Assert.True(writer.AddRespondent(QualityPriceRespondent("1", new Random(3)), ref msg));
+                int n = 0, tasks = 0, vars = 0;
+                writer.EndBuild(false, ref n, ref tasks, ref vars, ref msg);
+            }
+
+            IMonotoneRegressionUtilities utilities = null;
+            string results = "", id = null;
+            double fit = 0;
+            double[] u = null;
+            MonotoneRegression.Estimate(file, new MonoRegSettings(), new Progress(), ref utilities, ref results);
+            utilities.GetUtilities(0, ref id, ref fit, ref u);
+
+            Assert.Equal(4.0, Math.Abs(u[0]) * (3 - 1) + u.Skip(1).Take(3).Max() - u.Skip(1).Take(3).Min(), 6);
+        }
     }
 }
