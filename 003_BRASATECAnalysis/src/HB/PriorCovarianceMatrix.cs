@@ -72,8 +72,8 @@ namespace BRASATEC.Analysis.HB
 
                         // Floored at 2 so a single-parameter attribute still contributes one
                         // interaction parameter through the "minus one" loops.
-                        int numActualParams = Math.Max(2, iIAttParCount);
-                        int numJParams = Math.Max(2, jIAttParCount);
+                        int numActualParams = Math.Max(2, iIAttParCount + 1);
+                        int numJParams = Math.Max(2, jIAttParCount + 1);
 
                         double val = priorvariance / iInteractionCount;
 
@@ -94,7 +94,7 @@ namespace BRASATEC.Analysis.HB
                                         int indexJ = iParIndex + (numJParams - 1) * iParmJ + jParmJ;
                                         // On the diagonal the value is (a-1)(b-1) times val. For
                                         // two 3-level attributes with 2 parameters each: val =
-                                        // v/4, and the diagonal is v/4.
+                                        // v/4, and the diagonal is v.
                                         if (indexI == indexJ)
                                             ada[indexI][indexJ] = (numActualParams - 1) * (numJParams - 1) * val;
                                         else
