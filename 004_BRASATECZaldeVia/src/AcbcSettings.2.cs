@@ -782,7 +782,7 @@ namespace BRASATEC.ZaldeVia
 						}
 						if (lvIndices.Count > 0)
 						{
-							for (int i = 0; i < lvIndices.Count; i++)
+							for (int i = lvIndices.Count - 1; i >= 0; i--)
 							{
 								lvCondDisplay.Items[lvIndices[i]].Selected = false;
 							}
