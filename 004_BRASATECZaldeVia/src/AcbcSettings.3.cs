@@ -714,7 +714,7 @@ namespace BRASATEC.ZaldeVia
         {
             // While a cell is in edit mode, the keys are left to the editing control, so Delete,
             // Backspace and clipboard shortcuts act on its text instead.
-            if (!dgvLevelPrices.CurrentCell.IsInEditMode)
+            if (dgvLevelPrices.CurrentCell != null && !dgvLevelPrices.CurrentCell.IsInEditMode)
             {
                 // Perform deletion when delete key pressed...
                 if (e.KeyCode == Keys.Delete || e.KeyCode == Keys.Back)
