@@ -156,10 +156,10 @@ namespace BRASATEC.ZaldeVia
             for (int i = 0; i < oData.Count; i++)
             {
                 RespondentRecord oRespRec = oData[i];
-                // Respondents without CBC answers or without design/version data are dropped
-                // rather than rejected; those kept must match the loaded design or an exception
-                // stops the whole analysis.
-                if (ContainsTaskData(oRespRec) && ContainsDesignData(oRespRec))
+                // Respondents without CBC answers, or without design/version data when a design
+                // file is loaded, are dropped rather than rejected; those kept must match the
+                // loaded design or an exception stops the whole analysis.
+                if (ContainsTaskData(oRespRec) && (oDesignFile == null || ContainsDesignData(oRespRec)))
                 {
                     CheckDesignInfo(oRespRec, oDesignFile);
                 }

@@ -269,13 +269,13 @@ namespace BRASATEC.ZaldeVia
                 foreach (var oTaskRow in oData)
                 {
                     int[] alVersion = null;
-                    // The stored design version is 1-based, and the design file is indexed from 0.
-                    // For example, version 4 reads design row 3.
-                    var lVersion = oTaskRow.GetInt64("sys_CBCVersion_" + m_oExercise.Name) - 1;
 
                     //This will be null for best worst style
                     if (oDesignFile != null)
                     {
+                        // The stored design version is 1-based, and the design file is indexed from 0.
+                        // For example, version 4 reads design row 3.
+                        var lVersion = oTaskRow.GetInt64("sys_CBCVersion_" + m_oExercise.Name) - 1;
                         oDesignFile.GetVersion((int)lVersion, out alVersion);
                     }
 

@@ -238,6 +238,21 @@ namespace ZaldeVia.Tests
             Assert.Equal(Math.Log(3) / 2, double.Parse(Cell(oSheet, oLabels.IndexOf("Red"), 1)), 4);
         }
 
+        /// <summary>
+        /// Fixed tasks need no design file, so respondents without design data are estimated.
+        /// </summary>
+        [Fact]
+        public void CbcLogitAndCountsReportsTakeFixedTasksWithoutDesignData()
+        {
+            WriteData(new[] { "shoes_Fixed1", "shoes_Fixed2" }, new[] { new object[] { 1L, 2L }, new object[] { 2L, 2L } });
+
+            string strMessages = Run(new CCBCLogit(), EAnalysisSettings.Enum.CBC_LOGIT, "Calculate");
+
+            Assert.True(File.Exists(Path.Combine(m_strFolder, "shoes_logit", "shoes_logit_report.xlsx")), strMessages);
+            strMessages = Run(new CCBCCounts(), EAnalysisSettings.Enum.CBC_COUNTS, "Compute");
+            Assert.True(File.Exists(Path.Combine(m_strFolder, "shoes_counts", "shoes_counts_report.xlsx")), strMessages);
+        }
+
         internal static IEnumerable<Control> All(Control oParent)
         {
             return oParent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
