@@ -17,8 +17,8 @@ namespace BRASATEC.Forms.Controls
 
         protected ContextMenuStrip mnuCheck;
         /// <summary>
-        /// Set after this class toggles a cell itself, so the next CellMouseDown only clears the
-        /// flag and toggles nothing.
+        /// Set after this class toggles a cell itself, so a second press of the same double click
+        /// only clears the flag and toggles nothing.
         /// </summary>
         private bool bHack;
         private System.ComponentModel.IContainer components;
@@ -89,7 +89,7 @@ namespace BRASATEC.Forms.Controls
             }
 
             // Single click toggle for checkbox cells
-            if (!bHack)
+            if (!bHack || e.Clicks == 1)
             {
                 if ((e.Button == System.Windows.Forms.MouseButtons.Left) && (e.ColumnIndex >= 0) && (e.RowIndex >= 0))
                 {
@@ -98,7 +98,9 @@ namespace BRASATEC.Forms.Controls
                     // in the cell are toggled here.
                     if (!this[e.ColumnIndex, e.RowIndex].GetContentBounds(e.RowIndex).Contains(e.Location))
                     {
-                        // A null value counts as unchecked, so the first click sets it to true.
+                        // The edit begun by this press is ended first; ending it later would write
+                        // the old check state back. A null value counts as unchecked.
+                        this.EndEdit();
                         this[e.ColumnIndex, e.RowIndex].Value = !(bool)(this[e.ColumnIndex, e.RowIndex].Value ?? false);
                         this.UpdateCellValue(e.ColumnIndex, e.RowIndex);
                         bHack = true;
@@ -184,10 +186,14 @@ namespace BRASATEC.Forms.Controls
             DataGridViewCellStyle oHeaderStyle = new DataGridViewCellStyle();
             oHeaderStyle.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleCenter;
 
+            // Rows are cleared before columns so that the grid is empty before the new columns are
+            // added.
+            this.RowCount = 0;
+            this.ColumnCount = 0;
+
             if (iNum > 0)
             {
-                // Columns are added without clearing the grid first. Columns[c] is the new column
-                // only if the grid started with no columns.
+                // The grid is cleared first, so Columns[c] is the new column.
                 for (int c = 0; c < iNum; c++)
                 {
                     T dgvItem = new T();
