@@ -47,6 +47,7 @@ namespace BRASATEC.Forms.Controls
             this.PrefixColor = SystemColors.GrayText;
             this.Size = new Size(200, 20);
             this.Multiline = false;
+            base.Text = this.Prefix;
         }
 
         protected override void OnKeyPress(KeyPressEventArgs e)
