@@ -68,6 +68,8 @@ namespace BRASATEC.ZaldeVia
 			TaskWidth = info.GetString("TaskWidth");
 			CellPadding = info.GetString("CellPadding");
 			CalAnchorMax = info.GetInt32("CalAnchorMax");
+			CalAnchorMin = info.GetInt32("CalAnchorMin");
+			SortAttributes = info.GetBoolean("SortAttributes");
 			AltColor2 = info.GetString("AltColor2");
 			AltColor1 = info.GetString("AltColor1");
 		}
@@ -405,6 +407,8 @@ namespace BRASATEC.ZaldeVia
 			info.AddValue("TaskWidth", TaskWidth);
 			info.AddValue("CellPadding", CellPadding);
 			info.AddValue("CalAnchorMax", CalAnchorMax);
+			info.AddValue("CalAnchorMin", CalAnchorMin);
+			info.AddValue("SortAttributes", SortAttributes);
 			info.AddValue("AltColor2", AltColor2);
 			info.AddValue("AltColor1", AltColor1);
 		}
