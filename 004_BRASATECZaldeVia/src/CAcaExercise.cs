@@ -533,6 +533,10 @@ namespace BRASATEC.ZaldeVia
                     if (conversionNeeded && !oStudyFile.ShouldConvert())
                         throw new StudyConversionCancelException(
                             "The study load has been canceled.");
+                    if (fnRead == null)
+                        fnRead = (iVersion == 1)
+                            ? (Action<CStudyFile>)ReadStudyFileVersion1
+                            : ReadStudyFileVersion2;
                     fnRead(oStudyFile);
                     return;
                 default:
@@ -1279,11 +1283,11 @@ namespace BRASATEC.ZaldeVia
                     CGlobalVariables.Singleton.EventManager.GetListener("CQuestionManager");
             }
 
-            // Counts ACA-type questions whose name starts with the exercise name, ignoring case.
+            // Counts ACA-type questions whose name starts with the exercise name and "_", ignoring case.
             return oQuestMgr.Count(
                 q =>
                 q != null && CACAManager.IsACAType(q.QuestionType) &&
-                q.Name.StartsWith(Name, StringComparison.OrdinalIgnoreCase));
+                q.Name.StartsWith(Name + "_", StringComparison.OrdinalIgnoreCase));
         }
 
         public int GetQuestionNum(string strQName, EQuestionType.Enum enumQType)
@@ -1529,11 +1533,11 @@ namespace BRASATEC.ZaldeVia
                     CGlobalVariables.Singleton.EventManager.GetListener("CQuestionManager");
             }
 
-            // The same name-prefix test as GetNumACAQuestionsTotal. This is true as soon as one
-            // matching question exists.
+            // Matches ACA-type questions whose name starts with the exercise name and "_". This
+            // is true as soon as one matching question exists.
             return oQuestMgr.Any(q =>
                 q != null && CACAManager.IsACAType(q.QuestionType) &&
-                q.Name.StartsWith(Name, StringComparison.OrdinalIgnoreCase));
+                q.Name.StartsWith(Name + "_", StringComparison.OrdinalIgnoreCase));
         }
 
         public void Initialize(int lExerciseId)

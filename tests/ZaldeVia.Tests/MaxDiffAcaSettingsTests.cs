@@ -179,5 +179,34 @@ namespace ZaldeVia.Tests
             Assert.Equal(0, oExercise.AttManager.Count);
             Assert.Equal(astrBefore, fNames());
         }
+
+        /// <summary>
+        /// An attribute added on the screen of exercise "ACA" while only exercise "ACA2" has questions:
+        /// "ACA" gets no questions of its own.
+        /// </summary>
+        [Fact]
+        public void AcaScreenAddsNoQuestionsWhenOnlyALongerNamedExerciseHasThem()
+        {
+            CStudy oStudy = OpenStudy(true);
+            var oOther = new CAcaExercise { Name = "ACA2", ExerciseId = oStudy.ACAManager.GetNextExerciseId() };
+            oStudy.ACAManager.Add(oOther);
+            oOther.SetNumACAQuestions(EQuestionType.Enum.ACA_PAIR, 3, oStudy.QuestionManager.Count);
+            var oExercise = new CAcaExercise { Name = "ACA", ExerciseId = oStudy.ACAManager.GetNextExerciseId() };
+            oStudy.ACAManager.Add(oExercise);
+            string[] astrAfterAdd = null;
+
+            using (var frm = new frmACA { Exercise = oExercise })
+            {
+                frm.Shown += (s, e) =>
+                {
+                    Find<Button>(Find<Attributes>(frm).Single()).First(b => b.Text == "Add").PerformClick();
+                    astrAfterAdd = Enumerable.Range(0, oStudy.QuestionManager.Count).Select(i => oStudy.QuestionManager[i].Name).ToArray();
+                    Button(frm, "Cancel").PerformClick();
+                };
+                AnalysisRunTests.CloseMessages(() => frm.ShowDialog(), f => f == frm);
+            }
+
+            Assert.DoesNotContain(astrAfterAdd, n => n.StartsWith("ACA_"));
+        }
     }
 }
