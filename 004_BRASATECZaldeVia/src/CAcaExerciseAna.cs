@@ -18,10 +18,10 @@ namespace BRASATEC.ZaldeVia
         private const int CurrentVersion = 3;
 
         /// <summary>
-        /// This explicit implementation has its own storage, separate from the public ExerciseId.
+        /// This explicit implementation uses the public ExerciseId as its storage.
         /// Save, Clone and serialization use only the public one.
         /// </summary>
-        int IExerciseAna.ExerciseId { get; set; }
+        int IExerciseAna.ExerciseId { get { return ExerciseId; } set { ExerciseId = value; } }
 
         public CAcaHbSettings AcaHbSettings { get; set; } // ACA/HB settings
 
