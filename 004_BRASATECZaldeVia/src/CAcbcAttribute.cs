@@ -274,6 +274,7 @@ namespace BRASATEC.ZaldeVia
 		{
 			this.IncludeInByo = info.GetBoolean("IncludeInByo");
 			this.IncludeInMustHavesUnacceptables = info.GetBoolean("IncludeInMustHavesUnacceptables");
+			this.LevelListName = info.GetString("LevelListName");
 			this.SequenceOrder = (ESequenceOrder.Enum)info.GetValue("SequenceOrder", typeof(ESequenceOrder.Enum));
 			this.PreferenceOrder = (EAprioriRanking.Enum)info.GetValue("PreferenceOrder", typeof(EAprioriRanking.Enum));
 			this.LevelPrices = (List<string>)info.GetValue("LevelPrices", typeof(List<string>));
