@@ -226,16 +226,16 @@ namespace BRASATEC.ZaldeVia
         IncludeScreeners = (bool)xml.Element( "includescreeners" );
         IncludeTournament = (bool)xml.Element( "includetournament" );
 
-        // The casts go through int, so an element holding an enum name, as GetElement writes it,
-        // fails to parse here.
-        ByoPartiallyMissingLevs = (EAcbcReportMissingCode.Enum)(int)xml.Element( "byopartiallymissinglevs" );
-        ByoEntirelyMissingAtts = (EAcbcReportMissingCode.Enum)(int)xml.Element( "byoentirelymissingatts" );
+        // Enum.Parse accepts an element holding an enum name, as GetElement writes it, or an
+        // integer value.
+        ByoPartiallyMissingLevs = (EAcbcReportMissingCode.Enum)Enum.Parse( typeof( EAcbcReportMissingCode.Enum ), (string)xml.Element( "byopartiallymissinglevs" ) );
+        ByoEntirelyMissingAtts = (EAcbcReportMissingCode.Enum)Enum.Parse( typeof( EAcbcReportMissingCode.Enum ), (string)xml.Element( "byoentirelymissingatts" ) );
 
-        MhUnaccPartiallyMissingLevs = (EAcbcReportMissingCode.Enum)(int)xml.Element( "mhunaccpartiallymissinglevs" );
-        MhUnaccEntirelyMissingAtts = (EAcbcReportMissingCode.Enum)(int)xml.Element( "mhunaccentirelymissingatts" );
+        MhUnaccPartiallyMissingLevs = (EAcbcReportMissingCode.Enum)Enum.Parse( typeof( EAcbcReportMissingCode.Enum ), (string)xml.Element( "mhunaccpartiallymissinglevs" ) );
+        MhUnaccEntirelyMissingAtts = (EAcbcReportMissingCode.Enum)Enum.Parse( typeof( EAcbcReportMissingCode.Enum ), (string)xml.Element( "mhunaccentirelymissingatts" ) );
 
-        TournamentPartiallyMissingLevs = (EAcbcReportMissingCode.Enum)(int)xml.Element( "tournamentpartiallymissinglevs" );
-        TournamentEntirelyMissingAtts = (EAcbcReportMissingCode.Enum)(int)xml.Element( "tournamententirelymissingatts" );
+        TournamentPartiallyMissingLevs = (EAcbcReportMissingCode.Enum)Enum.Parse( typeof( EAcbcReportMissingCode.Enum ), (string)xml.Element( "tournamentpartiallymissinglevs" ) );
+        TournamentEntirelyMissingAtts = (EAcbcReportMissingCode.Enum)Enum.Parse( typeof( EAcbcReportMissingCode.Enum ), (string)xml.Element( "tournamententirelymissingatts" ) );
       }
     }
     #endregion
