@@ -899,6 +899,12 @@ namespace BRASATEC.ZaldeVia
                     // six fixed ones.
                     if (AttributeListManager.CondRelManager.SetTreeViewNodes(tvParent.Children, enumMethod))
                         bChanged = true;
+
+                    // The merged rows node follows the conditional text nodes.
+                    tvChild = (CCheckTreeViewNode)tvParent.Children[0];
+                    tvParent.Children.RemoveAt(0);
+                    if (MergedRowPS.SetCheckTreeViewNode(tvChild))
+                        bChanged = true;
                 }
 
                 return bChanged;

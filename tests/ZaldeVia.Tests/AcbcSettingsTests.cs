@@ -52,5 +52,25 @@ namespace ZaldeVia.Tests
             var oAttributes = OpenStudy(strFile).AcbcManager.GetExercise(0).AttributeListManager.Attributes;
             Assert.Equal(new[] { false, false, true }, oAttributes.Cast<CAcbcAttribute>().Select(a => a.IncludeInByo));
         }
+
+        /// <summary>
+        /// The ACBC sample's print tree: the Merged Rows check, the exercise's last node, is taken back.
+        /// </summary>
+        [Fact]
+        public void PrintTreeTakesMergedRowsCheck()
+        {
+            string strShipped = Directory.GetDirectories(Path.Combine(CGlobalVariables.Singleton.ApplicationPath, "Samples")).Single();
+            GlobalMethods.CopyFolder(new DirectoryInfo(strShipped), new DirectoryInfo(m_strDir), true);
+            CAcbcExercise oExercise = OpenStudy(Directory.GetFiles(m_strDir, "acbc.brasatec", SearchOption.AllDirectories).Single()).AcbcManager.GetExercise(0);
+            var colNodes = new System.Collections.ArrayList();
+            oExercise.GetTreeViewNodes(colNodes, EPrintMethod.Enum.TEXT);
+            var oChildren = ((CCheckTreeViewNode)colNodes[0]).Children;
+            var oMergedRows = (CCheckTreeViewNode)oChildren[oChildren.Count - 1];
+            Assert.Equal("Merged Rows", oMergedRows.Name);
+            oMergedRows.Checked = !oExercise.MergedRowPS.Checked;
+
+            Assert.True(oExercise.SetTreeViewNodes(colNodes, EPrintMethod.Enum.TEXT));
+            Assert.Equal(oMergedRows.Checked, oExercise.MergedRowPS.Checked);
+        }
     }
 }
