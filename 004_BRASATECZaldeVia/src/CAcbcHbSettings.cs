@@ -373,7 +373,7 @@ namespace BRASATEC.ZaldeVia
                 // The LINQ to XML numeric and bool casts throw if an element is missing or its
                 // text does not parse. Because the fields are assigned in order, a failure partway
                 // leaves the earlier fields already changed.
-                GraphOption = (EHbGraphOption.Enum)(int)xml.Element("graphoption");
+                GraphOption = (EHbGraphOption.Enum)Enum.Parse(typeof(EHbGraphOption.Enum), (string)xml.Element("graphoption"));
 
                 NumBurnInIters.Value = (int)xml.Element("numburniniters");
                 NumDraws.Value = (int)xml.Element("numdraws");
