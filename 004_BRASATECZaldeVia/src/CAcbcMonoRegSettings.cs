@@ -126,11 +126,11 @@ namespace BRASATEC.ZaldeVia
             {
                 if (xml.Attribute("version").Value == CAcbcMonoRegSettings.ClipboardXmlCurrentVersion)
                 {
-                    // The XML cast to int is applied before the enum cast, but GetElement writes
-                    // the enum's name, so the element text has to parse as an integer.
-                    FitCriterion = (EMonoRegFitCriterion.Enum)(int)xml.Element("fitcriterion");
+                    // GetElement writes the enum's name; Enum.Parse accepts either the name or
+                    // its integer value.
+                    FitCriterion = (EMonoRegFitCriterion.Enum)Enum.Parse(typeof(EMonoRegFitCriterion.Enum), xml.Element("fitcriterion").Value);
                     InferiorExtrapolationPct = (int)xml.Element("inferiorextrapolationpct");
-                    MissingLevels = (EMissingLevels.Enum)(int)xml.Element("missinglevels");
+                    MissingLevels = (EMissingLevels.Enum)Enum.Parse(typeof(EMissingLevels.Enum), xml.Element("missinglevels").Value);
                     UnavailPartWorthValue = (double)xml.Element("unavailpartworthvalue");
                 }
             }
