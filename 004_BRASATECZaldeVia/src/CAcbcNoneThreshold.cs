@@ -340,7 +340,7 @@ namespace BRASATEC.ZaldeVia
                             m_fpResults.MaxRows++; m_fpResults.SetText(m_fpResults.MaxRows, 1, string.Format("Respondent {0} did not answer enough calibration questions.  A new None threshold could not be estimated. The original None estimate (from the Screener section) has been retained.  The fit statistic has been set to -1 so you may more easily identify this respondent.\n", respId));
                             // A fit of -1 marks respondents who kept the screener None value.
                             fit = -1.0;
-                            write_ufile.AddRespondent(respId, false, fit, respNumEst, ref Beta, ref BetaInvVC);
+                            write_ufile.AddRespondent(respId, true, fit, respNumEst, ref Beta, ref BetaInvVC);
                         }
                         else
                         {
