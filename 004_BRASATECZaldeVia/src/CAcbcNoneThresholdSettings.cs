@@ -224,9 +224,8 @@ namespace BRASATEC.ZaldeVia
                 //read version attribute from xml
                 if (xml.Attribute("version").Value == ClipboardXmlCurrentVersion)
                 {
-                    // The cast to int needs numeric text, while GetElement writes the enum name.
-                    // This only round-trips if that name text parses as an int.
-                    UtilityType = (EAnalysisSettings.Enum)(int)xml.Element("utilitytype");
+                    // GetElement writes the enum name; numeric text is also accepted here.
+                    UtilityType = (EAnalysisSettings.Enum)Enum.Parse(typeof(EAnalysisSettings.Enum), xml.Element("utilitytype").Value);
                     Threshold = (double)(double)xml.Element("threshold");
                 }
             }

@@ -46,5 +46,29 @@ namespace ZaldeVia.Tests
             var settings = ChangedHbSettings();
             AssertSameSettings(settings, CHbSettings.FromXml(settings.GetElement()));
         }
+
+        [Fact]
+        public void AcbcSettingsComeBackFromClipboardXml()
+        {
+            var hb = new CAcbcHbSettings { GraphOption = EHbGraphOption.Enum.POP_AVG };
+            var hbPasted = new CAcbcHbSettings();
+            hbPasted.SetElement(hb.GetElement());
+            Assert.Equal(EHbGraphOption.Enum.POP_AVG, hbPasted.GraphOption);
+
+            var monoReg = new CAcbcMonoRegSettings { MissingLevels = EMissingLevels.Enum.INFERIOR };
+            var monoRegPasted = new CAcbcMonoRegSettings();
+            monoRegPasted.SetElement(monoReg.GetElement());
+            Assert.Equal(EMissingLevels.Enum.INFERIOR, monoRegPasted.MissingLevels);
+
+            var none = new CAcbcNoneThresholdSettings { UtilityType = EAnalysisSettings.Enum.ACBC_MONOREG };
+            var nonePasted = new CAcbcNoneThresholdSettings();
+            nonePasted.SetElement(none.GetElement());
+            Assert.Equal(EAnalysisSettings.Enum.ACBC_MONOREG, nonePasted.UtilityType);
+
+            var counts = new CAcbcCountsReportSettings { ByoPartiallyMissingLevs = EAcbcReportMissingCode.Enum.MISSING };
+            var countsPasted = new CAcbcCountsReportSettings();
+            countsPasted.SetElement(counts.GetElement());
+            Assert.Equal(EAcbcReportMissingCode.Enum.MISSING, countsPasted.ByoPartiallyMissingLevs);
+        }
     }
 }
