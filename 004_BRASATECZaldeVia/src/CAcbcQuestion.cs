@@ -258,7 +258,7 @@ namespace BRASATEC.ZaldeVia
 								ExportType = EExportType.Enum.STRING
 							};
 							if (oJob.FixedWidths) es.Width = 3;
-							es.VariableLabel = this.GetVariableLabel(oExercise.UnacceptableTemplate, oJob);
+							es.VariableLabel = this.GetVariableLabel(oExercise.CalibrationTemplate, oJob);
 							es.DataTags.Add(strName);
 							oExportSymbols.Add(es);
 							return oExportSymbols;
