@@ -220,9 +220,13 @@ namespace BRASATEC.ZaldeVia
             switch (m_oExercise.ResponseType)
             {
                 case ECbcResponseType.Enum.BEST_WORST:
-                    // This parse runs before the range check below, so a non-integer value here
-                    // throws instead of returning a reason.
-                    m_dictBestWorst[strName] = int.Parse(strValue);
+                    // Only values that parse as integers are kept for the best and worst comparison;
+                    // the range check below supplies the reason for any other value.
+                    int lBestWorstValue;
+                    if (int.TryParse(strValue, out lBestWorstValue))
+                    {
+                        m_dictBestWorst[strName] = lBestWorstValue;
+                    }
                     return VerifyDiscreteChoiceResponse(strName, strValue, ref strReason);
                 case ECbcResponseType.Enum.DISCRETE_CHOICE:
                     return VerifyDiscreteChoiceResponse(strName, strValue, ref strReason);
