@@ -14,15 +14,15 @@ namespace BRASATEC.ZaldeVia
 
         /// <summary>
         /// Each SQLite file is replaced in place by a CSV in the temp folder, so the base CSV
-        /// accumulation reads the converted files. Two inputs with the same base name write to the
-        /// same CSV.
+        /// accumulation reads the converted files. Each CSV goes in its own temp folder, so two
+        /// inputs with the same base name write to different CSVs.
         /// </summary>
         public override bool PrepAccumulate()
         {
             for (int iFile = 0; iFile < Parent.FileNames.Length; iFile++)
             {
                 string strFilenameWithoutExtension = Path.GetFileNameWithoutExtension(Parent.FileNames[iFile]);
-                string strCsvPath = Path.Combine(Path.GetTempPath(), strFilenameWithoutExtension + ".csv");
+                string strCsvPath = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName, strFilenameWithoutExtension + ".csv");
                 ChangeToCsv(Parent.FileNames[iFile], strCsvPath);
                 Parent.FileNames[iFile] = strCsvPath;
             }
@@ -186,13 +186,17 @@ namespace BRASATEC.ZaldeVia
                             respondentCommand.CommandText = "SELECT * FROM " + QuoteIdentifier(table) + " WHERE `sys_RespNum`=?";
                             using (SQLiteDataReader data = respondentCommand.ExecuteReader())
                             {
-                                // A respondent with no row in a table gets no fields for it, which
-                                // shifts the later columns in that CSV line.
+                                // A respondent with no row in a table gets empty fields for it, so
+                                // the later columns in that CSV line stay in place.
                                 if (data.Read())
                                 {
                                     allValues = new object[data.FieldCount];
                                     data.GetValues(allValues);
                                     writer.Write("," + FormatForCSV(allValues.Skip(1)));
+                                }
+                                else
+                                {
+                                    writer.Write(new string(',', data.FieldCount - 1));
                                 }
                             }
                         }
@@ -213,8 +217,9 @@ namespace BRASATEC.ZaldeVia
                             string value;
                             if (clists.TryGetValue(header, out value))
                             {
-                                // List values are quoted but embedded quotes are not doubled,
-                                // unlike FormatForCSV.
+                                // List values are quoted with embedded quotes doubled and
+                                // newlines replaced, like FormatForCSV.
+                                value = Regex.Replace(value, @"(?:\r\n|\n)+", " ").Replace("\"", "\"\"");
                                 writer.Write(",\"" + value + "\"");
                             }
                             else

@@ -172,6 +172,26 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// Two stations' files of one base name are each read, not the last one twice.
+        /// </summary>
+        [Fact]
+        public void AccumulateCapiDataReadsStationFilesOfOneName()
+        {
+            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
+            foreach (var oCopy in new[] { Tuple.Create(3, "gd.sqlite"), Tuple.Create(2, "gd.db") })
+            {
+                var oStation = new CTestManager();
+                oStation.TestStudy(null, null, m_oStudy, oCopy.Item1, new Dictionary<string, List<string>>());
+                File.Copy(Path.Combine(oStation.StudyPath, "admin", "gd.sqlite"), Path.Combine(m_strFolder, oCopy.Item2));
+                Directory.Delete(oStation.StudyPath, true);
+            }
+
+            string strLog = GetData(1, "\"gd.sqlite\" \"gd.db\"");
+
+            Assert.Equal("gd.csv: 3 respondent(s)\ngd.csv: 2 respondent(s)", strLog);
+        }
+
+        /// <summary>
         /// A MaxDiff exercise "fruit" on Apple, Banana, Cherry, Date: best and worst, two sets of three items,
         /// two versions, its design file as CMaxDiffDesignFile reads it (version 1: {1,2,3} {2,3,4}; version 2:
         /// {4,3,1} {1,2,4}).
