@@ -336,13 +336,13 @@ namespace BRASATEC.ZaldeVia
                 // prohibitions.
                 if (oCbcEx.DesignType == ECbcDesignType.Enum.PARTIAL_PROFILE &&
                     !IsCBCPartialProfileAttribute(oCbcEx.DesignType == ECbcDesignType.Enum.PARTIAL_PROFILE, oCbcEx.CBCDesignParams.PartialProfileFirstAtt, oCbcEx.CBCDesignParams.PartialProfileLastAtt, alAtts[i]) &&
-                    oTuple[i] == 0)
+                    oIterators[i] == 0)
                 {
                     return false;
                 }
                 else if (oCbcEx.DesignType == ECbcDesignType.Enum.ALT_SPECIFIC &&
                     !oCbcEx.AttManager.ProhibitionManager.IsInvolvedInAltSpec(alAtts[i]) &&
-                    oTuple[i] == 0)
+                    oIterators[i] == 0)
                 {
                     return false;
                 }
