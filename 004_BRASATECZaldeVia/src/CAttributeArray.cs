@@ -549,9 +549,8 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Removes the level's price and lowers every level index at or above lLevIdx by one. The
-        /// removed index itself becomes lLevIdx-1, so it merges with that index or becomes -1 when
-        /// lLevIdx is 0.
+        /// Removes the level's price and lowers every level index above lLevIdx by one. The
+        /// removed index itself is dropped from the design sets.
         /// </summary>
         public void HandleRemoveLev(int lAttIdx, int lLevIdx)
         {
@@ -566,7 +565,7 @@ namespace BRASATEC.ZaldeVia
                     for (int i = 0; i < att.AltSpecDesigns.Count; i++)
                     {
                         KeyValuePair<int, SortedSet<int>> designEntry = att.AltSpecDesigns.ToList()[i];
-                        int[] designArray = designEntry.Value.ToArray();
+                        int[] designArray = designEntry.Value.Where(l => l != lLevIdx).ToArray();
                         for (int j = designArray.Length - 1; j >= 0; j--)
                         {
                             if (designArray[j] >= lLevIdx)
