@@ -95,6 +95,7 @@ namespace BRASATEC.ZaldeVia
             }
             catch
             {
+                throw;
                 
             }
         }
