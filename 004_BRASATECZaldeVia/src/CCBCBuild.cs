@@ -31,14 +31,18 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// The success flag, error text and responses from the component are discarded, and null is
-        /// always returned.
+        /// A false result surfaces the component's error text as an exception; otherwise the
+        /// responses are discarded and null is returned.
         /// </summary>
         public object PrepRespondent(int lRespNum, int iNumTasks)
         {
             double[] Responses = null;
             string strError = "";
             bool bReturn = Convert.ToBoolean(m_oCoCBCBuild.PrepRespondent(lRespNum, ref Responses, Convert.ToInt16(iNumTasks), ref strError));
+            if (!bReturn)
+            {
+                throw new Exception(strError);
+            }
             return null;
         }
 
