@@ -890,9 +890,8 @@ namespace BRASATEC.ZaldeVia
             m_fpResults.SetColWidth(0, 0.0);
             m_fpResults.ClearHeaders();
 
-            // Also true for best-only output, where SheetCount is 1. Sheet 1 is then selected even
-            // though no second sheet exists.
-            if (m_isBestWorst && m_oExerciseAna.CountsReportSettings.BestWorstTaskType != BestWorstBuildOptions.WorstOnly)
+            // Only best-and-worst output has a second sheet, matching SheetCount above.
+            if (m_isBestWorst && m_oExerciseAna.CountsReportSettings.BestWorstTaskType == BestWorstBuildOptions.BestAndWorst)
             {
                 m_fpResults.Sheet = 1;
                 m_fpResults.SheetName = "Worst Data";
@@ -1576,7 +1575,7 @@ namespace BRASATEC.ZaldeVia
                 }
 
                 // Handle worst task on a different sheet
-                if (m_oExercise.ResponseType == ECbcResponseType.Enum.BEST_WORST && m_oExerciseAna.CountsReportSettings.BestWorstTaskType != BestWorstBuildOptions.WorstOnly)
+                if (m_oExercise.ResponseType == ECbcResponseType.Enum.BEST_WORST && m_oExerciseAna.CountsReportSettings.BestWorstTaskType == BestWorstBuildOptions.BestAndWorst)
                 {
                     // After the first block, fpIdx still holds the last row written there, and the
                     // worst block starts from that row on sheet 1.
@@ -1618,9 +1617,9 @@ namespace BRASATEC.ZaldeVia
                             {
                                 AddRowsBW(2);
                                 m_fpResults.SetTextRight(fpIdx, 1, "Total Respondents");
-                                // The weighted count here goes to column j + curCol. The first
-                                // block puts every value in curCol.
-                                m_fpResults.SetDouble(fpIdx, j + curCol, colData.numWeightedRespondents[k], m_iDecPlaces);
+                                // The weighted count goes to curCol, like every value in the
+                                // first block.
+                                m_fpResults.SetDouble(fpIdx, curCol, colData.numWeightedRespondents[k], m_iDecPlaces);
                                 ++fpIdx;
                             }
                             AddRowsBW(2);
@@ -1721,7 +1720,7 @@ namespace BRASATEC.ZaldeVia
             AddCellSpanBW(2, 2, 1, 4);
             m_fpResults.SetText(2, 2, taskNames);
 
-            if (m_oExercise.ResponseType == ECbcResponseType.Enum.BEST_WORST && m_oExerciseAna.CountsReportSettings.BestWorstTaskType != BestWorstBuildOptions.WorstOnly)
+            if (m_oExercise.ResponseType == ECbcResponseType.Enum.BEST_WORST && m_oExerciseAna.CountsReportSettings.BestWorstTaskType == BestWorstBuildOptions.BestAndWorst)
             {
                 m_fpResults.Sheet = 1;
                 m_fpResults.SetText(1, 1, "Choice Tasks Included");
@@ -1743,7 +1742,7 @@ namespace BRASATEC.ZaldeVia
             m_fpResults.SetText(fpIdx, 1, "Weighting Field");
             m_fpResults.SetText(fpIdx, 2, m_oExerciseAna.WeightField);
 
-            if (m_oExercise.ResponseType == ECbcResponseType.Enum.BEST_WORST && m_oExerciseAna.CountsReportSettings.BestWorstTaskType != BestWorstBuildOptions.WorstOnly)
+            if (m_oExercise.ResponseType == ECbcResponseType.Enum.BEST_WORST && m_oExerciseAna.CountsReportSettings.BestWorstTaskType == BestWorstBuildOptions.BestAndWorst)
             {
                 m_fpResults.Sheet = 1;
                 m_fpResults.SetText(fpIdx, 1, "Weighting Field");
@@ -1772,7 +1771,7 @@ namespace BRASATEC.ZaldeVia
                 m_fpResults.SetText(fpIdx++, 2, strFilter);
             }
 
-            if (m_oExercise.ResponseType == ECbcResponseType.Enum.BEST_WORST && m_oExerciseAna.CountsReportSettings.BestWorstTaskType != BestWorstBuildOptions.WorstOnly)
+            if (m_oExercise.ResponseType == ECbcResponseType.Enum.BEST_WORST && m_oExerciseAna.CountsReportSettings.BestWorstTaskType == BestWorstBuildOptions.BestAndWorst)
             {
                 m_fpResults.Sheet = 1;
                 m_fpResults.SetText(backupIdx, 1, "Filters");

@@ -219,6 +219,25 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// Best-worst tasks counted best only: the report's one sheet holds the best data.
+        /// </summary>
+        [Fact]
+        public void CbcBestOnlyCountsReportKeepsItsBestDataSheet()
+        {
+            var oExercise = (CCbcExercise)m_oStudy.CBCManager.GetExercise(0);
+            oExercise.ResponseType = ECbcResponseType.Enum.BEST_WORST;
+            ((CCbcExerciseAna)m_oStudy.CBCManager.ExerciseAnaById(oExercise.ExerciseId)).CountsReportSettings.BestWorstTaskType = BRASATEC.Analysis.CBC.BestWorstBuildOptions.BestOnly;
+            WriteData(new[] { "sys_CBCDesignID_shoes", "sys_CBCVersion_shoes", "shoes_Fixed1_b", "shoes_Fixed1_w", "shoes_Fixed2_b", "shoes_Fixed2_w" },
+                new[] { new object[] { 1L, 1L, 1L, 2L, 2L, 1L }, new object[] { 1L, 1L, 1L, 2L, 1L, 2L } });
+
+            string strMessages = Run(new CCBCCounts(), EAnalysisSettings.Enum.CBC_COUNTS, "Compute");
+
+            string strFile = Path.Combine(m_strFolder, "shoes_counts", "shoes_counts_report.xlsx");
+            Assert.True(File.Exists(strFile), strMessages);
+            Assert.Equal("Best Data", OpenSheet(strFile).SheetName);
+        }
+
+        /// <summary>
         /// Concept 1 (A Red, then A Blue) is chosen in 3 of 4 answers to task 1 and 1 of 4 to task 2,
         /// so 2A + 2Red = ln 3 and 2A - 2Red = -ln 3: the logit effects are A = 0 and Red = ln(3)/2,
         /// each task of each respondent counted.
