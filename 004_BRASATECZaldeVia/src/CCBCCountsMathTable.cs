@@ -209,7 +209,7 @@ namespace BRASATEC.ZaldeVia
                 // Three is taken off for the missing and total rows plus one degree of freedom;
                 // each empty row costs one more.
                 iDoF = this.Rows - 3;
-                for (int ri = 0; ri < this.Rows - 3; ri++)
+                for (int ri = 0; ri < this.MissingRowIndex; ri++)
                 {
                     if (GetCellProportion(ri, iCol) == double.MinValue)
                     {
@@ -327,8 +327,8 @@ namespace BRASATEC.ZaldeVia
                     return 0;
                 }
 
-                // Rows - 1 leaves out the final row.
-                for (int i = 0; i < this.Rows - 1; i++)
+                // The missing and total rows are left out.
+                for (int i = 0; i < this.MissingRowIndex; i++)
                 {
                     if (GetRowProportion(i) != double.MinValue)
                     {

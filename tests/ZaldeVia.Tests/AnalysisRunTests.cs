@@ -219,6 +219,22 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// Brand's third level C is in no task: the within-attribute test has one degree of freedom.
+        /// </summary>
+        [Fact]
+        public void CbcCountsLeaveALevelNeverShownOutOfTheDegreesOfFreedom()
+        {
+            m_oStudy.CBCManager.GetExercise(0).AttManager.AddLevel(new CLevel { Text = "C" }, 0);
+            AddRespondents(new[] { new[] { 1, 1 }, new[] { 1, 1 }, new[] { 2, 1 }, new[] { 1, 2 } });
+
+            Run(new CCBCCounts(), EAnalysisSettings.Enum.CBC_COUNTS, "Compute");
+
+            ISheet oSheet = OpenSheet(Path.Combine(m_strFolder, "shoes_counts", "shoes_counts_report.xlsx"));
+            int iRow = Enumerable.Range(0, oSheet.LastRowNum + 1).First(r => Cell(oSheet, r, 0) == "D.F.");
+            Assert.Equal("1", Cell(oSheet, iRow, 1));
+        }
+
+        /// <summary>
         /// Best-worst tasks counted best only: the report's one sheet holds the best data.
         /// </summary>
         [Fact]
