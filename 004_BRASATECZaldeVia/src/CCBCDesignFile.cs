@@ -311,11 +311,9 @@ namespace BRASATEC.ZaldeVia
                         if (oExercise.NoneOption == ENoneAlternative.Enum.TRADITIONAL)
                         {
                             // The None row is numbered one past the concepts per task and has 0 in
-                            // every attribute column. NumConceptsPerTask and NumAttributes come
-                            // from the last design file read into this object, and for fixed-only
-                            // exports that may not be the current exercise.
-                            oStreamWriter.Write("0" + "," + (lItemNum + 1) + "," + (NumConceptsPerTask + 1));
-                            for (int lAttNum = 0; lAttNum < NumAttributes; lAttNum++)
+                            // every attribute column. The counts come from the current exercise.
+                            oStreamWriter.Write("0" + "," + (lItemNum + 1) + "," + (oExercise.ConceptsPerTask + 1));
+                            for (int lAttNum = 0; lAttNum < lNumAtts; lAttNum++)
                             {
                                 oStreamWriter.Write(",0");
                             }
@@ -498,6 +496,8 @@ namespace BRASATEC.ZaldeVia
 
             CoUtf8File oFile = new CoUtf8File();
             oFile.OpenForRead(strImportFile);
+            try
+            {
 
             if (bIgnoreFirstRow)
             {
@@ -617,7 +617,13 @@ namespace BRASATEC.ZaldeVia
             {
                 throw new System.Exception("The file has more rows than expected.  The file should have " + lImportNumFixedTasks + " fixed task rows (if any) and " + lImportNumRandomTasks + " random task rows (if any).");
             }
-            // If any check above throws, the file is not closed on that path.
+            }
+            catch (Exception)
+            {
+                // If any check above throws, the file is closed before rethrowing.
+                oFile.Close();
+                throw;
+            }
             oFile.Close();
 
             if (bImportedFixed)
