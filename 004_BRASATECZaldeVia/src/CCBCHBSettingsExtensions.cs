@@ -39,7 +39,7 @@ namespace BRASATEC.ZaldeVia
 
             if (src.CustomPriorAlphaMeans != null)
             {
-                dest.CustomPriorAlphaMeans = src.CustomPriorAlphaMeans;
+                dest.CustomPriorAlphaMeans = (double[])src.CustomPriorAlphaMeans.Clone();
             }
             if (src.CustomPriorAlphaVariances != null)
             {
@@ -55,7 +55,7 @@ namespace BRASATEC.ZaldeVia
         public static Boolean IsDefault(this AlphaMatrix matrix)
         {
             var defaultMatrix = new AlphaMatrix();
-            return defaultMatrix.XmlType == AlphaMatrixType.SinglePrior;
+            return defaultMatrix.XmlType == matrix.XmlType;
         }
     }
 }
