@@ -298,7 +298,7 @@ namespace BRASATEC.ZaldeVia
              }
              if (oJob.SPSSVariableLabelSource.HasFlag(EExportVariableLabelSource.Enum.ADDITIONAL))
              {
-                 variableLabel = variableLabel + oCbcExercise.CBCTaskTemplate.BestLabel + " " + oCbcExercise.CBCTaskTemplate.WorstLabel + " ";
+                 variableLabel = variableLabel + oCbcExercise.CBCTaskTemplate.BestLabel.Text + " " + oCbcExercise.CBCTaskTemplate.WorstLabel.Text + " ";
              }
              if (oJob.StripHtmlFromLabels)
              {
