@@ -210,6 +210,8 @@ namespace BRASATEC.ZaldeVia
 
             CoUtf8File fileInput = new CoUtf8File();
             fileInput.OpenForRead(strImportFile);
+            try
+            {
 
             // ignore the first row if required (in case it is a header row)
             if (bIgnoreFirstRow)
@@ -279,7 +281,11 @@ namespace BRASATEC.ZaldeVia
                 throw new Exception("The file has more rows than expected.  The file should have " + lDesignCellLength + " rows.");
             }
 
-            fileInput.Close();
+            }
+            finally
+            {
+                fileInput.Close();
+            }
 
             // write the file
             System.IO.FileInfo oFileInfo = new System.IO.FileInfo(strImportFile);
