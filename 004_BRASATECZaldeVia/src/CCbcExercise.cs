@@ -738,7 +738,10 @@ namespace BRASATEC.ZaldeVia
                     loadFunc = this.ReadStudyFileVersion3;
                     break;
                 case 1:
+                    loadFunc = this.ReadStudyFileVersion1;
+                    break;
                 case 2:
+                    loadFunc = this.ReadStudyFileVersion2;
                     break;
                 default:
                     throw new Exception(string.Format("Invalid study file version on line {0}.", oStudyFile.Stream.Line));
@@ -1749,7 +1752,7 @@ namespace BRASATEC.ZaldeVia
                 }
             }
 
-            if (ConceptSort != EConceptSortType.Enum.SORT_NONE)
+            if (ConceptSort != EConceptSortType.Enum.SORT_NONE && ConceptSortAttribute != -1)
             {
                 // Concept sorting assumes the sort attribute has one level per concept; a mismatch
                 // is only a warning.

@@ -176,6 +176,31 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// Concepts sorted by an attribute that the Attributes tab then deletes: Check for Errors
+        /// runs through without an unexpected error.
+        /// </summary>
+        [Fact]
+        public void CbcConceptSortAttributeDeletedStudyStillVerifies()
+        {
+            var oExercise = new CCbcExercise { Name = "cars", ExerciseId = Study.CBCManager.GetNextExerciseId() };
+            Study.CBCManager.Add(oExercise);
+            oExercise.SetChoiceTasks(EQuestionType.Enum.CBC_RANDOM_TASK, 4, -1);
+            for (int a = 0; a < 2; a++)
+            {
+                oExercise.AttManager.Add(new CAttribute { Text = "Att " + a });
+                oExercise.AttManager.AddLevel(new CLevel { Text = "Level 1" }, a);
+                oExercise.AttManager.AddLevel(new CLevel { Text = "Level 2" }, a);
+            }
+            oExercise.ConceptSort = EConceptSortType.Enum.SORT_FIXED;
+            oExercise.ConceptSortAttribute = 1;
+
+            CGlobalVariables.Singleton.EventManager.InitiateActionMessage(EEventMessage.Enum.DELETE_ATTRIBUTES, oExercise.ExerciseKey, new List<int> { 1 });
+
+            Assert.True(Study.StudyVerify(out CVerifyResultCollection oResults));
+            Assert.DoesNotContain(oResults, r => r.ErrorMessage.Contains("Unexpected Error"));
+        }
+
+        /// <summary>
         /// The prohibitions grid given its attributes again while shown, as ACBC's Prohibitions tab
         /// is on each visit and on OK, keeps the prohibition it shows.
         /// </summary>
