@@ -86,7 +86,7 @@ namespace BRASATEC.ZaldeVia
             if (null != currentPath)
             {
                  // Cygwin perl.exe expects slshes not backslashes
-                info.EnvironmentVariables["PATH_INFO"] = currentPath.Replace('\\', '/');
+                info.EnvironmentVariables["PATH"] = currentPath.Replace('\\', '/');
             }
             info.EnvironmentVariables["SCRIPT_NAME"] = TargetFile.Replace('\\', '/');
             info.EnvironmentVariables["SCRIPT_FILENAME"] = info.FileName.Replace('\\', '/');
