@@ -18,6 +18,7 @@ namespace BRASATEC.ZaldeVia {
       bool convert = true;
       switch (studyFileVersion) {
         case 1:
+          action = f => ReadStudyFileVersion1(f);
           break;
         case CurrentVersion:
           action = ReadStudyFileCurrentVersion;
