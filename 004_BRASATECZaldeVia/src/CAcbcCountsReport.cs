@@ -201,8 +201,7 @@ namespace BRASATEC.ZaldeVia
                                                                                                        FarPoint.Excel.ExcelSaveFlags.SaveAsViewed |
                                                                                                        FarPoint.Excel.ExcelSaveFlags.NoFormulas);
 
-            dlgResults.fpGrid.SaveExcel(Path.Combine(m_strOutputFolder, strFileName + "_report.xls"), FarPoint.Excel.ExcelSaveFlags.UseOOXMLFormat |
-                                                                                                      FarPoint.Excel.ExcelSaveFlags.SaveAsViewed);
+            dlgResults.fpGrid.SaveExcel(Path.Combine(m_strOutputFolder, strFileName + "_report.xls"), FarPoint.Excel.ExcelSaveFlags.SaveAsViewed);
 
             // Reset analysis status.
             oAnalysisDlg.ShowStatus = false;

@@ -81,8 +81,7 @@ namespace BRASATEC.ZaldeVia
 
                 // The .xls copy is saved with formulas kept, unlike the .xlsx copy.
                 oAnalysisResultsDlg.fpGrid.SaveExcel(Path.Combine(path, name + "_report.xls"),
-                    FarPoint.Excel.ExcelSaveFlags.SaveAsViewed |
-                    FarPoint.Excel.ExcelSaveFlags.UseOOXMLFormat);
+                    FarPoint.Excel.ExcelSaveFlags.SaveAsViewed);
 
                 //--- save the results to a csv file
                 oAnalysisResultsDlg.fpGrid.Sheets[1].WriteToCsv(Path.Combine(path, name + "_utilities.csv"), null);
