@@ -710,8 +710,8 @@ namespace BRASATEC.ZaldeVia
                         // the preset checks already made. Example: min 1, max 3, 5 options
                         // present, 1 preset check: Next(1, 4) gives 1..3, minus 1 leaves 0..2 new
                         // checks.
-                        int selectedCount = Randomizer.Next(minSelected,
-                            Math.Min(oCheckIndices.Count, maxSelected + 1)) -
+                        int selectedCount = Randomizer.Next(Math.Min(minSelected, oCheckIndices.Count),
+                            Math.Min(oCheckIndices.Count, maxSelected) + 1) -
                                             oChecks.Count;
                         // iNumOpts now counts the options still without an answer. The two loops
                         // below reduce it, so the last loop stops once every option has a value.
@@ -1253,20 +1253,19 @@ namespace BRASATEC.ZaldeVia
             {
                 string varValue = GetGridVarName(oVar, strVarDir, strIndexChoice);
                 int iMinLen = (int)oVar.Element("min");
-                // Only optional cells (min 0) can be skipped. The skip chance here grows with
-                // AnswerRate, which is the reverse of the other answer-rate checks.
-                if (iMinLen == 0 && Randomizer.Next(101) < AnswerRate)
+                // Only optional cells (min 0) can be skipped, with about (100 - AnswerRate) in
+                // 101 odds.
+                if (iMinLen == 0 && Randomizer.Next(101) > AnswerRate)
                 {
                     continue;
                 }
                 int iMaxLen = (int)oVar.Element("max");
-                // The upper bound is exclusive here, so the length is at most max - 1, and Next
-                // throws when min is greater than max. The loop below never ends when min and max
-                // are both 0.
-                int iLen = Randomizer.Next(iMinLen, iMaxLen);
-                while (iLen == 0)
+                // The upper bound is inclusive here, and Next throws when min is greater than
+                // max. A zero length is redrawn unless max is 0.
+                int iLen = Randomizer.Next(iMinLen, iMaxLen + 1);
+                while (iLen == 0 && iMaxLen > 0)
                 {
-                    iLen = Randomizer.Next(iMinLen, iMaxLen);
+                    iLen = Randomizer.Next(iMinLen, iMaxLen + 1);
                 }
                 string strValue = GetLoremIpsum(iLen);
                 question.SetElementValue("variable", varValue);
@@ -1600,12 +1599,12 @@ namespace BRASATEC.ZaldeVia
 
         /// <summary>
         /// Single open-end question: lorem ipsum text with an inclusive length between min and max.
-        /// An optional question (min 0) is skipped with about AnswerRate in 101 odds.
+        /// An optional question (min 0) is skipped with about (100 - AnswerRate) in 101 odds.
         /// </summary>
         protected virtual void AnswerOpenEndQuestion(XElement oOeQuest)
         {
             int iMinLen = (int)oOeQuest.Element("min");
-            if (iMinLen == 0 && Randomizer.Next(101) < AnswerRate)
+            if (iMinLen == 0 && Randomizer.Next(101) > AnswerRate)
             {
                 return;
             }

@@ -39,6 +39,7 @@ namespace ZaldeVia.Tests
             oStudy.QuestionManager.Add(new CSelectQuestion { Name = "Color", ListName = "Colors", SelectType = ESelectQuestionType.Enum.RADIO });
             oStudy.QuestionManager.Add(new CQuestion { QuestionType = EQuestionType.Enum.PAGE_BREAK });
             oStudy.QuestionManager.Add(new COpenEndQuestion { Name = "Why" });
+            oStudy.QuestionManager.Add(new COpenEndQuestion { Name = "Note", Required = false, MaxChars = 20 });
 
             CTestManager oTestManager = new CTestManager();
             try
@@ -51,6 +52,8 @@ namespace ZaldeVia.Tests
                 Assert.All(oData.Rows.Cast<DataRow>(), r => Assert.InRange(Convert.ToInt32(r["Age"]), 0, 100));
                 Assert.All(oData.Rows.Cast<DataRow>(), r => Assert.InRange(Convert.ToInt32(r["Color"]), 1, 3));
                 Assert.All(oData.Rows.Cast<DataRow>(), r => Assert.Equal(5L, Convert.ToInt64(r["sys_RespStatus"])));
+                // The answer rate of 100 answers every optional open-end.
+                Assert.All(oData.Rows.Cast<DataRow>(), r => Assert.NotEqual("", r["Note"].ToString()));
             }
             finally
             {
