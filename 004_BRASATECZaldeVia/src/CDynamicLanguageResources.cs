@@ -433,15 +433,13 @@ namespace BRASATEC.ZaldeVia
                     new CDynamicFunctionOverload("Returns the question name.", new string[] {} ),
                 }));
 
-            // Two declarations below share the name ErrText. Because LoadDataRow matches rows by
-            // primary key, only one row named ErrText ends up in the table, and it holds the
-            // values of whichever declaration is loaded last.
+            // ErrText and ErrTotal below are separate keys, so each gets its own row.
             oFunctionDeclarations.Add(new CDynamicFunctionDeclaration("ErrText", "Returns the question-specific error message that is optionally specified at the question level.",
                 new CDynamicFunctionOverload[] { 
                     new CDynamicFunctionOverload("Returns the question-specific error message that is optionally specified at the question level.", new string[] {} ),
                 }));
 
-            oFunctionDeclarations.Add(new CDynamicFunctionDeclaration("ErrText", "Returns the base total amount that the responses to the constant sum question should be added.",
+            oFunctionDeclarations.Add(new CDynamicFunctionDeclaration("ErrTotal", "Returns the base total amount that the responses to the constant sum question should be added.",
                 new CDynamicFunctionOverload[] { 
                     new CDynamicFunctionOverload("Returns the base total amount that the responses to the constant sum question should be added.", new string[] {} ),
                 }));
