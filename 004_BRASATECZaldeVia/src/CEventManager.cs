@@ -27,8 +27,9 @@ namespace BRASATEC.ZaldeVia
 
         public void InitiateActionMessage(EEventMessage.Enum enumMessage, params object[] aparamArgs)
         {
-            foreach (IEventListener oListener in lstListeners)
+            for (int i = 0; i < lstListeners.Count; i++)
             {
+                IEventListener oListener = lstListeners[i];
                 if (oListener != null) oListener.ActionMessage(enumMessage, aparamArgs);
             }
         }

@@ -38,5 +38,35 @@ namespace ZaldeVia.Tests
             Assert.True(cancel);
             Assert.Equal(0, secondId);
         }
+
+        private class LeavingListener : IEventListener
+        {
+            public CEventManager Manager;
+            public int Id;
+            public void ActionMessage(EEventMessage.Enum enumMessage, object[] varArgs) { Manager.UnregisterAsListener(ref Id); }
+            public void QueryMessage(EEventMessage.Enum enumMessage, ref bool bCancel, ref string strError, object[] varArgs) { }
+            public void Register() { }
+            public void Unregister() { }
+        }
+
+        /// <summary>
+        /// A listener that unregisters itself while handling a broadcast, as a closing window does;
+        /// the listeners after it still get the message.
+        /// </summary>
+        [Fact]
+        public void ListenerLeavingDuringBroadcastDoesNotStopTheOthers()
+        {
+            var manager = new CEventManager();
+            var leaving = new LeavingListener { Manager = manager };
+            var later = new Listener();
+            int laterId = 0;
+            manager.RegisterAsListener(leaving, ref leaving.Id);
+            manager.RegisterAsListener(later, ref laterId);
+
+            manager.InitiateActionMessage(EEventMessage.Enum.CLOSE_STUDY);
+
+            Assert.Equal(EEventMessage.Enum.CLOSE_STUDY, Assert.Single(later.Received));
+            Assert.Equal(0, leaving.Id);
+        }
     }
 }
