@@ -283,6 +283,7 @@ namespace BRASATEC.ZaldeVia
                             item.JobName = jobName + num;
                             num++;
                         }
+                        reserved.Add(item.JobName);
                         this.ExportJobs.Add(item);
                     }
                 }
