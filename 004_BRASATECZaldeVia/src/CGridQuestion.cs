@@ -3106,9 +3106,10 @@ namespace BRASATEC.ZaldeVia
 					CGridVarRanking oVangVar = ( CGridVarRanking ) oGridVar;
 					if ( oVangVar.RankType == ERankingType.Enum.COMBO )
 					{
-						// The combo list is fetched by name with no null check, so a ranking that
-						// refers to a deleted or renamed list throws here.
+						// The combo list is fetched by name, so a ranking that refers to a
+						// deleted or renamed list gets no labels from it.
 						oPList = oListMgr.GetParentListByName( oVangVar.ComboList );
+						if ( oPList != null )
 						oValueLabels.AddRange( oPList.Select( ( t, idx ) =>
 						{
 							return new CExportSymbol.SValueLabel( ) { Value = idx + 1, Label = t.Label };
@@ -3143,6 +3144,7 @@ namespace BRASATEC.ZaldeVia
 
 						case ESelectQuestionType.Enum.COMBO:
 							oPList = oListMgr.GetParentListByName( oViseVar.ComboList );
+							if ( oPList != null )
 							oValueLabels.AddRange( oPList.Select( ( t, idx ) =>
 							{
 								return new CExportSymbol.SValueLabel( ) { Value = idx + 1, Label = t.Label };
