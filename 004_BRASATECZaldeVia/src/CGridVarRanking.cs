@@ -691,7 +691,8 @@ namespace BRASATEC.ZaldeVia
 				// constructed ones even when set.
 				CListManager oListManager=(CListManager)CGlobalVariables.Singleton.EventManager.GetListener("CListManager");
 				// Randomize is only possible on predefined lists
-				if (RandRespOpts && oListManager.GetListByName(ComboList).ListType == EListType.Enum.PREDEFINED)
+				IList oComboList = oListManager.GetListByName(ComboList);
+				if (RandRespOpts && oComboList != null && oComboList.ListType == EListType.Enum.PREDEFINED)
 					oQstObject.AddItem("rand_resp_opts", itemFactory.GetNewLong(1));
 
 				oQstObject.AddItem("list_name", itemFactory.GetNewString(ComboList));

@@ -1407,11 +1407,11 @@ namespace BRASATEC.ZaldeVia
                     }
                     if (this.RandomizeComboOpts)
                     {
-                        // Randomized options are passed on only when the named list is predefined.
-                        // GetListByName is dereferenced directly here, so the combo list must
-                        // exist before this is called.
+                        // Randomized options are passed on only when the named list is predefined;
+                        // a combo list name that matches no list passes none.
                         CListManager oManager = (CListManager)BRASATEC.ZaldeVia.CGlobalVariables.Singleton.EventManager.GetListener(typeof(CListManager).Name);
-                        if (oManager.GetListByName(ComboList).ListType == EListType.Enum.PREDEFINED)
+                        IList oComboList = oManager.GetListByName(ComboList);
+                        if (oComboList != null && oComboList.ListType == EListType.Enum.PREDEFINED)
                         {
                             oRet.AddItem("rand_resp_opts", oFactory.GetNewLong(1));
                         }
