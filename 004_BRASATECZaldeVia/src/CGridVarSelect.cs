@@ -416,7 +416,7 @@ namespace BRASATEC.ZaldeVia
                 }
                 else
                 {
-                    oGridVarSelect.RandomizeComboOpts = true;
+                    oGridVarSelect.RandomizeComboOptsMEVStatus = EMultiEditValueStatus.Enum.UNDEFINED;
                 }
                 if (this.RequireResponse == oOtherGridVarSelect.RequireResponse)
                 {
