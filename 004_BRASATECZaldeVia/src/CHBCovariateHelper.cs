@@ -42,7 +42,7 @@ namespace BRASATEC.ZaldeVia
 						if (info.Owner != null && info.Owner.Category != EDataCategory.Enum.SEGMENT_VARIABLE)
 						{
 							var valueLabels = info.Owner.GetValueLabels(info.Name);
-							if (valueLabels != null)
+							if (valueLabels != null && valueLabels.Count > 0)
 							{
 								AddRecodedCovariate(covariate.Label, valueLabels);
 							}
