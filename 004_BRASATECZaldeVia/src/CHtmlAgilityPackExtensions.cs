@@ -12,7 +12,7 @@ namespace BRASATEC.ZaldeVia
     static class CHtmlAgilityPackExtensions
     {
         /// <summary>
-        /// Walks the node's XPath one step at a time, narrowing the search to the descendants of
+        /// Walks the node's XPath one step at a time, narrowing the search to the direct children of
         /// each element matched in the browser document.
         /// </summary>
         public static HtmlElement ToHtmlElement(this HtmlNode node, System.Windows.Forms.HtmlDocument document)
@@ -56,7 +56,7 @@ namespace BRASATEC.ZaldeVia
                         if (found_count == index)
                         {
                             found = element;
-                            buffer = element.All;
+                            buffer = element.Children;
                             unwound++;
                             break;
                         }
