@@ -191,9 +191,9 @@ namespace BRASATEC.ZaldeVia
             oSettings.TabulateSolutions.Value = TabulateSolutions.Value;
             oSettings.DisplayRescaledUtils.Value = DisplayRescaledUtils.Value;
             oSettings.RandomSeed.Value = RandomSeed.Value;
-            // This copies the reference, not the value, so the clone and the source share one
-            // UseScaleConstraints setting and a change to either shows in both.
-            oSettings.UseScaleConstraints = UseScaleConstraints;
+            // This copies the value, not the reference, so the clone and the source each keep
+            // their own UseScaleConstraints setting.
+            oSettings.UseScaleConstraints.Value = UseScaleConstraints.Value;
 
             return oSettings;
         }
