@@ -10,9 +10,9 @@ namespace BRASATEC.ZaldeVia
             r = r ?? new Random();
             for (int i = lst.Count - 1; i >= 0; i--)
             {
-                // Random.Next(i) returns 0..i-1, so i itself is never picked. At i = 0 it returns
+                // Random.Next(i + 1) returns 0..i, so i itself may be picked. At i = 0 it returns
                 // 0 and the swap is a no-op.
-                int j = r.Next(i);
+                int j = r.Next(i + 1);
                 lst.Swap(i, j);
             }
         }
@@ -109,9 +109,9 @@ namespace BRASATEC.ZaldeVia
         {
             for (int index = from + 1; index < to; index++)
             {
-                // Swaps only while the left neighbour compares as exactly 1, so equal items never
+                // Swaps only while the left neighbour compares as greater than 0, so equal items never
                 // swap and keep their order.
-                for (int index2 = index; index2 > 0 && comparison(data[index2 - 1], data[index2]) == 1; index2--)
+                for (int index2 = index; index2 > 0 && comparison(data[index2 - 1], data[index2]) > 0; index2--)
                 {
                     data.Swap(index2, index2 - 1);
                 }
