@@ -80,7 +80,8 @@ namespace BRASATEC.ZaldeVia
                 oRespondent.Tasks = GetTasks(strExName, designParams, oRespRec, versionSeen, m_oSetsIncluded,
                                              ref bRespHasSetData, colRespNums, ref alListItems, oSettings);
                 oRespondent.ItemAnchorResponses = m_oExerciseAna.UseDirectLogicInAnalysis ? GetAnchorResponses(oRespRec) : null;
-                plRespondents.Add(oRespondent);
+                if (bRespHasSetData)
+                    plRespondents.Add(oRespondent);
             }
             return plRespondents;
         }
