@@ -366,9 +366,9 @@ namespace BRASATEC.ZaldeVia
                             // Attribute count is the list length minus one, since the last item is
                             // the reference level.
                             oCho.Write(" " + (lListLength - 1));                // # Attributes
-                            // The count is taken from the first set's field list. With 10 sets
+                            // The count is the total number of fields across all sets. With 10 sets
                             // each holding _b and _w fields, this gives 20 tasks.
-                            oCho.Write(" " + (oSortedFieldNames.Count * kvp.Value.Count));  // # Effects (Questions*Attributes)
+                            oCho.Write(" " + oSortedFieldNames.Values.Sum(oFields => oFields.Count));  // # Effects (Questions*Attributes)
                             oCho.WriteLine(" 0");                               // Effect Code
                         }
 
@@ -738,9 +738,8 @@ namespace BRASATEC.ZaldeVia
 
             oPosition.Create(strFileName, false);
 
-            // The header has one quoted column per _b or _w field, in ExportFields order. The data
-            // rows, however, follow the sorted set order, so the two orders differ when
-            // ExportFields is unsorted.
+            // The header has one quoted column per _b or _w field, in sorted set order, which is
+            // the same order the data rows follow.
             oPosition.Write("\"Respondent Number\",\"Version Seen\"");
             foreach (string strDataFieldName in ExportFields)
             {
@@ -753,7 +752,13 @@ namespace BRASATEC.ZaldeVia
                     }
 
                     oSortedFieldNames[lSetIdx].Add(strDataFieldName);
-                    oPosition.Write(",\"" + strDataFieldName + "\"");
+                }
+            }
+            foreach (List<string> oSetFieldNames in oSortedFieldNames.Values)
+            {
+                foreach (string strSetFieldName in oSetFieldNames)
+                {
+                    oPosition.Write(",\"" + strSetFieldName + "\"");
                 }
             }
             oPosition.Write(Environment.NewLine);

@@ -251,6 +251,38 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// A MaxDiff .cho export of set 1's best and worst and set 2's best only (Export tab) gives each
+        /// respondent three tasks, as it writes.
+        /// </summary>
+        [Fact]
+        public void MaxDiffChoExportCountsTheTasksItWrites()
+        {
+            AddMaxDiffExercise();
+            string strFile = Path.Combine(m_strFolder, "pnp.csv");
+            File.WriteAllText(strFile, "sys_RespNum,sys_MXDVersion_fruit,fruit_1_b,fruit_1_w,fruit_2_b,fruit_2_w\n101,1,1,3,2,1\n");
+            GetData(3, strFile);
+
+            using (var oForm = new DataManagementForm { SelectedTab = 4 })
+            {
+                oForm.Show();
+                DataManagementTests.Field<TextBox>(oForm, "Job name:").Text = "All";
+                DataManagementTests.Press(oForm, "Add Job");
+                DataManagementTests.Field<ComboBox>(oForm, "Kind:").SelectedIndex = (int)EExportJobType.Enum.MXD;
+                DataManagementTests.Field<ComboBox>(oForm, "Exercise or loop:").SelectedItem = "fruit";
+                DataManagementTests.Field<TextBox>(oForm, "Export name:").Text = "fruit";
+                CheckedListBox clbFields = DataManagementTests.Field<CheckedListBox>(oForm, "Fields:");
+                foreach (string strField in new[] { "sys_MXDDesignID_fruit", "sys_MXDVersion_fruit", "fruit_1_b", "fruit_1_w", "fruit_2_b" })
+                {
+                    clbFields.SetItemChecked(clbFields.Items.IndexOf(strField), true);
+                }
+                DataManagementTests.Press(oForm, "Add Export");
+                DataManagementTests.Press(oForm, "Export");
+            }
+
+            Assert.StartsWith("101 0 3 3 0", File.ReadAllText(Path.Combine(m_strFolder, "All", "fruit", "fruit.cho")));
+        }
+
+        /// <summary>
         /// Create Paper &amp; Pencil Interviews' dialog on the exercise's subset of the study, as frmStudy makes it:
         /// each version's file lists the items of each set from the design file.
         /// </summary>
