@@ -299,9 +299,9 @@ namespace BRASATEC.ZaldeVia
                         cPs.GetProhibition(i, out lItem1, out lItem2);
                         // Item indices are stored 0-based and printed 1-based.
                         oFile.WriteText(((int)(lItem1 + 1)).ToString());
-                        oFile.TabbedText(cPredefinedList[(int)lItem1].Label);
+                        oFile.TabbedText(cPredefinedList != null ? cPredefinedList[(int)lItem1].Label : "");
                         oFile.WriteText(((int)(lItem2 + 1)).ToString());
-                        oFile.TabbedText(cPredefinedList[(int)lItem2].Label);
+                        oFile.TabbedText(cPredefinedList != null ? cPredefinedList[(int)lItem2].Label : "");
                         oFile.WriteLine("");
                     }
                 }
@@ -808,8 +808,8 @@ namespace BRASATEC.ZaldeVia
                         ItemsPS = ItemsPS.Clone(),
                         ProhibitionsPS = ProhibitionsPS.Clone(),
                         UseIndirectScaling = UseIndirectScaling,
-                        IndirectQuestionText = IndirectQuestionText,
-                        IndirectResponses = IndirectResponses,
+                        IndirectQuestionText = IndirectQuestionText.Clone(),
+                        IndirectResponses = new List<KeyValuePair<int, string>>(IndirectResponses),
                         ResponsesFormatting = ResponsesFormatting.Clone()
                     };
         }
@@ -1288,10 +1288,13 @@ namespace BRASATEC.ZaldeVia
             var oAnalysis = (CMaxDiffExerciseAna)CGlobalVariables.Singleton.Study.MaxDiffAnaManager.ExerciseAnaById(m_lExerciseId);
             // DirectLogic holds one entry per list item, indexed like the list. An empty
             // DirectLogic means none has been defined, so it is left empty rather than padded.
-            // Otherwise a blank entry is inserted at the same index to keep the two aligned.
+            // Otherwise one blank entry per added item is inserted at the same index to keep the two aligned.
             if (oAnalysis != null && oAnalysis.DirectLogic.Count > 0)
             {
-                oAnalysis.DirectLogic.Insert(lInsertIdx, "");
+                for (int n = 0; n < lNumItems; n++)
+                {
+                    oAnalysis.DirectLogic.Insert(lInsertIdx, "");
+                }
             }
         }
 
