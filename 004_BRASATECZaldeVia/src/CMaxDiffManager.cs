@@ -561,7 +561,8 @@ public class CMaxDiffManager : IExerciseManager, IEventListener, IPrintStudy, IM
 		{
 			oManager.Add(t.Clone());
 		}
-		// AccumulateByItemNumbers is not copied, so the clone keeps the constructor's false.
+		// AccumulateByItemNumbers is copied, so the clone keeps the original's setting.
+		oManager.AccumulateByItemNumbers = AccumulateByItemNumbers;
 		oManager.NextExerciseId = NextExerciseId;
 		oManager.MaxDiffPS = MaxDiffPS.Clone();
 		return oManager;

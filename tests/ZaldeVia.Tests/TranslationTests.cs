@@ -17,8 +17,8 @@ namespace ZaldeVia.Tests
         /// File > Translation as the export form and the import report form run it: the export of a
         /// study with a list and select, numeric and open-end questions holds the open-end's texts;
         /// two changed targets come into the study and stay after reopening, while a unit left
-        /// untranslated (its target empty) keeps the study's text; a file with a broken element is
-        /// refused with the validation message.
+        /// untranslated (its target empty) keeps the study's text, as do the study's settings; a file
+        /// with a broken element is refused with the validation message.
         /// </summary>
         [Fact]
         public void ExportThenImportPutsChangedTextsIntoTheStudy()
@@ -34,6 +34,7 @@ namespace ZaldeVia.Tests
             var oWhy = new COpenEndQuestion { Name = "Why" };
             oWhy.QuestionText.Text = "Why this color?";
             oStudy.QuestionManager.Add(oWhy);
+            oStudy.MaxDiffManager.AccumulateByItemNumbers = true;
             string strXlf = Path.Combine(m_strDir, "tr_de.xlf");
 
             var oExport = new CXliff { SourceLanguage = "en", TargetLanguage = "de", StudyName = oStudy.Name };
@@ -71,6 +72,7 @@ namespace ZaldeVia.Tests
             Assert.Equal(new[] { "Rot", "Blue" }, ((CPredefinedList)oReopened.ListManager.GetListByName("Colors")).Select(i => i.Text));
             Assert.Equal("Warum diese Farbe?", ((COpenEndQuestion)oReopened.QuestionManager[oReopened.QuestionManager.GetQuestionIndex("Why")]).QuestionText.Text);
             Assert.Contains("tagret", strBroken);
+            Assert.True(oReopened.MaxDiffManager.AccumulateByItemNumbers);
         }
     }
 }
