@@ -89,9 +89,9 @@ class CMaxDiffQuestion : CQuestion
 				oUploadSymbol.Name = Name + "_b";
 				oUploadSymbol.UploadType = "int";
 				oUploadSymbol.IsGeneratable = true;
-				// Answers are positions within one set, so the valid range is 1 to the items per
-				// set, e.g. 1..4 for four items per set, not 1 to the list size.
-				oUploadSymbol.Verifier = new CRangeVerifier<int> { FieldType = EQuestionType.EnumToString(EQuestionType.Enum.MAXDIFF) + strResponseType, Min = 1, Max = oExercise.DesignParams.NumItemsPerSet };
+				// Answers are positions within the parent list, so the valid range is 1 to the
+				// list size.
+				oUploadSymbol.Verifier = new CRangeVerifier<int> { FieldType = EQuestionType.EnumToString(EQuestionType.Enum.MAXDIFF) + strResponseType, Min = 1, Max = oParentList.Count };
 				oUploadSymbol.Owner = this;
 			
 				oCallback.SendMessage("Loading upload symbol " + oUploadSymbol.Name );
@@ -114,7 +114,7 @@ class CMaxDiffQuestion : CQuestion
 					oExSym.Name = strExportName;
 					oExSym.ExportType = EExportType.Enum.NUMERIC;
 					// The width holds the largest list position, e.g. a 12-item list gives width
-					// 2, even though the verifier caps values at the items per set.
+					// 2, matching the verifier's upper limit.
 					oExSym.Width = oList.Count.ToString().Length;
 					oExSym.VariableLabel = SetVariableLabel(oJob, oMxExercise, oMxExercise.BestText);
 					oExSym.DataTags.Add(strExportName);
@@ -135,7 +135,7 @@ class CMaxDiffQuestion : CQuestion
 				oUploadSymbol.Name = Name + "_w";
 				oUploadSymbol.UploadType = "int";
 				oUploadSymbol.IsGeneratable = true;
-				oUploadSymbol.Verifier = new CRangeVerifier<int> { FieldType = EQuestionType.EnumToString(EQuestionType.Enum.MAXDIFF) + strResponseType, Min = 1, Max = oExercise.DesignParams.NumItemsPerSet };
+				oUploadSymbol.Verifier = new CRangeVerifier<int> { FieldType = EQuestionType.EnumToString(EQuestionType.Enum.MAXDIFF) + strResponseType, Min = 1, Max = oParentList.Count };
 				oUploadSymbol.Owner = this;
 
 				oCallback.SendMessage("Loading upload symbol " + oUploadSymbol.Name);
