@@ -86,7 +86,7 @@ namespace BRASATEC.ZaldeVia {
 		}
 
 		public override void CopyTo(T[] array, int arrayIndex) {
-			CopyTo(0, array, arrayIndex, array.Length - arrayIndex);
+			CopyTo(0, array, arrayIndex, Count);
 		}
 
 		public override int Count {
@@ -225,9 +225,9 @@ namespace BRASATEC.ZaldeVia {
 		}
 
 		public virtual void CopyTo(int index, T[] array, int arrayIndex, int count) {
-			// The loop stops when index reaches count, so count acts as an end index here and is
-			// not a length.
-			while (index < count) {
+			// The loop copies count items, starting at index.
+			int end = index + count;
+			while (index < end) {
 				array[arrayIndex++] = GetItem(index++);
 			}
 		}
@@ -297,7 +297,7 @@ namespace BRASATEC.ZaldeVia {
 		}
 
 		public int FindLastIndex(int startIndex, Predicate<T> predicate) {
-			return FindLastIndex(startIndex, Count - startIndex, predicate);
+			return FindLastIndex(startIndex, startIndex + 1, predicate);
 		}
 
 		public int FindLastIndex(int startIndex, int count, Predicate<T> predicate) {
@@ -335,8 +335,8 @@ namespace BRASATEC.ZaldeVia {
 			// The copy shares the mapped files and accessors with this list, and only the index
 			// lists are new.
 			var newListRange = new CMemoryBackedList<T>(this) {
-				BaseList = BaseList.GetRange(index, count),
-				Items = Items.GetRange(index, count)
+				BaseList = Items.Count == 0 ? BaseList.GetRange(index, count) : new List<T>(),
+				Items = Items.Count == 0 ? new List<CMemoryBackedIndex>() : Items.GetRange(index, count)
 			};
 			return newListRange;
 		}
