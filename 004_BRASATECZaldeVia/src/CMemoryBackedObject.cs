@@ -81,7 +81,7 @@ namespace BRASATEC.ZaldeVia {
 				if (WriteViewAccessor != ReadViewAccessor) {
 					WriteViewAccessor.Dispose();
 				}
-				WriteViewOffset += ViewSize;
+				WriteViewOffset = Filesize * (MappedFile.Count - 1);
 				WriteOffset = 0;
 				WriteViewAccessor = MappedFile.Last().CreateViewAccessor(WriteViewOffset % Filesize, ViewSize);
 				return;
@@ -114,10 +114,11 @@ namespace BRASATEC.ZaldeVia {
 			var copyTo = MemoryMappedFile.CreateFromFile(path, FileMode.OpenOrCreate, id, new FileInfo(strExistingFile).Length, MemoryMappedFileAccess.ReadWrite);
 
 			// begin copying file...
-			using (MemoryMappedFile copyFrom = MemoryMappedFile.CreateFromFile(strExistingFile, FileMode.Open, path, Filesize, MemoryMappedFileAccess.Read)) {
-				for (long offset = 0; offset < Filesize; offset += ViewSize) {
-					using (var source = copyFrom.CreateViewStream(offset, ViewSize, MemoryMappedFileAccess.Read))
-					using (var destination = copyTo.CreateViewStream(offset, ViewSize, MemoryMappedFileAccess.Write)) {
+			long length = new FileInfo(strExistingFile).Length;
+			using (MemoryMappedFile copyFrom = MemoryMappedFile.CreateFromFile(strExistingFile, FileMode.Open, null, 0, MemoryMappedFileAccess.Read)) {
+				for (long offset = 0; offset < length; offset += ViewSize) {
+					using (var source = copyFrom.CreateViewStream(offset, Math.Min(ViewSize, length - offset), MemoryMappedFileAccess.Read))
+					using (var destination = copyTo.CreateViewStream(offset, Math.Min(ViewSize, length - offset), MemoryMappedFileAccess.Write)) {
 						source.CopyTo(destination);
 					}
 				}
@@ -132,11 +133,11 @@ namespace BRASATEC.ZaldeVia {
 			}
 			if (ShouldDispose) {
 				Mapname.Clear();
-				// The list is cleared before the loop runs, so the loop goes over an empty list.
-				MappedFile.Clear();
+				// The list is cleared after every mapped file has been disposed.
 				foreach (MemoryMappedFile file in MappedFile) {
 					file.Dispose();
 				}
+				MappedFile.Clear();
 			}
 		}
 	}
