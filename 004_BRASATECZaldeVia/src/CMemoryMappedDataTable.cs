@@ -91,8 +91,10 @@ namespace BRASATEC.ZaldeVia
                     byte[] bytes = new byte[0];
                     DataRow row;
 
-                    // If the scratch table already holds a row, that row is yielded in place of
-                    // stored row 0.
+                    // A row left in the scratch table by an enumeration that stopped early is
+                    // dropped first, so stored row 0 is always decoded.
+                    m_oSchema.Rows.Clear();
+
                     if(m_oSchema.Rows.Count > 0)
                     {
                         m_oSchema.DefaultView.RowFilter = filterexpression;
@@ -172,6 +174,8 @@ namespace BRASATEC.ZaldeVia
                 {
                     byte[] bytes = new byte[0];
                     DataRow row;
+
+                    m_oSchema.Rows.Clear();
 
                     if(m_oSchema.Rows.Count > 0)
                     {
@@ -273,7 +277,7 @@ namespace BRASATEC.ZaldeVia
 
         public bool Contains(DataRow item)
         {
-            return Select().Contains(item);
+            return IndexOf(item) != -1;
         }
 
         public void CopyTo(DataRow[] array, int arrayIndex)
@@ -311,9 +315,9 @@ namespace BRASATEC.ZaldeVia
 
         public int IndexOf(DataRow item)
         {
-            // Compares by reference against rows that Select yields, and those are reused scratch
-            // rows.
-            return Select().IndexOf(i => item == i);
+            // Compares column values against rows that Select yields, because those are reused
+            // scratch rows.
+            return Select().IndexOf(i => DataRowComparer.Default.Equals(item, i));
         }
 
         /// <summary>
