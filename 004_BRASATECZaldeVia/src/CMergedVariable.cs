@@ -99,10 +99,9 @@ namespace BRASATEC.ZaldeVia {
         public override int GetHashCode() {
             unchecked {
                 // The factors are multiplied, so a single zero hash makes the whole result zero.
-                // The list hash comes from the list instance, so two equal variables may hash
-                // differently.
+                // The list hash is built from the category labels in order.
                 return 71 * Name.GetHashCode() * DataType.GetHashCode()
-                    * VariableType.GetHashCode() * Categories.GetHashCode();
+                    * VariableType.GetHashCode() * Categories.Aggregate(17, (h, c) => h * 31 + (c.Key ?? "").GetHashCode());
             }
         }
 
@@ -216,9 +215,9 @@ namespace BRASATEC.ZaldeVia {
                 this.VariableType = (EMergedVariableType.Enum)(int)xml.Element("variabletype");
                 this.ExtendedProperties.Clear();
                 foreach (var property in xml.Elements("extendedproperties").Elements("pair")) {
-                    // The stored value is the XElement itself, not its text, so a round trip does
-                    // not give back the original object type.
-                    object value = property.Element("value");
+                    // The stored value is the element text, so a round trip gives back a string
+                    // rather than the original object type.
+                    object value = XElementHelper.Text(property.Element("value"));
                     this.ExtendedProperties.Add(XElementHelper.Text(property.Element("key")), value);
                 }
                 this.Categories.Clear();
