@@ -238,9 +238,10 @@ namespace BRASATEC.ZaldeVia
 
         void QueryNewQuestion(string strQuestionName, EQuestionType.Enum enumQuestionType, ref bool bCancel, ref string strError)
         {
-            // Questions are always queried as QUESTION, so a page break name starting with
-            // "PageBreak" is refused here even though HandleNewQuestion would accept it.
-            this.QueryNewName(strQuestionName, ENameType.Enum.QUESTION, ref bCancel, ref strError);
+            // Page breaks are queried as PAGE_BREAK, as in HandleNewQuestion, so they may keep a
+            // name starting with "PageBreak".
+            ENameType.Enum enumNameType = enumQuestionType == EQuestionType.Enum.PAGE_BREAK ? ENameType.Enum.PAGE_BREAK : ENameType.Enum.QUESTION;
+            this.QueryNewName(strQuestionName, enumNameType, ref bCancel, ref strError);
         }
 
         void QueryNewQuotaCell(string strNewQuotaCell, ref bool bCancel, ref string strError)
