@@ -33,6 +33,7 @@ namespace BRASATEC.ZaldeVia
                 return string.CompareOrdinal(x, y);
 
             var textIndex = 0;
+            var yTextIndex = 0;
 
             for (var i = 0; i < xm.Count; i++)
             {
@@ -40,15 +41,15 @@ namespace BRASATEC.ZaldeVia
                 var my = ym[i];
 
                 // Sanity check: do strings have identical format?
-                if (my.Index < textIndex)
+                if (my.Index < yTextIndex)
                     return string.CompareOrdinal(x, y);
 
                 // Compare the text first
                 var textResult = string.CompareOrdinal(x.Substring(textIndex, mx.Index - textIndex),
-                                                       y.Substring(textIndex, my.Index - textIndex));
+                                                       y.Substring(yTextIndex, my.Index - yTextIndex));
 
                 // Sanity check: do strings have identical format?
-                if (mx.Index != my.Index)
+                if (mx.Index - textIndex != my.Index - yTextIndex)
                     return textResult;
 
                 // If the text is different, the decision is made - X<Y or X>Y
@@ -57,27 +58,29 @@ namespace BRASATEC.ZaldeVia
 
                 // Save last matched index for final comparison
                 textIndex = mx.Index + mx.Length;
+                yTextIndex = my.Index + my.Length;
 
-                // int.Parse throws OverflowException on a digit run above int.MaxValue, e.g. a run
-                // of 11 digits.
-                var numberResult = int.Parse(mx.Value).CompareTo(int.Parse(my.Value));
+                // Digit runs are compared by value without parsing, so runs of any length work.
+                var nx = mx.Value.TrimStart('0');
+                var ny = my.Value.TrimStart('0');
+                var numberResult = nx.Length != ny.Length ? nx.Length.CompareTo(ny.Length) : nx != ny ? string.CompareOrdinal(nx, ny) : mx.Length.CompareTo(my.Length);
 
                 // Even if the text is identical, the second comparison might produce some result.
-                // Example: test1 vs test01 - the number comparison will return 0-1=-1 hence the test1 < test01
+                // Example: test1 vs test01 - equal values, so the shorter run comes first: test1 < test01
                 if (textResult == 0 && numberResult != 0)
                     return numberResult;
             }
 
-            // A longer number run in x can move textIndex past the end of y; x is then ordered
-            // after y and Substring is never called with a bad start.
-            if (textIndex > y.Length)
+            // Each string keeps its own index, so yTextIndex stays within y and Substring is
+            // never called with a bad start.
+            if (yTextIndex > y.Length)
             {
                 return 1;
             }
 
             // All the numbers are equal, so the text after the last number decides, e.g. "a1b"
             // against "a1c".
-            return string.CompareOrdinal(x.Substring(textIndex), y.Substring(textIndex));
+            return string.CompareOrdinal(x.Substring(textIndex), y.Substring(yTextIndex));
         }
     }
 }
