@@ -38,9 +38,9 @@ namespace BRASATEC.ZaldeVia
 					sb.Append( "\r\nDecimals Allowed" );
 				}
 				sb.AppendFormat ( "\r\nValue Range: {0}-{1}", UnknownOrValue( Min ), UnknownOrValue( Max ) );
-				// NaValue must not be null here, since deserialization and the default constructor
+				// NaValue may be null here, since deserialization and the default constructor
 				// leave it to the caller.
-				if( NaValue.Length > 0 )
+				if( !string.IsNullOrEmpty( NaValue ) )
 				{
 					sb.AppendFormat ("\r\nNA Value: {0}", UnknownOrValue( NaValue ) );
 				}
