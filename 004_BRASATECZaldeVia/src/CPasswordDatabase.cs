@@ -588,10 +588,10 @@ namespace BRASATEC.ZaldeVia
                 // Respondents, two link offsets and one merged offset. The password text itself is
                 // added once, in total, through dSumRespFields.
                 lRecLength = (m_oPwdNames.Count + 4 + m_lLinkOffsetWidth + m_lLinkOffsetWidth + m_lMergedOffsetWidth);
-                // The 12 bytes cover the three ints at the start of the header. The root offset
-                // adds m_lLinkOffsetWidth. The 8-byte non-fixed offset does not appear in this
-                // sum.
-                dSumFixedFields = 12 + m_lLinkOffsetWidth + lNumResps * lRecLength + dSumRespFields;
+                // The 24 bytes cover the three ints at the start of the header, the 8-byte
+                // non-fixed offset and the respondent count. The root offset adds
+                // m_lLinkOffsetWidth.
+                dSumFixedFields = 24 + m_lLinkOffsetWidth + lNumResps * lRecLength + dSumRespFields;
                 if (bHasMerged)
                     dSumNonFixedFields = dSumFixedFields + dMaxMergedRelativeOffset;
             }
@@ -830,15 +830,15 @@ namespace BRASATEC.ZaldeVia
 
         /// <summary>
         /// Writes the offset little-endian, one byte at a time. Example: 300 with width 2 gives the
-        /// bytes 44 and 1. Dividing the double leaves a fraction, and Convert.ToInt32 rounds it, so
-        /// the low byte comes from the rounded value.
+        /// bytes 44 and 1. Dividing the double leaves a fraction, which is dropped before the low
+        /// byte is taken.
         /// </summary>
         private void WriteOffset(double dOffset, int lWidth)
         {
             byte c = 0;
             for (int i = 0; i <= lWidth - 1; i++)
             {
-                c = (byte)(Convert.ToInt32(dOffset) & Convert.ToInt32(255));
+                c = (byte)(Convert.ToInt64(Math.Floor(dOffset)) & 255);
                 m_oPwdFile.WriteByte(c);
                 dOffset = dOffset / 256;
             }
