@@ -502,7 +502,7 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Serialization does not store Count, so an object rebuilt this way reports a Count of 0.
+        /// Count is stored with the entries, as an emptied array still holds one unused slot.
         /// </summary>
         public CProhibition(global::System.Runtime.Serialization.SerializationInfo info, global::System.Runtime.Serialization.StreamingContext context)
         {
@@ -510,6 +510,7 @@ namespace BRASATEC.ZaldeVia
             m_lIteratorAttLevIdx = info.GetInt32("m_lIteratorAttLevIdx");
             m_lIteratorConcept = info.GetInt32("m_lIteratorConcept");
             m_lIteratorFirstAtt = info.GetInt32("m_lIteratorFirstAtt");
+            Count = info.GetInt32("Count");
         }
 
         public void GetObjectData(global::System.Runtime.Serialization.SerializationInfo info, global::System.Runtime.Serialization.StreamingContext context)
@@ -518,6 +519,7 @@ namespace BRASATEC.ZaldeVia
             info.AddValue("m_lIteratorAttLevIdx", m_lIteratorAttLevIdx);
             info.AddValue("m_lIteratorConcept", m_lIteratorConcept);
             info.AddValue("m_lIteratorFirstAtt", m_lIteratorFirstAtt);
+            info.AddValue("Count", this.Count);
         }
 
     }
