@@ -188,11 +188,19 @@ namespace BRASATEC.ZaldeVia
                 this.WriteQstItem(questionManager.GetRandomBlocksQstObject(activeSymbolTable));
                 this.WriteSectionDelimiter(flag);
             }
+            else
+            {
+                questionManager.RandomBlocksQstOffset = 0;
+            }
             if (questionManager.Loops.Count > 0)
             {
                 questionManager.LoopQstOffset = this.ByteOffset;
                 this.WriteQstItem(questionManager.GetLoopQstObject(activeSymbolTable));
                 this.WriteSectionDelimiter(flag);
+            }
+            else
+            {
+                questionManager.LoopQstOffset = 0;
             }
             if (listManager.Count > 0)
             {

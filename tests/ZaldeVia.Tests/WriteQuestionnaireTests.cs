@@ -129,5 +129,22 @@ namespace ZaldeVia.Tests
             Assert.Equal(3, oGrid.Variables.Count);
             CGlobalVariables.Singleton.EventManager.InitiateActionMessage(EEventMessage.Enum.MOVE_LIST_ITEMS_UP, "", "Colors", new System.Collections.Generic.List<int> { 1 });
         }
+
+        /// <summary>
+        /// A study tested with a set of randomized blocks, then tested again once the set is removed: the
+        /// questionnaire's offset line marks the random blocks section absent (0).
+        /// </summary>
+        [Fact]
+        public void RemovedRandomBlocksAreAbsentWhenTestedAgain()
+        {
+            var oStudy = NewStudy(Path.Combine(m_strDir, "blocks.brasatec"));
+            string strFolder = Path.Combine(m_strDir, "test");
+            oStudy.QuestionManager.RandomBlocks.Add(new CRandomizedBlock());
+            GlobalMethods.PrepareTestStudyFolder(null, oStudy, strFolder);
+            oStudy.QuestionManager.RandomBlocks = new CRandomizedBlockArray();
+            GlobalMethods.PrepareTestStudyFolder(null, oStudy, strFolder);
+            string strOffsets = File.ReadLines(Path.Combine(strFolder, "admin", "blocks_qst.cgi")).ElementAt(1);
+            Assert.Equal("000000000", strOffsets.Split(',')[5]);
+        }
     }
 }
