@@ -1491,8 +1491,8 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Page numbering here counts breaks from 1, so iPageNum is matched against the count of
-        /// breaks seen.
+        /// Pages are counted from 1, and page iPageNum starts just after the (iPageNum - 1)th
+        /// page break.
         /// </summary>
         public int GetNumQuestionsOnPage(int iPageNum)
         {
@@ -1500,8 +1500,8 @@ namespace BRASATEC.ZaldeVia
             {
                 return -1;
             }
-            int lPageCount = 0;
-            int lFirstIdx = -1;
+            int lPageCount = 1;
+            int lFirstIdx = iPageNum == 1 ? 0 : m_aoQuestions.Count;
             for (int lIdx = 0; lIdx < m_aoQuestions.Count; lIdx++)
             {
                 if (m_aoQuestions[lIdx] != null && m_aoQuestions[lIdx].QuestionType == EQuestionType.Enum.PAGE_BREAK)
@@ -1509,7 +1509,7 @@ namespace BRASATEC.ZaldeVia
                     lPageCount++;
                     if (lPageCount == iPageNum)
                     {
-                        lFirstIdx = lIdx;
+                        lFirstIdx = lIdx + 1;
                         break;
                     }
                 }
