@@ -47,12 +47,13 @@ namespace BRASATEC.ZaldeVia
 		}
 
 		/// <summary>
-		/// Sets the field rather than the Randomize property, so
-		/// Blocks.RemoveEmptyOnDeleteQuestions keeps its own loaded value.
+		/// Sets the field, then applies it to Blocks.RemoveEmptyOnDeleteQuestions once the
+		/// blocks have loaded.
 		/// </summary>
 		void ReadStudyFileCurrentVersion(CStudyFile oStudyFile) {
 			m_bRandomize=oStudyFile.Stream.ReadLineBoolean();
 			Blocks.Load(oStudyFile);
+			Blocks.RemoveEmptyOnDeleteQuestions = m_bRandomize;
 			ConstructedList=oStudyFile.Stream.ReadLine();
 		}
 

@@ -53,6 +53,29 @@ namespace ZaldeVia.Tests
             Assert.Equal(0.5, oLoadedExercise.Analysis.HBSettings.CovariatesSettings.PriorVariance.Value);
         }
 
+        /// <summary>
+        /// A set of blocks that is not randomized, saved and opened again: deleting the question of one block
+        /// keeps that block empty, so the blocks still line up with the list's members.
+        /// </summary>
+        [Fact]
+        public void FixedBlockSetKeepsAnEmptiedBlockAfterReopen()
+        {
+            string strFile = Path.Combine(m_strDir, "blocks.brasatec");
+            CStudy oStudy = NewStudy(strFile);
+            AddQuestion(oStudy, "Q1", "");
+            AddQuestion(oStudy, "Q2", "");
+            var oSet = new CRandomizedBlock { Randomize = false };
+            oSet.Blocks.Add(new CRandomSequence { Question1 = "Q1", Question2 = "Q1" });
+            oSet.Blocks.Add(new CRandomSequence { Question1 = "Q2", Question2 = "Q2" });
+            oStudy.QuestionManager.RandomBlocks.Add(oSet);
+            Assert.True(new CStudyFile().Save(strFile, oStudy));
+            oStudy.TearDown();
+
+            CStudy oLoaded = OpenStudy(strFile);
+            CGlobalVariables.Singleton.EventManager.InitiateActionMessage(EEventMessage.Enum.DELETE_QUESTIONS, new System.Collections.ArrayList { (int)EQuestionType.Enum.SELECT, "Q2" });
+            Assert.Equal(2, oLoaded.QuestionManager.RandomBlocks[0].Blocks.Count);
+        }
+
         [Fact]
         public void StudyVerifyReportsDuplicateQuestionName()
         {
