@@ -688,15 +688,17 @@ namespace BRASATEC.ZaldeVia
 				oQst.AddItem("errtxt", oFactory.GetNewString(ScriptMethods.ESTEP(ErrorString, oSymbolTables)));
 			}
 			// Randomisation is emitted only for predefined lists. GetListByName returns null for
-			// an unknown list name, and the dereference then throws, so this needs a valid list
-			// whenever RandomizeRespOpts is set.
-			if (RandomizeRespOpts &&
-				(CGlobalVariables.Singleton.EventManager.GetListener(
-					CListManager.MessageListenerName) as CListManager).GetListByName(
-						RespOptsListName).ListType == EListType.Enum.PREDEFINED)
+			// an unknown list name, and then no randomisation is emitted.
+			if (RandomizeRespOpts)
 			{
-				//rand_resp_opts
-				oQst.AddItem("rand_resp_opts", oFactory.GetNewLong(1));
+				IList oRandList = (CGlobalVariables.Singleton.EventManager.GetListener(
+					CListManager.MessageListenerName) as CListManager).GetListByName(
+						RespOptsListName);
+				if (oRandList != null && oRandList.ListType == EListType.Enum.PREDEFINED)
+				{
+					//rand_resp_opts
+					oQst.AddItem("rand_resp_opts", oFactory.GetNewLong(1));
+				}
 			}
 
 			//default_text

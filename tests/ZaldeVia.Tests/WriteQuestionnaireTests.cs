@@ -93,6 +93,19 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// Test > Test Survey writes the questionnaire without verifying the study: a ranking question set to
+        /// randomize whose list was deleted (its list name cleared) is written without randomizing.
+        /// </summary>
+        [Fact]
+        public void RandomizedRankingWithoutItsListIsWritten()
+        {
+            var oStudy = NewStudy(Path.Combine(m_strDir, "rank.brasatec"));
+            oStudy.QuestionManager.Add(new CRankingQuestion { Name = "Rank1", RandomizeRespOpts = true });
+            GlobalMethods.PrepareTestStudyFolder(null, oStudy, Path.Combine(m_strDir, "test"));
+            Assert.True(File.Exists(Path.Combine(m_strDir, "test", "admin", "rank_qst.cgi")));
+        }
+
+        /// <summary>
         /// A Grid question given its row list in the editor gets a variable for each of the list's members, so
         /// that moving a member on the Lists screen (its MOVE_LIST_ITEMS_UP message) moves the grid's variables.
         /// </summary>
