@@ -241,6 +241,10 @@ namespace BRASATEC.ZaldeVia
 									oTemplateDataSb.Append(", ");
 								}
 							}
+							if (oDataTable.PrimaryKey.Length > 1)
+							{
+								oTemplateSchemaSb.Append(", PRIMARY KEY (" + string.Join(", ", oDataTable.PrimaryKey.Select(c => "`" + c.ColumnName + "`")) + ")");
+							}
 							oTemplateSchemaSb.Append(");");
 							dataAccess.CommandText = oTemplateSchemaSb.ToString();
 							dataAccess.ExecuteNonQuery();
@@ -406,7 +410,7 @@ namespace BRASATEC.ZaldeVia
 			{
 				builder.Append(" UNIQUE");
 			}
-			if (column.Table.PrimaryKey.Contains(column))
+			if (column.Table.PrimaryKey.Length == 1 && column.Table.PrimaryKey.Contains(column))
 			{
 				builder.Append(" PRIMARY KEY");
 			}
