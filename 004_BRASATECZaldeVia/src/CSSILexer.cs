@@ -86,7 +86,8 @@ namespace BRASATEC.ZaldeVia
                     i = i + (oCurToken.Value.Length - 1);
                     bFound = true;
                 }
-                else if (i + 5 < strCode.Length && strCode.Substring(i, 5).ToLower() == "begin") // ignore case comparison
+                else if (i + 5 < strCode.Length && strCode.Substring(i, 5).ToLower() == "begin" // ignore case comparison
+                    && RegexBeginUnv.Match(strCode, i) is var beginMatch && beginMatch.Success && beginMatch.Index == i)
                 {
                     // May move i past the whole block and update line and column itself, so the
                     // outer loop must not advance them again here.
@@ -490,10 +491,10 @@ namespace BRASATEC.ZaldeVia
                     // Split covers the whole block from "begin" to the end phrase; the last
                     // piece's length gives the column after the block.
                     string[] parts = Regex.Split(strCode.Substring(i, iEnd - i), @"\r?\n");
-                    iLine += parts.Length;
-                    iCol = parts[parts.Length-1].Length;
+                    iLine += parts.Length - 1;
+                    iCol = (parts.Length == 1 ? iCol : 0) + parts[parts.Length-1].Length;
                     /// Update the i index
-                    i = iEnd;
+                    i = iEnd - 1;
                 }
                 else
                 {

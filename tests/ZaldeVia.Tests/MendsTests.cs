@@ -31,6 +31,23 @@ namespace ZaldeVia.Tests
             Assert.DoesNotContain(oResults, r => r.ErrorMessage.Contains("'Start'"));
         }
 
+        /// <summary>
+        /// A question named Beginner, shown in another question's text as [% Beginner %], passes Check for
+        /// Errors: a name that starts with "begin" is read as a name.
+        /// </summary>
+        [Fact]
+        public void NameStartingWithBeginPassesCheckForErrors()
+        {
+            var oStudy = NewStudy(Path.Combine(m_strDir, "begin.brasatec"));
+            oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Beginner" });
+            var oWhy = new COpenEndQuestion { Name = "Why" };
+            oWhy.QuestionText.Text = "You answered [% Beginner %].";
+            oStudy.QuestionManager.Add(oWhy);
+
+            oStudy.StudyVerify(out CVerifyResultCollection oResults);
+            Assert.DoesNotContain(oResults, r => r.ErrorMessage.Contains("Why"));
+        }
+
         private static int FreePort()
         {
             var oListener = new TcpListener(IPAddress.Loopback, 0);
