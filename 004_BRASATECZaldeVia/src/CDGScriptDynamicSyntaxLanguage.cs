@@ -187,10 +187,8 @@ namespace BRASATEC.ZaldeVia
         {
             int iOffset = syntaxEditor.Caret.Offset;
             string text = GetQuickInfo(syntaxEditor, ref iOffset);
-            // A non-zero offset here means the first lookup succeeded. The token before the caret
-            // is then looked up and its result is the one used; otherwise the first result is
-            // kept.
-            if (iOffset > 0)
+            // When nothing is found at the caret, the token before it is looked up.
+            if (text == null && iOffset > 0)
             {
                 iOffset = syntaxEditor.Caret.Offset - 1;
                 text = GetQuickInfo(syntaxEditor, ref iOffset);

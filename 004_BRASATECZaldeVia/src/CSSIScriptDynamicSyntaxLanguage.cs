@@ -329,10 +329,10 @@ namespace BRASATEC.ZaldeVia
             String strQuickInfo = GetQuickInfo(syntaxEditor, ref iOffset);
 
             // GetQuickInfo moves iOffset to the token start only when it finds a row, so a
-            // positive value here does not by itself mean a hit. In that case the lookup is
+            // positive value here does not by itself mean a hit. When nothing is found, the lookup is
             // repeated one character to the left, which catches a word that ends right at the
             // caret.
-            if (iOffset > 0)
+            if (strQuickInfo == null && iOffset > 0)
             {
                 iOffset = syntaxEditor.Caret.Offset - 1;
                 strQuickInfo = GetQuickInfo(syntaxEditor, ref iOffset);

@@ -289,10 +289,9 @@ namespace BRASATEC.ZaldeVia
     {
       int iOffset = syntaxEditor.Caret.Offset;
       string strQuickInfo = GetQuickInfo(syntaxEditor, ref iOffset);
-      // The first lookup only tests the token at the caret. Whenever the offset stays above zero
-      // the lookup is redone one character back, so the hover text belongs to the token the caret
-      // has just passed.
-      if (iOffset > 0)
+      // When nothing is found at the caret, the lookup is redone one character back, so the
+      // hover text belongs to the token the caret has just passed.
+      if (strQuickInfo == null && iOffset > 0)
       {
         iOffset = syntaxEditor.Caret.Offset - 1;
         strQuickInfo = GetQuickInfo(syntaxEditor, ref iOffset);
