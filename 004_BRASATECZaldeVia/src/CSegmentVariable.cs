@@ -72,7 +72,7 @@ namespace BRASATEC.ZaldeVia {
         /// <returns>true if the specified CSegmentVariable is equal to the current
         /// CSegmentVariable; otherwise, false.</returns>
         public bool Equals(CSegmentVariable oVar) {
-            // Extended properties are not part of equality, although GetHashCode includes them.
+            // Extended properties are not part of equality.
             if (oVar == null || !(Name == oVar.Name && IsWeight == oVar.IsWeight && DataType == oVar.DataType
             && Categories.Count == oVar.Categories.Count)) { return false; }
             for (int i = 0; i < Categories.Count; i++) {
@@ -105,11 +105,9 @@ namespace BRASATEC.ZaldeVia {
         /// <returns>A hash code for the current Object.</returns>
         public override int GetHashCode() {
             unchecked {
-                // The factors are multiplied, so a zero factor zeroes the result. IsWeight false
-                // hashes to 0, which makes every non-weight variable hash to 0. The dictionary and
-                // list hashes come from the instances.
-                return 67 * Name.GetHashCode() * IsWeight.GetHashCode()
-                    * DataType.GetHashCode() * ExtendedProperties.GetHashCode() * Categories.GetHashCode();
+                // Only members that Equals compares are combined, so equal variables hash alike.
+                return ((67 * 31 + Name.GetHashCode()) * 31 + IsWeight.GetHashCode()) * 31
+                    + DataType.GetHashCode() * 31 + Categories.Count;
             }
         }
 
@@ -119,7 +117,8 @@ namespace BRASATEC.ZaldeVia {
 
         public override List<CExportSymbol.SValueLabel> GetValueLabels(string strExportName) {
             //oValueLabels must not contain dupicate labels or integer values       
-            var oValues = new SortedDictionary<ValueType, CExportSymbol.SValueLabel>();
+            var oValues = new SortedDictionary<ValueType, CExportSymbol.SValueLabel>(
+                Comparer<ValueType>.Create((a, b) => Convert.ToDouble(a).CompareTo(Convert.ToDouble(b))));
             foreach (KeyValuePair<string, ValueType> oKVP in Categories) {
                 // Several labels that share one value are joined into a single label. For example,
                 // "A" and "B" both at 1 give "A; B".
@@ -137,9 +136,9 @@ namespace BRASATEC.ZaldeVia {
 
         public override CExportSymbol GetExportSymbol(string strSymbolName, ICreateExportSymbols oExportType, CRecodeMap oRecodeMap) {
             CExportSymbol oSymbol = new CExportSymbol() { Name = strSymbolName };
-            // The export type comes from the runtime type of the first category value, not from
-            // DataType. An empty Categories list throws here.
-            switch (Categories.First().Value.GetType().Name.ToLower()) {
+            // The export type comes from the runtime type of the first category value, or from
+            // DataType when there are no categories.
+            switch ((Categories.Count > 0 ? Categories.First().Value.GetType() : DataType).Name.ToLower()) {
                 case "int64":
                     oSymbol.ExportType = EExportType.Enum.NUMERIC;
                     if (oExportType.FixedWidths) { oSymbol.Width = 9; }
@@ -201,7 +200,7 @@ namespace BRASATEC.ZaldeVia {
 
                 this.ExtendedProperties.Clear();
                 foreach (var property in xml.Elements("extendedproperties").Elements("pair")) {
-                    this.ExtendedProperties.Add(XElementHelper.Text(property.Element("key")), property.Element("value"));
+                    this.ExtendedProperties.Add(XElementHelper.Text(property.Element("key")), XElementHelper.Text(property.Element("value")));
                 }
                 this.Categories.Clear();
                 foreach (var cat in xml.Elements("categories").Elements("category")) {
