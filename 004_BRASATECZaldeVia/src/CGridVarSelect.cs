@@ -968,10 +968,8 @@ namespace BRASATEC.ZaldeVia
                     if (oJob.FixedWidths)
                     {
                         // The fixed width is 9 when recoding. Otherwise it is the digit count of
-                        // the parent list size. This branch reads oComboPList.Count, so the parent
-                        // list must be found whenever fixed widths are requested without a recode
-                        // map.
-                        oExportSymbol.Width = oRecodeMap != null ? 9 : oComboPList.Count.ToString().Length;
+                        // the parent list size, 0 items when the parent list is not found.
+                        oExportSymbol.Width = oRecodeMap != null ? 9 : ((oComboPList != null) ? oComboPList.Count : 0).ToString().Length;
                     }
                     oExportSymbol.VariableLabel = oGridOwner.GetVariableLabel(oJob, oVarsList[iIdx].Label
                         + " " + oSubVarsList[iSubVarIdx].Label

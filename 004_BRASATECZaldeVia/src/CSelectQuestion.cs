@@ -1002,7 +1002,7 @@ namespace BRASATEC.ZaldeVia
                         {
                             // The same width rule applies here: the digit count of the item count,
                             // or 9 when recoded.
-                            oRetval.Width = (oRecodeMap != null) ? 9 : oList.Count.ToString().Length;
+                            oRetval.Width = (oRecodeMap != null) ? 9 : ((oList != null) ? oList.Count : 0).ToString().Length;
                         }
 
 						if (oRecodeMap != null) {
