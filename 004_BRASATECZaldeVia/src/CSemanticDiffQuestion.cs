@@ -390,6 +390,7 @@ namespace BRASATEC.ZaldeVia
 				new XElement("altColor2", AltColor2),
 				new XElement("slider", Slider),
 				new XElement("sliderHandleStartPosition", SliderHandleStartPosition),
+				new XElement("customSliderHandleStartPosition", CustomSliderHandleStartPosition),
 				new XElement("sliderHandleColor", SliderHandleColor),
 				new XElement("sliderBarColor", SliderBarColor),
 				new XElement("sliderBarRoundedCorners", SliderBarRoundedCorners),
@@ -438,6 +439,7 @@ namespace BRASATEC.ZaldeVia
 				// Enums are written by name in GetElement, so they are parsed by name here;
 				// renaming an enum member breaks existing clipboard data.
 				SliderHandleStartPosition = (EStartPosition.Enum)Enum.Parse(typeof(EStartPosition.Enum), (string)xml.Element("sliderHandleStartPosition").Value);
+				CustomSliderHandleStartPosition = (string)xml.Element("customSliderHandleStartPosition") ?? "";
 				SliderHandleColor = XElementHelper.Text(xml.Element("sliderHandleColor"));
 				SliderBarColor = XElementHelper.Text(xml.Element("sliderBarColor"));
 				SliderBarRoundedCorners = (bool)xml.Element("sliderBarRoundedCorners");
