@@ -185,7 +185,7 @@ namespace BRASATEC.ZaldeVia
             int iFTPIndex = dataSettings.RemoteAccounts.FindIndex(ra => ra.Name == strSelectedFTPConfig);
 
             // When both accounts exist the database account takes the FTP settings and paths, and
-            // the FTP account is removed, merging them into one.
+            // a separate FTP account is removed, merging them into one.
             if (iAdminIndex != -1 && iFTPIndex != -1)
             {
                 dataSettings.RemoteAccounts[iAdminIndex].AdminPath = adminPath;
@@ -195,7 +195,8 @@ namespace BRASATEC.ZaldeVia
                 this.SelfHostSelectedAccount = dataSettings.RemoteAccounts[iAdminIndex].Name;
 
                 // Removed last, because removing it first could shift iAdminIndex.
-                dataSettings.RemoteAccounts.RemoveAt(iFTPIndex);
+                if (iFTPIndex != iAdminIndex)
+                    dataSettings.RemoteAccounts.RemoveAt(iFTPIndex);
             }
             else if (iAdminIndex != -1)
             {
