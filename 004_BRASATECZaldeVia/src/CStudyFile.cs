@@ -240,7 +240,10 @@ namespace BRASATEC.ZaldeVia
 						}
 					}
 
-					Save(m_strFilename, oStudy);
+					if(!Save(m_strFilename, oStudy))
+					{
+						throw new Exception("The study file \n\n" + strFilename + "\n\ncould not be converted.");
+					}
 
 					// The respondent data table may shift data from the database into
 					// CSV files. As such, we need to let it do conversion at this point
