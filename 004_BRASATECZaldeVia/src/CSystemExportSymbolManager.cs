@@ -751,15 +751,16 @@ namespace BRASATEC.ZaldeVia
                 case UserAgent:
                     oResult = new List<string>{SysUserAgent};
                     return true;
-                // This loop starts at page 2, while LoadPageTimeSymbols starts at page 1, so
-                // sys_pagetime_1 is never produced from the friendly name even when it is loaded
-                // for upload.
+                case LastQuestion:
+                    oResult = new List<string>{"sys_LastQuestion"};
+                    return true;
+                // This loop starts at page 1, matching LoadPageTimeSymbols.
                 case PageTime:
                     CQuestionManager oQuestionManager = CGlobalVariables.Singleton.Study.QuestionManager;
                     oResult = new List<string>();
                     // The page count is read once at loop start; a page holding any terminating
                     // question yields no name.
-                    for (int i = 2, iCount = oQuestionManager.GetPageCount(); i <= iCount; i++)
+                    for (int i = 1, iCount = oQuestionManager.GetPageCount(); i <= iCount; i++)
                     {
                         if (!oQuestionManager.GetQuestionsOnPage(i).Any(x => x.QuestionType == EQuestionType.Enum.TERMINATING))
                         {
@@ -796,8 +797,7 @@ namespace BRASATEC.ZaldeVia
                     return true;
             }
 
-            // Reached only for labels with no case, such as LastQuestion, which GetFriendlyItems
-            // offers but this switch does not map.
+            // Reached only for labels with no case in this switch.
             oResult = null;
             return false;
         }
