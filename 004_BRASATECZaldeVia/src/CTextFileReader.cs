@@ -83,6 +83,7 @@ namespace BRASATEC.ZaldeVia
         {
             if (m_oTextFile != null)
             {
+                m_oTextFile.CloseFile();
                 m_oTextFile = null;
             }
         }
@@ -111,7 +112,7 @@ namespace BRASATEC.ZaldeVia
                 // stops when the last line has been read.
                 while (GetNextField(ref bFinishedReadingLine, ref strField))
                 {
-                    oRecord.Add(strField, strField);
+                    oRecord.Add(oRecord.Count, strField);
                     if (m_bOneLinePerRespondent && bFinishedReadingLine)
                     {
                         // If m_lNumFieldsPerRespondent is -1 then user didn't specify number of fields, 
@@ -145,7 +146,7 @@ namespace BRASATEC.ZaldeVia
 				{
 					while (oRecord.Count < m_lNumFieldsPerRespondent)
 					{
-						oRecord.Add(m_strMissingValue, m_strMissingValue);
+						oRecord.Add(oRecord.Count, m_strMissingValue);
 					}
 				}
 
