@@ -606,7 +606,7 @@ namespace BRASATEC.ZaldeVia
                 maxCursor = 1;
                 cursor = 0;
 
-                while (maxCursor < maxDelta && comparison(key, array[@base + hint - maxCursor]) < 0)
+                while (maxCursor < maxDelta && comparison(key, array[@base + hint - maxCursor]) <= 0)
                 {
                     cursor = maxCursor;
                     maxCursor = (maxCursor << 1) + 1;
