@@ -393,7 +393,7 @@ namespace BRASATEC.ZaldeVia
       {
         this.m_oErrResult.Error = CParseResult.ENUM_PARSE_ERROR.PE_MISMATCHED_QUOTES;
         this.m_oErrResult.Column = oToken.Column;
-        this.m_oErrResult.Line = oToken.Line;
+        this.m_oErrResult.Line = oToken.Line + 1;
         this.m_oErrResult.Length = 1;
       }
       oToken.Value = sb.ToString();
