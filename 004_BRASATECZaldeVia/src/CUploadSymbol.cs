@@ -328,10 +328,7 @@ namespace BRASATEC.ZaldeVia
                                         {
                                             zipStream.WriteByte(ListType);
                                             var nIndexLocal = ((CListManager)CGlobalVariables.Singleton.EventManager.GetListener("CListManager")).IndexOf(l => l.Name == ((IList)oArg).Name);
-                                            if (nIndexLocal != -1)
-                                            {
-                                                zipStream.Write(nIndexLocal);
-                                            }
+                                            zipStream.Write(nIndexLocal);
                                         }
                                         else
                                         {
@@ -621,7 +618,7 @@ namespace BRASATEC.ZaldeVia
                                             case ListType:
                                                 var oListManager = ((CListManager)CGlobalVariables.Singleton.EventManager.GetListener("CListManager"));
                                                 var nIndex = tempStream.ReadInt32();
-                                                ToExportSymbolArgs[i] = oListManager[nIndex];
+                                                ToExportSymbolArgs[i] = nIndex == -1 ? null : oListManager[nIndex];
                                                 break;
                                             case MiscType:
                                                 var bytes2 = new byte[tempStream.ReadInt64()];
