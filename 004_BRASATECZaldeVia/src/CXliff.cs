@@ -126,6 +126,7 @@ namespace BRASATEC.ZaldeVia
             {
                 FileInfo fi = new FileInfo(fileName);
                 this.m_transUnits.Clear();
+                this.m_transUnitLngs.Clear();
 
                 if (!fi.Exists)
                 {
@@ -174,7 +175,11 @@ namespace BRASATEC.ZaldeVia
                 }
 
                 this.StudyName = attr.Value;
-                this.StudyName = this.StudyName.Remove(this.StudyName.IndexOf(".brasatec", StringComparison.Ordinal), 4);
+                int extIndex = this.StudyName.IndexOf(".brasatec", StringComparison.Ordinal);
+                if (extIndex >= 0)
+                {
+                    this.StudyName = this.StudyName.Remove(extIndex, ".brasatec".Length);
+                }
 
                 XElement body = file.Elements().FirstOrDefault(x => x.Name.LocalName == "body");
                 if (body == null)
@@ -302,25 +307,26 @@ namespace BRASATEC.ZaldeVia
 
                 XmlTextWriter xw = new XmlTextWriter(fi.OpenWrite(), Encoding.UTF8);
                 XNamespace xsi = "http://www.w3.org/2001/XMLSchema-instance";
+                XNamespace ns = "urn:oasis:names:tc:xliff:document:1.2";
                 // Units are written in dictionary enumeration order, each marked approved="no",
                 // with source and target text trimmed of surrounding whitespace.
-                XElement newXml = new XElement("xliff",
+                XElement newXml = new XElement(ns + "xliff",
                     new XAttribute("version", "1.2"),
                     new XAttribute("xmlns", "urn:oasis:names:tc:xliff:document:1.2"),
                     new XAttribute(XNamespace.Xmlns + "xsi", xsi),
                     new XAttribute(xsi + "schemaLocation", "urn:oasis:names:tc:xliff:document:1.2 xliff-core-1.2-transitional.xsd"),
-                    new XElement("file",
+                    new XElement(ns + "file",
                         new XAttribute("datatype", "html"),
                         new XAttribute("original", (this.StudyName + ".brasatec")),
                         new XAttribute("source-language", this.SourceLanguage),
                         new XAttribute("target-language", this.TargetLanguage),
-                        new XElement("body", 
+                        new XElement(ns + "body", 
                             from item in m_transUnits
-                            select new XElement("trans-unit",
+                            select new XElement(ns + "trans-unit",
                                 new XAttribute("id", item.Key),
                                 new XAttribute("approved", "no"),
-                                new XElement("source", item.Value[0].Trim()),
-                                new XElement("target", item.Value[1].Trim())
+                                new XElement(ns + "source", item.Value[0].Trim()),
+                                new XElement(ns + "target", item.Value[1].Trim())
                                    ))));
 
                 xw.WriteStartDocument();

@@ -74,5 +74,26 @@ namespace ZaldeVia.Tests
             Assert.Contains("tagret", strBroken);
             Assert.True(oReopened.MaxDiffManager.AccumulateByItemNumbers);
         }
+
+        /// <summary>
+        /// A translation file whose file element names the study without its extension, as another tool
+        /// may write it, is read.
+        /// </summary>
+        [Fact]
+        public void FileNamingTheStudyWithoutItsExtensionIsRead()
+        {
+            string strXlf = Path.Combine(m_strDir, "other.xlf");
+            var oExport = new CXliff { SourceLanguage = "en", TargetLanguage = "de", StudyName = "other" };
+            oExport.AddTransUnit("Q1_BodyText", "Age?");
+            oExport.Save(strXlf);
+            XDocument oFile = XDocument.Load(strXlf);
+            oFile.Descendants(Xlf + "file").Single().SetAttributeValue("original", "other");
+            oFile.Save(strXlf);
+            bool bLoaded = false;
+
+            string strMessages = AnalysisRunTests.CloseMessages(() => bLoaded = new CXliff().Load(strXlf), f => false);
+
+            Assert.True(bLoaded, strMessages);
+        }
     }
 }
