@@ -491,7 +491,7 @@ namespace BRASATEC.ZaldeVia
             if (EnableRespondentId)
             {
                 // Throws if nothing is selected. Selection is enforced only by VerifyRespNum,
-                // which runs when the user leaves that page or presses OK while on it.
+                // which runs when the user leaves that page or presses OK.
                 m_oExerciseAna.NumberingField = lvRespNum.SelectedItems[0].Text;
             }
 
@@ -570,10 +570,17 @@ namespace BRASATEC.ZaldeVia
 
         private void cmdOk_Click(object sender, EventArgs e)
         {
-            // Only the current page is verified here. Leaving a page already required passing its
-            // own Verify.
+            // The current page and the respondent id selection are verified here. Leaving a page
+            // already required passing its own Verify.
             if (!nvSettings.VerifySelectedNode())
                 return;
+            if (EnableRespondentId)
+            {
+                var oArgs = new TreeViewCancelEventArgs(null, false, TreeViewAction.Unknown);
+                VerifyRespNum(this, oArgs);
+                if (oArgs.Cancel)
+                    return;
+            }
             Save();
             DialogResult = DialogResult.OK;
         }
