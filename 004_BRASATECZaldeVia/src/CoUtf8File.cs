@@ -58,11 +58,11 @@ namespace BRASATEC.ZaldeVia
         //..........................................................................
         public string Read(int iNumCharacters)
         {
-            // The buffer is always iNumCharacters long, so if fewer characters remain, the
-            // returned string ends in '\0' padding.
+            // The buffer is iNumCharacters long, but only the characters actually read are
+            // returned.
             var achBuffer = new char[iNumCharacters];
-            m_oReader.Read(achBuffer, 0, iNumCharacters);
-            var strText = new string(achBuffer);
+            var iNumRead = m_oReader.Read(achBuffer, 0, iNumCharacters);
+            var strText = new string(achBuffer, 0, iNumRead);
 
             // Counts "\r\n" as one break, since that alternative is tried first; a "\r" and "\n"
             // split across two calls count as two.
