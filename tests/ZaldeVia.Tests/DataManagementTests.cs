@@ -241,6 +241,28 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// A filter whose logic joins text with the ampersand operator places every respondent in its segment.
+        /// </summary>
+        [Fact]
+        public void SegmentFromFilterJoiningTextIsKeptInTheData()
+        {
+            m_oStudyTests.Study.FilterManager.Filters.Add(new CFilter("Joined", "\"A\" & \"ge\" = \"Age\"", ""));
+            string strMessages = "";
+            Dialog(3, oForm =>
+            {
+                Field<TextBox>(oForm, "Name:").Text = "All";
+                Field<DataGridView>(oForm, "Categories:").Rows.Add("Joined", "1");
+                strMessages = Press(oForm, "Add");
+            });
+
+            Assert.Equal("", strMessages);
+            using (RespondentsDataTable oData = RespondentsDataTable.GetRespondentsDataTable())
+            {
+                Assert.Equal(new[] { "1", "1", "1", "1" }, new long[] { 1, 2, 3, 4 }.Select(n => oData.SelectRespondent(n).GetString("All")));
+            }
+        }
+
+        /// <summary>
         /// A weight "W" of the values 2 and 0.5 (Younger, Older) built on the Segments and Weights tab: the
         /// CBC Logit settings open without a message and offer it as a weight field.
         /// </summary>

@@ -831,7 +831,17 @@ namespace BRASATEC.ZaldeVia.Data
 					});
 
 					m_schema.Columns.Remove(columnname);
-					indicies.Add(dataindex);
+					// dataindex is in the already shifted layout; map it back to the original
+					// blob position that the rewrite below walks.
+					int originalindex = dataindex;
+					foreach (int removed in indicies.OrderBy(x => x))
+					{
+						if (removed <= originalindex)
+						{
+							originalindex++;
+						}
+					}
+					indicies.Add(originalindex);
 				}
 
 				m_columnCount = m_schema.Columns.Count;
@@ -1016,8 +1026,10 @@ namespace BRASATEC.ZaldeVia.Data
 				}
 				col1.ExtendedProperties["ordinal"] = ordinal2;
 				col2.ExtendedProperties["ordinal"] = ordinal1;
-				col1.SetOrdinal((int) ordinal2);
-				col2.SetOrdinal((int) ordinal1);
+				int position1 = col1.Ordinal;
+				int position2 = col2.Ordinal;
+				col1.SetOrdinal(position2);
+				col2.SetOrdinal(position1);
 			}
 		}
 
@@ -3390,7 +3402,9 @@ namespace BRASATEC.ZaldeVia.Data
 				case "<>":
 					return Expression.NotEqual(leftExpression, rightExpression);
 				case "&":
-					return Expression.Add(leftExpression, rightExpression);
+					return Expression.Call(
+						typeof (string).GetMethod("Concat", new[] {typeof (string), typeof (string)}),
+						leftExpression, rightExpression);
 				case "and":
 					return Expression.AndAlso(leftExpression, rightExpression);
 				case "or":
