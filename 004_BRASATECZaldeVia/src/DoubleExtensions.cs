@@ -61,7 +61,8 @@ namespace BRASATEC.ZaldeVia
             // Fixed-point text loses its trailing zeros and then a bare separator. For example,
             // 2.5 gives "2.500000000000000", which becomes "2.5", and 3 gives "3.", which becomes
             // "3".
-            return d.ToString("F" + digits, CultureInfo.InvariantCulture).TrimEnd('0').TrimEnd(CultureInfo.InvariantCulture.NumberFormat.CurrencyDecimalSeparator[0]);
+            string s = d.ToString("F" + digits, CultureInfo.InvariantCulture);
+            return digits > 0 ? s.TrimEnd('0').TrimEnd(CultureInfo.InvariantCulture.NumberFormat.CurrencyDecimalSeparator[0]) : s;
         }
     }
 }
