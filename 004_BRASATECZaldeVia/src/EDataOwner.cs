@@ -90,9 +90,9 @@ namespace BRASATEC.ZaldeVia
             return false;
          }
 
-         // A trailing point is let through even when decimals are barred, so "12." passes here;
-         // only a point followed by more text is reported.
-         if ( !AllowDecimal && Text.IndexOf( '.' ) != -1 && !Text.EndsWith( "." ) )
+         // Any decimal point is reported when decimals are barred, so "12." is reported here as
+         // well.
+         if ( !AllowDecimal && Text.IndexOf( '.' ) != -1 )
          {
             LastError = String.Format( "{0} may not include decimals.", GetPrefix() );
             return false;
@@ -166,6 +166,11 @@ namespace BRASATEC.ZaldeVia
          if ( !IsNumericallyVerifiable() )
          {
             return true;
+         }
+
+         if ( !Verify() )
+         {
+            return false;
          }
 
          // Both checks run on the same input, so a value is rejected only when it lies inside the
