@@ -655,7 +655,7 @@ namespace BRASATEC.ZaldeVia
         /// <summary>
         /// Inserts the closing tag after a start tag that has just ended at offset. It does nothing
         /// when the ToggleAutocomplete setting is true, or when enough matching end tags already
-        /// follow. Example: "&lt;p&gt;&lt;b&gt;|" counts c = 2 going back, finds no end tags going
+        /// follow. Example: "&lt;p&gt;&lt;b&gt;|" counts c = 1 going back, finds no end tags going
         /// forward, and inserts "&lt;/b&gt;". "&lt;div&gt;|&lt;/div&gt;" counts c = 1, the "div"
         /// end tag brings it to 0, and nothing is inserted.
         /// </summary>
@@ -679,8 +679,8 @@ namespace BRASATEC.ZaldeVia
             int c = 0;
             bool bfound = false;
 
-            // This walks back to the start of the document. c counts every start tag name on the
-            // way, not only ones equal to begtag. begtag keeps the nearest one; style and script
+            // This walks back to the start of the document. c counts the start tags on the way
+            // that equal begtag, less its end tags. begtag keeps the nearest one; style and script
             // start tags map to "style" and "script".
             while (stream.GoToPreviousToken())
             {
@@ -690,15 +690,25 @@ namespace BRASATEC.ZaldeVia
                     case (int)Tokens.JScriptStartTagStart:
                     case (int)Tokens.StartTagName:
 
-                        if (begtag == null && stream.Token.ID == (int)Tokens.JScriptStartTagStart)
-                            begtag = "script";
-                        else if (begtag == null && stream.Token.ID == (int)Tokens.CSSStartTagStart)
-                            begtag = "style";
-                        else if (begtag == null)
-                            begtag = stream.TokenText.Trim();
+                        string name;
+                        if (stream.Token.ID == (int)Tokens.JScriptStartTagStart)
+                            name = "script";
+                        else if (stream.Token.ID == (int)Tokens.CSSStartTagStart)
+                            name = "style";
+                        else
+                            name = stream.TokenText.Trim();
 
-                        c++;
+                        if (begtag == null)
+                            begtag = name;
+
+                        if (name == begtag)
+                            c++;
                         bfound = true;
+                        break;
+
+                    case (int)Tokens.EndTagDefault:
+                        if (begtag == stream.TokenText.Trim())
+                            c--;
                         break;
                 }
             }
