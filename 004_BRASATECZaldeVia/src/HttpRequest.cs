@@ -20,7 +20,7 @@ namespace BRASATEC.ZaldeVia
         public HttpRequest(Stream inputStream, int localPort)
         {
             Cookies = new CookieCollection();
-            Head = new HttpRequestHead { Headers = new Dictionary<string, string>() };
+            Head = new HttpRequestHead { Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) };
 
             ParseRequest(inputStream);
             ReadHeaders(inputStream);
@@ -90,14 +90,20 @@ namespace BRASATEC.ZaldeVia
         /// <param name="localPort"></param>
         private void SetProperties(int localPort)
         {
-            UserAgent = Head.Headers["User-Agent"];
+            string userAgent;
+            UserAgent = Head.Headers.TryGetValue("User-Agent", out userAgent) ? userAgent : null;
 
             IsLocal = Head.Headers["Host"].Contains(IPAddress.Loopback.ToString()) || Head.Headers["Host"].Contains("localhost");
 
-            var hostId = Head.Headers["Host"].Substring(0, Head.Headers["Host"].LastIndexOf(":", StringComparison.InvariantCultureIgnoreCase));
-            var port = Head.Headers["Host"].Substring(Head.Headers["Host"].LastIndexOf(":", StringComparison.InvariantCultureIgnoreCase) + 1);
+            var colon = Head.Headers["Host"].LastIndexOf(":", StringComparison.InvariantCultureIgnoreCase);
+            var hostId = colon < 0 ? Head.Headers["Host"] : Head.Headers["Host"].Substring(0, colon);
+            var port = colon < 0 ? localPort.ToString() : Head.Headers["Host"].Substring(colon + 1);
 
-            RemoteEndPoint = new IPEndPoint(IPAddress.Parse(hostId), int.Parse(port));
+            IPAddress address;
+            if (IPAddress.TryParse(hostId, out address))
+                RemoteEndPoint = new IPEndPoint(address, int.Parse(port));
+            else if (IsLocal)
+                RemoteEndPoint = new IPEndPoint(IPAddress.Loopback, int.Parse(port));
 
             // Apache rewrites the url to be relative to the project so that the resources respond properly in a browser.
             // Note that this Uri is only used for parsing the variables.
