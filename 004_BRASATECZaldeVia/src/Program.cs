@@ -179,8 +179,9 @@ namespace BRASATEC.ZaldeVia
         // The version is written with underscores and converted to dots here. The value compared
         // against the server is this literal, not the assembly version.
         string versionString = "8_4_8".Replace('_', '.');
+        var fetch = bForceDisplay ? null : Task.Factory.StartNew(() => BRASATEC.Application.WebUpdateCheck.CheckForUpdate("ZALDEVIA", versionString));
         Action updateCheck = () => {
-          var result = BRASATEC.Application.WebUpdateCheck.CheckForUpdate("ZALDEVIA", versionString); // e.g., version = "8.2.2-Alpha1";
+          var result = fetch == null ? BRASATEC.Application.WebUpdateCheck.CheckForUpdate("ZALDEVIA", versionString) : fetch.Result; // e.g., version = "8.2.2-Alpha1";
 
           if (result == null) {
             if(bForceDisplay) {
@@ -225,11 +226,12 @@ namespace BRASATEC.ZaldeVia
         };
 
         // A check from the menu runs synchronously so its messages follow the click. The startup
-        // check runs on a pool thread so it does not delay the main window.
+        // check fetches on a pool thread so it does not delay the main window, then shows its
+        // results on the UI thread.
         if (bForceDisplay) {
           updateCheck();
         } else {
-          Task.Factory.StartNew(updateCheck);
+          fetch.ContinueWith(t => updateCheck(), System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
         }
       }
     }
