@@ -102,8 +102,12 @@ namespace BRASATEC.ZaldeVia {
 		}
 
 		public void SymmetricExceptWith(IEnumerable<TSource> other) {
-			m_hash.SymmetricExceptWith(other.Select(m_keyselector));
+			var items = other.ToList();
+			var added = items.Where(i => !m_hash.Contains(m_keyselector(i))).ToList();
+			m_hash.SymmetricExceptWith(items.Select(m_keyselector));
 			SyncToHash();
+			m_hash.ExceptWith(added.Select(m_keyselector));
+			UnionWith(added);
 		}
 
 		public bool IsSubsetOf(IEnumerable<TSource> other) {
@@ -156,8 +160,9 @@ namespace BRASATEC.ZaldeVia {
 			m_list.CopyTo(array, arrayIndex);
 		}
 		public bool Remove(TSource item) {
-			if (m_hash.Remove(m_keyselector(item))) {
-				m_list.Remove(item);
+			TKey key = m_keyselector(item);
+			if (m_hash.Remove(key)) {
+				m_list.RemoveAt(m_list.FindIndex(m => m_keyselector(m).Equals(key)));
 				return true;
 			}
 			return false;
@@ -200,6 +205,8 @@ namespace BRASATEC.ZaldeVia {
 				var item = m_list[index];
 				if (m_hash.Add(m_keyselector(value))) {
 					m_hash.Remove(m_keyselector(item));
+					m_list[index] = value;
+				} else if (m_hash.Comparer.Equals(m_keyselector(value), m_keyselector(item))) {
 					m_list[index] = value;
 				}
 			}
