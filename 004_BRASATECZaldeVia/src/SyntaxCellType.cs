@@ -52,9 +52,11 @@ namespace BRASATEC.ZaldeVia {
 		public override void PaintCell(Graphics g, Rectangle r, Appearance appearance, object value, bool isSelected, bool isLocked, float zoomFactor) {
 			// The bitmap is 5 pixels smaller than the cell in each direction; for example, a
 			// 100x20 cell gives a 95x15 bitmap.
-			Bitmap bmp = new Bitmap(r.Width - 5, r.Height - 5);
-			m_oEditor.DrawToBitmap(bmp, r);
-			g.DrawImage(bmp, r);
+			SetEditorValue(value);
+			using (Bitmap bmp = new Bitmap(r.Width - 5, r.Height - 5)) {
+				m_oEditor.DrawToBitmap(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height));
+				g.DrawImage(bmp, r);
+			}
 		}
 		/// <summary>
 		/// Text may spill into neighbouring cells, and this cell may be overlapped by them.
