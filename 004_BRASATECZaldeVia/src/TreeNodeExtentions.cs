@@ -113,12 +113,12 @@ namespace BRASATEC.ZaldeVia
 
         /// <summary>
         /// Sorts the top level and every subtree on the calling thread, iteratively and level by
-        /// level, so it is fit for use on the UI thread, unlike the Parallel.For versions below.
+        /// level, so it is fit for use on the UI thread, unlike the recursive versions below.
         /// </summary>
         public static void UISafeSort(this TreeNodeCollection oRoot)
         {
-            // Zero or one top-level node returns at once, so their subtrees are left unsorted.
-            if (oRoot.Count <= 1)
+            // An empty collection returns at once, as there is nothing to sort.
+            if (oRoot.Count == 0)
             {
                 return;
             }
@@ -168,8 +168,8 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Each top-level node's subtree is sorted in a Parallel.For iteration, so index writes
-        /// into the collection happen off the calling thread and in no fixed order.
+        /// Each top-level node's subtree is sorted in turn, so index writes into the collection
+        /// happen on the calling thread and in index order.
         /// </summary>
         public static void Sort(this TreeNodeCollection oRoot)
         {
@@ -177,12 +177,12 @@ namespace BRASATEC.ZaldeVia
 
             nodes.TimSort(Sorter.Compare);
 
-            // Parallelize each nodes internal nodes
-            Parallel.For(0, nodes.Length, (i) =>
+            // Sort each nodes internal nodes
+            for (int i = 0; i < nodes.Length; i++)
             {
                 oRoot[i] = nodes[i];
                 oRoot[i].Sort();
-            });
+            }
         }
 
         #endregion
@@ -258,12 +258,12 @@ namespace BRASATEC.ZaldeVia
 
             nodes.TimSort(comparer.Compare);
 
-            // Parallelize each nodes internal nodes
-            Parallel.For(0, nodes.Length, (i) =>
+            // Sort each nodes internal nodes
+            for (int i = 0; i < nodes.Length; i++)
             {
                 oRoot.Nodes[i] = nodes[i];
                 oRoot.Nodes[i].Sort(comparer);
-            });
+            }
         }
 
         #endregion
