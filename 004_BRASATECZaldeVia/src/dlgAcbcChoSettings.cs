@@ -758,7 +758,7 @@ namespace BRASATEC.ZaldeVia
 				{
 					oChildNode = new CCheckTreeViewNode();
 					oChildNode.Name = m_oAttNames[i];
-					if (m_oExerciseAna.ByoExcludedAtts.Exists(i))
+					if (m_oExerciseAna.ByoExcludedAtts.Exists(m_oAttNameListIdx[i]))
 					{
 						oChildNode.Checked = false;
 					}
