@@ -163,8 +163,14 @@ namespace BRASATEC.ZaldeVia
                 // the original is put back straight after.
                 CListManager oHoldListManager = CGlobalVariables.Singleton.Study.ListManager;
                 CGlobalVariables.Singleton.Study.ListManager = m_oListManager;
-                oPreviewStudy.PreparePreviewStudy(CGlobalVariables.Singleton.Study);
-                CGlobalVariables.Singleton.Study.ListManager = oHoldListManager;
+                try
+                {
+                    oPreviewStudy.PreparePreviewStudy(CGlobalVariables.Singleton.Study);
+                }
+                finally
+                {
+                    CGlobalVariables.Singleton.Study.ListManager = oHoldListManager;
+                }
 
                 CVerifyResultCollection oVerifyResultCollection;
 
@@ -219,6 +225,7 @@ namespace BRASATEC.ZaldeVia
             var bCancel = e.bCancel;
             if (!Verify())
             {
+                e.bCancel = true;
                 return;
             }
             Save();
