@@ -416,7 +416,7 @@ namespace BRASATEC.ZaldeVia
                 }
                 else
                 {
-                    oGridVarSelect.RandomizeComboOpts = true;
+                    oGridVarSelect.RandomizeComboOptsMEVStatus = EMultiEditValueStatus.Enum.UNDEFINED;
                 }
                 if (this.RequireResponse == oOtherGridVarSelect.RequireResponse)
                 {
@@ -968,10 +968,8 @@ namespace BRASATEC.ZaldeVia
                     if (oJob.FixedWidths)
                     {
                         // The fixed width is 9 when recoding. Otherwise it is the digit count of
-                        // the parent list size. This branch reads oComboPList.Count, so the parent
-                        // list must be found whenever fixed widths are requested without a recode
-                        // map.
-                        oExportSymbol.Width = oRecodeMap != null ? 9 : oComboPList.Count.ToString().Length;
+                        // the parent list size, 0 items when the parent list is not found.
+                        oExportSymbol.Width = oRecodeMap != null ? 9 : ((oComboPList != null) ? oComboPList.Count : 0).ToString().Length;
                     }
                     oExportSymbol.VariableLabel = oGridOwner.GetVariableLabel(oJob, oVarsList[iIdx].Label
                         + " " + oSubVarsList[iSubVarIdx].Label
@@ -1407,11 +1405,11 @@ namespace BRASATEC.ZaldeVia
                     }
                     if (this.RandomizeComboOpts)
                     {
-                        // Randomized options are passed on only when the named list is predefined.
-                        // GetListByName is dereferenced directly here, so the combo list must
-                        // exist before this is called.
+                        // Randomized options are passed on only when the named list is predefined;
+                        // a combo list name that matches no list passes none.
                         CListManager oManager = (CListManager)BRASATEC.ZaldeVia.CGlobalVariables.Singleton.EventManager.GetListener(typeof(CListManager).Name);
-                        if (oManager.GetListByName(ComboList).ListType == EListType.Enum.PREDEFINED)
+                        IList oComboList = oManager.GetListByName(ComboList);
+                        if (oComboList != null && oComboList.ListType == EListType.Enum.PREDEFINED)
                         {
                             oRet.AddItem("rand_resp_opts", oFactory.GetNewLong(1));
                         }

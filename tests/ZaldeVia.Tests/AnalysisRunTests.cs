@@ -219,6 +219,41 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// Brand's third level C is in no task: the within-attribute test has one degree of freedom.
+        /// </summary>
+        [Fact]
+        public void CbcCountsLeaveALevelNeverShownOutOfTheDegreesOfFreedom()
+        {
+            m_oStudy.CBCManager.GetExercise(0).AttManager.AddLevel(new CLevel { Text = "C" }, 0);
+            AddRespondents(new[] { new[] { 1, 1 }, new[] { 1, 1 }, new[] { 2, 1 }, new[] { 1, 2 } });
+
+            Run(new CCBCCounts(), EAnalysisSettings.Enum.CBC_COUNTS, "Compute");
+
+            ISheet oSheet = OpenSheet(Path.Combine(m_strFolder, "shoes_counts", "shoes_counts_report.xlsx"));
+            int iRow = Enumerable.Range(0, oSheet.LastRowNum + 1).First(r => Cell(oSheet, r, 0) == "D.F.");
+            Assert.Equal("1", Cell(oSheet, iRow, 1));
+        }
+
+        /// <summary>
+        /// Best-worst tasks counted best only: the report's one sheet holds the best data.
+        /// </summary>
+        [Fact]
+        public void CbcBestOnlyCountsReportKeepsItsBestDataSheet()
+        {
+            var oExercise = (CCbcExercise)m_oStudy.CBCManager.GetExercise(0);
+            oExercise.ResponseType = ECbcResponseType.Enum.BEST_WORST;
+            ((CCbcExerciseAna)m_oStudy.CBCManager.ExerciseAnaById(oExercise.ExerciseId)).CountsReportSettings.BestWorstTaskType = BRASATEC.Analysis.CBC.BestWorstBuildOptions.BestOnly;
+            WriteData(new[] { "sys_CBCDesignID_shoes", "sys_CBCVersion_shoes", "shoes_Fixed1_b", "shoes_Fixed1_w", "shoes_Fixed2_b", "shoes_Fixed2_w" },
+                new[] { new object[] { 1L, 1L, 1L, 2L, 2L, 1L }, new object[] { 1L, 1L, 1L, 2L, 1L, 2L } });
+
+            string strMessages = Run(new CCBCCounts(), EAnalysisSettings.Enum.CBC_COUNTS, "Compute");
+
+            string strFile = Path.Combine(m_strFolder, "shoes_counts", "shoes_counts_report.xlsx");
+            Assert.True(File.Exists(strFile), strMessages);
+            Assert.Equal("Best Data", OpenSheet(strFile).SheetName);
+        }
+
+        /// <summary>
         /// Concept 1 (A Red, then A Blue) is chosen in 3 of 4 answers to task 1 and 1 of 4 to task 2,
         /// so 2A + 2Red = ln 3 and 2A - 2Red = -ln 3: the logit effects are A = 0 and Red = ln(3)/2,
         /// each task of each respondent counted.
@@ -236,6 +271,21 @@ namespace ZaldeVia.Tests
             var oLabels = Enumerable.Range(0, oSheet.LastRowNum + 1).Select(r => Cell(oSheet, r, 0)).ToList();
             Assert.Equal(0, double.Parse(Cell(oSheet, oLabels.IndexOf("A"), 1)), 4);
             Assert.Equal(Math.Log(3) / 2, double.Parse(Cell(oSheet, oLabels.IndexOf("Red"), 1)), 4);
+        }
+
+        /// <summary>
+        /// Fixed tasks need no design file, so respondents without design data are estimated.
+        /// </summary>
+        [Fact]
+        public void CbcLogitAndCountsReportsTakeFixedTasksWithoutDesignData()
+        {
+            WriteData(new[] { "shoes_Fixed1", "shoes_Fixed2" }, new[] { new object[] { 1L, 2L }, new object[] { 2L, 2L } });
+
+            string strMessages = Run(new CCBCLogit(), EAnalysisSettings.Enum.CBC_LOGIT, "Calculate");
+
+            Assert.True(File.Exists(Path.Combine(m_strFolder, "shoes_logit", "shoes_logit_report.xlsx")), strMessages);
+            strMessages = Run(new CCBCCounts(), EAnalysisSettings.Enum.CBC_COUNTS, "Compute");
+            Assert.True(File.Exists(Path.Combine(m_strFolder, "shoes_counts", "shoes_counts_report.xlsx")), strMessages);
         }
 
         internal static IEnumerable<Control> All(Control oParent)

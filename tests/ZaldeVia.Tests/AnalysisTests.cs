@@ -150,6 +150,46 @@ namespace ZaldeVia.Tests
             File.Delete(file);
         }
 
+        /// <summary>
+        /// A BYO pick of Quality "Mid" at $250: the BYO task offers the three quality levels,
+        /// coded by their values 1, 2 and 3 as in the choice tasks.
+        /// </summary>
+        [Fact]
+        public void BuildCodesByoLevelsOfLinearAttributeByTheirValues()
+        {
+            var resp = new Respondent { ID = "1", Weight = 1.0, IncludedLevels = Enumerable.Repeat(true, 6).ToArray(),
+                IncrementalLevelValues = new[] { new[] { -50.0, 0, 50 }, null } };
+            resp.AddTask(new Task { Type = TaskType.BYO, Concepts = new double[,] { { 2, 250 } } });
+            var omissions = new[] { OmittedLevelOption.NoLevelsOmitted, OmittedLevelOption.NoLevelsOmitted };
+            string warnings = "";
+
+            BuildRespondent build = resp.ToBuildResp(QualityPriceTable(), omissions, VariableCodingMethod.Effects, 1, null, 1.0, false, EstimationMethod.HB, ref warnings);
+
+            Assert.Equal(new[] { 1.0, 2.0, 3.0 }, build.Tasks.Single().X.Select(x => x[0]));
+            Assert.Equal(new[] { 0.0, 1.0, 0.0 }, build.Tasks.Single().Y);
+        }
+
+        /// <summary>
+        /// A respondent without a BYO task: the choice file header counts the 12 task blocks
+        /// written, each ending in its answer line ("... 99").
+        /// </summary>
+        [Fact]
+        public void ChoiceFileHeaderCountsTheTasksWritten()
+        {
+            string file = Path.GetTempFileName();
+            var omissions = new[] { OmittedLevelOption.NoLevelsOmitted, OmittedLevelOption.NoLevelsOmitted };
+            using (var export = ChoiceFileExport.Create(file, QualityPriceTable(), omissions, 1, 1.0, new int[0], 1.0, false))
+            {
+                string msg = "";
+                Assert.True(export.AddRespondent(QualityPriceRespondent("1", new Random(7)), ref msg), msg);
+            }
+
+            string[] lines = File.ReadAllLines(file);
+            Assert.Equal("12", lines[0].Split(' ')[3]);
+            Assert.Equal(12, lines.Count(l => l.EndsWith(" 99")));
+            File.Delete(file);
+        }
+
         [Fact]
         public void AggregateLogitRecoversSimulatedUtilities()
         {
@@ -235,6 +275,34 @@ namespace ZaldeVia.Tests
                 Assert.True(u[0] > 0, results);
                 Assert.True(u[1] > u[2] && u[2] > u[3], string.Join(", ", u));
             }
+        }
+
+        /// <summary>
+        /// Quality's utility is its slope per level unit (values 1..3, a range of 2 units), and
+        /// the utilities are scaled so that the two attributes' ranges average 2.
+        /// </summary>
+        [Fact]
+        public void MonotoneRegressionScalesLinearRangeByItsLevelValues()
+        {
+            string file = Path.GetTempFileName();
+            var table = QualityPriceTable();
+            var omissions = new[] { OmittedLevelOption.NoLevelsOmitted, OmittedLevelOption.NoLevelsOmitted };
+            using (var writer = ACBCBuildFileWriter.Create(file, table, omissions, 1, null, 1.0, false, EstimationMethod.MonotoneRegression, null))
+            {
+                string msg = "";
+                Assert.True(writer.AddRespondent(QualityPriceRespondent("1", new Random(3)), ref msg));
+                int n = 0, tasks = 0, vars = 0;
+                writer.EndBuild(false, ref n, ref tasks, ref vars, ref msg);
+            }
+
+            IMonotoneRegressionUtilities utilities = null;
+            string results = "", id = null;
+            double fit = 0;
+            double[] u = null;
+            MonotoneRegression.Estimate(file, new MonoRegSettings(), new Progress(), ref utilities, ref results);
+            utilities.GetUtilities(0, ref id, ref fit, ref u);
+
+            Assert.Equal(4.0, Math.Abs(u[0]) * (3 - 1) + u.Skip(1).Take(3).Max() - u.Skip(1).Take(3).Min(), 6);
         }
     }
 }

@@ -172,6 +172,26 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// Two stations' files of one base name are each read, not the last one twice.
+        /// </summary>
+        [Fact]
+        public void AccumulateCapiDataReadsStationFilesOfOneName()
+        {
+            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
+            foreach (var oCopy in new[] { Tuple.Create(3, "gd.sqlite"), Tuple.Create(2, "gd.db") })
+            {
+                var oStation = new CTestManager();
+                oStation.TestStudy(null, null, m_oStudy, oCopy.Item1, new Dictionary<string, List<string>>());
+                File.Copy(Path.Combine(oStation.StudyPath, "admin", "gd.sqlite"), Path.Combine(m_strFolder, oCopy.Item2));
+                Directory.Delete(oStation.StudyPath, true);
+            }
+
+            string strLog = GetData(1, "\"gd.sqlite\" \"gd.db\"");
+
+            Assert.Equal("gd.csv: 3 respondent(s)\ngd.csv: 2 respondent(s)", strLog);
+        }
+
+        /// <summary>
         /// A MaxDiff exercise "fruit" on Apple, Banana, Cherry, Date: best and worst, two sets of three items,
         /// two versions, its design file as CMaxDiffDesignFile reads it (version 1: {1,2,3} {2,3,4}; version 2:
         /// {4,3,1} {1,2,4}).
@@ -228,6 +248,38 @@ namespace ZaldeVia.Tests
             File.WriteAllText(strFile, strHeader + "103,1,4,3,2,1\n");
             Assert.Equal("Getting the data failed.", GetData(3, strFile));
             Assert.Contains(m_oBoxes, s => s.Contains("An invalid value exists in the field 'fruit_1_b' on line 2."));
+        }
+
+        /// <summary>
+        /// A MaxDiff .cho export of set 1's best and worst and set 2's best only (Export tab) gives each
+        /// respondent three tasks, as it writes.
+        /// </summary>
+        [Fact]
+        public void MaxDiffChoExportCountsTheTasksItWrites()
+        {
+            AddMaxDiffExercise();
+            string strFile = Path.Combine(m_strFolder, "pnp.csv");
+            File.WriteAllText(strFile, "sys_RespNum,sys_MXDVersion_fruit,fruit_1_b,fruit_1_w,fruit_2_b,fruit_2_w\n101,1,1,3,2,1\n");
+            GetData(3, strFile);
+
+            using (var oForm = new DataManagementForm { SelectedTab = 4 })
+            {
+                oForm.Show();
+                DataManagementTests.Field<TextBox>(oForm, "Job name:").Text = "All";
+                DataManagementTests.Press(oForm, "Add Job");
+                DataManagementTests.Field<ComboBox>(oForm, "Kind:").SelectedIndex = (int)EExportJobType.Enum.MXD;
+                DataManagementTests.Field<ComboBox>(oForm, "Exercise or loop:").SelectedItem = "fruit";
+                DataManagementTests.Field<TextBox>(oForm, "Export name:").Text = "fruit";
+                CheckedListBox clbFields = DataManagementTests.Field<CheckedListBox>(oForm, "Fields:");
+                foreach (string strField in new[] { "sys_MXDDesignID_fruit", "sys_MXDVersion_fruit", "fruit_1_b", "fruit_1_w", "fruit_2_b" })
+                {
+                    clbFields.SetItemChecked(clbFields.Items.IndexOf(strField), true);
+                }
+                DataManagementTests.Press(oForm, "Add Export");
+                DataManagementTests.Press(oForm, "Export");
+            }
+
+            Assert.StartsWith("101 0 3 3 0", File.ReadAllText(Path.Combine(m_strFolder, "All", "fruit", "fruit.cho")));
         }
 
         /// <summary>

@@ -93,6 +93,19 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// Test > Test Survey writes the questionnaire without verifying the study: a ranking question set to
+        /// randomize whose list was deleted (its list name cleared) is written without randomizing.
+        /// </summary>
+        [Fact]
+        public void RandomizedRankingWithoutItsListIsWritten()
+        {
+            var oStudy = NewStudy(Path.Combine(m_strDir, "rank.brasatec"));
+            oStudy.QuestionManager.Add(new CRankingQuestion { Name = "Rank1", RandomizeRespOpts = true });
+            GlobalMethods.PrepareTestStudyFolder(null, oStudy, Path.Combine(m_strDir, "test"));
+            Assert.True(File.Exists(Path.Combine(m_strDir, "test", "admin", "rank_qst.cgi")));
+        }
+
+        /// <summary>
         /// A Grid question given its row list in the editor gets a variable for each of the list's members, so
         /// that moving a member on the Lists screen (its MOVE_LIST_ITEMS_UP message) moves the grid's variables.
         /// </summary>
@@ -128,6 +141,23 @@ namespace ZaldeVia.Tests
             var oGrid = (CGridQuestion)oStudy.QuestionManager.Single(q => q.Name == "Grid1");
             Assert.Equal(3, oGrid.Variables.Count);
             CGlobalVariables.Singleton.EventManager.InitiateActionMessage(EEventMessage.Enum.MOVE_LIST_ITEMS_UP, "", "Colors", new System.Collections.Generic.List<int> { 1 });
+        }
+
+        /// <summary>
+        /// A study tested with a set of randomized blocks, then tested again once the set is removed: the
+        /// questionnaire's offset line marks the random blocks section absent (0).
+        /// </summary>
+        [Fact]
+        public void RemovedRandomBlocksAreAbsentWhenTestedAgain()
+        {
+            var oStudy = NewStudy(Path.Combine(m_strDir, "blocks.brasatec"));
+            string strFolder = Path.Combine(m_strDir, "test");
+            oStudy.QuestionManager.RandomBlocks.Add(new CRandomizedBlock());
+            GlobalMethods.PrepareTestStudyFolder(null, oStudy, strFolder);
+            oStudy.QuestionManager.RandomBlocks = new CRandomizedBlockArray();
+            GlobalMethods.PrepareTestStudyFolder(null, oStudy, strFolder);
+            string strOffsets = File.ReadLines(Path.Combine(strFolder, "admin", "blocks_qst.cgi")).ElementAt(1);
+            Assert.Equal("000000000", strOffsets.Split(',')[5]);
         }
     }
 }
