@@ -5,7 +5,7 @@ package BRASATEC::ZaldeVia::Perltools;
 use strict;
 use warnings;
 
-# The caller's System.Random while GetDataGeneratorLogicValue runs. The logic that AcbcSettings.4
+# The caller's System.Random while GetDataGeneratorLogicValue runs. The logic that AcbcSettings.TestDesign.cs
 # writes spells the package BRASATEC::ZALDEVIA::Perltools, so that name is the same variable.
 our $SystemRandom;
 { no warnings 'once'; *BRASATEC::ZALDEVIA::Perltools::SystemRandom = *SystemRandom; }

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace BRASATEC.ZaldeVia
 {
     /// <summary>
-    /// The study window's handlers that the designer code (frmStudy.5.cs) wires and the MenuClick_
+    /// The study window's handlers that the designer code (frmStudy.Designer.cs) wires and the MenuClick_
     /// methods call: loading and closing the window, and the Analysis menu.
     /// </summary>
     public partial class frmStudy
