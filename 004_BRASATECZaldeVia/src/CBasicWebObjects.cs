@@ -544,8 +544,8 @@ public class CSkip : DataClipboardModel<CSkip>
                     }
 
                     EQuestionType.Enum enumSkipToQuestionType = oStudy.QuestionManager[iSkipToIdx].QuestionType;
-                    bool bq1 = GlobalMethods.IsValidSkipToQuestionType(enumSkipToQuestionType);
-                    if (bq1 == false)
+                    bool bValidSkipTarget = GlobalMethods.IsValidSkipToQuestionType(enumSkipToQuestionType);
+                    if (bValidSkipTarget == false)
                     {
                         oResults.Add(new CVerifyResult() { ErrorLevel = CVerifyResult.ERRORLEVEL_ERROR, ErrorMessage = strPrefix + string.Format("{0} questions may not be skipped to directly.", EQuestionType.EnumToString(enumSkipToQuestionType)) });
                     }

@@ -274,15 +274,15 @@ namespace BRASATEC.ZaldeVia
 			int iVersion = oStudyFile.Stream.ReadLineInt32();
 			const int VERSION_WITHOUT_PASSWORD_LEVEL = 1;
 			const int CurrentVersion = 2;
-			Action<CStudyFile> oReadger;
+			Action<CStudyFile> oReader;
 			bool bShouldConvert = true;
 			switch(iVersion)
 			{
 				case VERSION_WITHOUT_PASSWORD_LEVEL:
-					oReadger = ReadStudyFileVersion1;
+					oReader = ReadStudyFileVersion1;
 					break;
 				case CurrentVersion:
-					oReadger = ReadStudyFileCurrentVersion;
+					oReader = ReadStudyFileCurrentVersion;
 					bShouldConvert = false;
 					break;
 				default:
@@ -292,7 +292,7 @@ namespace BRASATEC.ZaldeVia
 			// the section is never read.
 			if(bShouldConvert && false == oStudyFile.ShouldConvert())
 				throw new StudyConversionCancelException("The study load has been canceled.");
-			oReadger(oStudyFile);
+			oReader(oStudyFile);
 		}
 
 

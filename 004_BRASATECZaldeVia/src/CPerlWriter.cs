@@ -52,7 +52,7 @@ namespace BRASATEC.ZaldeVia {
             // type becomes an empty string.
             if(oIILExpression.GetType().Name == "CILNumber") {
                 // A CILNumber is already in Perl-consumable format. No modification needed
-                // DE15163: This code to remove the leading zero is all done due to tablet's skinner.
+                // This code to remove the leading zero is all done due to tablet's skinner.
                 strExpression = oIILExpression.Token.Value;
                 // Strips leading zeros but keeps at least one character, so "007" becomes "7",
                 // "0.5" becomes ".5" and "0" stays "0".

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ZaldeVia.Tests
 {
-    public class MendsTests : StudyFolderTests
+    public class CheckForErrorsAndLocalServerTests : StudyFolderTests
     {
         /// <summary>
         /// A new study saved and opened again passes Check for Errors without a reserved-name error
