@@ -552,30 +552,30 @@ namespace BRASATEC.Analysis.ACBC
 									}
 									break;
                                 case AttributeCodingMethod.Piecewise:
-									double[] pwterms = AttributeModel.GetAttributeLevelValues(SummedAttribute, false).Select(v => RescalePiecewiseTerm(SummedAttribute, v)).ToArray();
+									double[] piecewiseTerms = AttributeModel.GetAttributeLevelValues(SummedAttribute, false).Select(v => RescalePiecewiseTerm(SummedAttribute, v)).ToArray();
 									for (int iRow = 0; iRow < tsk.X.RowCount(); iRow++)
 									{
 										// Summing the piecewise segment columns rebuilds the
 										// rescaled summed value. That value is then placed among
 										// the rescaled level points to interpolate the utility.
 										double d = tsk.X[iRow].Subset(iStartDest, AttributeModel.GetAttributeLevelCount(SummedAttribute) - 1).Sum();
-										double d2 = LevelValues.ToLevelCode(d, pwterms);
+										double d2 = LevelValues.ToLevelCode(d, piecewiseTerms);
 										utils2[iRow] += LevelValues.ToLevelValue(d2, scale_utilities);
 									}
 									break;
                                 case AttributeCodingMethod.Linear:
-		                            double[] lerms = AttributeModel.GetAttributeLevelValues(SummedAttribute, false).Select(v=>CodeLinearLevel(SummedAttribute, v)).ToArray();
+		                            double[] linearTerms = AttributeModel.GetAttributeLevelValues(SummedAttribute, false).Select(v=>CodeLinearLevel(SummedAttribute, v)).ToArray();
 		                            for (int iRow = 0; iRow < tsk.X.RowCount(); iRow++)
 		                            {
-			                            double d = LevelValues.ToLevelCode(tsk.X[iRow][iStartDest], lerms);
+			                            double d = LevelValues.ToLevelCode(tsk.X[iRow][iStartDest], linearTerms);
 			                            utils2[iRow] += LevelValues.ToLevelValue(d, scale_utilities);
 		                            }
 		                            break;
                                 case AttributeCodingMethod.LogLinear:
-		                            double[] germs = AttributeModel.GetAttributeLevelValues(SummedAttribute, false).Select(v=>CodeLogLinearLevel(SummedAttribute, v)).ToArray();
+		                            double[] logLinearTerms = AttributeModel.GetAttributeLevelValues(SummedAttribute, false).Select(v=>CodeLogLinearLevel(SummedAttribute, v)).ToArray();
 		                            for (int iRow = 0; iRow < tsk.X.RowCount(); iRow++)
 		                            {
-			                            double d = LevelValues.ToLevelCode(tsk.X[iRow][iStartDest], germs);
+			                            double d = LevelValues.ToLevelCode(tsk.X[iRow][iStartDest], logLinearTerms);
 			                            utils2[iRow] += LevelValues.ToLevelValue(d, scale_utilities);
 		                            }
 		                            break;

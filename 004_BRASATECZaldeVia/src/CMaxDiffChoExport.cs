@@ -554,7 +554,7 @@ namespace BRASATEC.ZaldeVia
             string                      strDataFieldName,
             RespondentRecord            oRespRec,
             int[]                       alSet,
-            CoUtf8File                  oPostion
+            CoUtf8File                  oPositionFile
         )
         {
             int lPosition;
@@ -590,7 +590,7 @@ namespace BRASATEC.ZaldeVia
 
             // Each position is appended as a CSV column after the respondent's columns. For
             // example, item 5 shown third in the set writes ",3".
-            oPostion.Write("," + lPosition);
+            oPositionFile.Write("," + lPosition);
         }
 
         //------------------------------------------------------------
