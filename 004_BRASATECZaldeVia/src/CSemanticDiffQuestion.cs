@@ -1170,8 +1170,7 @@ namespace BRASATEC.ZaldeVia
 						oCurr.ValueLabels = ibmLabels.Values.ToList();
 					}
 
-					List<CExportSymbol> foo = new List<CExportSymbol> { oCurr };
-					return foo;
+					return new List<CExportSymbol> { oCurr };
 				};
 				oSymbolTable.Add(symbol);
 			}

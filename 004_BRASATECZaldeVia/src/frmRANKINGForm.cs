@@ -222,7 +222,6 @@ namespace BRASATEC.ZaldeVia
         /// </summary>
         private void ctrlSkipLogic_QueryVerify(object Sender, SkipEditor.QueryVerifyEventArgs e)
         {
-            var bCancel = e.bCancel;
             if (!Verify())
             {
                 e.bCancel = true;
