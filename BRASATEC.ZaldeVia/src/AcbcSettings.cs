@@ -223,7 +223,7 @@ public partial class AcbcSettings : UserControl, IQuickPrint
     EventHandler<HelpChangedEventArgs> helpChanged = this.HelpChanged;
     if (helpChanged == null)
       return;
-    helpChanged((object) this, e);
+    helpChanged(this, e);
   }
 
 
@@ -231,15 +231,15 @@ public partial class AcbcSettings : UserControl, IQuickPrint
   {
     // These keys exist only for this print call and are removed afterwards. Hashtable.Add throws
     // if a key is already present, so the caller's dictionary must not contain them on entry.
-    dictSettings.Add((object) PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_COND_REL_HEADER_SIZE, (object) 1);
+    dictSettings.Add(PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_COND_REL_HEADER_SIZE, 1);
     // Prints from the attributes currently shown in the grid, not the saved ones, so unsaved edits
     // appear in the output.
-    dictSettings.Add((object) PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_ATTRIBUTE_MANAGER, (object) this.CreateAttributeManagerFromUI());
-    dictSettings.Add((object) "AttributeListManager", (object) this.Exercise.AttributeListManager);
+    dictSettings.Add(PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_ATTRIBUTE_MANAGER, this.CreateAttributeManagerFromUI());
+    dictSettings.Add("AttributeListManager", this.Exercise.AttributeListManager);
     ((IPrintStudy) this.Exercise.AttributeListManager.CondRelManager).PrintToFile(oFile, dictSettings, true);
-    dictSettings.Remove((object) PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_ATTRIBUTE_MANAGER);
-    dictSettings.Remove((object) PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_COND_REL_HEADER_SIZE);
-    dictSettings.Remove((object) "AttributeListManager");
+    dictSettings.Remove(PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_ATTRIBUTE_MANAGER);
+    dictSettings.Remove(PrintStudyNames.ENUM_PRINT_STUDY_KEYS.PS_COND_REL_HEADER_SIZE);
+    dictSettings.Remove("AttributeListManager");
   }
 
   [Browsable(false)]
@@ -292,7 +292,7 @@ public partial class AcbcSettings : UserControl, IQuickPrint
           stringList = ((CAcbcAttribute) attribute).LevelPrices.Clone();
         else
           stringList = new List<string>();
-        this.m_colLevelPrices.Add((object) stringList);
+        this.m_colLevelPrices.Add(stringList);
       }
       this.LoadAttributeListCombo();
       this.InitializeAttributesGrid();
@@ -320,29 +320,29 @@ public partial class AcbcSettings : UserControl, IQuickPrint
       // The stored design method enum is mapped to the combo position. The options added on the
       // previous line must be in the order this mapping expects.
       this.cboDesignMethod.SelectedIndex = AcbcSettings.AcbcDesignToAcbcDesignOption(this.Exercise.DesignParams.AcbcDesignMethod);
-      this.cboDesignMethod.Tag = (object) "With Attribute Balance, each attribute is varied from the respondent’s BYO selection about an equal number of times, no matter how many levels there are per attribute.  If an attribute has more levels than another, Mixed Approach varies that attribute from the respondent’s BYO selection relatively more than for other attributes (since there are more levels to investigate).";
+      this.cboDesignMethod.Tag = "With Attribute Balance, each attribute is varied from the respondent’s BYO selection about an equal number of times, no matter how many levels there are per attribute.  If an attribute has more levels than another, Mixed Approach varies that attribute from the respondent’s BYO selection relatively more than for other attributes (since there are more levels to investigate).";
       this.txtNumUnacceptables.TextAsLong = this.Exercise.DesignParams.NumUnacceptables;
       this.txtNumMustHaves.TextAsLong = this.Exercise.DesignParams.NumMustHaves;
       this.txtMaxProdsIntoChoiceSets.TextAsLong = this.Exercise.DesignParams.MaxProdsIntoChoiceSets;
       this.txtNumConceptsPerChoiceTask.TextAsLong = this.Exercise.DesignParams.NumConceptsPerChoiceTask;
       this.txtNumCalibs.TextAsLong = this.Exercise.DesignParams.NumCalibs;
       this.chkAvoidDominated.Checked = this.Exercise.DesignParams.AvoidDominatedConcepts;
-      this.chkAvoidDominated.Tag = (object) "Avoid Dominated Concepts attempts to avoid creating a product concept that is logically inferior to another product concept for an individual respondent.  In some cases, Avoid Dominated Concepts can lead to big losses in level balance and design efficiency.";
+      this.chkAvoidDominated.Tag = "Avoid Dominated Concepts attempts to avoid creating a product concept that is logically inferior to another product concept for an individual respondent.  In some cases, Avoid Dominated Concepts can lead to big losses in level balance and design efficiency.";
       this.chkIncludeBYOTournament.Checked = this.Exercise.DesignParams.IncludeBYOInTournament;
-      this.chkIncludeBYOTournament.Tag = (object) "Include BYO in Tournament takes the respondent’s BYO-selected product into the choice tournament.  Otherwise, the BYO concept is omitted from the tournament.";
+      this.chkIncludeBYOTournament.Tag = "Include BYO in Tournament takes the respondent’s BYO-selected product into the choice tournament.  Otherwise, the BYO concept is omitted from the tournament.";
       this.txtNumResps.TextAsLong = this.Exercise.TestDesignSettings.Respondents;
-      this.txtNumResps.Tag = (object) "Controls how many robotic (synthetic) respondents are generated for the purposes of testing your design.  Use 5 or fewer to check level frequency and balance.  Use 500 or more to assess part-worth utility precision in terms of standard errors.";
-      this.txtNumScreeners.Tag = (object) "The recommended number of screening tasks and concepts shown per screening task depends on the complexity of your attribute list.  We recommend you select a number of unique concepts shown to respondents (screening tasks x concepts per screening task) such that the minimum number of times levels are shown is about 2x or preferably 3x per respondent.  This can be checked by running Test Design to simulate a few test respondents.";
-      this.txtNumConceptsPerScreeningTask.Tag = (object) "The recommended number of screening tasks and concepts shown per screening task depends on the complexity of your attribute list.  We recommend you select a number of unique concepts shown to respondents (screening tasks x concepts per screening task) such that the minimum number of times levels are shown is about 2x or preferably 3x per respondent.  This can be checked by running Test Design to simulate a few test respondents.";
-      this.txtMinAttsToVary.Tag = (object) "The appropriate number directly depends on the number of attributes shown to respondents in the BYO task.  Please press F1 for guidance regarding this setting.";
-      this.txtMaxAttsToVary.Tag = (object) "The appropriate number directly depends on the number of attributes shown to respondents in the BYO task.  Please press F1 for guidance regarding this setting.";
+      this.txtNumResps.Tag = "Controls how many robotic (synthetic) respondents are generated for the purposes of testing your design.  Use 5 or fewer to check level frequency and balance.  Use 500 or more to assess part-worth utility precision in terms of standard errors.";
+      this.txtNumScreeners.Tag = "The recommended number of screening tasks and concepts shown per screening task depends on the complexity of your attribute list.  We recommend you select a number of unique concepts shown to respondents (screening tasks x concepts per screening task) such that the minimum number of times levels are shown is about 2x or preferably 3x per respondent.  This can be checked by running Test Design to simulate a few test respondents.";
+      this.txtNumConceptsPerScreeningTask.Tag = "The recommended number of screening tasks and concepts shown per screening task depends on the complexity of your attribute list.  We recommend you select a number of unique concepts shown to respondents (screening tasks x concepts per screening task) such that the minimum number of times levels are shown is about 2x or preferably 3x per respondent.  This can be checked by running Test Design to simulate a few test respondents.";
+      this.txtMinAttsToVary.Tag = "The appropriate number directly depends on the number of attributes shown to respondents in the BYO task.  Please press F1 for guidance regarding this setting.";
+      this.txtMaxAttsToVary.Tag = "The appropriate number directly depends on the number of attributes shown to respondents in the BYO task.  Please press F1 for guidance regarding this setting.";
       // These tips are format strings with {0} and {1} placeholders. Whoever displays them has to
       // supply both arguments.
-      this.txtNumUnacceptables.Tag = (object) "Given that you are asking {0} screener tasks (and assuming you are showing at least 3 or 4 concepts per screener task), we recommend asking {1} Unacceptable questions.";
-      this.txtNumMustHaves.Tag = (object) "Given that you are asking {0} screener tasks (and assuming you are showing at least 3 or 4 concepts per screener task), we recommend asking {1} Must Have questions.";
-      this.txtMaxProdsIntoChoiceSets.Tag = (object) "This setting determines the maximum number of choice tasks asked in the tournament section for identifying the overall winning concept.  If showing 3 concepts per tournament task, the maximum number of tournament tasks is t/2 (rounded down to the nearest integer), where t is the number of acceptable concepts as marked by the respondent in the screening section (plus the BYO-selected concept if you elect to carry it forward to the choice tournament).  For a typical study, a researcher may wish to limit the number of concepts taken into the choice tournament to a little more than half of the total number of concepts seen in the Screener section.";
-      this.txtNumConceptsPerChoiceTask.Tag = (object) "If using 3 concepts per task in the tournament section, it takes t/2 (rounded up to the nearest integer) choice tasks to identify the overall winner.  If showing 2 concepts per tournament task, it takes t tasks to identify the overall winner.";
-      this.txtNumCalibs.Tag = (object) "The calibration section is optional, only needed if you wish to rescale the None utility threshold to be a specific point along the purchase intent scale (rather than the threshold of acceptability resulting from the screener section).  If you choose to include calibration questions, you probably should ask at least four of them.  Press F1 for more help.";
+      this.txtNumUnacceptables.Tag = "Given that you are asking {0} screener tasks (and assuming you are showing at least 3 or 4 concepts per screener task), we recommend asking {1} Unacceptable questions.";
+      this.txtNumMustHaves.Tag = "Given that you are asking {0} screener tasks (and assuming you are showing at least 3 or 4 concepts per screener task), we recommend asking {1} Must Have questions.";
+      this.txtMaxProdsIntoChoiceSets.Tag = "This setting determines the maximum number of choice tasks asked in the tournament section for identifying the overall winning concept.  If showing 3 concepts per tournament task, the maximum number of tournament tasks is t/2 (rounded down to the nearest integer), where t is the number of acceptable concepts as marked by the respondent in the screening section (plus the BYO-selected concept if you elect to carry it forward to the choice tournament).  For a typical study, a researcher may wish to limit the number of concepts taken into the choice tournament to a little more than half of the total number of concepts seen in the Screener section.";
+      this.txtNumConceptsPerChoiceTask.Tag = "If using 3 concepts per task in the tournament section, it takes t/2 (rounded up to the nearest integer) choice tasks to identify the overall winner.  If showing 2 concepts per tournament task, it takes t tasks to identify the overall winner.";
+      this.txtNumCalibs.Tag = "The calibration section is optional, only needed if you wish to rescale the None utility threshold to be a specific point along the purchase intent scale (rather than the threshold of acceptability resulting from the screener section).  If you choose to include calibration questions, you probably should ask at least four of them.  Press F1 for more help.";
       this.ctlAltColor1.Color = this.Exercise.AltColor1;
       this.ctlAltColor2.Color = this.Exercise.AltColor2;
       this.chkShowAttLabels.Checked = this.Exercise.ShowAttLabels;

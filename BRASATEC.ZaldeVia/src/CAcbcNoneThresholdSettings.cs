@@ -226,7 +226,7 @@ namespace BRASATEC.ZaldeVia
                 {
                     // GetElement writes the enum name; numeric text is also accepted here.
                     UtilityType = (EAnalysisSettings.Enum)Enum.Parse(typeof(EAnalysisSettings.Enum), xml.Element("utilitytype").Value);
-                    Threshold = (double)(double)xml.Element("threshold");
+                    Threshold = (double)xml.Element("threshold");
                 }
             }
         }
