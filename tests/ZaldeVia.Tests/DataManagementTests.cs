@@ -108,7 +108,7 @@ namespace ZaldeVia.Tests
             Assert.Equal("2", AnalysisRunTests.Cell(oSheet, oLabels.IndexOf("A") - 1, 1));
         }
 
-        private static void Check(CheckedListBox oList, params string[] astrItems)
+        internal static void Check(CheckedListBox oList, params string[] astrItems)
         {
             foreach (string strItem in astrItems)
             {

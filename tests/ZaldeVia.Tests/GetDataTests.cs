@@ -270,11 +270,7 @@ namespace ZaldeVia.Tests
                 DataManagementTests.Field<ComboBox>(oForm, "Kind:").SelectedIndex = (int)EExportJobType.Enum.MXD;
                 DataManagementTests.Field<ComboBox>(oForm, "Exercise or loop:").SelectedItem = "fruit";
                 DataManagementTests.Field<TextBox>(oForm, "Export name:").Text = "fruit";
-                CheckedListBox clbFields = DataManagementTests.Field<CheckedListBox>(oForm, "Fields:");
-                foreach (string strField in new[] { "sys_MXDDesignID_fruit", "sys_MXDVersion_fruit", "fruit_1_b", "fruit_1_w", "fruit_2_b" })
-                {
-                    clbFields.SetItemChecked(clbFields.Items.IndexOf(strField), true);
-                }
+                DataManagementTests.Check(DataManagementTests.Field<CheckedListBox>(oForm, "Fields:"), "sys_MXDDesignID_fruit", "sys_MXDVersion_fruit", "fruit_1_b", "fruit_1_w", "fruit_2_b");
                 DataManagementTests.Press(oForm, "Add Export");
                 DataManagementTests.Press(oForm, "Export");
             }
