@@ -151,6 +151,83 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// An old-format (0x00010000) build file of one two-level attribute and the respondents
+        /// 11 and 22, each with a level constraint (levels 1 over 2) and one two-concept task.
+        /// </summary>
+        private static string WriteOldFormatBuildFile()
+        {
+            string file = Path.GetTempFileName();
+            using (var w = new BinaryWriter(File.Create(file)))
+            {
+                w.Write(System.Text.Encoding.ASCII.GetBytes("ACBCBILD"));
+                w.Write(0x00010000u);
+                w.Write(32u);
+                w.Write(0u);
+                w.Write(0u);
+                w.Write(new byte[8]);
+                w.Write(System.Text.Encoding.ASCII.GetBytes("PROJDATA"));
+                w.Write(0u);
+                w.Write((short)1);
+                w.Write(1); w.Write((byte)'A');
+                w.Write((ushort)2); w.Write((ushort)6); w.Write((ushort)0);
+                w.Write((short)2);
+                w.Write(1); w.Write((byte)'x'); w.Write(1.0);
+                w.Write(1); w.Write((byte)'y'); w.Write(2.0);
+                w.Write((short)0);
+                w.Write((short)0); w.Write((short)0);
+                w.Write((byte)0);
+                w.Write(-1);
+                long lRespData = w.BaseStream.Position;
+                w.Write(System.Text.Encoding.ASCII.GetBytes("RESPDATA"));
+                w.Write(0);
+                w.Write(2);
+                foreach (int id in new[] { 11, 22 })
+                {
+                    w.Write(id);
+                    w.Write(id / 11.0);
+                    w.Write(true); w.Write(true);
+                    w.Write((short)1);
+                    w.Write((short)0); w.Write((short)0); w.Write((short)1); w.Write((short)2);
+                    w.Write(1);
+                    w.Write((short)2); w.Write(2); w.Write(1);
+                    w.Write(1.0); w.Write(1);
+                    w.Write(-1.0); w.Write(0);
+                    w.Write(0); w.Write(0);
+                }
+                w.Seek(16, SeekOrigin.Begin);
+                w.Write((uint)lRespData);
+            }
+            return file;
+        }
+
+        [Fact]
+        public void OldFormatBuildFileGivesEachRespondentsIdBeforeItsData()
+        {
+            string file = WriteOldFormatBuildFile();
+            using (var reader = ACBCBuildFileReader.Open(file))
+            {
+                BRASATEC.Data.Conjoint.Attribute[] atts = null;
+                List<OmittedLevelOption> omissions = null;
+                List<int[]> interactions = null;
+                bool screener = false;
+                int summed = 0;
+                reader.ReadProjectData(ref atts, ref omissions, ref interactions, ref screener, ref summed);
+
+                Assert.Equal(2, reader.NumRespondents);
+                Assert.Equal("11", reader.GetRespondentID(0));
+                Assert.Equal("22", reader.GetRespondentID(1));
+                BuildRespondent resp = null;
+                reader.GetRespondent(1, ref resp);
+                Assert.Equal("22", resp.ID);
+                Assert.Equal(2.0, resp.Weight);
+                Assert.Equal(1, resp.Constraints.Single().Level1);
+                Assert.Equal(2, resp.Constraints.Single().Level2);
+                Assert.Equal(new[] { 1.0, 0.0 }, resp.Tasks.Single().Y);
+            }
+            File.Delete(file);
+        }
+
+        /// <summary>
         /// A BYO pick of Quality "Mid" at $250: the BYO task offers the three quality levels,
         /// coded by their values 1, 2 and 3 as in the choice tasks.
         /// </summary>

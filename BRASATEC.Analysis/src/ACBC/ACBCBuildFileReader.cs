@@ -521,6 +521,12 @@ namespace BRASATEC.Analysis.ACBC
                 }
                 else
                 {
+                    // A length still 0 (only the ID was read) is learned by reading the record.
+                    if (dicOffsets[idx - 1].Length == 0)
+                    {
+                        BuildRespondent prev = null;
+                        GetRespondent(idx - 1, ref prev);
+                    }
                     offsetInfo.Offset = dicOffsets[idx - 1].Offset + dicOffsets[idx - 1].Length;
                 }
                 // A zero length makes CreateViewAccessor map from the offset to the end of the
@@ -702,8 +708,8 @@ namespace BRASATEC.Analysis.ACBC
                 return lstIDs[idx];
             }
 
-            // The same in-order offset discovery as GetRespondent. The length stays 0 here, so a
-            // later respondent's offset cannot be derived from this entry alone.
+            // The same in-order offset discovery as GetRespondent. The length stays 0 here; the
+            // next respondent's offset reads this record first to learn it.
             if (!dicOffsets.ContainsKey(idx))
             {
                 RespondentOffsetInfo offsetInfo = new RespondentOffsetInfo();
@@ -713,6 +719,12 @@ namespace BRASATEC.Analysis.ACBC
                 }
                 else
                 {
+                    // A length still 0 (only the ID was read) is learned by reading the record.
+                    if (dicOffsets[idx - 1].Length == 0)
+                    {
+                        BuildRespondent prev = null;
+                        GetRespondent(idx - 1, ref prev);
+                    }
                     offsetInfo.Offset = dicOffsets[idx - 1].Offset + dicOffsets[idx - 1].Length;
                 }
                 offsetInfo.Length = 0;
