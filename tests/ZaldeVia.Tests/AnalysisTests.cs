@@ -247,6 +247,28 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// Screener answers coded without the screener parameter: their concepts are as wide as
+        /// the standard task's, and the threshold concept codes as all zeros.
+        /// </summary>
+        [Fact]
+        public void BuildCodesScreenerTasksAtTheDesignWidthWithoutScreenerParameter()
+        {
+            var resp = new Respondent { ID = "1", Weight = 1.0, IncludedLevels = Enumerable.Repeat(true, 6).ToArray() };
+            resp.AddTask(new Task { Type = TaskType.Screener, Concepts = new double[,] { { 1, 100 }, { 3, 300 } }, Responses = new double[] { 1, 0 } });
+            resp.AddTask(new Task { Type = TaskType.Standard, Concepts = new double[,] { { 1, 100 }, { 3, 300 } }, Responses = new double[] { 0, 1 } });
+            var omissions = new[] { OmittedLevelOption.NoLevelsOmitted, OmittedLevelOption.NoLevelsOmitted };
+            string warnings = "";
+
+            BuildRespondent build = resp.ToBuildResp(QualityPriceTable(), omissions, VariableCodingMethod.Effects, 1, null, 1.0, false, EstimationMethod.HB, ref warnings);
+
+            int iWidth = build.Tasks.Single(t => t.Type == TaskType.Standard).X[0].Length;
+            var screeners = build.Tasks.Where(t => t.Type == TaskType.Screener).ToList();
+            Assert.Equal(2, screeners.Count);
+            Assert.All(screeners.SelectMany(t => t.X), x => Assert.Equal(iWidth, x.Length));
+            Assert.All(screeners, t => Assert.All(t.X[1], v => Assert.Equal(0.0, v)));
+        }
+
+        /// <summary>
         /// A respondent without a BYO task: the choice file header counts the 12 task blocks
         /// written, each ending in its answer line ("... 99").
         /// </summary>

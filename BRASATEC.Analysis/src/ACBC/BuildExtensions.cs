@@ -676,9 +676,9 @@ namespace BRASATEC.Analysis.ACBC
 
 			// Create the thershold concept.
 			var adThresholdConcept = new double[iParameterCount];
-			// The threshold concept has 1 only in the last column. This assumes the screener
-			// parameter is the final column and is included in the parameter count.
-			adThresholdConcept[iParameterCount - 1] = 1.0;
+			// The threshold concept has 1 only in the screener column, the last one, when the
+			// screener parameter is included; without it the threshold codes as all zeros.
+			if (bIncludeScreener) adThresholdConcept[iParameterCount - 1] = 1.0;
 
 			for (int c = 0; c < task.NumConcepts; c++)
 			{
@@ -777,7 +777,7 @@ namespace BRASATEC.Analysis.ACBC
 					if (RequiresExtraBYOParameter(i)) lstConcept.Add(0.0);
 
 				// Code the screener.
-				lstConcept.Add(0.0);
+				if (bIncludeScreener) lstConcept.Add(0.0);
 
 				// Create the respondent concept.
 				var lstYSet = new double[2];
