@@ -289,6 +289,33 @@ namespace ZaldeVia.Tests
             File.Delete(file);
         }
 
+        /// <summary>
+        /// A screener task first met in the second respondent: both respondents' headers give the
+        /// same parameter count, and every concept row has that many columns.
+        /// </summary>
+        [Fact]
+        public void ChoiceFileKeepsOneColumnCountWhenAScreenerComesLater()
+        {
+            string file = Path.GetTempFileName();
+            var omissions = new[] { OmittedLevelOption.NoLevelsOmitted, OmittedLevelOption.NoLevelsOmitted };
+            var second = QualityPriceRespondent("2", new Random(8));
+            second.AddTask(new Task { Type = TaskType.Screener, Concepts = new double[,] { { 1, 100 }, { 3, 300 } }, Responses = new double[] { 1, 0 } });
+            using (var export = ChoiceFileExport.Create(file, QualityPriceTable(), omissions, 1, 1.0, new int[0], 1.0, false))
+            {
+                string msg = "";
+                Assert.True(export.AddRespondent(QualityPriceRespondent("1", new Random(7)), ref msg), msg);
+                Assert.True(export.AddRespondent(second, ref msg), msg);
+            }
+
+            string[] lines = File.ReadAllLines(file);
+            string[] headers = lines.Where(l => l.StartsWith("1 0 ") || l.StartsWith("2 0 ")).ToArray();
+            Assert.Equal(2, headers.Length);
+            Assert.Equal(headers[0].Split(' ')[2], headers[1].Split(' ')[2]);
+            int iParams = int.Parse(headers[0].Split(' ')[2]);
+            Assert.All(lines.Where(l => l.StartsWith(" ")), l => Assert.Equal(iParams, l.Trim().Split(' ').Length));
+            File.Delete(file);
+        }
+
         [Fact]
         public void AggregateLogitRecoversSimulatedUtilities()
         {

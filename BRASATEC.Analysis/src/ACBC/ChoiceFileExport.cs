@@ -57,8 +57,8 @@ namespace BRASATEC.Analysis.ACBC
             efCBC.dSummedAttributeRescaleFactor = dSummedAttributeRescaleFactor;
             efCBC.lstBYOExcludedAtts = byoexcludedattributes.ToList();
             efCBC.dBYOLevelTaskWeight = dBYOLevelTaskWeight;
-            // This is only the starting value. AddRespondent switches it on as soon as any
-            // respondent has a screener task.
+            // The none column is in every row of the file or in none, so this value holds for
+            // every respondent; screener tasks without it are written against an all-zero none row.
             efCBC.bScreenerParameter = bScreenerTasksPresent;            
             
             return efCBC;
@@ -69,10 +69,6 @@ namespace BRASATEC.Analysis.ACBC
         {
             try
             {
-                // This flag only ever turns on. Once a screener appears, later respondents get the
-                // none column and a higher parameter count, but respondents written earlier do
-                // not. The .att file and the report read the final value.
-                bScreenerParameter |= resp.Tasks.Any(t => t.Type == TaskType.Screener);
                 // After one non-integer ID is seen, every later respondent is numbered by its
                 // write order. For example, the third respondent written gets ID 3. IDs written
                 // earlier keep their original form.
@@ -803,7 +799,8 @@ namespace BRASATEC.Analysis.ACBC
                     }
 
                 // We pad zero for the none attribute
-                writer.Write(" 0");
+                if (bScreenerParameter)
+                    writer.Write(" 0");
 
                 for (int a = 0; a < originalAttributeCount; a++)
                     if (RequiresExtraBYOParameter(a))
@@ -817,7 +814,8 @@ namespace BRASATEC.Analysis.ACBC
                         writer.Write(" 0");
 
                 // The none attribute is set for the none line
-                writer.Write(" 1");
+                if (bScreenerParameter)
+                    writer.Write(" 1");
 
                 for (int a = 0; a < originalAttributeCount; a++)
                     if (RequiresExtraBYOParameter(a))
