@@ -110,7 +110,16 @@ namespace BRASATEC.ZaldeVia
             // importances. Their indexes are collected once here.
             for (int i = 0; i < lTotalAttributes; i++)
             {
-                AttributeInfo.GetAttributeCodingMethod(i);
+                // An attribute the attribute info lacks (the default info is empty) is taken from
+                // the file header: its coding and its number of levels.
+                if (i >= AttributeInfo.AttributeCount)
+                {
+                    AttributeInfo.AddAttribute(AttMgr[i].Text, LegacyAttCodingToAttCodingMethod(aeCodings[i]), BRASATEC.Data.Conjoint.AttributeRankOrder.None);
+                    for (int l = 0; l < alOrigAtts[i]; l++)
+                    {
+                        AttributeInfo.AddAttributeLevel(i, "", l + 1);
+                    }
+                }
                 if (AttributeInfo.GetAttributeCodingMethod(i) == BRASATEC.Data.Conjoint.AttributeCodingMethod.Excluded)
                 {
                     m_oExcludedAtts.Add(i);

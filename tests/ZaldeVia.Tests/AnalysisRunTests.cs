@@ -274,6 +274,34 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// A utilities file of the two part-worth attributes (A 1, B -1, Red 0.5, Blue -0.5)
+        /// reported with the default attribute info: Brand's range 2 and Color's range 1 give the
+        /// importances 66.7 and 33.3.
+        /// </summary>
+        [Fact]
+        public void HbuReportTakesAttributesFromTheFileWithTheDefaultAttributeInfo()
+        {
+            string strFile = Path.Combine(m_strFolder, "shoes.hbu");
+            using (var oWriter = BRASATEC.Data.Legacy.LegacyUtilityFileWriter.Create(strFile))
+            {
+                var aeCodings = new[] { BRASATEC.Data.Conjoint.AttributeCodingMethod.PartWorth, BRASATEC.Data.Conjoint.AttributeCodingMethod.PartWorth };
+                oWriter.WriteHeader(2, new[] { 2, 2 }, aeCodings, null, false, new[] { "A", "B", "Red", "Blue" });
+                oWriter.WriteRespondent(1, 0.5, false, new[] { 1.0, -1.0, 0.5, -0.5 });
+            }
+            var oSpread = new FarPoint.Win.Spread.FpSpread();
+
+            new CHbuReportWriter
+            {
+                FarPointSpread = new CFarPointSpread { Spread = oSpread },
+                HbuFilename = strFile,
+                AttMgr = m_oStudy.CBCManager.GetExercise(0).AttManager
+            }.WriteResults();
+
+            Assert.Equal(200.0 / 3, Convert.ToDouble(oSpread.Sheets[3].Cells[1, 1].Value), 4);
+            Assert.Equal(100.0 / 3, Convert.ToDouble(oSpread.Sheets[3].Cells[1, 2].Value), 4);
+        }
+
+        /// <summary>
         /// Fixed tasks need no design file, so respondents without design data are estimated.
         /// </summary>
         [Fact]
