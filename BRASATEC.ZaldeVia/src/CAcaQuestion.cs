@@ -131,7 +131,7 @@ namespace BRASATEC.ZaldeVia
                             {
                                 FieldType = EQuestionType.EnumToString(QuestionType),
                                 Max = oAcaExercise.ACACalTemplate.CalAnchorMax,
-                                Min = oAcaExercise.ACACalTemplate.CalAnchorMax
+                                Min = oAcaExercise.ACACalTemplate.CalAnchorMin
                             },
                             Owner = this,
                         };

@@ -153,6 +153,32 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// The ACA sample as the program opens it.
+        /// </summary>
+        private CStudy OpenAcaSample()
+        {
+            GlobalMethods.CopyFolder(new DirectoryInfo(Directory.GetDirectories(Path.Combine(CGlobalVariables.Singleton.ApplicationPath, "Samples")).Single()), new DirectoryInfo(m_strDir), true);
+            return OpenStudy(Directory.GetFiles(m_strDir, "aca.brasatec", SearchOption.AllDirectories).Single());
+        }
+
+        /// <summary>
+        /// The ACA sample's first calibration question: its upload symbol takes an answer anywhere from the
+        /// calibration template's lowest anchor to its highest.
+        /// </summary>
+        [Fact]
+        public void AcaCalibrationSymbolTakesAnswersFromLowestToHighestAnchor()
+        {
+            CStudy oStudy = OpenAcaSample();
+            var oQuestion = (CAcaQuestion)oStudy.QuestionManager[oStudy.QuestionManager.GetQuestionIndex("ACA_Calibration1")];
+            CAcaExercise oExercise = oStudy.ACAManager.ExerciseByQName(oQuestion.Name);
+            var oSymbols = new System.Collections.Generic.List<CUploadSymbol>();
+            oQuestion.LoadUploadSymbols(oSymbols, new CoReportProgress(), ESymbolUse.Enum.DATAGENERATOR);
+
+            var oVerifier = (CRangeVerifier<long>)Assert.Single(oSymbols).Verifier;
+            Assert.Equal(new[] { true, true, true }, new long[] { oExercise.ACACalTemplate.CalAnchorMin, 50, oExercise.ACACalTemplate.CalAnchorMax }.Select(oVerifier.Verify));
+        }
+
+        /// <summary>
         /// An attribute added on the ACA screen of an exercise with questions, then Cancel: the exercise
         /// keeps no attribute and the study its questions as before (no rating or importance question).
         /// </summary>
