@@ -397,7 +397,8 @@ namespace BRASATEC.ZaldeVia
                     stream.Write(nIndex);
                     break;
                 case EDataCategory.Enum.ACA_IMPORTANCE:
-                    // Importance items may belong to a question or to the exercise itself.
+                    // Importance items may belong to a question or to the exercise itself; which one is written first.
+                    stream.Write(owner is CAcaQuestion);
                     if (owner is CAcaQuestion)
                     {
                         stream.Write(((CQuestionManager)CGlobalVariables.Singleton.EventManager.GetListener("CQuestionManager")).IndexOf(q => q == owner));
@@ -671,7 +672,6 @@ namespace BRASATEC.ZaldeVia
             case EDataCategory.Enum.NUMERIC:
             case EDataCategory.Enum.OPEN_END:
             case EDataCategory.Enum.ACA_RATING:
-            case EDataCategory.Enum.ACA_IMPORTANCE:
             case EDataCategory.Enum.ACA_PAIR:
             case EDataCategory.Enum.ACA_CALIBRATION:
             case EDataCategory.Enum.ACA_UNACCEPTABLE:
@@ -690,6 +690,11 @@ namespace BRASATEC.ZaldeVia
             case EDataCategory.Enum.ACBC_CALIBRATION:
             case EDataCategory.Enum.SEMANTIC_DIFFERENTIAL:
                 oResult = (IDataOwner)((CQuestionManager)CGlobalVariables.Singleton.EventManager.GetListener("CQuestionManager"))[stream.ReadInt32()];
+                break;
+            case EDataCategory.Enum.ACA_IMPORTANCE:
+                oResult = stream.ReadBoolean()
+                    ? (IDataOwner)((CQuestionManager)CGlobalVariables.Singleton.EventManager.GetListener("CQuestionManager"))[stream.ReadInt32()]
+                    : ((CACAManager)CGlobalVariables.Singleton.EventManager.GetListener("CACAManager")).ExerciseById(stream.ReadInt32());
                 break;
             case EDataCategory.Enum.CVA_SYSTEM:
                 oResult = ((CCVAManager)CGlobalVariables.Singleton.EventManager.GetListener("CCVAManager")).ExerciseById(stream.ReadInt32());

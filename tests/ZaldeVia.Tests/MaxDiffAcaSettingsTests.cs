@@ -179,6 +179,32 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// The ACA sample's importance symbols for export, of its first importance question and of its
+        /// exercise with default importances off, written as bytes and read back: each keeps its owner,
+        /// question or exercise, and the exercise in its export arguments.
+        /// </summary>
+        [Fact]
+        public void AcaImportanceSymbolsReadBackWithTheirOwners()
+        {
+            CStudy oStudy = OpenAcaSample();
+            var oQuestion = (CAcaQuestion)oStudy.QuestionManager[oStudy.QuestionManager.GetQuestionIndex("ACA_Importance1")];
+            CAcaExercise oExercise = oStudy.ACAManager.ExerciseByQName(oQuestion.Name);
+            oExercise.UseDefaultImportances = false;
+            var oSymbols = new System.Collections.Generic.List<CUploadSymbol>();
+            oQuestion.LoadUploadSymbols(oSymbols, new CoReportProgress(), ESymbolUse.Enum.EXPORT);
+            oExercise.LoadUploadSymbols(oSymbols, new CoReportProgress(), ESymbolUse.Enum.EXPORT);
+
+            Assert.Equal(new IDataOwner[] { oQuestion, oExercise }, oSymbols.Select(s => s.Owner).Distinct());
+            foreach (CUploadSymbol oSymbol in oSymbols)
+            {
+                var oRead = new CUploadSymbol();
+                oRead.Deserialize(oSymbol.Serialize());
+                Assert.Same(oSymbol.Owner, oRead.Owner);
+                Assert.Same(oExercise, oRead.ToExportSymbolArgs[1]);
+            }
+        }
+
+        /// <summary>
         /// An attribute added on the ACA screen of an exercise with questions, then Cancel: the exercise
         /// keeps no attribute and the study its questions as before (no rating or importance question).
         /// </summary>
