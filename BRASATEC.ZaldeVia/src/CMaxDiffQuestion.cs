@@ -298,11 +298,15 @@ class CMaxDiffQuestion : CQuestion
 	public override void AddVariableSymbolNames(CListManager oListMgr, ref List<string> lstNames)
 	{
 		var oMxManager = (CMaxDiffManager)CGlobalVariables.Singleton.EventManager.GetListener("CMaxDiffManager");
-		// "_b" is always listed, and "_w" is listed only for BEST_AND_WORST; a WORST_ONLY exercise
-		// still yields "_b" here.
-		lstNames.Add(Name + "_b");
+		// "_b" is listed unless the exercise collects only the worst answer, and "_w" when it collects
+		// the worst answer, as LoadUploadSymbols makes them.
+		EMaxdiffResponses.Enum eResponseType = oMxManager.ExerciseByQName(Name).MaxDiffResponseType;
+		if (eResponseType != EMaxdiffResponses.Enum.WORST_ONLY)
+		{
+			lstNames.Add(Name + "_b");
+		}
 		
-		if (oMxManager.ExerciseByQName(Name).MaxDiffResponseType == EMaxdiffResponses.Enum.BEST_AND_WORST)
+		if (eResponseType == EMaxdiffResponses.Enum.BEST_AND_WORST || eResponseType == EMaxdiffResponses.Enum.WORST_ONLY)
 		{
 			lstNames.Add(Name + "_w");
 		}
@@ -316,11 +320,15 @@ class CMaxDiffQuestion : CQuestion
     {
         // Each answer variable is defined as both SINGLE_SELECT and NUMBER_TYPE under the same
         // name.
-        oTableBuilder.AddVarDef(Name + "_b", EIlType.Enum.SINGLE_SELECT);
-        oTableBuilder.AddVarDef(Name + "_b", EIlType.Enum.NUMBER_TYPE);
-
         var oMxManager = (CMaxDiffManager)CGlobalVariables.Singleton.EventManager.GetListener("CMaxDiffManager");
-        if (oMxManager.ExerciseByQName(Name).MaxDiffResponseType == EMaxdiffResponses.Enum.BEST_AND_WORST)
+        EMaxdiffResponses.Enum eResponseType = oMxManager.ExerciseByQName(Name).MaxDiffResponseType;
+        if (eResponseType != EMaxdiffResponses.Enum.WORST_ONLY)
+        {
+            oTableBuilder.AddVarDef(Name + "_b", EIlType.Enum.SINGLE_SELECT);
+            oTableBuilder.AddVarDef(Name + "_b", EIlType.Enum.NUMBER_TYPE);
+        }
+
+        if (eResponseType == EMaxdiffResponses.Enum.BEST_AND_WORST || eResponseType == EMaxdiffResponses.Enum.WORST_ONLY)
         {
             oTableBuilder.AddVarDef(Name + "_w", EIlType.Enum.SINGLE_SELECT);
             oTableBuilder.AddVarDef(Name + "_w", EIlType.Enum.NUMBER_TYPE);

@@ -251,6 +251,32 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// A worst-only MaxDiff exercise: its questions' variables are the worst answers the survey collects.
+        /// </summary>
+        [Fact]
+        public void WorstOnlyMaxDiffQuestionsNameTheirWorstAnswers()
+        {
+            AddMaxDiffExercise().MaxDiffResponseType = EMaxdiffResponses.Enum.WORST_ONLY;
+
+            Assert.Equal(new[] { "fruit_1_w", "fruit_2_w" }, m_oStudy.QuestionManager.GetQuestionSymbols(m_oStudy.ListManager));
+        }
+
+        /// <summary>
+        /// A skip whose logic reads a worst-only MaxDiff question's worst answer passes Check for Errors.
+        /// </summary>
+        [Fact]
+        public void SkipOnWorstOnlyMaxDiffAnswerPassesCheckForErrors()
+        {
+            AddMaxDiffExercise().MaxDiffResponseType = EMaxdiffResponses.Enum.WORST_ONLY;
+            var oQuestion = new CNumericQuestion { Name = "Age" };
+            oQuestion.Skips.Add(new CSkip { SkipFrom = "Age", SkipType = ESkipType.Enum.PRE_SKIP, SkipToType = ESkipToType.Enum.NEXT_QUESTION, Logic = "fruit_1_w = 1" });
+            m_oStudy.QuestionManager.Add(oQuestion);
+
+            m_oStudy.StudyVerify(out CVerifyResultCollection oResults);
+            Assert.DoesNotContain(oResults, r => r.ErrorMessage.Contains("fruit_1_w"));
+        }
+
+        /// <summary>
         /// A MaxDiff .cho export of set 1's best and worst and set 2's best only (Export tab) gives each
         /// respondent three tasks, as it writes.
         /// </summary>
