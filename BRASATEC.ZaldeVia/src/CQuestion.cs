@@ -259,9 +259,9 @@ namespace BRASATEC.ZaldeVia
 				// continue to perform the deprecated response id substitution.
 				string strDeprecatedRespIDRedirect = oRespRec.GetNonNullString(strSymbolName);
 				// Keeps only the text before the first comma; "ab12,7" yields "ab12". A stored
-				// value with no comma gives IndexOf -1, and Substring throws
-				// ArgumentOutOfRangeException.
-				strDeprecatedRespID = strDeprecatedRespIDRedirect.Substring(0, strDeprecatedRespIDRedirect.IndexOf(','));
+				// value with no comma, such as "3", is kept whole.
+				int iComma = strDeprecatedRespIDRedirect.IndexOf(',');
+				strDeprecatedRespID = iComma == -1 ? strDeprecatedRespIDRedirect : strDeprecatedRespIDRedirect.Substring(0, iComma);
 			}
 			else
 			{

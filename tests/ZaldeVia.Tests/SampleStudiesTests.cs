@@ -100,6 +100,40 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// On the ACA sample, respondent 1's first importance answer typed on the Respondents tab as a plain 3
+        /// (without the design the survey stores after it): a CSV export of that field writes 3 for it and
+        /// the answers of the other respondents.
+        /// </summary>
+        [Fact]
+        public void AcaSampleExportsAnImportanceAnswerTypedWithoutItsDesign()
+        {
+            GlobalMethods.CopyFolder(new DirectoryInfo(Directory.GetDirectories(Path.Combine(CGlobalVariables.Singleton.ApplicationPath, "Samples")).Single()), new DirectoryInfo(m_strDir), true);
+            CStudy oStudy = OpenStudy(Directory.GetFiles(m_strDir, "aca.brasatec", SearchOption.AllDirectories).Single());
+            string strLog;
+            using (var oForm = new DataManagementForm { SelectedTab = 5 })
+            {
+                oForm.Show();
+                var grdRespondents = DataManagementTests.All(oForm).OfType<DataGridView>().Single(g => g.Visible);
+                grdRespondents[grdRespondents.Columns["ACA_Importance1"].Index, 0].Value = "3";
+                oForm.Controls.OfType<TabControl>().Single().SelectedIndex = 4;
+                DataManagementTests.Field<TextBox>(oForm, "Job name:").Text = "All";
+                DataManagementTests.Press(oForm, "Add Job");
+                DataManagementTests.Field<TextBox>(oForm, "Export name:").Text = "imp";
+                DataManagementTests.Check(DataManagementTests.Field<CheckedListBox>(oForm, "File types:"), "CSV");
+                DataManagementTests.Check(DataManagementTests.Field<CheckedListBox>(oForm, "Fields:"), "ACA_Importance1");
+                DataManagementTests.Press(oForm, "Add Export");
+                DataManagementTests.Press(oForm, "Export");
+                strLog = DataManagementTests.All(oForm).OfType<TextBox>().Last(t => t.Multiline).Text;
+                oForm.Close();
+            }
+            oStudy.TearDown();
+            Assert.Contains("Success", strLog);
+            string[] astrLines = File.ReadAllLines(Path.Combine(oStudy.Path, "All", "imp", "imp.csv"));
+            Assert.Equal(new[] { "sys_RespNum,ACA_Importance1", "1,3" }, astrLines.Take(2));
+            Assert.Equal(13, astrLines.Length);
+        }
+
+        /// <summary>
         /// ACBC Counts on the ACBC sample: its Level Frequencies sheet lists each of the twelve respondents' level counts.
         /// </summary>
         [Fact]
