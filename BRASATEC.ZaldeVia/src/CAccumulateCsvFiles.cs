@@ -369,7 +369,7 @@ namespace BRASATEC.ZaldeVia
                                                     lsw.Write("," + string.Join(",", row.Skip(1).Select(EscapeCsvString)));
                                                 }
                                                 else
-                                                    lsw.Write(new string(',', columncounts[i]));
+                                                    lsw.Write(new string(',', columncounts[i] - 1));
                                         }
                                     }
 

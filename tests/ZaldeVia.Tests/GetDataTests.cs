@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -143,6 +144,46 @@ namespace ZaldeVia.Tests
                 {
                     Assert.Equal(typeof(long), oData.Schema.Columns["Age"].DataType);
                 }
+            }
+            finally
+            {
+                GlobalMethods.StopApache();
+                Directory.Delete(Path.Combine(CGlobalVariables.Singleton.ApachePath, "gd"), true);
+            }
+        }
+
+        /// <summary>
+        /// An admin module with three data tables is downloaded table by table and merged: a respondent missing
+        /// from the second table gets empty fields there and keeps the third table's answers in their columns.
+        /// </summary>
+        [Fact]
+        public void GetDataFromTheWebServerMergesARespondentMissingFromATable()
+        {
+            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
+            CGlobalVariables.Singleton.FormSettings.Load();
+            EventHandler oUser = User("");
+            Application.Idle += oUser;
+            GlobalMethods.MenuTestTestSurvey(false);
+            Application.Idle -= oUser;
+            string strSurvey = "http://localhost:" + CGlobalVariables.Singleton.LocalWebPortNumber + "/gd/";
+            try
+            {
+                using (var oDatabase = new SQLiteConnection("Data Source=" + Path.Combine(CGlobalVariables.Singleton.ApachePath, "gd", "admin", "gd.sqlite")))
+                using (SQLiteCommand oCommand = oDatabase.CreateCommand())
+                {
+                    oDatabase.Open();
+                    oCommand.CommandText = "CREATE TABLE gd_data1 (sys_RespNum INTEGER, sys_RespStatus INTEGER, Age INTEGER);"
+                        + "CREATE TABLE gd_data2 (sys_RespNum INTEGER, Q2 TEXT); CREATE TABLE gd_data3 (sys_RespNum INTEGER, Q3 TEXT);"
+                        + "CREATE TABLE gd_clists (sys_RespNum INTEGER, name TEXT, value TEXT);"
+                        + "INSERT INTO gd_data1 VALUES (1, 5, 31), (2, 5, 47); INSERT INTO gd_data2 VALUES (1, 'a'); INSERT INTO gd_data3 VALUES (1, 'b'), (2, 'c');";
+                    oCommand.ExecuteNonQuery();
+                }
+                m_oStudy.DownloadData.AdminModuleURL = strSurvey + "admin.pl";
+
+                string strLog = GetData(0, "");
+
+                Assert.Equal("gd_combined_data.csv: 2 respondent(s)", strLog);
+                Assert.Equal(new[] { "47", "", "c" }, new[] { "Age", "Q2", "Q3" }.Select(c => Value(2, c)));
             }
             finally
             {
