@@ -173,9 +173,12 @@ namespace BRASATEC.ZaldeVia
                     return false;
                 }
                 // Parent.FileNames is replaced only when the reply is a file. Any other content
-                // type returns true and leaves it unchanged.
+                // type, such as an error page, fails the download.
                 Parent.FileNames = new[] { strFileName };
             }
+            else
+                using(StreamReader sr = new StreamReader(oResponse.GetResponseStream()))
+                    throw new Exception("Unable to download from the admin module because it returned an unknown response:\r\n" + sr.ReadToEnd());
             return true;
         }
 
@@ -210,6 +213,12 @@ namespace BRASATEC.ZaldeVia
                         Parallel.ForEach(downloadedFiles, file => { try { File.Delete(file); } catch { } });
                         return false;
                     }
+                }
+                else
+                {
+                    Parallel.ForEach(downloadedFiles, file => { try { File.Delete(file); } catch { } });
+                    using(StreamReader sr = new StreamReader(oResponse.GetResponseStream()))
+                        throw new Exception("Unable to download from the admin module because it returned an unknown response:\r\n" + sr.ReadToEnd());
                 }
             }
             if(Parent.Callback.CheckForCancel())

@@ -193,6 +193,51 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// An admin module that answers the download (of all data, or of its first table of three) with a page
+        /// saying the session has expired instead of a file: Get Data fails and shows that page.
+        /// </summary>
+        [Theory]
+        [InlineData(1)]
+        [InlineData(3)]
+        public void GetDataFromTheWebServerFailsOnAPageInsteadOfAFile(int lTables)
+        {
+            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
+            CGlobalVariables.Singleton.FormSettings.Load();
+            EventHandler oUser = User("");
+            Application.Idle += oUser;
+            GlobalMethods.MenuTestTestSurvey(false);
+            Application.Idle -= oUser;
+            string strFolder = Path.Combine(CGlobalVariables.Singleton.ApachePath, "gd");
+            try
+            {
+                // A copy of admin.pl keeps its permission to run; the login lists lTables data tables.
+                File.Copy(Path.Combine(strFolder, "admin.pl"), Path.Combine(strFolder, "expired_admin.pl"));
+                File.WriteAllLines(Path.Combine(strFolder, "expired_admin.pl"), new[]
+                {
+                    "#!/usr/bin/perl",
+                    "read(STDIN, my $body, $ENV{CONTENT_LENGTH});",
+                    "print qq{Content-Type: text/html\\r\\n\\r\\n};",
+                    "if ($body =~ /hid_page=advanced/) {",
+                    "    print q{<input type='hidden' name='hid_session' value='1'>}, map { qq{<span id='download_data${_}_table'></span>} } 1 .. " + lTables + ";",
+                    "} else {",
+                    "    print q{<html><body>Your session has expired.</body></html>};",
+                    "}",
+                });
+                m_oStudy.DownloadData.AdminModuleURL = "http://localhost:" + CGlobalVariables.Singleton.LocalWebPortNumber + "/gd/expired_admin.pl";
+
+                string strLog = GetData(0, "");
+
+                Assert.Equal("Getting the data failed.", strLog);
+                Assert.Contains(m_oBoxes, s => s.Contains("Your session has expired."));
+            }
+            finally
+            {
+                GlobalMethods.StopApache();
+                Directory.Delete(strFolder, true);
+            }
+        }
+
+        /// <summary>
         /// A CAPI station's data file (admin/STUDY.sqlite, as the survey stores it; here made by Generate Data)
         /// accumulated through Field > Accumulate CAPI Data Files.
         /// </summary>
