@@ -293,8 +293,8 @@ namespace BRASATEC.ZaldeVia
         {
             string strNamePartner = "";
 
-            // Best-only and worst-only exercises store nothing, so neither the pair check nor the
-            // set check runs for them.
+            // Only best-and-worst exercises get the pair check; every answer is stored for the set
+            // check.
             if (m_oExercise.MaxDiffResponseType == EMaxdiffResponses.Enum.BEST_AND_WORST)
             {       // Only BEST AND WORST should have unique values
                 if (strName.EndsWith("_b"))
@@ -311,9 +311,9 @@ namespace BRASATEC.ZaldeVia
                     strReason = "The values for " + strName + " and " + strNamePartner + " are the same.  These values must be different.";
                     return false;
                 }
-                // Add throws if the same name is given twice for one respondent.
-                m_dictNameValue.Add(strName, strValue);
             }
+            // Add throws if the same name is given twice for one respondent.
+            m_dictNameValue.Add(strName, strValue);
 
             return true;
         }

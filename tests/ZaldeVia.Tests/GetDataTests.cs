@@ -74,10 +74,11 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
-        /// Data Management opened on Get Data with the method (0 web server, 1 CAPI, 3 paper and pencil), its
-        /// Get Data button pressed; strFile is picked in the file dialog. Returns the tab's log.
+        /// Data Management opened on Get Data with the method (0 web server, 1 CAPI, 3 paper and pencil) and the
+        /// answer type strAnswers when given, its Get Data button pressed; strFile is picked in the file dialog.
+        /// Returns the tab's log.
         /// </summary>
-        private string GetData(int lMethod, string strFile)
+        private string GetData(int lMethod, string strFile, string strAnswers = null)
         {
             EventHandler oUser = User(strFile);
             Application.Idle += oUser;
@@ -86,6 +87,10 @@ namespace ZaldeVia.Tests
                 using (var oForm = new DataManagementForm { AccumulateMethod = lMethod })
                 {
                     oForm.Show();
+                    if (strAnswers != null)
+                    {
+                        All(oForm).OfType<ComboBox>().First(c => c.Items.Contains(strAnswers)).SelectedItem = strAnswers;
+                    }
                     All(oForm).OfType<Button>().First(b => b.Text == "Get Data...").PerformClick();
                     return All(oForm).OfType<TextBox>().First(t => t.Multiline).Text;
                 }
@@ -360,6 +365,22 @@ namespace ZaldeVia.Tests
 
             m_oStudy.StudyVerify(out CVerifyResultCollection oResults);
             Assert.DoesNotContain(oResults, r => r.ErrorMessage.Contains("fruit_1_w"));
+        }
+
+        /// <summary>
+        /// Paper-and-pencil answers of a best-only exercise given as item numbers: an item not shown in its set
+        /// is reported and nothing is accumulated.
+        /// </summary>
+        [Fact]
+        public void AccumulatePaperAndPencilBestOnlyItemNumbersMustBeInTheSet()
+        {
+            CMaxDiffExercise oExercise = AddMaxDiffExercise();
+            oExercise.MaxDiffResponseType = EMaxdiffResponses.Enum.BEST_ONLY;
+            string strFile = Path.Combine(m_strFolder, "pnp.csv");
+            File.WriteAllText(strFile, "sys_RespNum,sys_MXDVersion_fruit,fruit_1_b,fruit_2_b\n101,1,4,2\n");
+
+            Assert.Equal("Getting the data failed.", GetData(3, strFile, "MaxDiff answers: item numbers"));
+            Assert.Contains(m_oBoxes, s => s.Contains("The value for fruit_1_b was not an item number in that set."));
         }
 
         /// <summary>
