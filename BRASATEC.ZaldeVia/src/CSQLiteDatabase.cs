@@ -149,10 +149,13 @@ namespace BRASATEC.ZaldeVia
 					foreach (DataRow oSchemaRow in oSchemaTable.Rows)
 					{
 						var oBaseTable = oSchemaRow.Field<string>((int)SchemaColumns.BaseTableName);
-						var oBaseColumn = oSchemaRow.Field<string>((int)SchemaColumns.ColumnName);
-						// Every result column must come from a table in the loaded schema; a
-						// computed column has no base table here and the lookup fails.
-						var oBaseCol = m_oDataSet.Tables[oBaseTable].Columns[oBaseColumn].Clone();
+						var oBaseColumn = oSchemaRow.Field<string>((int)SchemaColumns.BaseColumnName);
+						// A result column is copied from its base column in the loaded schema and
+						// named as the result names it (its alias); a computed column, or one whose
+						// table is not in the loaded schema, takes the reader's type.
+						var oSourceCol = oBaseTable == null ? null : m_oDataSet.Tables[oBaseTable]?.Columns[oBaseColumn];
+						var oBaseCol = oSourceCol != null ? oSourceCol.Clone() : new DataColumn(null, oSchemaRow.Field<Type>((int)SchemaColumns.DataType));
+						oBaseCol.ColumnName = oSchemaRow.Field<string>((int)SchemaColumns.ColumnName);
 						oTable.Columns.Add(oBaseCol);
 						if (oSchemaRow.Field<bool>((int)SchemaColumns.IsKey))
 						{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -260,6 +261,37 @@ namespace ZaldeVia.Tests
 
             Assert.Equal("station1.csv: 3 respondent(s)", strLog);
             Assert.InRange(int.Parse(Value(3, "Age")), 0, 100);
+        }
+
+        /// <summary>
+        /// A station's data file read through the program's SQLite reader (CSQLiteDatabase, as Generate Data reads
+        /// it) with a select that renames a column and one that counts: the results carry those names.
+        /// </summary>
+        [Fact]
+        public void SqliteSelectNamesAliasedAndComputedColumns()
+        {
+            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
+            var oStation = new CTestManager();
+            oStation.TestStudy(null, null, m_oStudy, 3, new Dictionary<string, List<string>>());
+            string strFile = Path.Combine(m_strFolder, "station1.sqlite");
+            File.Copy(Path.Combine(oStation.StudyPath, "admin", "gd.sqlite"), strFile);
+            Directory.Delete(oStation.StudyPath, true);
+            Type oType = typeof(CTestManager).Assembly.GetType("BRASATEC.ZaldeVia.CSQLiteDatabase");
+            object oDatabase = Activator.CreateInstance(oType, true);
+            oType.GetMethod("Connect").Invoke(oDatabase, new object[] { strFile, true });
+            try
+            {
+                var oRenamed = (DataTable)oType.GetMethod("Select").Invoke(oDatabase, new object[] { "`sys_RespNum` AS resp, `Age` FROM `gd_data1` ORDER BY resp" });
+                var oCount = (DataTable)oType.GetMethod("Select").Invoke(oDatabase, new object[] { "count(*) AS n FROM `gd_data1`" });
+
+                Assert.Equal(new[] { "resp", "Age" }, oRenamed.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(new[] { 1L, 2L, 3L }, oRenamed.Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r["resp"])));
+                Assert.Equal(3L, Convert.ToInt64(oCount.Rows[0]["n"]));
+            }
+            finally
+            {
+                oType.GetMethod("Close").Invoke(oDatabase, null);
+            }
         }
 
         /// <summary>
