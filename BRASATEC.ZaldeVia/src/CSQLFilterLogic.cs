@@ -286,7 +286,14 @@ namespace BRASATEC.ZaldeVia
 
             switch (binaryOperator)
             {
+                // DataColumn expressions have no power operator, so a whole-number power is
+                // written out as a product: Age ^ 2 gives (`Age` * `Age`).
                 case "^":
+                    int lPower;
+                    if (int.TryParse(right, out lPower) && lPower >= 0)
+                    {
+                        return "(" + String.Join(" * ", Enumerable.Repeat(left, lPower).DefaultIfEmpty("1")) + ")";
+                    }
                     strSql = "^";
                     break;
                 case "*":

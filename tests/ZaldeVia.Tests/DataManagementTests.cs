@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -106,6 +107,24 @@ namespace ZaldeVia.Tests
             var oSheet = AnalysisRunTests.OpenSheet(Path.Combine(m_oStudyTests.Folder, "shoes_counts", "shoes_counts_report.xlsx"));
             var oLabels = Enumerable.Range(0, oSheet.LastRowNum + 1).Select(r => AnalysisRunTests.Cell(oSheet, r, 0)).ToList();
             Assert.Equal("2", AnalysisRunTests.Cell(oSheet, oLabels.IndexOf("A") - 1, 1));
+        }
+
+        /// <summary>
+        /// A filter with a power, translated for a data table's Select, keeps the two respondents whose age
+        /// squared is over 1000.
+        /// </summary>
+        [Fact]
+        public void FilterWithPowerSelectsFromADataTable()
+        {
+            var oLogic = new CSQLFilterLogic { Filters = new List<CFilter> { new CFilter { Name = "Square", Logic = "Age ^ 2 > 1000" } }, FilterNames = new List<string> { "Square" } };
+            var oData = new DataTable();
+            oData.Columns.Add("Age", typeof(long));
+            foreach (long lAge in new[] { 25L, 35L, 45L, 28L })
+            {
+                oData.Rows.Add(lAge);
+            }
+
+            Assert.Equal(new[] { 35L, 45L }, oData.Select(oLogic.BuildDataTableLogic()).Select(r => (long)r["Age"]));
         }
 
         internal static void Check(CheckedListBox oList, params string[] astrItems)
