@@ -437,9 +437,9 @@ namespace BRASATEC.ZaldeVia
 
         private void DownloadFile(HttpWebResponse oResponse, string downloadedFile)
         {
-            // OpenWrite does not truncate, so an older, longer file at this path would keep its
-            // trailing bytes.
-            using(FileStream oFileWriter = File.OpenWrite(downloadedFile))
+            // Create truncates, so an older, longer file at this path keeps none of its trailing
+            // bytes.
+            using(FileStream oFileWriter = File.Create(downloadedFile))
             using(var objStream = oResponse.GetResponseStream())
             {
                 var buff = new byte[512];

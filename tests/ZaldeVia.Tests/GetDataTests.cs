@@ -140,6 +140,8 @@ namespace ZaldeVia.Tests
                     }
                 }
                 m_oStudy.DownloadData.AdminModuleURL = strSurvey + "admin.pl";
+                // A longer download of the study left in the temp folder is written over.
+                File.WriteAllText(Path.Combine(Path.GetTempPath(), "gd_data.csv"), "sys_RespNum,sys_RespStatus\r\n" + String.Concat(Enumerable.Range(1, 100).Select(i => i + ",5\r\n")));
 
                 string strLog = GetData(0, "");
 
