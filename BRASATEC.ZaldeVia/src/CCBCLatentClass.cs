@@ -590,7 +590,7 @@ namespace BRASATEC.ZaldeVia
                     var asLabels = new List<string> { "Respondent" };
                     // The label count has to equal iVariables plus the leading "Respondent"
                     // column, or headers and values will not line up.
-                    asLabels.AddRange(CBCEstimationHelpers.GetExpandedVariableLabels(m_oExerciseAna.AttributeInfo, m_oExerciseAna.LatentClassSettings.EstimateNone, false));
+                    asLabels.AddRange(CBCEstimationHelpers.GetExpandedVariableLabels(m_oExerciseAna.AttributeInfo, m_oExerciseAna.LatentClassSettings.EstimateNone && enumNone != BRASATEC.Data.CBC.ChoiceTaskNoneOption.NONE, false));
 
                     oWriter.WriteLine(CSVFile.FormatLine(asLabels, locale, true));
 

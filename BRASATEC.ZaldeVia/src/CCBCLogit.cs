@@ -503,7 +503,7 @@ namespace BRASATEC.ZaldeVia
                 var asHeaderFields = new List<string>();
                 asHeaderFields.AddRange(new[] { "Respondent" });
                 asHeaderFields.AddRange(BRASATEC.Analysis.CBC.CBCEstimationHelpers.GetExpandedVariableLabels(
-                    m_oExerciseAna.AttributeInfo, m_oExerciseAna.LogitSettings.EstimateNoneIfPresent, false));
+                    m_oExerciseAna.AttributeInfo, eNoneOption != ChoiceTaskNoneOption.DO_NOT_INCLUDE, false));
 
                 // The header and values are formatted with the current culture, so separators
                 // follow the user's regional settings.

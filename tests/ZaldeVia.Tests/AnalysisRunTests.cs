@@ -302,6 +302,25 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// The exercise has no None, while the logit settings ask to estimate the None utility (their
+        /// default): the utilities file's header names the respondent and the four levels, one
+        /// label a value, with no None label.
+        /// </summary>
+        [Fact]
+        public void CbcLogitCsvFileHeaderMatchesItsValuesWithoutNone()
+        {
+            AddRespondents(new[] { new[] { 1, 2 }, new[] { 1, 2 }, new[] { 2, 1 }, new[] { 1, 2 } });
+
+            string strMessages = Run(new CCBCLogit(), EAnalysisSettings.Enum.CBC_LOGIT, "Calculate");
+
+            string strFile = Path.Combine(m_strFolder, "shoes_logit", "shoes_logit.csv");
+            Assert.True(File.Exists(strFile), strMessages);
+            string[] astrLines = File.ReadAllLines(strFile);
+            Assert.Equal(5, astrLines[1].Split(',').Length);
+            Assert.Equal(5, astrLines[0].Split(',').Length);
+        }
+
+        /// <summary>
         /// Fixed tasks need no design file, so respondents without design data are estimated.
         /// </summary>
         [Fact]
