@@ -41,7 +41,9 @@ namespace BRASATEC.ZaldeVia
 		/// </summary>
 		public EExpressionBuilderPrecedence.Enum Precedence
 		{
-			get { return EExpressionBuilderPrecedence.Enum.FUNCTION_CALL; }
+			// The call waits on the stack as the "(" of its arguments, so no operator among them
+			// pops it before its ")".
+			get { return EExpressionBuilderPrecedence.Enum.LOWEST_PRECEDENCE; }
 		}
 
 		/// <summary>

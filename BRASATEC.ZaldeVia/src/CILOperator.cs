@@ -35,14 +35,14 @@ namespace BRASATEC.ZaldeVia
 		{
 			get
 			{
-				// Every operator currently resolves to the function-call precedence, including
-				// "(".
+				// "(" takes the lowest precedence, so no operator after it pops it off the stack
+				// before its ")"; every other operator resolves to the function-call precedence.
 				EExpressionBuilderPrecedence.Enum enumPrecedence = EExpressionBuilderPrecedence.Enum.FUNCTION_CALL;
 
 				// Token must be set by Parse before this is read, otherwise the comparison throws.
 				if (Token.Value == "(")
 				{
-					enumPrecedence = EExpressionBuilderPrecedence.Enum.FUNCTION_CALL;
+					enumPrecedence = EExpressionBuilderPrecedence.Enum.LOWEST_PRECEDENCE;
 				}
 
 				return enumPrecedence;

@@ -282,6 +282,33 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// A filter whose logic has operators inside parentheses, a group or a function's arguments, is
+        /// evaluated as written: the segment built from it and Younger places each respondent by age.
+        /// </summary>
+        [Theory]
+        [InlineData("Age > 2 * (10 + 5)")]
+        [InlineData("CONTAINS(\"A\" & \"ge\", \"ge\") and Age > 30")]
+        public void SegmentFromFilterWithOperatorsInParenthesesIsKeptInTheData(string strLogic)
+        {
+            m_oStudyTests.Study.FilterManager.Filters.Add(new CFilter("Older", strLogic, ""));
+            m_oStudyTests.Study.FilterManager.Filters.Add(new CFilter("Younger", "Age <= 30", ""));
+            string strMessages = "";
+            Dialog(3, oForm =>
+            {
+                Field<TextBox>(oForm, "Name:").Text = "AgeGroup";
+                Field<DataGridView>(oForm, "Categories:").Rows.Add("Younger", "1");
+                Field<DataGridView>(oForm, "Categories:").Rows.Add("Older", "2");
+                strMessages = Press(oForm, "Add");
+            });
+
+            Assert.Equal("", strMessages);
+            using (RespondentsDataTable oData = RespondentsDataTable.GetRespondentsDataTable())
+            {
+                Assert.Equal(new[] { "1", "2", "2", "1" }, new long[] { 1, 2, 3, 4 }.Select(n => oData.SelectRespondent(n).GetString("AgeGroup")));
+            }
+        }
+
+        /// <summary>
         /// A weight "W" of the values 2 and 0.5 (Younger, Older) built on the Segments and Weights tab: the
         /// CBC Logit settings open without a message and offer it as a weight field.
         /// </summary>
