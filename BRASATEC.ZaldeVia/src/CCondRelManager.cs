@@ -802,13 +802,24 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// Relationships that use the attribute are dropped first. The remaining ones then renumber
-        /// their attribute references.
+        /// Relationships that use the attribute are dropped first. The invisible list and the
+        /// remaining relationships then renumber their attribute references: lIdx is removed and
+        /// higher indices move down by one, so removing 1 turns {1, 3} into {2}.
         /// </summary>
         public void HandleRemoveAtt(int lIdx)
         {
             RemoveCondRelsInvolvingAtt(lIdx);
 
+            for (int i = InvisibleAttributes.Count - 1; i >= 0; i--)
+            {
+                if (InvisibleAttributes[i] == lIdx)
+                    InvisibleAttributes.RemoveAt(i);
+                else if (InvisibleAttributes[i] > lIdx)
+                {
+                    InvisibleAttributes.Add(InvisibleAttributes[i] - 1);
+                    InvisibleAttributes.RemoveAt(i);
+                }
+            }
             foreach (ICondRel condRel in m_aoConditionalRelationships)
             {
                 condRel.HandleRemoveAtt(lIdx);
@@ -929,22 +940,13 @@ namespace BRASATEC.ZaldeVia
         }
 
         /// <summary>
-        /// The invisible list is adjusted first: lIdx is removed and higher indices move down by
-        /// one, so removing 1 turns {1, 3} into {2}. Relationships are then removed from the back
-        /// so the indices not yet visited stay valid.
+        /// Relationships are removed from the back so the indices not yet visited stay valid.
+        /// No index is renumbered here, so the invisible list keeps the relationships' numbering:
+        /// HandleRemoveAtt renumbers both afterwards, and a placeholder left in the attribute's
+        /// place keeps every number.
         /// </summary>
         public void RemoveCondRelsInvolvingAtt(int lIdx)
         {
-            for (int i = InvisibleAttributes.Count - 1; i >= 0; i--)
-            {
-                if (InvisibleAttributes[i] == lIdx)
-                    InvisibleAttributes.RemoveAt(i);
-                else if (InvisibleAttributes[i] > lIdx)
-                {
-                    InvisibleAttributes.Add(InvisibleAttributes[i] - 1);
-                    InvisibleAttributes.RemoveAt(i);
-                }
-            }
             for (int i = m_aoConditionalRelationships.Count - 1; i >= 0; i--)
             {
                 if (m_aoConditionalRelationships[i].GetContainsAttribute(lIdx))

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -51,6 +52,57 @@ namespace ZaldeVia.Tests
 
             var oAttributes = OpenStudy(strFile).AcbcManager.GetExercise(0).AttributeListManager.Attributes;
             Assert.Equal(new[] { false, false, true }, oAttributes.Cast<CAcbcAttribute>().Select(a => a.IncludeInByo));
+        }
+
+        /// <summary>
+        /// The ACBC sample's attributes, with a conditional display of attribute 1 and one of attribute 3,
+        /// attribute 3 invisible after the BYO.
+        /// </summary>
+        private CAttributeListManager SampleWithInvisibleAttribute()
+        {
+            string strShipped = Directory.GetDirectories(Path.Combine(CGlobalVariables.Singleton.ApplicationPath, "Samples")).Single();
+            GlobalMethods.CopyFolder(new DirectoryInfo(strShipped), new DirectoryInfo(m_strDir), true);
+            CAttributeListManager oAttListMgr = OpenStudy(Directory.GetFiles(m_strDir, "acbc.brasatec", SearchOption.AllDirectories).Single()).AcbcManager.GetExercise(0).AttributeListManager;
+            foreach (int lAtt in new[] { 0, 2 })
+            {
+                var oDisplay = new CCondDisplayAcbc();
+                oDisplay.InitializeTable(new List<int> { lAtt });
+                oAttListMgr.CondRelManager.Add(oDisplay);
+            }
+            oAttListMgr.CondRelManager.InvisibleAttributes.Add(2);
+            return oAttListMgr;
+        }
+
+        /// <summary>
+        /// On the ACBC sample with attribute 3 invisible, deleting attribute 1 from the attribute list, as
+        /// the Lists screen's Delete does, keeps the third attribute (now the second) invisible.
+        /// </summary>
+        [Fact]
+        public void AttributeDeletedKeepsOtherRelationshipsInvisibleAttribute()
+        {
+            CAttributeListManager oAttListMgr = SampleWithInvisibleAttribute();
+
+            ((CPredefinedList)CGlobalVariables.Singleton.Study.ListManager.GetListByName(oAttListMgr.AttributeListName)).Remove(0);
+            CGlobalVariables.Singleton.EventManager.InitiateActionMessage(EEventMessage.Enum.DELETE_LIST_ITEMS, "", oAttListMgr.AttributeListName, new List<int> { 0 });
+
+            Assert.Equal(new[] { 1 }, oAttListMgr.CondRelManager.InvisibleAttributes);
+            Assert.True(oAttListMgr.CondRelManager[0].GetContainsAttribute(1));
+        }
+
+        /// <summary>
+        /// On the ACBC sample with attribute 3 invisible, deleting attribute 1's level list on the Lists
+        /// screen leaves a placeholder in its place, so attribute 3 keeps its number and stays invisible.
+        /// </summary>
+        [Fact]
+        public void LevelListDeletedKeepsOtherRelationshipsInvisibleAttribute()
+        {
+            CAttributeListManager oAttListMgr = SampleWithInvisibleAttribute();
+
+            CGlobalVariables.Singleton.EventManager.InitiateActionMessage(EEventMessage.Enum.DELETE_LISTS, new List<string> { oAttListMgr.Attributes[0].LevelListName });
+
+            Assert.Equal(EAttributeType.Enum.PLACEHOLDER, oAttListMgr.Attributes[0].AttributeType);
+            Assert.Equal(new[] { 2 }, oAttListMgr.CondRelManager.InvisibleAttributes);
+            Assert.True(oAttListMgr.CondRelManager[0].GetContainsAttribute(2));
         }
 
         /// <summary>
