@@ -96,12 +96,10 @@ namespace BRASATEC.ZaldeVia
 
         public override CExportType Clone()
         {
-            // ExportFields is passed as the same list, so the clone and the original share it.
-            // Changing one list changes the other.
             return new CExportStandard
             {
                 ExportName = ExportName,
-                ExportFields = ExportFields,
+                ExportFields = new List<string>(ExportFields),
                 CSVExportLabels = CSVExportLabels,
                 MultipleResponseFormat = MultipleResponseFormat,
                 SPSSFixedWidths = SPSSFixedWidths,

@@ -172,6 +172,20 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// A copy of an export job with a data export of Age: a field added to the copy's export leaves
+        /// the job's own export with Age alone.
+        /// </summary>
+        [Fact]
+        public void ExportJobCopyKeepsItsOwnFields()
+        {
+            var oJob = new CExportJob { JobName = "All", ExportTypes = new List<CExportType> { new CExportStandard { ExportName = "ages", ExportFields = new List<string> { "Age" } } } };
+
+            oJob.Clone().ExportTypes[0].ExportFields.Add("sys_CBCVersion_shoes");
+
+            Assert.Equal(new[] { "Age" }, oJob.ExportTypes[0].ExportFields);
+        }
+
+        /// <summary>
         /// On the Respondents tab respondent 2's age is changed to 50 and respondent 3 deleted; the Summary
         /// counts three respondents, and the data holds the change.
         /// </summary>
