@@ -276,11 +276,10 @@ namespace BRASATEC.ZaldeVia
                 oGroup.AttributesInvolved = new List<int>(tem);
 
                 // If the destination was deleted or fell below zero, it falls back to the group's
-                // first remaining attribute. A group left with no attributes has no element 0 for
-                // this line to read.
+                // first remaining attribute. A group left with no attributes gets -1, no destination.
                 if (oGroup.MergedDestination < 0 || !oGroup.AttributesInvolved.Contains(oGroup.MergedDestination))
                 {
-                    oGroup.MergedDestination = oGroup.AttributesInvolved[0];
+                    oGroup.MergedDestination = oGroup.AttributesInvolved.DefaultIfEmpty(-1).First();
                 }
             }
         }

@@ -106,6 +106,31 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// On the ACBC sample, attributes 1 and 2 merged in one row; deleting the first attribute from the
+        /// attribute list twice, as the Lists screen's Delete does, leaves the merged row with no attribute
+        /// and no destination.
+        /// </summary>
+        [Fact]
+        public void BothMergedAttributesDeletedLeaveAnEmptyMergedRow()
+        {
+            string strShipped = Directory.GetDirectories(Path.Combine(CGlobalVariables.Singleton.ApplicationPath, "Samples")).Single();
+            GlobalMethods.CopyFolder(new DirectoryInfo(strShipped), new DirectoryInfo(m_strDir), true);
+            CAcbcExercise oExercise = OpenStudy(Directory.GetFiles(m_strDir, "acbc.brasatec", SearchOption.AllDirectories).Single()).AcbcManager.GetExercise(0);
+            oExercise.MergedRowManager.Groups.Add(new CMergedRowGroup { AttributesInvolved = new List<int> { 0, 1 }, MergedDestination = 1 });
+            string strAttList = oExercise.AttributeListManager.AttributeListName;
+
+            for (int i = 0; i < 2; i++)
+            {
+                ((CPredefinedList)CGlobalVariables.Singleton.Study.ListManager.GetListByName(strAttList)).Remove(0);
+                CGlobalVariables.Singleton.EventManager.InitiateActionMessage(EEventMessage.Enum.DELETE_LIST_ITEMS, "", strAttList, new List<int> { 0 });
+            }
+
+            CMergedRowGroup oGroup = Assert.Single(oExercise.MergedRowManager.Groups);
+            Assert.Empty(oGroup.AttributesInvolved);
+            Assert.Equal(-1, oGroup.MergedDestination);
+        }
+
+        /// <summary>
         /// The ACBC sample's print tree: the Merged Rows check, the exercise's last node, is taken back.
         /// </summary>
         [Fact]
