@@ -8,8 +8,8 @@ namespace BRASATEC.ZaldeVia
     {
         private Boolean m_bMultiLine;
         /// <summary>
-        /// This is true only while Load calls the check box handlers itself, so that those calls do
-        /// not count as user edits.
+        /// This is true only while Load sets the check boxes and calls their handlers itself, so that
+        /// neither counts as a user edit.
         /// </summary>
         private Boolean m_bProgrammaticCheck;
         private Boolean m_bRequired;
@@ -189,6 +189,9 @@ namespace BRASATEC.ZaldeVia
         {
             // required
 
+            // The flag is set before the check box is assigned, since the assignment raises
+            // CheckStateChanged whenever it changes the state, and that is no user edit.
+            m_bProgrammaticCheck = true;
             if (m_enumRequiredMEVStatus == EMultiEditValueStatus.Enum.UNDEFINED)
             {
                 chkRequired.CheckState = CheckState.Indeterminate;
@@ -204,7 +207,6 @@ namespace BRASATEC.ZaldeVia
             // The explicit handler call keeps the label and box enabled state in step with the
             // check box even when the assignment above left CheckState unchanged and raised no
             // event. The flag stops this call from marking Required as CHANGED.
-            m_bProgrammaticCheck = true;
             chkRequired_CheckStateChanged(chkRequired, new EventArgs());
             m_bProgrammaticCheck = false;
 

@@ -16,6 +16,39 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// The Respondent Specify settings dialog, as it opens for several items at once with one setting
+        /// differing among them (UNDEFINED) and the others shared, closed with OK untouched.
+        /// </summary>
+        private static dlgRespondentSpecifySettings RespondentSpecifySettingsLeftAlone(Action<dlgRespondentSpecifySettings> fUndefined)
+        {
+            var dlg = new dlgRespondentSpecifySettings
+            {
+                RequiredMEVStatus = EMultiEditValueStatus.Enum.NORMAL,
+                MultiLineMEVStatus = EMultiEditValueStatus.Enum.NORMAL,
+                MaxCharsMEVStatus = EMultiEditValueStatus.Enum.NORMAL,
+                MaxChars = 200
+            };
+            fUndefined(dlg);
+            dlg.Show();
+            ((Button)All(dlg).First(c => c.Name == "cmdOK")).PerformClick();
+            Assert.Equal(DialogResult.OK, dlg.DialogResult);
+            return dlg;
+        }
+
+        /// <summary>
+        /// Require Response differing among the items shows as undecided; OK without touching it leaves
+        /// it undecided, so it is not set to false for every item.
+        /// </summary>
+        [Fact]
+        public void RespondentSpecifyRequiredLeftUndecidedStaysUnchanged()
+        {
+            using (var dlg = RespondentSpecifySettingsLeftAlone(d => d.RequiredMEVStatus = EMultiEditValueStatus.Enum.UNDEFINED))
+            {
+                Assert.Equal(EMultiEditValueStatus.Enum.UNDEFINED, dlg.RequiredMEVStatus);
+            }
+        }
+
+        /// <summary>
         /// Compose | Lists on a new study: a predefined list added with a member, and a constructed list
         /// built from it, are in the study when it is opened again, their names still taken.
         /// </summary>
