@@ -237,6 +237,7 @@ namespace BRASATEC.ZaldeVia
 
             // multi line
 
+            m_bProgrammaticCheck = true;
             if (m_enumMultiLineMEVStatus == EMultiEditValueStatus.Enum.UNDEFINED)
             {
                 chkMultiLine.CheckState = CheckState.Indeterminate;
@@ -246,8 +247,8 @@ namespace BRASATEC.ZaldeVia
                 chkMultiLine.CheckState = (CheckState)Math.Abs(Convert.ToInt32(m_bMultiLine));
             }
             // This does the same for Multiple Lines: the height label and box are enabled only
-            // when the box is Checked, and the flag keeps the status untouched.
-            m_bProgrammaticCheck = true;
+            // when the box is Checked, and the flag, set before the assignment, keeps the status
+            // untouched.
             chkMultiLine_CheckStateChanged(chkMultiLine, new EventArgs());
             m_bProgrammaticCheck = false;
 

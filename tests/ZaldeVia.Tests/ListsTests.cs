@@ -49,6 +49,18 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// The same for Multiple Lines: left undecided, it stays so after OK.
+        /// </summary>
+        [Fact]
+        public void RespondentSpecifyMultiLineLeftUndecidedStaysUnchanged()
+        {
+            using (var dlg = RespondentSpecifySettingsLeftAlone(d => d.MultiLineMEVStatus = EMultiEditValueStatus.Enum.UNDEFINED))
+            {
+                Assert.Equal(EMultiEditValueStatus.Enum.UNDEFINED, dlg.MultiLineMEVStatus);
+            }
+        }
+
+        /// <summary>
         /// Compose | Lists on a new study: a predefined list added with a member, and a constructed list
         /// built from it, are in the study when it is opened again, their names still taken.
         /// </summary>
