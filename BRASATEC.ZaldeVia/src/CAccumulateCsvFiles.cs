@@ -173,9 +173,12 @@ namespace BRASATEC.ZaldeVia
                     return false;
                 }
                 // Parent.FileNames is replaced only when the reply is a file. Any other content
-                // type returns true and leaves it unchanged.
+                // type, such as an error page, fails the download.
                 Parent.FileNames = new[] { strFileName };
             }
+            else
+                using(StreamReader sr = new StreamReader(oResponse.GetResponseStream()))
+                    throw new Exception("Unable to download from the admin module because it returned an unknown response:\r\n" + sr.ReadToEnd());
             return true;
         }
 
@@ -210,6 +213,12 @@ namespace BRASATEC.ZaldeVia
                         Parallel.ForEach(downloadedFiles, file => { try { File.Delete(file); } catch { } });
                         return false;
                     }
+                }
+                else
+                {
+                    Parallel.ForEach(downloadedFiles, file => { try { File.Delete(file); } catch { } });
+                    using(StreamReader sr = new StreamReader(oResponse.GetResponseStream()))
+                        throw new Exception("Unable to download from the admin module because it returned an unknown response:\r\n" + sr.ReadToEnd());
                 }
             }
             if(Parent.Callback.CheckForCancel())
@@ -369,7 +378,7 @@ namespace BRASATEC.ZaldeVia
                                                     lsw.Write("," + string.Join(",", row.Skip(1).Select(EscapeCsvString)));
                                                 }
                                                 else
-                                                    lsw.Write(new string(',', columncounts[i]));
+                                                    lsw.Write(new string(',', columncounts[i] - 1));
                                         }
                                     }
 
@@ -428,9 +437,9 @@ namespace BRASATEC.ZaldeVia
 
         private void DownloadFile(HttpWebResponse oResponse, string downloadedFile)
         {
-            // OpenWrite does not truncate, so an older, longer file at this path would keep its
-            // trailing bytes.
-            using(FileStream oFileWriter = File.OpenWrite(downloadedFile))
+            // Create truncates, so an older, longer file at this path keeps none of its trailing
+            // bytes.
+            using(FileStream oFileWriter = File.Create(downloadedFile))
             using(var objStream = oResponse.GetResponseStream())
             {
                 var buff = new byte[512];

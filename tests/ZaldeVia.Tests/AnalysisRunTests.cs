@@ -274,6 +274,53 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// A utilities file of the two part-worth attributes (A 1, B -1, Red 0.5, Blue -0.5)
+        /// reported with the default attribute info: Brand's range 2 and Color's range 1 give the
+        /// importances 66.7 and 33.3.
+        /// </summary>
+        [Fact]
+        public void HbuReportTakesAttributesFromTheFileWithTheDefaultAttributeInfo()
+        {
+            string strFile = Path.Combine(m_strFolder, "shoes.hbu");
+            using (var oWriter = BRASATEC.Data.Legacy.LegacyUtilityFileWriter.Create(strFile))
+            {
+                var aeCodings = new[] { BRASATEC.Data.Conjoint.AttributeCodingMethod.PartWorth, BRASATEC.Data.Conjoint.AttributeCodingMethod.PartWorth };
+                oWriter.WriteHeader(2, new[] { 2, 2 }, aeCodings, null, false, new[] { "A", "B", "Red", "Blue" });
+                oWriter.WriteRespondent(1, 0.5, false, new[] { 1.0, -1.0, 0.5, -0.5 });
+            }
+            var oSpread = new FarPoint.Win.Spread.FpSpread();
+
+            new CHbuReportWriter
+            {
+                FarPointSpread = new CFarPointSpread { Spread = oSpread },
+                HbuFilename = strFile,
+                AttMgr = m_oStudy.CBCManager.GetExercise(0).AttManager
+            }.WriteResults();
+
+            Assert.Equal(200.0 / 3, Convert.ToDouble(oSpread.Sheets[3].Cells[1, 1].Value), 4);
+            Assert.Equal(100.0 / 3, Convert.ToDouble(oSpread.Sheets[3].Cells[1, 2].Value), 4);
+        }
+
+        /// <summary>
+        /// The exercise has no None, while the logit settings ask to estimate the None utility (their
+        /// default): the utilities file's header names the respondent and the four levels, one
+        /// label a value, with no None label.
+        /// </summary>
+        [Fact]
+        public void CbcLogitCsvFileHeaderMatchesItsValuesWithoutNone()
+        {
+            AddRespondents(new[] { new[] { 1, 2 }, new[] { 1, 2 }, new[] { 2, 1 }, new[] { 1, 2 } });
+
+            string strMessages = Run(new CCBCLogit(), EAnalysisSettings.Enum.CBC_LOGIT, "Calculate");
+
+            string strFile = Path.Combine(m_strFolder, "shoes_logit", "shoes_logit.csv");
+            Assert.True(File.Exists(strFile), strMessages);
+            string[] astrLines = File.ReadAllLines(strFile);
+            Assert.Equal(5, astrLines[1].Split(',').Length);
+            Assert.Equal(5, astrLines[0].Split(',').Length);
+        }
+
+        /// <summary>
         /// Fixed tasks need no design file, so respondents without design data are estimated.
         /// </summary>
         [Fact]

@@ -151,6 +151,83 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
+        /// An old-format (0x00010000) build file of one two-level attribute and the respondents
+        /// 11 and 22, each with a level constraint (levels 1 over 2) and one two-concept task.
+        /// </summary>
+        private static string WriteOldFormatBuildFile()
+        {
+            string file = Path.GetTempFileName();
+            using (var w = new BinaryWriter(File.Create(file)))
+            {
+                w.Write(System.Text.Encoding.ASCII.GetBytes("ACBCBILD"));
+                w.Write(0x00010000u);
+                w.Write(32u);
+                w.Write(0u);
+                w.Write(0u);
+                w.Write(new byte[8]);
+                w.Write(System.Text.Encoding.ASCII.GetBytes("PROJDATA"));
+                w.Write(0u);
+                w.Write((short)1);
+                w.Write(1); w.Write((byte)'A');
+                w.Write((ushort)2); w.Write((ushort)6); w.Write((ushort)0);
+                w.Write((short)2);
+                w.Write(1); w.Write((byte)'x'); w.Write(1.0);
+                w.Write(1); w.Write((byte)'y'); w.Write(2.0);
+                w.Write((short)0);
+                w.Write((short)0); w.Write((short)0);
+                w.Write((byte)0);
+                w.Write(-1);
+                long lRespData = w.BaseStream.Position;
+                w.Write(System.Text.Encoding.ASCII.GetBytes("RESPDATA"));
+                w.Write(0);
+                w.Write(2);
+                foreach (int id in new[] { 11, 22 })
+                {
+                    w.Write(id);
+                    w.Write(id / 11.0);
+                    w.Write(true); w.Write(true);
+                    w.Write((short)1);
+                    w.Write((short)0); w.Write((short)0); w.Write((short)1); w.Write((short)2);
+                    w.Write(1);
+                    w.Write((short)2); w.Write(2); w.Write(1);
+                    w.Write(1.0); w.Write(1);
+                    w.Write(-1.0); w.Write(0);
+                    w.Write(0); w.Write(0);
+                }
+                w.Seek(16, SeekOrigin.Begin);
+                w.Write((uint)lRespData);
+            }
+            return file;
+        }
+
+        [Fact]
+        public void OldFormatBuildFileGivesEachRespondentsIdBeforeItsData()
+        {
+            string file = WriteOldFormatBuildFile();
+            using (var reader = ACBCBuildFileReader.Open(file))
+            {
+                BRASATEC.Data.Conjoint.Attribute[] atts = null;
+                List<OmittedLevelOption> omissions = null;
+                List<int[]> interactions = null;
+                bool screener = false;
+                int summed = 0;
+                reader.ReadProjectData(ref atts, ref omissions, ref interactions, ref screener, ref summed);
+
+                Assert.Equal(2, reader.NumRespondents);
+                Assert.Equal("11", reader.GetRespondentID(0));
+                Assert.Equal("22", reader.GetRespondentID(1));
+                BuildRespondent resp = null;
+                reader.GetRespondent(1, ref resp);
+                Assert.Equal("22", resp.ID);
+                Assert.Equal(2.0, resp.Weight);
+                Assert.Equal(1, resp.Constraints.Single().Level1);
+                Assert.Equal(2, resp.Constraints.Single().Level2);
+                Assert.Equal(new[] { 1.0, 0.0 }, resp.Tasks.Single().Y);
+            }
+            File.Delete(file);
+        }
+
+        /// <summary>
         /// A BYO pick of Quality "Mid" at $250: the BYO task offers the three quality levels,
         /// coded by their values 1, 2 and 3 as in the choice tasks.
         /// </summary>
@@ -167,6 +244,28 @@ namespace ZaldeVia.Tests
 
             Assert.Equal(new[] { 1.0, 2.0, 3.0 }, build.Tasks.Single().X.Select(x => x[0]));
             Assert.Equal(new[] { 0.0, 1.0, 0.0 }, build.Tasks.Single().Y);
+        }
+
+        /// <summary>
+        /// Screener answers coded without the screener parameter: their concepts are as wide as
+        /// the standard task's, and the threshold concept codes as all zeros.
+        /// </summary>
+        [Fact]
+        public void BuildCodesScreenerTasksAtTheDesignWidthWithoutScreenerParameter()
+        {
+            var resp = new Respondent { ID = "1", Weight = 1.0, IncludedLevels = Enumerable.Repeat(true, 6).ToArray() };
+            resp.AddTask(new Task { Type = TaskType.Screener, Concepts = new double[,] { { 1, 100 }, { 3, 300 } }, Responses = new double[] { 1, 0 } });
+            resp.AddTask(new Task { Type = TaskType.Standard, Concepts = new double[,] { { 1, 100 }, { 3, 300 } }, Responses = new double[] { 0, 1 } });
+            var omissions = new[] { OmittedLevelOption.NoLevelsOmitted, OmittedLevelOption.NoLevelsOmitted };
+            string warnings = "";
+
+            BuildRespondent build = resp.ToBuildResp(QualityPriceTable(), omissions, VariableCodingMethod.Effects, 1, null, 1.0, false, EstimationMethod.HB, ref warnings);
+
+            int iWidth = build.Tasks.Single(t => t.Type == TaskType.Standard).X[0].Length;
+            var screeners = build.Tasks.Where(t => t.Type == TaskType.Screener).ToList();
+            Assert.Equal(2, screeners.Count);
+            Assert.All(screeners.SelectMany(t => t.X), x => Assert.Equal(iWidth, x.Length));
+            Assert.All(screeners, t => Assert.All(t.X[1], v => Assert.Equal(0.0, v)));
         }
 
         /// <summary>
@@ -187,6 +286,33 @@ namespace ZaldeVia.Tests
             string[] lines = File.ReadAllLines(file);
             Assert.Equal("12", lines[0].Split(' ')[3]);
             Assert.Equal(12, lines.Count(l => l.EndsWith(" 99")));
+            File.Delete(file);
+        }
+
+        /// <summary>
+        /// A screener task first met in the second respondent: both respondents' headers give the
+        /// same parameter count, and every concept row has that many columns.
+        /// </summary>
+        [Fact]
+        public void ChoiceFileKeepsOneColumnCountWhenAScreenerComesLater()
+        {
+            string file = Path.GetTempFileName();
+            var omissions = new[] { OmittedLevelOption.NoLevelsOmitted, OmittedLevelOption.NoLevelsOmitted };
+            var second = QualityPriceRespondent("2", new Random(8));
+            second.AddTask(new Task { Type = TaskType.Screener, Concepts = new double[,] { { 1, 100 }, { 3, 300 } }, Responses = new double[] { 1, 0 } });
+            using (var export = ChoiceFileExport.Create(file, QualityPriceTable(), omissions, 1, 1.0, new int[0], 1.0, false))
+            {
+                string msg = "";
+                Assert.True(export.AddRespondent(QualityPriceRespondent("1", new Random(7)), ref msg), msg);
+                Assert.True(export.AddRespondent(second, ref msg), msg);
+            }
+
+            string[] lines = File.ReadAllLines(file);
+            string[] headers = lines.Where(l => l.StartsWith("1 0 ") || l.StartsWith("2 0 ")).ToArray();
+            Assert.Equal(2, headers.Length);
+            Assert.Equal(headers[0].Split(' ')[2], headers[1].Split(' ')[2]);
+            int iParams = int.Parse(headers[0].Split(' ')[2]);
+            Assert.All(lines.Where(l => l.StartsWith(" ")), l => Assert.Equal(iParams, l.Trim().Split(' ').Length));
             File.Delete(file);
         }
 

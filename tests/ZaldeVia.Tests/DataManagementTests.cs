@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -108,6 +109,24 @@ namespace ZaldeVia.Tests
             Assert.Equal("2", AnalysisRunTests.Cell(oSheet, oLabels.IndexOf("A") - 1, 1));
         }
 
+        /// <summary>
+        /// A filter with a power, translated for a data table's Select, keeps the two respondents whose age
+        /// squared is over 1000.
+        /// </summary>
+        [Fact]
+        public void FilterWithPowerSelectsFromADataTable()
+        {
+            var oLogic = new CSQLFilterLogic { Filters = new List<CFilter> { new CFilter { Name = "Square", Logic = "Age ^ 2 > 1000" } }, FilterNames = new List<string> { "Square" } };
+            var oData = new DataTable();
+            oData.Columns.Add("Age", typeof(long));
+            foreach (long lAge in new[] { 25L, 35L, 45L, 28L })
+            {
+                oData.Rows.Add(lAge);
+            }
+
+            Assert.Equal(new[] { 35L, 45L }, oData.Select(oLogic.BuildDataTableLogic()).Select(r => (long)r["Age"]));
+        }
+
         internal static void Check(CheckedListBox oList, params string[] astrItems)
         {
             foreach (string strItem in astrItems)
@@ -149,6 +168,20 @@ namespace ZaldeVia.Tests
             Assert.Equal(new[] { "45", "28" }, new[] { 3, 4 }.Select(r => AnalysisRunTests.Cell(oSheet, r, 1)));
             Assert.StartsWith("1 1 2 2 0", File.ReadAllText(Path.Combine(strFolder, "choices", "shoes.cho")));
             CExportJob oJob = Assert.Single(Reopen().ExportManager.ExportJobs);
+            Assert.Equal(new[] { "Age" }, oJob.ExportTypes[0].ExportFields);
+        }
+
+        /// <summary>
+        /// A copy of an export job with a data export of Age: a field added to the copy's export leaves
+        /// the job's own export with Age alone.
+        /// </summary>
+        [Fact]
+        public void ExportJobCopyKeepsItsOwnFields()
+        {
+            var oJob = new CExportJob { JobName = "All", ExportTypes = new List<CExportType> { new CExportStandard { ExportName = "ages", ExportFields = new List<string> { "Age" } } } };
+
+            oJob.Clone().ExportTypes[0].ExportFields.Add("sys_CBCVersion_shoes");
+
             Assert.Equal(new[] { "Age" }, oJob.ExportTypes[0].ExportFields);
         }
 
@@ -259,6 +292,33 @@ namespace ZaldeVia.Tests
             using (RespondentsDataTable oData = RespondentsDataTable.GetRespondentsDataTable())
             {
                 Assert.Equal(new[] { "1", "1", "1", "1" }, new long[] { 1, 2, 3, 4 }.Select(n => oData.SelectRespondent(n).GetString("All")));
+            }
+        }
+
+        /// <summary>
+        /// A filter whose logic has operators inside parentheses, a group or a function's arguments, is
+        /// evaluated as written: the segment built from it and Younger places each respondent by age.
+        /// </summary>
+        [Theory]
+        [InlineData("Age > 2 * (10 + 5)")]
+        [InlineData("CONTAINS(\"A\" & \"ge\", \"ge\") and Age > 30")]
+        public void SegmentFromFilterWithOperatorsInParenthesesIsKeptInTheData(string strLogic)
+        {
+            m_oStudyTests.Study.FilterManager.Filters.Add(new CFilter("Older", strLogic, ""));
+            m_oStudyTests.Study.FilterManager.Filters.Add(new CFilter("Younger", "Age <= 30", ""));
+            string strMessages = "";
+            Dialog(3, oForm =>
+            {
+                Field<TextBox>(oForm, "Name:").Text = "AgeGroup";
+                Field<DataGridView>(oForm, "Categories:").Rows.Add("Younger", "1");
+                Field<DataGridView>(oForm, "Categories:").Rows.Add("Older", "2");
+                strMessages = Press(oForm, "Add");
+            });
+
+            Assert.Equal("", strMessages);
+            using (RespondentsDataTable oData = RespondentsDataTable.GetRespondentsDataTable())
+            {
+                Assert.Equal(new[] { "1", "2", "2", "1" }, new long[] { 1, 2, 3, 4 }.Select(n => oData.SelectRespondent(n).GetString("AgeGroup")));
             }
         }
 

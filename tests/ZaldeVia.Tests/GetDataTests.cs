@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -73,10 +75,11 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
-        /// Data Management opened on Get Data with the method (0 web server, 1 CAPI, 3 paper and pencil), its
-        /// Get Data button pressed; strFile is picked in the file dialog. Returns the tab's log.
+        /// Data Management opened on Get Data with the method (0 web server, 1 CAPI, 3 paper and pencil) and the
+        /// answer type strAnswers when given, its Get Data button pressed; strFile is picked in the file dialog.
+        /// Returns the tab's log.
         /// </summary>
-        private string GetData(int lMethod, string strFile)
+        private string GetData(int lMethod, string strFile, string strAnswers = null)
         {
             EventHandler oUser = User(strFile);
             Application.Idle += oUser;
@@ -85,6 +88,10 @@ namespace ZaldeVia.Tests
                 using (var oForm = new DataManagementForm { AccumulateMethod = lMethod })
                 {
                     oForm.Show();
+                    if (strAnswers != null)
+                    {
+                        All(oForm).OfType<ComboBox>().First(c => c.Items.Contains(strAnswers)).SelectedItem = strAnswers;
+                    }
                     All(oForm).OfType<Button>().First(b => b.Text == "Get Data...").PerformClick();
                     return All(oForm).OfType<TextBox>().First(t => t.Multiline).Text;
                 }
@@ -133,6 +140,8 @@ namespace ZaldeVia.Tests
                     }
                 }
                 m_oStudy.DownloadData.AdminModuleURL = strSurvey + "admin.pl";
+                // A longer download of the study left in the temp folder is written over.
+                File.WriteAllText(Path.Combine(Path.GetTempPath(), "gd_data.csv"), "sys_RespNum,sys_RespStatus\r\n" + String.Concat(Enumerable.Range(1, 100).Select(i => i + ",5\r\n")));
 
                 string strLog = GetData(0, "");
 
@@ -148,6 +157,91 @@ namespace ZaldeVia.Tests
             {
                 GlobalMethods.StopApache();
                 Directory.Delete(Path.Combine(CGlobalVariables.Singleton.ApachePath, "gd"), true);
+            }
+        }
+
+        /// <summary>
+        /// An admin module with three data tables is downloaded table by table and merged: a respondent missing
+        /// from the second table gets empty fields there and keeps the third table's answers in their columns.
+        /// </summary>
+        [Fact]
+        public void GetDataFromTheWebServerMergesARespondentMissingFromATable()
+        {
+            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
+            CGlobalVariables.Singleton.FormSettings.Load();
+            EventHandler oUser = User("");
+            Application.Idle += oUser;
+            GlobalMethods.MenuTestTestSurvey(false);
+            Application.Idle -= oUser;
+            string strSurvey = "http://localhost:" + CGlobalVariables.Singleton.LocalWebPortNumber + "/gd/";
+            try
+            {
+                using (var oDatabase = new SQLiteConnection("Data Source=" + Path.Combine(CGlobalVariables.Singleton.ApachePath, "gd", "admin", "gd.sqlite")))
+                using (SQLiteCommand oCommand = oDatabase.CreateCommand())
+                {
+                    oDatabase.Open();
+                    oCommand.CommandText = "CREATE TABLE gd_data1 (sys_RespNum INTEGER, sys_RespStatus INTEGER, Age INTEGER);"
+                        + "CREATE TABLE gd_data2 (sys_RespNum INTEGER, Q2 TEXT); CREATE TABLE gd_data3 (sys_RespNum INTEGER, Q3 TEXT);"
+                        + "CREATE TABLE gd_clists (sys_RespNum INTEGER, name TEXT, value TEXT);"
+                        + "INSERT INTO gd_data1 VALUES (1, 5, 31), (2, 5, 47); INSERT INTO gd_data2 VALUES (1, 'a'); INSERT INTO gd_data3 VALUES (1, 'b'), (2, 'c');";
+                    oCommand.ExecuteNonQuery();
+                }
+                m_oStudy.DownloadData.AdminModuleURL = strSurvey + "admin.pl";
+
+                string strLog = GetData(0, "");
+
+                Assert.Equal("gd_combined_data.csv: 2 respondent(s)", strLog);
+                Assert.Equal(new[] { "47", "", "c" }, new[] { "Age", "Q2", "Q3" }.Select(c => Value(2, c)));
+            }
+            finally
+            {
+                GlobalMethods.StopApache();
+                Directory.Delete(Path.Combine(CGlobalVariables.Singleton.ApachePath, "gd"), true);
+            }
+        }
+
+        /// <summary>
+        /// An admin module that answers the download (of all data, or of its first table of three) with a page
+        /// saying the session has expired instead of a file: Get Data fails and shows that page.
+        /// </summary>
+        [Theory]
+        [InlineData(1)]
+        [InlineData(3)]
+        public void GetDataFromTheWebServerFailsOnAPageInsteadOfAFile(int lTables)
+        {
+            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
+            CGlobalVariables.Singleton.FormSettings.Load();
+            EventHandler oUser = User("");
+            Application.Idle += oUser;
+            GlobalMethods.MenuTestTestSurvey(false);
+            Application.Idle -= oUser;
+            string strFolder = Path.Combine(CGlobalVariables.Singleton.ApachePath, "gd");
+            try
+            {
+                // A copy of admin.pl keeps its permission to run; the login lists lTables data tables.
+                File.Copy(Path.Combine(strFolder, "admin.pl"), Path.Combine(strFolder, "expired_admin.pl"));
+                File.WriteAllLines(Path.Combine(strFolder, "expired_admin.pl"), new[]
+                {
+                    "#!/usr/bin/perl",
+                    "read(STDIN, my $body, $ENV{CONTENT_LENGTH});",
+                    "print qq{Content-Type: text/html\\r\\n\\r\\n};",
+                    "if ($body =~ /hid_page=advanced/) {",
+                    "    print q{<input type='hidden' name='hid_session' value='1'>}, map { qq{<span id='download_data${_}_table'></span>} } 1 .. " + lTables + ";",
+                    "} else {",
+                    "    print q{<html><body>Your session has expired.</body></html>};",
+                    "}",
+                });
+                m_oStudy.DownloadData.AdminModuleURL = "http://localhost:" + CGlobalVariables.Singleton.LocalWebPortNumber + "/gd/expired_admin.pl";
+
+                string strLog = GetData(0, "");
+
+                Assert.Equal("Getting the data failed.", strLog);
+                Assert.Contains(m_oBoxes, s => s.Contains("Your session has expired."));
+            }
+            finally
+            {
+                GlobalMethods.StopApache();
+                Directory.Delete(strFolder, true);
             }
         }
 
@@ -169,6 +263,37 @@ namespace ZaldeVia.Tests
 
             Assert.Equal("station1.csv: 3 respondent(s)", strLog);
             Assert.InRange(int.Parse(Value(3, "Age")), 0, 100);
+        }
+
+        /// <summary>
+        /// A station's data file read through the program's SQLite reader (CSQLiteDatabase, as Generate Data reads
+        /// it) with a select that renames a column and one that counts: the results carry those names.
+        /// </summary>
+        [Fact]
+        public void SqliteSelectNamesAliasedAndComputedColumns()
+        {
+            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
+            var oStation = new CTestManager();
+            oStation.TestStudy(null, null, m_oStudy, 3, new Dictionary<string, List<string>>());
+            string strFile = Path.Combine(m_strFolder, "station1.sqlite");
+            File.Copy(Path.Combine(oStation.StudyPath, "admin", "gd.sqlite"), strFile);
+            Directory.Delete(oStation.StudyPath, true);
+            Type oType = typeof(CTestManager).Assembly.GetType("BRASATEC.ZaldeVia.CSQLiteDatabase");
+            object oDatabase = Activator.CreateInstance(oType, true);
+            oType.GetMethod("Connect").Invoke(oDatabase, new object[] { strFile, true });
+            try
+            {
+                var oRenamed = (DataTable)oType.GetMethod("Select").Invoke(oDatabase, new object[] { "`sys_RespNum` AS resp, `Age` FROM `gd_data1` ORDER BY resp" });
+                var oCount = (DataTable)oType.GetMethod("Select").Invoke(oDatabase, new object[] { "count(*) AS n FROM `gd_data1`" });
+
+                Assert.Equal(new[] { "resp", "Age" }, oRenamed.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(new[] { 1L, 2L, 3L }, oRenamed.Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r["resp"])));
+                Assert.Equal(3L, Convert.ToInt64(oCount.Rows[0]["n"]));
+            }
+            finally
+            {
+                oType.GetMethod("Close").Invoke(oDatabase, null);
+            }
         }
 
         /// <summary>
@@ -248,6 +373,48 @@ namespace ZaldeVia.Tests
             File.WriteAllText(strFile, strHeader + "103,1,4,3,2,1\n");
             Assert.Equal("Getting the data failed.", GetData(3, strFile));
             Assert.Contains(m_oBoxes, s => s.Contains("An invalid value exists in the field 'fruit_1_b' on line 2."));
+        }
+
+        /// <summary>
+        /// A worst-only MaxDiff exercise: its questions' variables are the worst answers the survey collects.
+        /// </summary>
+        [Fact]
+        public void WorstOnlyMaxDiffQuestionsNameTheirWorstAnswers()
+        {
+            AddMaxDiffExercise().MaxDiffResponseType = EMaxdiffResponses.Enum.WORST_ONLY;
+
+            Assert.Equal(new[] { "fruit_1_w", "fruit_2_w" }, m_oStudy.QuestionManager.GetQuestionSymbols(m_oStudy.ListManager));
+        }
+
+        /// <summary>
+        /// A skip whose logic reads a worst-only MaxDiff question's worst answer passes Check for Errors.
+        /// </summary>
+        [Fact]
+        public void SkipOnWorstOnlyMaxDiffAnswerPassesCheckForErrors()
+        {
+            AddMaxDiffExercise().MaxDiffResponseType = EMaxdiffResponses.Enum.WORST_ONLY;
+            var oQuestion = new CNumericQuestion { Name = "Age" };
+            oQuestion.Skips.Add(new CSkip { SkipFrom = "Age", SkipType = ESkipType.Enum.PRE_SKIP, SkipToType = ESkipToType.Enum.NEXT_QUESTION, Logic = "fruit_1_w = 1" });
+            m_oStudy.QuestionManager.Add(oQuestion);
+
+            m_oStudy.StudyVerify(out CVerifyResultCollection oResults);
+            Assert.DoesNotContain(oResults, r => r.ErrorMessage.Contains("fruit_1_w"));
+        }
+
+        /// <summary>
+        /// Paper-and-pencil answers of a best-only exercise given as item numbers: an item not shown in its set
+        /// is reported and nothing is accumulated.
+        /// </summary>
+        [Fact]
+        public void AccumulatePaperAndPencilBestOnlyItemNumbersMustBeInTheSet()
+        {
+            CMaxDiffExercise oExercise = AddMaxDiffExercise();
+            oExercise.MaxDiffResponseType = EMaxdiffResponses.Enum.BEST_ONLY;
+            string strFile = Path.Combine(m_strFolder, "pnp.csv");
+            File.WriteAllText(strFile, "sys_RespNum,sys_MXDVersion_fruit,fruit_1_b,fruit_2_b\n101,1,4,2\n");
+
+            Assert.Equal("Getting the data failed.", GetData(3, strFile, "MaxDiff answers: item numbers"));
+            Assert.Contains(m_oBoxes, s => s.Contains("The value for fruit_1_b was not an item number in that set."));
         }
 
         /// <summary>
