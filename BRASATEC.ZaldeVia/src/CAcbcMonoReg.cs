@@ -29,8 +29,8 @@ namespace BRASATEC.ZaldeVia
             CAcbcExercise oEx = (CAcbcExercise)oExercise;
             CAcbcExerciseAna oExAna = (CAcbcExerciseAna)oExerciseAna;
             oEx.Analysis = oExAna;
-            // Verification failures are thrown so the catch block below shows the message in the
-            // same dialog as every other error.
+            // Verification failures are thrown to the caller (the analysis dialog's Compute), which
+            // shows the message as it does every other error.
             if (!oExercise.VerifyForAnalysis(EAnalysisSettings.Enum.ACBC_MONOREG, oExerciseAna, ref strMsg))
             {
                 throw new Exception(strMsg);
