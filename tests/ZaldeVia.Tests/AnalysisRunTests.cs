@@ -256,7 +256,9 @@ namespace ZaldeVia.Tests
         /// <summary>
         /// Concept 1 (A Red, then A Blue) is chosen in 3 of 4 answers to task 1 and 1 of 4 to task 2,
         /// so 2A + 2Red = ln 3 and 2A - 2Red = -ln 3: the logit effects are A = 0 and Red = ln(3)/2,
-        /// each task of each respondent counted.
+        /// each task of each respondent counted. The exercise has no None, while the logit settings ask
+        /// to estimate the None utility (their default): the utilities file's header names the
+        /// respondent and the four levels, one label a value, with no None label.
         /// </summary>
         [Fact]
         public void CbcLogitReportGivesUtilities()
@@ -271,6 +273,9 @@ namespace ZaldeVia.Tests
             var oLabels = Enumerable.Range(0, oSheet.LastRowNum + 1).Select(r => Cell(oSheet, r, 0)).ToList();
             Assert.Equal(0, double.Parse(Cell(oSheet, oLabels.IndexOf("A"), 1)), 4);
             Assert.Equal(Math.Log(3) / 2, double.Parse(Cell(oSheet, oLabels.IndexOf("Red"), 1)), 4);
+            string[] astrLines = File.ReadAllLines(Path.Combine(m_strFolder, "shoes_logit", "shoes_logit.csv"));
+            Assert.Equal(5, astrLines[1].Split(',').Length);
+            Assert.Equal(5, astrLines[0].Split(',').Length);
         }
 
         /// <summary>
@@ -299,25 +304,6 @@ namespace ZaldeVia.Tests
 
             Assert.Equal(200.0 / 3, Convert.ToDouble(oSpread.Sheets[3].Cells[1, 1].Value), 4);
             Assert.Equal(100.0 / 3, Convert.ToDouble(oSpread.Sheets[3].Cells[1, 2].Value), 4);
-        }
-
-        /// <summary>
-        /// The exercise has no None, while the logit settings ask to estimate the None utility (their
-        /// default): the utilities file's header names the respondent and the four levels, one
-        /// label a value, with no None label.
-        /// </summary>
-        [Fact]
-        public void CbcLogitCsvFileHeaderMatchesItsValuesWithoutNone()
-        {
-            AddRespondents(new[] { new[] { 1, 2 }, new[] { 1, 2 }, new[] { 2, 1 }, new[] { 1, 2 } });
-
-            string strMessages = Run(new CCBCLogit(), EAnalysisSettings.Enum.CBC_LOGIT, "Calculate");
-
-            string strFile = Path.Combine(m_strFolder, "shoes_logit", "shoes_logit.csv");
-            Assert.True(File.Exists(strFile), strMessages);
-            string[] astrLines = File.ReadAllLines(strFile);
-            Assert.Equal(5, astrLines[1].Split(',').Length);
-            Assert.Equal(5, astrLines[0].Split(',').Length);
         }
 
         /// <summary>

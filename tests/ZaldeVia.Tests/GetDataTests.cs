@@ -111,11 +111,10 @@ namespace ZaldeVia.Tests
         }
 
         /// <summary>
-        /// Test Survey answered twice in the local web server, then Get Data from the test copy's admin module.
-        /// The numeric question's column is typed as its upload symbol (int), so filters compare numbers.
+        /// The numeric question Age added, then Test Survey starts the local web server on the study's test copy.
+        /// Returns the test copy's address.
         /// </summary>
-        [Fact]
-        public void GetDataFromTheWebServerBringsTheSurveysRespondents()
+        private string StartTestSurvey()
         {
             m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
             CGlobalVariables.Singleton.FormSettings.Load();
@@ -123,7 +122,17 @@ namespace ZaldeVia.Tests
             Application.Idle += oUser;
             GlobalMethods.MenuTestTestSurvey(false);
             Application.Idle -= oUser;
-            string strSurvey = "http://localhost:" + CGlobalVariables.Singleton.LocalWebPortNumber + "/gd/";
+            return "http://localhost:" + CGlobalVariables.Singleton.LocalWebPortNumber + "/gd/";
+        }
+
+        /// <summary>
+        /// Test Survey answered twice in the local web server, then Get Data from the test copy's admin module.
+        /// The numeric question's column is typed as its upload symbol (int), so filters compare numbers.
+        /// </summary>
+        [Fact]
+        public void GetDataFromTheWebServerBringsTheSurveysRespondents()
+        {
+            string strSurvey = StartTestSurvey();
             try
             {
                 using (var oBrowser = new WebClient())
@@ -167,13 +176,7 @@ namespace ZaldeVia.Tests
         [Fact]
         public void GetDataFromTheWebServerMergesARespondentMissingFromATable()
         {
-            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
-            CGlobalVariables.Singleton.FormSettings.Load();
-            EventHandler oUser = User("");
-            Application.Idle += oUser;
-            GlobalMethods.MenuTestTestSurvey(false);
-            Application.Idle -= oUser;
-            string strSurvey = "http://localhost:" + CGlobalVariables.Singleton.LocalWebPortNumber + "/gd/";
+            string strSurvey = StartTestSurvey();
             try
             {
                 using (var oDatabase = new SQLiteConnection("Data Source=" + Path.Combine(CGlobalVariables.Singleton.ApachePath, "gd", "admin", "gd.sqlite")))
@@ -209,12 +212,7 @@ namespace ZaldeVia.Tests
         [InlineData(3)]
         public void GetDataFromTheWebServerFailsOnAPageInsteadOfAFile(int lTables)
         {
-            m_oStudy.QuestionManager.Add(new CNumericQuestion { Name = "Age" });
-            CGlobalVariables.Singleton.FormSettings.Load();
-            EventHandler oUser = User("");
-            Application.Idle += oUser;
-            GlobalMethods.MenuTestTestSurvey(false);
-            Application.Idle -= oUser;
+            string strSurvey = StartTestSurvey();
             string strFolder = Path.Combine(CGlobalVariables.Singleton.ApachePath, "gd");
             try
             {
@@ -231,7 +229,7 @@ namespace ZaldeVia.Tests
                     "    print q{<html><body>Your session has expired.</body></html>};",
                     "}",
                 });
-                m_oStudy.DownloadData.AdminModuleURL = "http://localhost:" + CGlobalVariables.Singleton.LocalWebPortNumber + "/gd/expired_admin.pl";
+                m_oStudy.DownloadData.AdminModuleURL = strSurvey + "expired_admin.pl";
 
                 string strLog = GetData(0, "");
 
